@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// This class is empty.
+/// </summary>
+public class GameGuiWeapons : MonoBehaviour
+{
+}

@@ -1,0 +1,7 @@
+namespace ICSharpCode.SharpZipLib.Zip
+{
+	///	<summary>
+	/// Used to advise clients of 'events' while processing archives
+	///	</summary>
+	public delegate void ZipTestResultHandler(TestStatus status, string message);
+}

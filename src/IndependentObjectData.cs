@@ -1,0 +1,62 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Wire layout is the type byte followed by a float32 position, 5 bytes, and ToBytes writes exactly
+/// these.
+/// </summary>
+public abstract class IndependentObjectData : WorldObjectData
+{
+    protected abstract GameObject GetOryginalObject();
+
+    public float Velocity;
+
+    public override int InitWithBytes(byte[] bytes, int first)
+    {
+        int position = 0;
+        Type = (WorldObjectType) bytes[first + position];
+        position++;
+
+        Position = BitConverter.ToSingle(bytes, first + position);
+        position += 4;
+
+        // Velocity is not sent; every client takes it from the current balance.
+        Velocity = Balance.CurrentBalance.IndependentObjectVelocity;
+        // This adds 1 past the 5 bytes read, so the reader reports 6 bytes consumed while the
+        // writer produces 5.
+        position += 1;
+
+        return position;
+    }
+
+    public override byte[] ToBytes()
+    {
+        var arrow = new[]
+                        {
+                            (byte) Type
+                        };
+
+        var p = BitConverter.GetBytes(Position);
+
+        var bytes = new[] {arrow, p};
+
+        return bytes.Merge();
+    }
+
+    public override WorldObject ToObject()
+    {
+        var oryginalObject = GetOryginalObject();
+        var newObject = UnityEngine.Object.Instantiate(oryginalObject) as GameObject;
+        var obstacle = newObject.GetComponent<IndependentObject>();
+
+        obstacle.MoveToPositionImmediately(Position, Balance.CurrentBalance.IndependentObjectHeight);
+        obstacle.Velocity = Velocity;
+
+        // Any type other than IndependentLife maps to Money.
+        obstacle.Type = (IndependentObjectType) (Type == WorldObjectType.IndependentLife
+                                                     ? IndependentObjectType.LifeAmmunition
+                                                     : IndependentObjectType.Money);
+
+        return obstacle;
+    }
+}

@@ -1,0 +1,213 @@
+using UnityEngine;
+
+public class LoginViewMenuEvent : LoginSceneMenuEvent
+{
+	private void Start()
+	{
+	}
+
+	public override void Initialize()
+	{
+		FitToResolution();
+	}
+
+	public override void OnLoad()
+	{
+		Loading.Instance.Hide(TankLoading.LoggingOut);
+		InitFields();
+	}
+
+	public override void BeforeTransition(bool isDestination)
+	{
+		if (isDestination)
+		{
+			InitFields();
+		}
+	}
+
+	/// <summary>
+	/// Restores the placeholder texts and ends any input. Runs on load and every time this menu
+	/// becomes the transition destination.
+	/// </summary>
+	private void InitFields()
+	{
+		(Elements["EnterNickText"] as InputField).SetText(LanguageManager.Instance.Text[306]);
+		(Elements["AdvancedNickField"] as ManagedInputField).Reset();
+		(Elements["AdvancedNickField"] as ManagedInputField).FinishInput();
+		(Elements["EnterMailText"] as InputField).SetText(LanguageManager.Instance.Text[305]);
+		(Elements["AdvancedEmailField"] as ManagedInputField).Reset();
+		(Elements["AdvancedEmailField"] as ManagedInputField).FinishInput();
+	}
+
+	private void FitToResolution()
+	{
+		Vector3 vector = base.FitToResolution();
+		// Touch boxes scale with the frame fit, so they must follow base.FitToResolution.
+		Elements["EmailInputField"].ResizeTouchBox(vector.x);
+		Elements["NickInputField"].ResizeTouchBox(vector.x);
+		Elements["LoginFBButton"].ResizeTouchBox(vector.x);
+		Elements["EmailButtonOk"].ResizeTouchBox(vector.x);
+		Elements["NickButtonOk"].ResizeTouchBox(vector.x);
+		Elements["EnterMailText"].GenerateTouchbox();
+		Elements["EnterMailText"].GenerateTouchbox(Elements["EnterMailText"].transform.parent.renderer.bounds);
+		Elements["EnterNickText"].GenerateTouchbox(Elements["EnterNickText"].transform.parent.renderer.bounds);
+		Vector3 localPosition = Elements["LoginFBButton"].transform.localPosition;
+		localPosition.x = -0.004f;
+		Elements["LoginFBButton"].transform.localPosition = localPosition;
+		GameObject gameObject = base.transform.FindChild("BackButton").gameObject;
+		if (gameObject != null)
+		{
+			GridTexture component = base.transform.FindChild("Frame").GetComponent<GridTexture>();
+			float num = component.RowHeights[0] + component.RowHeights[1] + component.RowHeights[2];
+			float num2 = 0.866f * component.RowHeights[0];
+			// This repeats the base class placement for a back button found by child name rather
+			// than through Elements.
+			PositionHelper.AdjustElement(gameObject, PositionHelper.Top, component.gameObject, new Vector3(0f, 1f - num2 / num, 0f), Axis.Y);
+		}
+	}
+
+	public override void OnMenuEvent(MenuElement element, MenuEvent evt)
+	{
+		if (element.name == "LoginFBButton" && evt.Type == MenuEventType.Special && evt.SpecialValue == 2)
+		{
+			LoginByFacebook();
+		}
+		if (element.name == "BackButton" && evt.Type == MenuEventType.Special && evt.SpecialValue == 2)
+		{
+			GoToPreviousScreen();
+		}
+		// Every event passes through both managed fields. An END result from one submits that
+		// field's text.
+		switch ((Elements["AdvancedEmailField"] as ManagedInputField).ProcessThisInput(MenuManager, element, evt))
+		{
+		case ManagedInputField.Operation.END:
+			LoginByMail((Elements["EnterMailText"] as InputField).Text);
+			break;
+		}
+		// On event 3, an empty field or one holding the placeholder is cleared so the user starts
+		// with a blank field.
+		if (element.name == "EnterMailText" && evt.Type == MenuEventType.Special && evt.SpecialValue == 3)
+		{
+			InputField inputField = Elements["EnterMailText"] as InputField;
+			if (string.IsNullOrEmpty(inputField.Text) || inputField.Text == LanguageManager.Instance.Text[305])
+			{
+				inputField.SetText(string.Empty);
+			}
+		}
+		// On event 0, the placeholder is cleared and input is ended. Typed text is kept.
+		if (element.name == "EnterMailText" && evt.Type == MenuEventType.Special && evt.SpecialValue == 0)
+		{
+			InputField inputField2 = Elements["EnterMailText"] as InputField;
+			if (inputField2.Text == LanguageManager.Instance.Text[305])
+			{
+				inputField2.SetText(string.Empty);
+				(Elements["AdvancedEmailField"] as ManagedInputField).FinishInput();
+			}
+		}
+		switch ((Elements["AdvancedNickField"] as ManagedInputField).ProcessThisInput(MenuManager, element, evt))
+		{
+		case ManagedInputField.Operation.END:
+			LoginByNickname((Elements["EnterNickText"] as InputField).Text);
+			break;
+		}
+		if (element.name == "EnterNickText" && evt.Type == MenuEventType.Special && evt.SpecialValue == 3)
+		{
+			InputField inputField3 = Elements["EnterNickText"] as InputField;
+			if (string.IsNullOrEmpty(inputField3.Text) || inputField3.Text == LanguageManager.Instance.Text[306])
+			{
+				inputField3.SetText(string.Empty);
+			}
+		}
+		if (element.name == "EnterNickText" && evt.Type == MenuEventType.Special && evt.SpecialValue == 0)
+		{
+			InputField inputField4 = Elements["EnterNickText"] as InputField;
+			if (inputField4.Text == LanguageManager.Instance.Text[306])
+			{
+				inputField4.SetText(string.Empty);
+				(Elements["AdvancedNickField"] as ManagedInputField).FinishInput();
+			}
+		}
+	}
+
+	/// <summary>
+	/// The device back action goes to the same place as BackButton.
+	/// </summary>
+	public override void OnUncaughtEvent(MenuEvent evt)
+	{
+		if (evt.Type == MenuEventType.Back)
+		{
+			(TransitionManager as TankMenuTransition).ChangeMenu("WelcomeMenu", null, TankMenuTransition.TransitionType.MoveMenuToRight);
+		}
+	}
+
+	private void GoToPreviousScreen()
+	{
+		(TransitionManager as TankMenuTransition).ChangeMenu("WelcomeMenu", null, TankMenuTransition.TransitionType.MoveMenuToRight);
+	}
+
+	private void LoginByFacebook()
+	{
+		Loading.Instance.Show(TankLoading.Logging, 1, LanguageManager.Instance.Text[279]);
+		// The type must be set first. A LOGIN_BAD_USERNAME reply offers registration, and that
+		// retry reads loginType.
+		LoginManager.Instance.loginType = LoginManager.LoginType.LOGIN_BY_FB;
+		// false means no account is created here. Registration only happens through the retry
+		// dialog.
+		LoginManager.Instance.LoginByFacebook(false);
+	}
+
+	private void LoginByMail(string email)
+	{
+		if (InputFieldValidation.Instance.emailValid(email))
+		{
+			LoginManager.Instance.loginType = LoginManager.LoginType.LOGIN_BY_MAIL;
+			// Stored here because LoginManager.LoginByEmail does not store the e-mail, and the
+			// registration retry reads Email.
+			LoginManager.Instance.Email = email;
+			LoginManager.Instance.CheckIfUserExistsByMail(email);
+		}
+		else
+		{
+			SoundManager.Instance.PlaySound("Error");
+			ShowInfoDialog(LanguageManager.Instance.Text[161]);
+		}
+	}
+
+	/// <summary>
+	/// nick must not be null. The checks run in order: over 15 characters is rejected first, then a
+	/// valid nick is looked up. Text 408 is shown for 3+ characters with a letter where the
+	/// illegal-character check is true. Anything else gets text 238.
+	/// </summary>
+	private void LoginByNickname(string nick)
+	{
+		if (nick.Length > 15)
+		{
+			SoundManager.Instance.PlaySound("Error");
+			ShowInfoDialog(LanguageManager.Instance.Text[93]);
+		}
+		else if (InputFieldValidation.Instance.nickValid(nick))
+		{
+			LoginManager.Instance.loginType = LoginManager.LoginType.LOGIN_BY_NICK;
+			LoginManager.Instance.Nick = nick;
+			LoginManager.Instance.CheckIfUserExistsByNick(nick);
+		}
+		else if (nick.Length >= 3 && InputFieldValidation.Instance.checkIfNickContainsAnyLetter(nick) && InputFieldValidation.Instance.checkIfNickContainsIllegalCharacters(nick))
+		{
+			ShowInfoDialog(LanguageManager.Instance.Text[408]);
+		}
+		else
+		{
+			SoundManager.Instance.PlaySound("Error");
+			ShowInfoDialog(LanguageManager.Instance.Text[238]);
+		}
+	}
+
+	private void ScrollTest()
+	{
+		ScrollableWindow scrollableWindow = Elements["Scroll"] as ScrollableWindow;
+		scrollableWindow.Elements = new ScrollableWindowElement[3];
+		scrollableWindow.EmplaceElements();
+		MenuManager.RetrieveElements();
+		scrollableWindow.MoveToPositionImmediately(0.5f);
+	}
+}

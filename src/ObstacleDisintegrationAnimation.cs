@@ -1,0 +1,47 @@
+using System;
+using UnityEngine;
+
+public class ObstacleDisintegrationAnimation : ExplosionAnimation
+{
+	public GameObject ExplosionPrefab;
+
+	public float ExplosionTime = 1f;
+
+	public Vector3 InitialPosition = Vector3.zero;
+
+	private GameObject explosion;
+
+	public override void StartAnimation(bool hitObstacle, ActionDelegate onFinish)
+	{
+		// ExplosionTime is reset to one second on every call, so any value set on the field
+		// beforehand is ignored.
+		ExplosionTime = 1f;
+		SoundManager.Instance.PlaySound("DisintegratorBoom");
+		explosion = UnityEngine.Object.Instantiate(ExplosionPrefab) as GameObject;
+		// The explosion is placed one unit nearer the camera than InitialPosition so it draws in
+		// front of the obstacle.
+		explosion.transform.position = new Vector3(InitialPosition.x, InitialPosition.y, InitialPosition.z - 1f);
+		float num = 15f;
+		explosion.transform.localScale = new Vector3(num, num, base.transform.localScale.z);
+		tk2dAnimatedSprite tk2dAnimatedSprite2 = explosion.GetComponent(typeof(tk2dAnimatedSprite)) as tk2dAnimatedSprite;
+		tk2dAnimatedSprite2.Play();
+		// After the explosion time, any disintegrator bullet's smoke trail is removed with the
+		// explosion and then onFinish runs.
+		Scheduler.Instance.AddTask(ExplosionTime, delegate
+		{
+			DisintegratorShotBullet disintegratorShotBullet = UnityEngine.Object.FindObjectOfType(typeof(DisintegratorShotBullet)) as DisintegratorShotBullet;
+			if (disintegratorShotBullet != null)
+			{
+				// If the bullet has no child named "Smoke Trail", FindChild returns null and this
+				// line throws.
+				GameObject gameObject = disintegratorShotBullet.transform.FindChild("Smoke Trail").gameObject;
+				UnityEngine.Object.Destroy(gameObject);
+			}
+			UnityEngine.Object.Destroy(explosion);
+			if (onFinish != null)
+			{
+				onFinish();
+			}
+		});
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Base class for providers that read moves from a byte package.
+/// </summary>
+abstract public class PackageDataProvider : DataProvider
+{
+    protected PackageDataProvider()
+    { }
+}

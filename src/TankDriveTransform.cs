@@ -1,0 +1,37 @@
+using UnityEngine;
+
+/// <summary>
+/// Drives the tank round the planet while fuel lasts; it never reports finished, so something else
+/// must stop it.
+/// </summary>
+public class TankDriveTransform : ITransform
+{
+	private float velocity;
+
+	private Tank tank;
+
+	public TankDriveTransform(float angularVelocity, RotateDirection direction)
+	{
+		// Left gives a negative angular step, right a positive one.
+		velocity = (float)(direction == RotateDirection.Left ? (-1) : 1) * angularVelocity;
+	}
+
+	protected override void DoActivate(GameObject obj)
+	{
+		tank = obj.GetComponent<Tank>();
+	}
+
+	protected override bool DoTransform(GameObject obj, float dt)
+	{
+		// Movement stops once fuel hits zero, but the transform keeps running.
+		if (tank.Fuel > 0f)
+		{
+			float num = velocity * dt;
+			tank.MoveToPositionImmediately(tank.Position + num);
+			// Fuel burned is proportional to the distance moved in either direction, scaled by the
+			// balance setting.
+			tank.UseFuel(Mathf.Abs(num * Balance.CurrentBalance.FuelBurning));
+		}
+		return false;
+	}
+}

@@ -1,0 +1,63 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Sfs2X.Entities.Data;
+
+/// <summary>
+/// Same bit-set storage as ToggleServerValues, fixed to key "b" in the friend's profile.
+/// </summary>
+public class VirtualGoods
+{
+	private const string HashKey = "b";
+
+	protected SFSAPIFriend data;
+	protected BitArray bitData;
+
+	public VirtualGoods(SFSAPIFriend data)
+	{
+		this.data = data;
+
+		if(!data.PlayerInfo.ContainsKey(HashKey))
+			CreateNewVirtualGoods();
+
+		InternalRenewBitData();
+	}
+
+	public bool this[int index]
+	{
+		get
+		{
+			// An index beyond eight times the stored byte count throws, and a new empty array has
+			// no valid index.
+			return bitData[index];
+		}
+
+		set
+		{
+			// Saves back and rebuilds after every single change. The array length never grows
+			// here.
+			bitData[index] = value;
+			CopyBitDataToPlayerData();
+			InternalRenewBitData();
+		}
+	}
+
+	protected virtual void CreateNewVirtualGoods()
+	{
+		data.PlayerInfo.PutByteArray(HashKey, new Sfs2X.Util.ByteArray());
+		InternalRenewBitData();
+	}
+
+	protected void InternalRenewBitData()
+	{
+		bitData = new BitArray(data.PlayerInfo.GetByteArray(HashKey).Bytes);
+	}
+
+	protected void CopyBitDataToPlayerData()
+	{
+		byte[] tab = new byte[(int)Math.Ceiling(bitData.Count / 8.0f)];
+		bitData.CopyTo(tab, 0);		
+
+		data.PlayerInfo.PutByteArray(HashKey, new Sfs2X.Util.ByteArray(tab));
+	}
+}

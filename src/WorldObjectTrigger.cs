@@ -1,0 +1,37 @@
+using UnityEngine;
+
+public class WorldObjectTrigger : MonoBehaviour
+{
+    private WorldObject wObject;
+
+    public void Awake()
+    {
+        // The owner is the nearest WorldObject found on this transform or any of its parents.
+        for (Transform t = transform; t != null && wObject == null; t = t.parent)
+        {
+            wObject = t.GetComponent<WorldObject>();
+        }
+    }
+
+    public void OnTriggerEnter(Collider other)
+    {
+        WorldObject obj = other.gameObject.GetComponentInAncestor<WorldObject>();
+        // isSelfCollision is true when the other collider belongs to the same world object.
+        var result = obj == wObject;
+        wObject.OnTriggerStart(collider, other, result);
+    }
+
+    public void OnTriggerExit(Collider other)
+    {
+        WorldObject obj = other.gameObject.GetComponentInAncestor<WorldObject>();
+        var result = obj == wObject;
+        wObject.OnTriggerStop(collider, other, result);
+    }
+
+    public void OnTriggerStay(Collider other)
+    {
+        WorldObject obj = other.gameObject.GetComponentInAncestor<WorldObject>();
+        var result = obj == wObject;
+        wObject.OnTriggerStill(collider, other, result);
+    }
+}
