@@ -527,11 +527,11 @@ public class DriveSimulator : MoveSimulator
 	}
 
 	/// <summary>
-	/// Clockwise movement plays MoveLeft and counterclockwise plays MoveRight.
+	/// Clockwise movement plays RunLeft and counterclockwise plays RunRight.
 	/// </summary>
 	private void MoveTankToPosition(float targetPosition, RotateDirection direction, float angularVelocity, WorldObjectActionDelegate onFinish)
 	{
-		Map.Instance.CurrentTank.ChangeAnimationImmediately((direction == RotateDirection.Clockwise) ? TankAnimationType.MoveLeft : TankAnimationType.MoveRight);
+		Map.Instance.CurrentTank.ChangeAnimationImmediately((direction == RotateDirection.Clockwise) ? TankAnimationType.RunLeft : TankAnimationType.RunRight);
 		Map.Instance.CurrentTank.MoveToPosition(targetPosition, direction, angularVelocity, worldObject =>
 		{
 			Map.Instance.CurrentTank.ChangeAnimation(TankAnimationType.Idle);

@@ -530,9 +530,9 @@ public class FinalScreen : MenuEventCallback
 		
 		GameManager.InitializeGameWithEnemy(player);
 		
-		// Offline games, and games where it is already the players' turn, load the world at once.
+		// Offline games, and games on the enemy's turn (as in Lobby.OnPlayClicked), load the world at once.
 		// Otherwise the server is asked first, and the loading screen stays up until its reply.
-		if (OfflineMode.IsOffline || player.Game.Turn == GameTurn.Players)
+		if (OfflineMode.IsOffline || player.Game.Turn == GameTurn.EnemyTurn)
 		{
 			SceneManager.Instance.LoadSceneAsync("WorldScene", (oldScene, newScene)=>
 			{

@@ -69,8 +69,8 @@ public class GameGuiText : MonoBehaviour
 			if(t == TransformEventType.OnListFinished)
 			{
 				pressedSinceChatStarted.Clear();
-				InputManager.Instance.delegateOnPressStarted[InputLayer.GUI] += OnPress;
-				InputManager.Instance.delegateOnPressEnded[InputLayer.GUI] += OnRelease;
+				InputManager.Instance.delegateOnPressStarted[InputLayer.Menu] += OnPress;
+				InputManager.Instance.delegateOnPressEnded[InputLayer.Menu] += OnRelease;
 
 				isChatVisible = true;
 
@@ -88,8 +88,8 @@ public class GameGuiText : MonoBehaviour
 
 		Scheduler.Instance.CancelTask(hideChatSchedulerId);
 
-		InputManager.Instance.delegateOnPressStarted[InputLayer.GUI] -= OnPress;
-		InputManager.Instance.delegateOnPressEnded[InputLayer.GUI]   -= OnRelease;
+		InputManager.Instance.delegateOnPressStarted[InputLayer.Menu] -= OnPress;
+		InputManager.Instance.delegateOnPressEnded[InputLayer.Menu]   -= OnRelease;
 
 		// The current scale is restored after shrinking so the next chat starts from the same
 		// size.

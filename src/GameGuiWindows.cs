@@ -58,7 +58,7 @@ public class GameGuiWindows : MonoBehaviour {
 			return;
 		}
 		
-		if (GameGui.Instance.CurrentMode == GameGui.Mode.Aim) {
+		if (GameGui.Instance.CurrentMode == GameGui.Mode.Aiming) {
 			ModeWindow.spriteId = ModeWindow.GetSpriteIdByName("bar_aim-mode_sd");
 			ModeText.text = LanguageManager.Instance.Text[394];
 		} else {

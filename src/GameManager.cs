@@ -508,7 +508,7 @@ public static class GameManager
 
         // In the world scene a move is always sent, whatever the turn. Otherwise the game is
         // started first, and the response decides whether a move follows.
-        if (enemy.Game.Turn == GameTurn.UserTurn || SceneManager.Instance.CurrentSceneName == "WorldScene")
+        if (enemy.Game.Turn == GameTurn.MyTurn || SceneManager.Instance.CurrentSceneName == "WorldScene")
         {
             SFSAPIExtensionResponses.onRequestResponse += OnMakeMoveResponse;
             SFSAPIExtensionRequests.MakeMove(uuid, gameState, playerInfo);

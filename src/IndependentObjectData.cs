@@ -54,7 +54,7 @@ public abstract class IndependentObjectData : WorldObjectData
 
         // Any type other than IndependentLife maps to Money.
         obstacle.Type = (IndependentObjectType) (Type == WorldObjectType.IndependentLife
-                                                     ? IndependentObjectType.LifeAmmunition
+                                                     ? IndependentObjectType.Life
                                                      : IndependentObjectType.Money);
 
         return obstacle;

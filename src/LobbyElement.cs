@@ -41,7 +41,7 @@ public class LobbyElement : MonoBehaviour
         this.position = position;
 
         // When it is my turn, the player's poke state is cleared.
-        if (data.Game.Turn == GameData.TurnType.Me)
+        if (data.Game.Turn == GameTurn.MyTurn)
         {
             data.ClearPokeSent();
         }

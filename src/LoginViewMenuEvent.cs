@@ -76,11 +76,11 @@ public class LoginViewMenuEvent : LoginSceneMenuEvent
 		{
 			GoToPreviousScreen();
 		}
-		// Every event passes through both managed fields. An END result from one submits that
+		// Every event passes through both managed fields. An OkButton result from one submits that
 		// field's text.
 		switch ((Elements["AdvancedEmailField"] as ManagedInputField).ProcessThisInput(MenuManager, element, evt))
 		{
-		case ManagedInputField.Operation.END:
+		case ManagedInputField.Operation.OkButton:
 			LoginByMail((Elements["EnterMailText"] as InputField).Text);
 			break;
 		}
@@ -106,7 +106,7 @@ public class LoginViewMenuEvent : LoginSceneMenuEvent
 		}
 		switch ((Elements["AdvancedNickField"] as ManagedInputField).ProcessThisInput(MenuManager, element, evt))
 		{
-		case ManagedInputField.Operation.END:
+		case ManagedInputField.Operation.OkButton:
 			LoginByNickname((Elements["EnterNickText"] as InputField).Text);
 			break;
 		}

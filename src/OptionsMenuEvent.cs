@@ -528,7 +528,7 @@ public class OptionsMenuEvent : TankMenu
 			// All spaces are stripped before comparing with the current nick, so "a b" and "ab"
 			// count as the same nick.
 			new_nick = new_nick.Replace(" ",string.Empty);
-			if (operation == ManagedInputField.Operation.Ok) 
+			if (operation == ManagedInputField.Operation.OkButton) 
 			{
 				if (!string.IsNullOrEmpty(new_nick) && new_nick != SFSAPIData.Nick())
 				{
@@ -561,7 +561,7 @@ public class OptionsMenuEvent : TankMenu
 		if (operation != ManagedInputField.Operation.None)
 		{
 			string new_email = ((InputField)Elements["EmailInput"]).Text;
-			if (operation == ManagedInputField.Operation.Ok) 
+			if (operation == ManagedInputField.Operation.OkButton) 
 			{
 				Debug.Log("MAIL = " + new_email);
 				if (!string.IsNullOrEmpty(new_email) && new_email != SFSAPIData.Email())
@@ -636,7 +636,7 @@ public class OptionsMenuEvent : TankMenu
 				}
 			}
 			
-			if (operation == ManagedInputField.Operation.Ok) 
+			if (operation == ManagedInputField.Operation.OkButton) 
 			{
 				// When nothing is unconfirmed, OK only redraws the current password display.
 				// Mismatched entries show an error, but both fields are cleared either way.
@@ -752,7 +752,7 @@ public class OptionsMenuEvent : TankMenu
 	
 	private void Logout()
 	{
-		Loading.Instance.Show(TankLoading.LoggingOut, TankLoading.Wait, string.Empty);
+		Loading.Instance.Show(TankLoading.LoggingOut, TankLoading.Small, string.Empty);
 		showPlainTextPassword = false;
 		Window.MoveToPositionImmediately(Window.Minimum);
 		LoginManager.Instance.Logout();

@@ -47,7 +47,7 @@ public abstract class PlayerGame
     {
         // Precedence is || then &&: the player can start on the opponent's turn, or when no turn
         // is set and the enemy has not started.
-        return this.Turn == GameTurn.Opponent || this.Turn == GameTurn.NotSpecified && this.DoesEnemyStartedGame == false;
+        return this.Turn == GameTurn.EnemyTurn || this.Turn == GameTurn.NotSpecified && this.DoesEnemyStartedGame == false;
     }
 
     public bool DoesEnemyStartedGame

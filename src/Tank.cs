@@ -1355,61 +1355,61 @@ public class Tank : WorldObject
 	{
 		switch (TankId)
 		{
-			case TankType.GrassEater:
+			case TankType.Tank1:
 			ArmorModifier = Balance.CurrentBalance.GrassEaterArmor * Balance.CurrentBalance.ArmorUnit;
 			PowerModifier = Balance.CurrentBalance.GrassEaterPower * Balance.CurrentBalance.PowerUnit;
 			FuelModifier = Balance.CurrentBalance.GrassEaterFuel * Balance.CurrentBalance.FuelUnit;
 			break;
 			
-			case TankType.GreyGoliath:
+			case TankType.Tank3:
 			ArmorModifier = Balance.CurrentBalance.GreyGoliathArmor * Balance.CurrentBalance.ArmorUnit;
 			PowerModifier = Balance.CurrentBalance.GreyGoliathPower * Balance.CurrentBalance.PowerUnit;
 			FuelModifier = Balance.CurrentBalance.GreyGoliathFuel * Balance.CurrentBalance.FuelUnit;
 			break;
 			
-			case TankType.KingsRansom:
+			case TankType.Tank15:
 			ArmorModifier = Balance.CurrentBalance.KingsRansomArmor * Balance.CurrentBalance.ArmorUnit;
 			PowerModifier = Balance.CurrentBalance.KingsRansomPower * Balance.CurrentBalance.PowerUnit;
 			FuelModifier = Balance.CurrentBalance.KingsRansomFuel * Balance.CurrentBalance.FuelUnit;
 			break;
 			
-			case TankType.PeaceMaker:
+			case TankType.Tank5:
 			ArmorModifier = Balance.CurrentBalance.PeaceMakerArmor * Balance.CurrentBalance.ArmorUnit;
 			PowerModifier = Balance.CurrentBalance.PeaceMakerPower * Balance.CurrentBalance.PowerUnit;
 			FuelModifier = Balance.CurrentBalance.PeaceMakerFuel * Balance.CurrentBalance.FuelUnit;
 			break;
 			
-			case TankType.DesertTiger:
+			case TankType.Tank8:
 			ArmorModifier = Balance.CurrentBalance.DesertTigerArmor * Balance.CurrentBalance.ArmorUnit;
 			PowerModifier = Balance.CurrentBalance.DesertTigerPower * Balance.CurrentBalance.PowerUnit;
 			FuelModifier = Balance.CurrentBalance.DesertTigerFuel * Balance.CurrentBalance.FuelUnit;
 			break;
 			
-			case TankType.SeaConqueror:
+			case TankType.Tank2:
 			ArmorModifier = Balance.CurrentBalance.SeaConquerorArmor * Balance.CurrentBalance.ArmorUnit;
 			PowerModifier = Balance.CurrentBalance.SeaConquerorPower * Balance.CurrentBalance.PowerUnit;
 			FuelModifier = Balance.CurrentBalance.SeaConquerorFuel * Balance.CurrentBalance.FuelUnit;
 			break;
 			
-			case TankType.FieryDevil:
+			case TankType.Tank7:
 			ArmorModifier = Balance.CurrentBalance.FieryDevilArmor * Balance.CurrentBalance.ArmorUnit;
 			PowerModifier = Balance.CurrentBalance.FieryDevilPower * Balance.CurrentBalance.PowerUnit;
 			FuelModifier = Balance.CurrentBalance.FieryDevilFuel * Balance.CurrentBalance.FuelUnit;
 			break;
 			
-			case TankType.VioletFury:
+			case TankType.Tank13:
 			ArmorModifier = Balance.CurrentBalance.VioletFuryArmor * Balance.CurrentBalance.ArmorUnit;
 			PowerModifier = Balance.CurrentBalance.VioletFuryPower * Balance.CurrentBalance.PowerUnit;
 			FuelModifier = Balance.CurrentBalance.VioletFuryFuel * Balance.CurrentBalance.FuelUnit;
 			break;
 			
-			case TankType.BigBrain:
+			case TankType.Tank11:
 			ArmorModifier = Balance.CurrentBalance.BigBrainArmor * Balance.CurrentBalance.ArmorUnit;
 			PowerModifier = Balance.CurrentBalance.BigBrainPower * Balance.CurrentBalance.PowerUnit;
 			FuelModifier = Balance.CurrentBalance.BigBrainFuel * Balance.CurrentBalance.FuelUnit;
 			break;
 			
-			case TankType.ChromeJustice:
+			case TankType.Tank14:
 			ArmorModifier = Balance.CurrentBalance.ChromeJusticeArmor * Balance.CurrentBalance.ArmorUnit;
 			PowerModifier = Balance.CurrentBalance.ChromeJusticePower * Balance.CurrentBalance.PowerUnit;
 			FuelModifier = Balance.CurrentBalance.ChromeJusticeFuel * Balance.CurrentBalance.FuelUnit;

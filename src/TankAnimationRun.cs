@@ -33,11 +33,11 @@ public class TankAnimationRun : TankAnimation
     bool onlyRotateWheel;
 
     /// <summary>
-    /// Back gives -1, any other direction +1, flipping wheel spin and track speed.
+    /// Left gives -1, any other direction +1, flipping wheel spin and track speed.
     /// </summary>
     public TankAnimationRun(TankDirection trd, bool onlyRotateWheel)
     {
-        if (trd == TankDirection.Back)
+        if (trd == TankDirection.Left)
         {
             direction = -1;
         }

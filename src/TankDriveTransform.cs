@@ -13,7 +13,7 @@ public class TankDriveTransform : ITransform
 	public TankDriveTransform(float angularVelocity, RotateDirection direction)
 	{
 		// Left gives a negative angular step, right a positive one.
-		velocity = (float)(direction == RotateDirection.Left ? (-1) : 1) * angularVelocity;
+		velocity = (float)(direction == RotateDirection.Counterclockwise ? (-1) : 1) * angularVelocity;
 	}
 
 	protected override void DoActivate(GameObject obj)

@@ -283,7 +283,7 @@ public class TankMenu : MenuEventCallback
 			}
 		}
 
-		if (evt.Type == MenuEventType.Pressed && element is ProcedurallyAnimatedButton)
+		if (evt.Type == MenuEventType.Press && element is ProcedurallyAnimatedButton)
 		{
 			CancelOtherButtons(element as ProcedurallyAnimatedButton);
 		}

@@ -615,9 +615,9 @@ public class TutorialMenu : MenuEventCallback
             CurrentPlayer.WeaponsTimer.Block(MoveType.SniperShot, ServerTimer.Instance.Now.AddSeconds(Balance.CurrentBalance.TutorialRechargeTime),
                 Balance.CurrentBalance.TutorialRechargeTime);
             MainMenuManager.Instance.Menus["GameGui"].transform.GetComponent<GameGui>().Weapons2.OnUserChangedMode();
-            // The mode is toggled a second time when the first toggle left it on BASE, so the
+            // The mode is toggled a second time when the first toggle left it on Aiming, so the
             // player sees a switch to another weapon.
-            if (GameGui.Instance.CurrentMode == WeaponMode.BASE)    // not reason to switch to disintegrator, simulate it
+            if (GameGui.Instance.CurrentMode == GameGui.Mode.Aiming)    // not reason to switch to disintegrator, simulate it
                 MainMenuManager.Instance.Menus["GameGui"].transform.GetComponent<GameGui>().Weapons2.OnUserChangedMode();
             MainMenuManager.Instance.Menus["GameGui"].transform.GetComponent<GameGui>().Weapons2.Show(null);
             
@@ -660,14 +660,14 @@ public class TutorialMenu : MenuEventCallback
             if (changeMode)
             {
                 // A 0.1 s delay lets the GUI finish its own switch first. Afterwards the mode is
-                // toggled until it lands on BASE.
+                // toggled until it lands on Aiming.
                 Scheduler.Instance.AddTask(0.1f, delegate() {      // for switching
                     MainMenuManager.Instance.Menus["GameGui"].transform.GetComponent<GameGui>().Weapons2.OnUserChangedMode();
-                    if (GameGui.Instance.CurrentMode != WeaponMode.BASE)
+                    if (GameGui.Instance.CurrentMode != GameGui.Mode.Aiming)
                         MainMenuManager.Instance.Menus["GameGui"].transform.GetComponent<GameGui>().Weapons2.OnUserChangedMode();
                 });
             }
-            else if (GameGui.Instance.CurrentMode != WeaponMode.BASE)
+            else if (GameGui.Instance.CurrentMode != GameGui.Mode.Aiming)
             {
                 Scheduler.Instance.AddTask(0.1f, delegate()
                 {      

@@ -282,7 +282,7 @@ public class UserInput : MonoBehaviour
 //----------------------------Util----------------------------
 	private InputMode RecogniseOnFingerMode(TouchInfo touch)
 	{
-		if (GameGui.Instance.CurrentMode == UIMode.Aim)
+		if (GameGui.Instance.CurrentMode == GameGui.Mode.Aiming)
 			return InputMode.Target;
 		else
 			return Map.Instance.PlayerTank.Fuel > 0 ? InputMode.Drive : InputMode.None;
@@ -579,8 +579,8 @@ public class UserInput : MonoBehaviour
 		isCurrentlyDriveRotationEnabled = false;
 		Map.Instance.CurrentTank.ChangeAnimationImmediately(
 			driveDirection == RotateDirection.Counterclockwise 
-				? TankAnimationType.GoRight 
-				: TankAnimationType.GoLeft);
+				? TankAnimationType.RunRight 
+				: TankAnimationType.RunLeft);
 		
 		// The tank starts moving only after DelayBeforeTankDrive; the task id is kept so
 		// FinishDriveMode can cancel a drive that has not begun yet.
