@@ -6,5 +6,11 @@ public enum AssetQuality {
 	[AssetQualityDirectory("Low")]
 	Low,
 	[AssetQualityDirectory("High")]
-	High
+	High,
+	[AssetQualityDirectory("Medium")]
+	Medium,
+	[AssetQualityDirectory("SD")]
+	SD,
+	[AssetQualityDirectory("Lowest")]
+	Lowest
 }

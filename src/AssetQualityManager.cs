@@ -2,7 +2,6 @@ using System;
 
 using ICSharpCode.SharpZipLib.Zip;
 
-using SmartFoxClientAPI;
 
 using UnityEngine;
 

@@ -471,7 +471,7 @@ public class BalanceData
 	/// </summary>
 	private void BalanceSychronizeResponse(RequestType type, SFSAPIExtensionResponses.ExtensionResponseErrorCode errorCode, SFSObject parameters) {
 		if(type == RequestType.REQUEST_SYNCHRONIZE_BALANCE) {
-			if(errorCode == SFSAPIExtensionResponses.ExtensionResponseErrorCode.RESPONSE_SUCCESSFUL) {
+			if(errorCode == SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR) {
 				LoadBalance(_syncVersion);
 			} else {
 				MainMenuManager.Instance.ShowDialog(LanguageManager.Instance.Text[292], delegate(DialogWindow dialog, int button) {
@@ -515,10 +515,10 @@ public class BalanceData
 			return;
 		}
 		
-		// Versions 0 and below mean built-in defaults. Version is not changed here, and no
-		// callback fires on this path.
+		// Versions 0 and below mean built-in defaults.
 		if(version < 1) {
 			LoadDefaultBalance();
+			if(onFinish != null) onFinish();
 			return;
 		}
 		

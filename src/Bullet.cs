@@ -449,7 +449,7 @@ public abstract class Bullet : MonoBehaviour
         
         if (TutorialMode.IsTutorial)
         {
-            if (TutorialMode.State == TutorialState.SHOT_BASE_2 || TutorialMode.State < TutorialState.SHOT_DISINTEGRATOR)
+            if (TutorialMode.State == TutorialState.SHOT_BASE_2 || TutorialMode.State == TutorialState.SHOT_DISINTEGRATOR)
             {
                 (MainMenuManager.Instance.Menus["TutorialMenu"].EventCallback as TutorialMenu).NotifyMiss(this is DisintegratorShotBullet);
             }

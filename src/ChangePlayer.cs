@@ -13,13 +13,12 @@ public class ChangePlayer : Move
 	}
 	
 	/// <summary>
-	/// The flag is read at bytes[1], ignoring first, so this only decodes correctly when first is
-	/// 0.
+	/// The flag is the byte after the type, at bytes[first + 1].
 	/// </summary>
 	public override int InitWithBytes(byte[] bytes, int first)
 	{
 		int position = 1;
-		ChangeToPlayer = bytes[position] == 1;
+		ChangeToPlayer = bytes[first + position] == 1;
 		position++;
 		
 		return position;

@@ -333,10 +333,10 @@ public class ChangePlayerSimulator : MoveSimulator
 		}
 		else
 		{
-            Balance.LoadGameplayBalance(GameManager.CurrentEnemy.Game.CurrentBalance, ChangeTankToEnemy);
-            // This runs before the balance callback, so it may still use the balance that was
-            // loaded before.
-            Map.Instance.EnemyTank.SetFuelImmediately(Balance.CurrentBalance.InitialTankFuel + Map.Instance.EnemyTank.FuelModifier);
+            Balance.LoadGameplayBalance(GameManager.CurrentEnemy.Game.CurrentBalance, delegate() {
+                Map.Instance.EnemyTank.SetFuelImmediately(Balance.CurrentBalance.InitialTankFuel + Map.Instance.EnemyTank.FuelModifier);
+                ChangeTankToEnemy();
+            });
 		}
 	}
 	

@@ -21,8 +21,7 @@ public class ConnectionLostInformation : MonoBehaviour {
     private void OnConnectionLost(string message)
     {
         Debug.Log("ConnectionLostInformation::OnConnectionLost()");
-        // This flag is never reset here, so after the first loss timeouts only set the deferred
-        // flag.
+        // Until the next connection starts, timeouts only set the deferred flag.
         outOfInternet = true;
     }
 
@@ -31,6 +30,9 @@ public class ConnectionLostInformation : MonoBehaviour {
         Debug.Log("ConnectionLostInformation::OnConnectionStarted()");
         // Hides the no-internet overlay, which was shown with this component as its key.
         Loading.Instance.Hide(this);
+        outOfInternet = false;
+        if (shouldShowTimeoutDialogAfterInternetIsActive)
+            OnTimeout();
     }
 
     private void OnRequestResponse(RequestType type, SFSAPIExtensionResponses.ExtensionResponseErrorCode errorCode, Sfs2X.Entities.Data.SFSObject parameters)

@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using Sfs2X.Requests;
 using Sfs2X.Entities.Data;
-using P31;
 
 /// <summary>
 /// Static holder for the local player's profile SFSObject and the views built over it. Initialize

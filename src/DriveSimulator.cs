@@ -424,7 +424,7 @@ public class DriveSimulator : MoveSimulator
 
 	/// <summary>
 	/// Picks the direction away from the first blocking object found. Mines and objects with all
-	/// colliders disabled never block. Note that fires are skipped when treatFireAsObstacle is
+	/// colliders disabled never block. Fires are skipped unless treatFireAsObstacle is
 	/// true.
 	/// </summary>
 	private RotateDirection GetPossibleDirection(float initPosition, float targetPosition, bool treatFireAsObstacle)
@@ -438,7 +438,7 @@ public class DriveSimulator : MoveSimulator
 				continue;
 			}
 
-			if (treatFireAsObstacle && worldObject is Fire)
+			if (!treatFireAsObstacle && worldObject is Fire)
 			{
 				continue;
 			}
@@ -483,7 +483,7 @@ public class DriveSimulator : MoveSimulator
 				continue;
 			}
 
-			if (treatFireAsObstacle && worldObject is Fire)
+			if (!treatFireAsObstacle && worldObject is Fire)
 			{
 				continue;
 			}

@@ -27,9 +27,8 @@ public class DuckWaveAnimation : ITransform
         time = 0;
 
         duckDefaultPosition = new Vector2(duck.transform.localPosition.x, duck.transform.localPosition.y);
-        // The raw X component of the quaternion is used as the default, and AnimatePartRotation
-        // writes into the Z component.
-        duckDefaultRotation = duck.transform.localRotation.x;
+        // The raw Z component of the quaternion, the one AnimatePartRotation writes.
+        duckDefaultRotation = duck.transform.localRotation.z;
     }
 
     protected override bool DoTransform(GameObject obj, float dt)

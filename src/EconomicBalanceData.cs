@@ -253,6 +253,9 @@ public class EconomicBalanceData
 			return;
 		}
 
+		// Defaults first, so an optional key missing from this table keeps its built-in value.
+		LoadDefaultBalance();
+
 		// Version is set before parsing. If a parse below throws, Version already holds the new
 		// number while the fields are only partly updated, and a retry with the same version
 		// returns early.
@@ -319,7 +322,7 @@ public class EconomicBalanceData
 		ShotGun = int.Parse(data.GetUtfString("ShotGun"));
 		ShotDisintegrator = int.Parse(data.GetUtfString("ShotDisintegrator"));
 		// ShotMine, IndependentMoneyReward and UnitTimeLoadPrice are optional. When absent they
-		// keep their previous value, which may be the default or a value from an earlier version.
+		// keep their default value.
 		if(data.ContainsKey("ShotMine"))
 			ShotMine = int.Parse(data.GetUtfString("ShotMine"));
 

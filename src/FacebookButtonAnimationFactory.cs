@@ -19,14 +19,14 @@ public class FacebookButtonAnimationFactory : TF.ITransformFactory {
 	public bool? Press { get; set; }
 
 	/// <summary>
-	/// Press is never read here, and this makes a plain ToolkitColorTransform; the casts throw if
-	/// Time, Target or UseParent is still null.
+	/// The casts throw if Time, Target, UseParent or Press is still null.
 	/// </summary>
 	public ITransform Create (){
-		return new ST.ToolkitColorTransform(
+		return new FacebookButtonAnimation(
 						(Color) Target,
                         (float) Time,
-                        (bool) UseParent);
+                        (bool) UseParent,
+                        (bool) Press);
 	}
 	
 	public void LoadDefaultValues (){

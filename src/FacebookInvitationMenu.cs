@@ -497,7 +497,7 @@ public class FacebookInvitationMenu : TankMenu {
     if (OfflineMode.IsOffline) {
       Scheduler.Instance.AddTask(1.0f, delegate {
         SFSAPIExtensionResponses.onRequestResponse(
-          SFSAPIExtensionRequests.RequestType.REQUEST_INVITE_FRIEND,
+          RequestType.REQUEST_INVITE_FRIEND,
           SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR,
           new Sfs2X.Entities.Data.SFSObject()
         );
@@ -533,10 +533,10 @@ public class FacebookInvitationMenu : TankMenu {
     });
   }
 
-  private void OnInviteFriendResponse(SFSAPIExtensionRequests.RequestType type,  SFSAPIExtensionResponses.ExtensionResponseErrorCode errorCode, Sfs2X.Entities.Data.SFSObject parameters) {
+  private void OnInviteFriendResponse(RequestType type,  SFSAPIExtensionResponses.ExtensionResponseErrorCode errorCode, Sfs2X.Entities.Data.SFSObject parameters) {
     // The event is shared by all request types. Other types are ignored, and the handler
     // unsubscribes only on its own type, so each invite is handled once.
-    if (type != SFSAPIExtensionRequests.RequestType.REQUEST_INVITE_FRIEND) {
+    if (type != RequestType.REQUEST_INVITE_FRIEND) {
       return;
     }
 
@@ -560,7 +560,7 @@ public class FacebookInvitationMenu : TankMenu {
     // WorldScene the enemy is queued on the final screen; otherwise a match starts.
     if (parameters.ContainsKey("d")) {
       if (addCashAfterInvite && !currentlyInvitedFriend.WasDeleted) {
-        CurrentPlayer.Cash += Balance.CurrentEconomicBalance.GoldForShareFacebook;
+        CurrentPlayer.Cash += Balance.CurrentEconomicBalance.GoldForInvite;
       }
 
       var info = parameters.GetSFSObject("d") as Sfs2X.Entities.Data.SFSObject;
@@ -591,7 +591,7 @@ public class FacebookInvitationMenu : TankMenu {
       // Without "d", the reward is saved to the server first, and the list is rebuilt only after
       // sync returns.
       if (addCashAfterInvite) {
-        CurrentPlayer.Cash += Balance.CurrentEconomicBalance.GoldForShareFacebook;
+        CurrentPlayer.Cash += Balance.CurrentEconomicBalance.GoldForInvite;
         CurrentPlayer.Synchronize((successed, obj) => {
           Loading.Instance.Hide(TankLoading.FriendInviting);
 

@@ -325,13 +325,13 @@ public class FinalScreen : MenuEventCallback
 		// random players.
 		if (myTurnEnemies.Count > 0 && featuredEnemies.Count < 2)
 		{
-			TankPlayer player = myTurnEnemies[UnityEngine.Random.Range(0, myTurnEnemies.Count - 1)];
+			TankPlayer player = myTurnEnemies[UnityEngine.Random.Range(0, myTurnEnemies.Count)];
 			featuredEnemies.Add(player);
 			myTurnEnemies.Remove(player);
 			
 			if (myTurnEnemies.Count > 0 && featuredEnemies.Count < 2)
 			{
-				featuredEnemies.Add(myTurnEnemies[UnityEngine.Random.Range(0, myTurnEnemies.Count - 1)]);
+				featuredEnemies.Add(myTurnEnemies[UnityEngine.Random.Range(0, myTurnEnemies.Count)]);
 			}
 		}
 		
@@ -554,7 +554,7 @@ public class FinalScreen : MenuEventCallback
 	
 	private void OnRandomOpponentsResponse(RequestType type, SFSAPIExtensionResponses.ExtensionResponseErrorCode errorCode, SFSObject parameters)
 	{
-		if (type == RequestType.REQUEST_PREVIEW_RANDOM && errorCode == SFSAPIExtensionResponses.ExtensionResponseErrorCode.OK)
+		if (type == RequestType.REQUEST_PREVIEW_RANDOM && errorCode == SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR)
 		{
 			SFSAPIExtensionResponses.onRequestResponse -= OnRandomOpponentsResponse;
 			
@@ -642,7 +642,7 @@ public class FinalScreen : MenuEventCallback
         // The handler unsubscribes on the first invite response of the matching type, whether it
         // succeeded or failed.
         SFSAPIExtensionResponses.onRequestResponse -= OnInviteFriendResponse;
-		if (errorCode != SFSAPIExtensionResponses.ExtensionResponseErrorCode.OK)
+		if (errorCode != SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR)
 		{
 			OnBeginNextBattleError();
             startGame = false;

@@ -231,7 +231,7 @@ public class GameCamera : MonoBehaviour
 		// The 0.3 margin defines a central region of the viewport used to decide when the camera
 		// should move.
 		Vector3 relativePosition = PositionHelper.GetRelativePosition(Instance.camera, objectToFollow.transform.position);
-		if (!(relativePosition.x > num) || !(relativePosition.x < 1f - num) || !(relativePosition.y > num) || !(relativePosition.y > 1f - num))
+		if (!(relativePosition.x > num) || !(relativePosition.x < 1f - num) || !(relativePosition.y > num) || !(relativePosition.y < 1f - num))
 		{
 			Vector3 vector = objectToFollow.transform.position - base.transform.position;
 			float magnitude = vector.magnitude;

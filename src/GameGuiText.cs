@@ -25,8 +25,9 @@ public class GameGuiText : MonoBehaviour
 
 	public void ShowTurnText(bool player, ActionDelegate onFinish)
 	{
-		// Any running announcement is stopped before a new one starts.
-		StopCoroutine("DoShowWelcomeText");
+		// Any running announcement is stopped before a new one starts (it is this script's only
+		// coroutine; StopCoroutine by name cannot stop one started from an IEnumerator).
+		StopAllCoroutines();
 		StartCoroutine(DoShowWelcomeText(player, onFinish));
 	}
 

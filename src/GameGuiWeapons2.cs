@@ -447,7 +447,7 @@ public class GameGuiWeapons2 : MonoBehaviour
     /// Hides info.
     /// </summary>
     /// <param name="onFinish">Transform finished callback.</param>
-    public void HideInfo(ActionDelegate onFinish)
+    public void HideInfo(ActionDelegate onFinish = null)
     {
         InfoPlaneTrasform infoPlaneTransform = new InfoPlaneTrasform(false);
 
@@ -504,7 +504,7 @@ public class GameGuiWeapons2 : MonoBehaviour
             HideImmediately();
     }
 
-    public void Hide(ActionDelegate onFinish)
+    public void Hide(ActionDelegate onFinish = null)
     {
         // Cancelling the running show or hide prevents two position transforms from fighting over
         // WeaponComponent.
@@ -528,7 +528,7 @@ public class GameGuiWeapons2 : MonoBehaviour
                 transform);
     }
 
-    public void Show(ActionDelegate onFinish)
+    public void Show(ActionDelegate onFinish = null)
     {
         TransformManager.Instance.Cancel(visibilityTransformId);
 

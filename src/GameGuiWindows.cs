@@ -27,7 +27,7 @@ public class GameGuiWindows : MonoBehaviour {
 	/// Any running slide is cancelled first, so reversing midway starts from the banner's current
 	/// position instead of fighting the old transform.
 	/// </summary>
-	public void SetModeWindowVisible(bool visible, ActionDelegate onFinish) {
+	public void SetModeWindowVisible(bool visible, ActionDelegate onFinish = null) {
 		TransformManager.Instance.Cancel(modeWindowTransformId);
 		
 		// Speed is chosen so a full trip takes 0.5 s; a partial trip takes proportionally less,

@@ -2,7 +2,6 @@ using Sfs2X.Entities.Data;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityGameCommon;
 
 public static class GameManager
 {
@@ -590,8 +589,8 @@ public static class GameManager
         }
         else
         {
-            // Any other error retries the whole synchronization. Because HasDataToSynchronize was
-            // already cleared, this retry returns success without sending again.
+            // Any other error retries the whole synchronization; the move is still pending.
+            DataToSynchronize.HasDataToSynchronize = true;
             SynchronizeWithServer(onSynchronizationFinish);
         }
     }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Sfs2X.Entities.Data;
-using Com.Ansca.Corona;
 using System;
 
 public class Lobby : TankMenu
@@ -334,7 +333,7 @@ public class Lobby : TankMenu
 		TankPlayer[] opponents = GetOpponents();
 		
 		// Set while a nick or mail invitation is pending, so friend list events do not rebuild the
-		// bookmarks mid-request. A failed invitation response clears it.
+		// bookmarks mid-request. The invitation response clears it.
 		if (blockRefresh == true)
 			return;
 		
@@ -778,11 +777,8 @@ public class Lobby : TankMenu
 			((ManagedInputField)Elements["AdvanceNickInvite"]).FinishInput();
 		}
 		
-		if (result == false)
-		{
-			blockRefresh = false;
-		}
-		else
+		blockRefresh = false;
+		if (result == true)
 		{
 			ISFSObject friendRoom = parameters.GetSFSObject("d");
 			string uuid = friendRoom.GetUtfString("u");
@@ -888,8 +884,8 @@ public class Lobby : TankMenu
 			string uuid = parameters.GetUtfString("u");
 			string nick = parameters.GetUtfString("n");
 			
-			// Status 0 removes the friend, status 1 is ignored silently, and any other status is
-			// shown through the invitation error texts for the current invitation type.
+			// Status 0 removes the friend, status 1 is ignored silently, and any other status goes
+			// to OnDeleteError.
 			if (status == 0)
 			{
 				Player.ClearLastChangeTime(uuid);
@@ -907,7 +903,7 @@ public class Lobby : TankMenu
 			}
 			else if (status != 1)
 			{
-				OnInviteError(currentInvitation, SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR, status);
+				OnDeleteError(currentInvitation, SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR, status);
 			}
 		}
 	}

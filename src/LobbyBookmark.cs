@@ -292,6 +292,8 @@ public class LobbyBookmark : MonoBehaviour
             Vector3 tmpAddMoreLocalScale = AddMoreButton.transform.localScale;
             TransformManager.Instance.AddTransform(AddMoreButton, delegate(int id, GameObject obj, ITransform transform, TransformEventType t)
             {
+                if (t != TransformEventType.OnListFinished)
+                    return;
                 DisableAddMoreButton();
                 Scheduler.Instance.AddTask(0.011f /*wait about a frame*/, delegate()
                 {

@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
-using com.ootii.Utilities;
 
 using ICSharpCode.SharpZipLib.Zip;
 
-using SmartFoxClientAPI;
 
 using UnityEngine;
 

@@ -107,7 +107,7 @@ public class LoginManager
 		{
 			// A successful login is handled in any scene, but login errors only raise dialogs
 			// while in the login scene.
-			if (errorCode == SFSAPIExtensionResponses.ExtensionResponseErrorCode.OK)
+			if (errorCode == SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR)
 			{
 				HandleUserLoggedInResponse(parameters);
 			}
@@ -206,7 +206,7 @@ public class LoginManager
 			if (loginType == LoginType.LOGIN_BY_MAIL || loginType == LoginType.LOGIN_BY_NICK || loginType == LoginType.LOGIN_BY_FB || loginType == LoginType.LOGIN_AUTO)
 			{
 				// showTutorialAfterLogin is true after a forced-register login, or after a
-				// previous ShowTutorial when no LoginBy call has reset it since.
+				// previous ShowTutorial when no login call has reset it since.
 				if (showTutorialAfterLogin)
 				{
 					Loading.Instance.Hide(TankLoading.Logging);
@@ -253,6 +253,11 @@ public class LoginManager
 				{
 					LoginByEmail(Email, text, true, null);
 				}
+				else
+				{
+					// Auto and register logins have no identifier to retry with: nothing is sent.
+					Loading.Instance.Hide(TankLoading.Logging);
+				}
 			}
 			else if (button == 1 && MainMenuManager.Instance.TopMenuName != "LoginMenu")
 			{
@@ -275,7 +280,7 @@ public class LoginManager
 
 	/// <summary>
 	/// Order matters: time sync, then player init, then the tutorial and WorldScene load. The flag
-	/// is set last. AutoLogin never resets it, so a later auto-login also takes the tutorial path.
+	/// is set last; every login call resets it.
 	/// </summary>
 	private void ShowTutorial()
 	{
@@ -347,6 +352,7 @@ public class LoginManager
 	public void AutoLogin()
 	{
 		loginType = LoginType.LOGIN_AUTO;
+		showTutorialAfterLogin = false;
 		SFSAPIExtensionRequests.AutoLogin(OptionsMenuEvent.getLanguageCode(LanguageManager.Instance.CurrentLanguage));
 	}
 

@@ -497,9 +497,7 @@ public class Map : MonoBehaviour
         flower.transform.localEulerAngles = localEulerAngles;
 
         tk2dSprite flowerSprite = flower.GetComponent<tk2dSprite>();
-        // Random.Range with ints excludes the upper bound, so Length - 1 means the last name is
-        // never chosen.
-        flowerSprite.spriteId = flowerSprite.GetSpriteIdByName(FlowerTypes[Random.Range(0, FlowerTypes.Length - 1)]);
+        flowerSprite.spriteId = flowerSprite.GetSpriteIdByName(FlowerTypes[Random.Range(0, FlowerTypes.Length)]);
         flower.transform.parent = StaticFlowerBatcher.transform;
     }
 
@@ -537,8 +535,7 @@ public class Map : MonoBehaviour
 
         for (int i = 0; i < count; ++i)
         {
-            // As in CreateFlower, the last path in each array is never picked.
-            BackgroundObject bgObject = CreateBackgroundObject(paths[Random.Range(0, paths.Length - 1)]);
+            BackgroundObject bgObject = CreateBackgroundObject(paths[Random.Range(0, paths.Length)]);
             bgObject.SetPositionImmediately(position);
             // Spacing inside a group is between half and all of maxSubdistance.
             position += Random.Range(0.5f * maxSubdistance, maxSubdistance);

@@ -146,8 +146,8 @@ public class MapCreator : MonoBehaviour
         int numWeightOneObjects = 0;
         while (weight > 0)
         {
-            // After three cases of one weight point left, stones are disabled while more than one
-            // point remains.
+            // After three weight-one objects, stones are disabled while more than one point
+            // remains.
             if (numWeightOneObjects >= 3 && weight > 1)
             {
                 weightRandomizer[1] = 0;
@@ -161,7 +161,7 @@ public class MapCreator : MonoBehaviour
             // Each pick halves that weight's chance for later picks.
             weightRandomizer[randomWeight] -= 0.5f * weightRandomizer[randomWeight];
 
-            if (weight == 1)
+            if (randomWeight == 1)
             {
                 numWeightOneObjects++;
             }

@@ -9,8 +9,7 @@ public class MineData : ObstacleData
     }
 
     /// <summary>
-    /// Mines skip the life setup; the trigger sphere radius is the activation distance, and the
-    /// mine sits at height 0.16.
+    /// The trigger sphere radius is the activation distance, and the mine sits at height 0.16.
     /// </summary>
     public override WorldObject ToObject()
     {
@@ -20,6 +19,7 @@ public class MineData : ObstacleData
         var sphereCollider = obstacle.GetComponent<SphereCollider>();
         sphereCollider.radius = Balance.CurrentBalance.MineShotActivateDistance;
         obstacle.MoveToPositionImmediately(Position, 0.16f);
+        obstacle.SetLifeImmediately(Life);
 
         return obstacle;
     }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using RestKit.MiniJSON;
 
 /// <summary>
 /// Base of all moves: each subclass writes its type byte first, and InitWithBytes returns how many

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using ST = SpaceTransform;
 
 /// <summary>
 /// Moves an object by one offset over one time-scaled second, then with shake a second small move

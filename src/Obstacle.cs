@@ -1,4 +1,3 @@
-using ST = SpaceTransform;
 using System;
 
 using UnityEngine;

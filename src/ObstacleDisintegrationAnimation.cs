@@ -13,9 +13,6 @@ public class ObstacleDisintegrationAnimation : ExplosionAnimation
 
 	public override void StartAnimation(bool hitObstacle, ActionDelegate onFinish)
 	{
-		// ExplosionTime is reset to one second on every call, so any value set on the field
-		// beforehand is ignored.
-		ExplosionTime = 1f;
 		SoundManager.Instance.PlaySound("DisintegratorBoom");
 		explosion = UnityEngine.Object.Instantiate(ExplosionPrefab) as GameObject;
 		// The explosion is placed one unit nearer the camera than InitialPosition so it draws in

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using ST = SpaceTransform;
 
 /// <summary>
 /// Horizontal sprite wobble made of ten timed nudges of falling or rising size, over 0.55 seconds.
@@ -60,28 +59,28 @@ public class ObstacleShakeAnimation : ST.ITransform
         if (!shakeToMax)
         {
             animationHelper.AnimatePosition(sprite, defaultPosition, move1, 0 * timeScale, 0.1f * timeScale, 0.05f * timeScale, 0.05f * timeScale, time);
-            animationHelper.AnimatePosition(sprite, defaultPosition, move2, 0.1f * timeScale, 0.2f * timeScale, 0.07f * timeScale, 0.03f * timeScale, time);
-            animationHelper.AnimatePosition(sprite, defaultPosition, move3, 0.2f * timeScale, 0.25f * timeScale, 0.04f * timeScale, 0.01f * timeScale, time);
-            animationHelper.AnimatePosition(sprite, defaultPosition, move4, 0.3f * timeScale, 0.4f * timeScale, 0.04f * timeScale, 0.06f * timeScale, time);
-            animationHelper.AnimatePosition(sprite, defaultPosition, move5, 0.4f * timeScale, 0.45f * timeScale, 0.03f * timeScale, 0.02f * timeScale, time);
-            animationHelper.AnimatePosition(sprite, defaultPosition, move6, 0.45f * timeScale, 0.5f * timeScale, 0.015f * timeScale, 0.035f * timeScale, time);
-            animationHelper.AnimatePosition(sprite, defaultPosition, move7, 0.55f * timeScale, 0.65f * timeScale, 0.06f * timeScale, 0.04f * timeScale, time);
-            animationHelper.AnimatePosition(sprite, defaultPosition, move8, 0.65f * timeScale, 0.75f * timeScale, 0.04f * timeScale, 0.06f * timeScale, time);
-            animationHelper.AnimatePosition(sprite, defaultPosition, move9, 0.8f * timeScale, 0.9f * timeScale, 0.055f * timeScale, 0.045f * timeScale, time);
-            animationHelper.AnimatePosition(sprite, defaultPosition, move10, 0.9f * timeScale, 1f * timeScale, 0.055f * timeScale, 0.045f * timeScale, time);
+            animationHelper.AnimatePosition(sprite, defaultPosition, move2, 0.1f * timeScale, 0.1f * timeScale, 0.07f * timeScale, 0.03f * timeScale, time);
+            animationHelper.AnimatePosition(sprite, defaultPosition, move3, 0.2f * timeScale, 0.05f * timeScale, 0.04f * timeScale, 0.01f * timeScale, time);
+            animationHelper.AnimatePosition(sprite, defaultPosition, move4, 0.3f * timeScale, 0.1f * timeScale, 0.04f * timeScale, 0.06f * timeScale, time);
+            animationHelper.AnimatePosition(sprite, defaultPosition, move5, 0.4f * timeScale, 0.05f * timeScale, 0.03f * timeScale, 0.02f * timeScale, time);
+            animationHelper.AnimatePosition(sprite, defaultPosition, move6, 0.45f * timeScale, 0.05f * timeScale, 0.015f * timeScale, 0.035f * timeScale, time);
+            animationHelper.AnimatePosition(sprite, defaultPosition, move7, 0.55f * timeScale, 0.1f * timeScale, 0.06f * timeScale, 0.04f * timeScale, time);
+            animationHelper.AnimatePosition(sprite, defaultPosition, move8, 0.65f * timeScale, 0.1f * timeScale, 0.04f * timeScale, 0.06f * timeScale, time);
+            animationHelper.AnimatePosition(sprite, defaultPosition, move9, 0.8f * timeScale, 0.1f * timeScale, 0.055f * timeScale, 0.045f * timeScale, time);
+            animationHelper.AnimatePosition(sprite, defaultPosition, move10, 0.9f * timeScale, 0.1f * timeScale, 0.055f * timeScale, 0.045f * timeScale, time);
         }
         else
         {
             animationHelper.AnimatePosition(sprite, defaultPosition, move10, 0 * timeScale, 0.1f * timeScale, 0.05f * timeScale, 0.05f * timeScale, time);
-            animationHelper.AnimatePosition(sprite, defaultPosition, move9, 0.1f * timeScale, 0.2f * timeScale, 0.07f * timeScale, 0.03f * timeScale, time);
-            animationHelper.AnimatePosition(sprite, defaultPosition, move8, 0.2f * timeScale, 0.25f * timeScale, 0.04f * timeScale, 0.01f * timeScale, time);
-            animationHelper.AnimatePosition(sprite, defaultPosition, move7, 0.3f * timeScale, 0.4f * timeScale, 0.04f * timeScale, 0.06f * timeScale, time);
-            animationHelper.AnimatePosition(sprite, defaultPosition, move6, 0.4f * timeScale, 0.45f * timeScale, 0.03f * timeScale, 0.02f * timeScale, time);
-            animationHelper.AnimatePosition(sprite, defaultPosition, move5, 0.45f * timeScale, 0.5f * timeScale, 0.015f * timeScale, 0.035f * timeScale, time);
-            animationHelper.AnimatePosition(sprite, defaultPosition, move4, 0.55f * timeScale, 0.65f * timeScale, 0.06f * timeScale, 0.04f * timeScale, time);
-            animationHelper.AnimatePosition(sprite, defaultPosition, move3, 0.65f * timeScale, 0.75f * timeScale, 0.04f * timeScale, 0.06f * timeScale, time);
-            animationHelper.AnimatePosition(sprite, defaultPosition, move2, 0.8f * timeScale, 0.9f * timeScale, 0.055f * timeScale, 0.045f * timeScale, time);
-            animationHelper.AnimatePosition(sprite, defaultPosition, move1, 0.9f * timeScale, 1f * timeScale, 0.055f * timeScale, 0.045f * timeScale, time);
+            animationHelper.AnimatePosition(sprite, defaultPosition, move9, 0.1f * timeScale, 0.1f * timeScale, 0.07f * timeScale, 0.03f * timeScale, time);
+            animationHelper.AnimatePosition(sprite, defaultPosition, move8, 0.2f * timeScale, 0.05f * timeScale, 0.04f * timeScale, 0.01f * timeScale, time);
+            animationHelper.AnimatePosition(sprite, defaultPosition, move7, 0.3f * timeScale, 0.1f * timeScale, 0.04f * timeScale, 0.06f * timeScale, time);
+            animationHelper.AnimatePosition(sprite, defaultPosition, move6, 0.4f * timeScale, 0.05f * timeScale, 0.03f * timeScale, 0.02f * timeScale, time);
+            animationHelper.AnimatePosition(sprite, defaultPosition, move5, 0.45f * timeScale, 0.05f * timeScale, 0.015f * timeScale, 0.035f * timeScale, time);
+            animationHelper.AnimatePosition(sprite, defaultPosition, move4, 0.55f * timeScale, 0.1f * timeScale, 0.06f * timeScale, 0.04f * timeScale, time);
+            animationHelper.AnimatePosition(sprite, defaultPosition, move3, 0.65f * timeScale, 0.1f * timeScale, 0.04f * timeScale, 0.06f * timeScale, time);
+            animationHelper.AnimatePosition(sprite, defaultPosition, move2, 0.8f * timeScale, 0.1f * timeScale, 0.055f * timeScale, 0.045f * timeScale, time);
+            animationHelper.AnimatePosition(sprite, defaultPosition, move1, 0.9f * timeScale, 0.1f * timeScale, 0.055f * timeScale, 0.045f * timeScale, time);
         }
 
         if (time > animationLength)

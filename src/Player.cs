@@ -117,7 +117,7 @@ public abstract class Player
     {
         if(UserPlayerPrefs.HasUserKey("LastChange" + uuid))
         { 
-            UserPlayerPrefs.DeleteKey("LastChange" + uuid);
+            UserPlayerPrefs.DeleteUserKey("LastChange" + uuid);
         }
     }
 	

@@ -44,10 +44,6 @@ public class SFSAPIConnectionInternal : MonoBehaviour
 		{
 			SFSAPICoreInternal.Instance.SetConnected();
 		}
-		else
-		{
-			SFSAPICoreInternal.Instance.SetConnected();
-		}
 		if (SFSAPIConnectionResponses.ConnectResponse != null)
 		{
 			SFSAPIConnectionResponses.ConnectResponse(success, errorMessage, false);

@@ -5,6 +5,7 @@ using System.Collections;
 using UnityEngine;
 using Sfs2X.Entities.Data;
 
+#if false
 /// <summary>
 /// Requests and replies are matched by this type, so a reply is handled only when its type equals
 /// the type of the request in flight. Members are likely sent to the server by their position, so
@@ -101,6 +102,7 @@ public enum RequestType
 
     CS_FOR_REQUEST_NOT_DISCARDABLE,
 }
+#endif
     
 	
 /// <summary>

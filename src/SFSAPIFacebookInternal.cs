@@ -222,6 +222,7 @@ public class SFSAPIFacebookInternal : MonoBehaviour
 	
 	public static void OnUserDataReceivedSuccess(string fbid, string name, string email)
 	{
+		IsInvalidUserLogged = false;
 		// A stored FBID that is set and differs from the one just logged in means another Facebook
 		// account; for lobby, friends, invite and post the request is aborted, while login
 		// continues.
@@ -238,7 +239,7 @@ public class SFSAPIFacebookInternal : MonoBehaviour
 		if(action == FacebookAction.LOGIN_BY_FACEBOOK)
 		{
 			// The 0 argument is passed on as given to LoginPrepare.
-			SFSAPIExtensionInternal.LoginPrepare(0);
+			SFSAPIExtensionInternal.LoginPrepare(0, null);
 		}
 		
 		if(action == FacebookAction.POST_TO_WALL)
@@ -251,7 +252,7 @@ public class SFSAPIFacebookInternal : MonoBehaviour
 				// Sends the Facebook email only when the account has none yet; null leaves the
 				// stored email unchanged.
 				string sendEmail = SFSAPIData.Email().Equals(String.Empty) ? facebookDataEmail : null;
-				SFSAPIExtensionInternal.SynchronizeOptionsPrepare(null, sendEmail, null, fbid);
+				SFSAPIExtensionInternal.SynchronizeOptionsPrepare(null, sendEmail, null, fbid, null, true, true, false);
 			}
 			else 
 			{
@@ -281,7 +282,7 @@ public class SFSAPIFacebookInternal : MonoBehaviour
 				
 				string sendEmail = SFSAPIData.Email().Equals(String.Empty) ? facebookDataEmail : null;
 				
-				SFSAPIExtensionInternal.SynchronizeOptionsPrepare(null, sendEmail, null, fbid);
+				SFSAPIExtensionInternal.SynchronizeOptionsPrepare(null, sendEmail, null, fbid, null, true, true, false);
 			}
 			else 
 			{
@@ -309,7 +310,7 @@ public class SFSAPIFacebookInternal : MonoBehaviour
 			{
 				SFSAPIExtensionResponses.onRequestResponse += OnFacebookOptionsSynchronized;
 				string sendEmail = SFSAPIData.Email().Equals(String.Empty) ? facebookDataEmail : null;
-				SFSAPIExtensionInternal.SynchronizeOptionsPrepare(null, sendEmail, null, fbid);
+				SFSAPIExtensionInternal.SynchronizeOptionsPrepare(null, sendEmail, null, fbid, null, true, true, false);
 			}
 			else
 			{
@@ -331,7 +332,9 @@ public class SFSAPIFacebookInternal : MonoBehaviour
 
 	public static void OnFacebookOptionsSynchronized(RequestType type, SFSAPIExtensionResponses.ExtensionResponseErrorCode errorCode, SFSObject parameters)
 	{
-		// Removed first so any response, even an error, detaches the one-shot handler.
+		if(type != RequestType.REQUEST_SYNCHRONIZE_OPTIONS)
+			return;
+		// Removed first so any options response, even an error, detaches the one-shot handler.
 		SFSAPIExtensionResponses.onRequestResponse -= OnFacebookOptionsSynchronized;
 		
 		bool validresponse = errorCode == SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR;
@@ -787,8 +790,8 @@ public class SFSAPIFacebookInternal : MonoBehaviour
 		
 		if(serializedFBToName.Equals(String.Empty)) return;
 		
-		// The trailing comma yields a final empty element; Split(':') on it gives a single item,
-		// so pair[1] throws before the skip check can run.
+		// The trailing comma yields a final empty element, which the pair[0] test skips before
+		// pair[1] is read. Names are not escaped: a name holding ',' leaves a piece without ':'.
 		string[] serializedPairs = serializedFBToName.Split(',');
 		foreach(string serializedPair in serializedPairs)
 		{

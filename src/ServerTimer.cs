@@ -123,7 +123,7 @@ public class ServerTimer : MonoBehaviour
 
         // Don't hide the loading screen - the SynchronizeTimeWithServer() call will do it, if required.
 
-        if (errorCode != SFSAPIExtensionResponses.ExtensionResponseErrorCode.REQUEST_SUCCESS ||
+        if (errorCode != SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR ||
             parameters.ContainsKey(SFSAPIExtensionResponses.SERVER_TIME) == false)
         {
             SynchronizeTimeWithServer(onFinish);

@@ -334,7 +334,7 @@ public class ShopMenu: TankMenu
 		Elements["PlanetRenderRectangle"].ResizeTouchBox(size.x);
 		Elements["TanksSwipe"].GenerateTouchbox(((SwipeChoose2)(Elements["TanksSwipe"])).RenderPlane.renderer.bounds);
 		Elements["TanksSwipe"].ResizeTouchBox(1.0f);
-		Elements["PlanetsSwipe"].GenerateTouchbox(((SwipeChoose2)(Elements["TanksSwipe"])).RenderPlane.renderer.bounds);
+		Elements["PlanetsSwipe"].GenerateTouchbox(((SwipeChoose2)(Elements["PlanetsSwipe"])).RenderPlane.renderer.bounds);
 		Elements["PlanetsSwipe"].ResizeTouchBox(1.0f);
 		
 		Window.ResizeTouchBox(size.x);
@@ -1326,6 +1326,8 @@ public class ShopMenu: TankMenu
 			FillPlayerInfo ();
 			CurrentPlayer.Synchronize ((bool success, SFSAPIExtensionResponses.ExtensionResponseErrorCode obj) => {
 				if (!success){
+					// The gold moves from the unsynchronised player info to the pending cash.
+					CurrentPlayer.Cash -= count;
 					GameManager.DataToSynchronize.CashToSynchronize += count;
 					SoundManager.Instance.PlaySound ("Transaction");
 				}

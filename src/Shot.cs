@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 
-using RestKit.MiniJSON;
 
 /// <summary>
 /// MoveId is not set here because one class serves every shot type; it comes from the decoded type

@@ -53,7 +53,7 @@ public class ShotSimulator : MoveSimulator
 		{
 			// Independent objects become triggers for short shots from the player, and for enemy
 			// shots unless the game version is ZERO.
-			if ( (Map.Instance.CurrentTank == Map.Instance.EnemyTank && GameManager.CurrentEnemy.Game.Version != (uint)TrueArmor.Constans.Game.GameVersion.ZERO) ||
+			if ( (Map.Instance.CurrentTank == Map.Instance.EnemyTank && GameManager.CurrentEnemy.Game.Version != (uint)GameVersion.ZERO) ||
                  Map.Instance.CurrentTank == Map.Instance.PlayerTank)
 			{
 				EnableTriggersOnIndependentObjects(true);
@@ -127,7 +127,7 @@ public class ShotSimulator : MoveSimulator
 		// everything else follows the bullet.
 		if (shot.MoveId == MoveType.SplashShot)
 		{
-			GameCamera.Instance.SetCamera(Complex.Zero, GameCamera.Instance.Rotation, Balance.CurrentBalance.MaxCameraSize);
+			GameCamera.Instance.SetCamera(Complex.Zero, GameCamera.Instance.Rotation, Balance.CurrentBalance.MaxCameraSize, null);
 		}
 		else if (shot.MoveId != MoveType.ShotgunShot)
 		{

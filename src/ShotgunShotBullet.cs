@@ -48,7 +48,6 @@ public class ShotgunShotBullet : Bullet
 					// Damage is applied only after the first hit animation completes, and then a
 					// second animation plays.
 					wObject.OnBulletHitAndExplosion(this);
-					(wObject as Obstacle).RunObstacleHitAnimation(explosionPosition, false, null);				
 				});
 		}
 		else
@@ -107,7 +106,7 @@ public class ShotgunShotBullet : Bullet
 		// Degrees converted to radians. For example, 30 degrees gives about 0.52 rad.
 		float closestDistance = Mathf.PI * Balance.CurrentBalance.ShotgunRangeDegrees/180;
 		
-		List<WorldObject> wObjects = Map.Instance.GetAllWorldObjects();
+		WorldObject[] wObjects = Map.Instance.GetAllWorldObjects();
 		
 		foreach (WorldObject wObject in wObjects)
 		{

@@ -9,9 +9,10 @@ public class SpriteExplosionAnimation : ExplosionAnimation
 	
 	public override void StartAnimation(bool hitObstacle, ActionDelegate onFinish)
 	{
-		// Prefers the quality-specific asset by prefab name. If that cannot be instantiated, the
+		// Prefers the quality-specific asset by prefab name. If that cannot be loaded, the
 		// serialized prefab is used.
-		explosion = Instantiate(AssetQualityManager.Instance.Load<GameObject>("Prefabs/Effects/" + ExplosionPrefab.name)) as GameObject;
+		GameObject qualityPrefab = AssetQualityManager.Instance.Load<GameObject>("Prefabs/Effects/" + ExplosionPrefab.name);
+		explosion = (qualityPrefab != null) ? Instantiate(qualityPrefab) as GameObject : null;
 		
 		if (explosion == null)
 		{

@@ -1,7 +1,5 @@
 using UnityEngine;
-using ST = SmartTransitions;
 
-using P31RestKit.UTF8;
 
 
 public class Summary : MenuEventCallback

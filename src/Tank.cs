@@ -86,6 +86,7 @@ public class Tank : WorldObject
 	
 	public void OnDestroy()
 	{
+		base.OnDestroy();
 		this.wasDestroyed = true;
 		this.ChangeAnimationImmediately(TankAnimationType.None);
 	}
@@ -1239,7 +1240,7 @@ public class Tank : WorldObject
 			return Balance.CurrentBalance.SniperShotTargetLineLength;
 			
 			case MoveType.SplashShot:
-			return Balance.CurrentBalance.SeedShotTargetLineLength;
+			return Balance.CurrentBalance.SplashShotTargetLineLength;
 			
 			case MoveType.DisintegratorShot:
 			return Balance.CurrentBalance.DisintegratorTargetLineLength;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ST = SmartTransitions;
 
 
 public class TankBars : MonoBehaviour
@@ -60,8 +59,8 @@ public class TankBars : MonoBehaviour
 		if(currentState == State.Life || (currentState == State.LifeAndFuel && isCurrentlyChanging)) {
 			if(timeToChange < 0) {
 				timeToChange = Delay;
-				return;
 			}
+			return;
 		}
 		timeToChange = -1;
 	}

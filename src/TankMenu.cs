@@ -211,7 +211,7 @@ public class TankMenu : MenuEventCallback
 		}
 		else
 		{
-			AfterRenderMenuAsSource(upDirection);
+			AfterRenderMenuAsDestination(upDirection);
 		}
 
 		if (Background != null)
@@ -422,7 +422,7 @@ public class TankMenu : MenuEventCallback
         if (OfflineMode.IsOffline)
         {
             playerNameText.text = "OfflinePlayer";
-            money = CurrentPlayer.Experience;
+            money = CurrentPlayer.Cash;
             exp = 1587;
         }
         else
@@ -1107,9 +1107,8 @@ public class TankMenu : MenuEventCallback
 
 			this.initPercent = (PositionHelper.GetPosition(menu.otherRenderedMenu, PositionHelper.Top).y - PositionHelper.GetPosition(MainMenuManager.Instance.MenuCamera, PositionHelper.Top).y) / PositionHelper.GetSize(MainMenuManager.Instance.MenuCamera).y;
 
-			// Both branches test upDirection, so the sign flips whenever the slide goes up,
-			// whatever backToCenter is.
-			if ((menu.backToCenter && menu.upDirection) || (!menu.backToCenter && menu.upDirection))
+			// As in the slider update: negated for up-to-center or down-from-center slides.
+			if ((menu.backToCenter && menu.upDirection) || (!menu.backToCenter && !menu.upDirection))
 			{
 				initPercent = -initPercent;
 			}

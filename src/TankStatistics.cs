@@ -1,4 +1,5 @@
 using Sfs2X.Entities.Data;
+using Stats;
 
 /// <summary>
 /// Adds the total shot count at bytes 4-7 of the shared statistics byte array.

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using SimpleJSON;
 using UnityEngine;
 
 public class Tower : Obstacle

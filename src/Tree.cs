@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using SimpleJSON;
 using UnityEngine;
 
 public class Tree : Obstacle
@@ -175,6 +174,7 @@ public class Tree : Obstacle
 	/// </summary>
 	private void OnDestroy()
 	{
+		base.OnDestroy();
 		UnityEngine.Object.Destroy(fireParticleSystem);
 	}
 }

@@ -72,15 +72,15 @@ public class TreeGrowAnimation : ITransform
 		// within that time.
 		animationHelper.AnimatePosition(tree.gameObject, defaultTreePosition, growOffset, 0f * timeScale, 1f * timeScale, time);
 		animationHelper.AnimatePosition(treeSprite, defaultTreeSpritePosition, move1, 0f * timeScale, 0.1f * timeScale, 0.05f * timeScale, 0.05f * timeScale, time);
-		animationHelper.AnimatePosition(treeSprite, defaultTreeSpritePosition, move2, 0.1f * timeScale, 0.2f * timeScale, 0.07f * timeScale, 0.03f * timeScale, time);
-		animationHelper.AnimatePosition(treeSprite, defaultTreeSpritePosition, move3, 0.2f * timeScale, 0.25f * timeScale, 0.04f * timeScale, 0.01f * timeScale, time);
-		animationHelper.AnimatePosition(treeSprite, defaultTreeSpritePosition, move4, 0.3f * timeScale, 0.4f * timeScale, 0.04f * timeScale, 0.06f * timeScale, time);
-		animationHelper.AnimatePosition(treeSprite, defaultTreeSpritePosition, move5, 0.4f * timeScale, 0.45f * timeScale, 0.03f * timeScale, 0.02f * timeScale, time);
-		animationHelper.AnimatePosition(treeSprite, defaultTreeSpritePosition, move6, 0.45f * timeScale, 0.5f * timeScale, 0.015f * timeScale, 0.035f * timeScale, time);
-		animationHelper.AnimatePosition(treeSprite, defaultTreeSpritePosition, move7, 0.55f * timeScale, 0.65f * timeScale, 0.06f * timeScale, 0.04f * timeScale, time);
-		animationHelper.AnimatePosition(treeSprite, defaultTreeSpritePosition, move8, 0.65f * timeScale, 0.75f * timeScale, 0.04f * timeScale, 0.06f * timeScale, time);
-		animationHelper.AnimatePosition(treeSprite, defaultTreeSpritePosition, move9, 0.8f * timeScale, 0.9f * timeScale, 0.055f * timeScale, 0.045f * timeScale, time);
-		animationHelper.AnimatePosition(treeSprite, defaultTreeSpritePosition, move10, 0.9f * timeScale, 1f * timeScale, 0.055f * timeScale, 0.045f * timeScale, time);
+		animationHelper.AnimatePosition(treeSprite, defaultTreeSpritePosition, move2, 0.1f * timeScale, 0.1f * timeScale, 0.07f * timeScale, 0.03f * timeScale, time);
+		animationHelper.AnimatePosition(treeSprite, defaultTreeSpritePosition, move3, 0.2f * timeScale, 0.05f * timeScale, 0.04f * timeScale, 0.01f * timeScale, time);
+		animationHelper.AnimatePosition(treeSprite, defaultTreeSpritePosition, move4, 0.3f * timeScale, 0.1f * timeScale, 0.04f * timeScale, 0.06f * timeScale, time);
+		animationHelper.AnimatePosition(treeSprite, defaultTreeSpritePosition, move5, 0.4f * timeScale, 0.05f * timeScale, 0.03f * timeScale, 0.02f * timeScale, time);
+		animationHelper.AnimatePosition(treeSprite, defaultTreeSpritePosition, move6, 0.45f * timeScale, 0.05f * timeScale, 0.015f * timeScale, 0.035f * timeScale, time);
+		animationHelper.AnimatePosition(treeSprite, defaultTreeSpritePosition, move7, 0.55f * timeScale, 0.1f * timeScale, 0.06f * timeScale, 0.04f * timeScale, time);
+		animationHelper.AnimatePosition(treeSprite, defaultTreeSpritePosition, move8, 0.65f * timeScale, 0.1f * timeScale, 0.04f * timeScale, 0.06f * timeScale, time);
+		animationHelper.AnimatePosition(treeSprite, defaultTreeSpritePosition, move9, 0.8f * timeScale, 0.1f * timeScale, 0.055f * timeScale, 0.045f * timeScale, time);
+		animationHelper.AnimatePosition(treeSprite, defaultTreeSpritePosition, move10, 0.9f * timeScale, 0.1f * timeScale, 0.055f * timeScale, 0.045f * timeScale, time);
 		if (time > animationLength)
 		{
 			return true;

@@ -29,5 +29,11 @@ public enum TutorialState {
     SHOT_SEED,
     OPTIONS,
     OPTIONS_IN,
-    FINAL_SCREEN
+    FINAL_SCREEN,
+    // Named by Joystick, ShopMenu and SniperShotBullet from another tutorial script; no step
+    // here reaches them, so every state above is below them.
+    GET_STAR_LASER_UPGRADE_1,
+    GET_STAR_LASER_1_FREE_PAUSE,
+    GREY_GOOLIATOR_AVALIABLE,
+    RENEGADE_APPEAR
 }

@@ -175,6 +175,7 @@ public class UserInput : MonoBehaviour
 			if (TutorialMode.State != TutorialState.MOVE_LEFT
 			    && TutorialMode.State != TutorialState.MOVE_RIGHT)
 			{
+				StartNoneMode();
 				return;
 			}
 		}
@@ -193,6 +194,7 @@ public class UserInput : MonoBehaviour
 			    && TutorialMode.State != TutorialState.SHOT_DISINTEGRATOR
 			    && TutorialMode.State != TutorialState.SHOT_SEED)
 			{
+				StartNoneMode();
 				return;
 			}
 		}
@@ -370,7 +372,7 @@ public class UserInput : MonoBehaviour
 	{
 		List<TouchInfo> pressedTouches = checkOnlyPressedLastFrame ? 
 						TouchManager.Instance.GetTouches(InputLayer.Game, TouchManager.PressedLastFrame) :
-						TouchManager.Instance.GetTouches(InputLayer.Game, TouchManager.PressedLastFrame);
+						TouchManager.Instance.GetTouches(InputLayer.Game, TouchManager.CurrentlyPressed);
 	
 		if (pressedTouches.Count == 1)
 			StartOneFingerMode(RecogniseOnFingerMode(pressedTouches[0]), pressedTouches[0]);

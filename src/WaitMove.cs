@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 
-using RestKit.MiniJSON;
 
 /// <summary>
 /// Wire form is the type byte followed by Time as a float, five bytes in total.

@@ -122,8 +122,7 @@ public class WeaponTimer
     }
 
     /// <summary>
-    /// Restores the timer saved by the last ChargeWeapon but does not call SaveToPlayerInfo, so the
-    /// player record keeps the charged state.
+    /// Restores the timer saved by the last ChargeWeapon, in memory and in the player record.
     /// </summary>
     public void CancelLastCharge()
     {
@@ -132,6 +131,8 @@ public class WeaponTimer
             nextUseTime.SetValue(lastChargeWeapon, lastChargeNextTime);
             regenerationTime.SetValue(lastChargeWeapon, lastChargeTime);
         }
+
+        SaveToPlayerInfo();
 
         CurrentPlayer.WeaponsTimer.SetNotifications();
     }

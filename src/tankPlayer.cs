@@ -1,5 +1,5 @@
 using System;
-using I2.Loc;
+using Stats;
 using Sfs2X.Entities.Data;
 
 /// <summary>

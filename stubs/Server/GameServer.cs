@@ -1,0 +1,189 @@
+// Stand-in for the game's server (its SmartFox zone "tanks" and extension), which is not rebuilt.
+// It runs in-process and lets the game's own client code work: it answers the login, the logout and
+// each extension command the game sends, in the form the client parses, from the request's values
+// and from what this run has seen (users, friendships, games). It applies no game rules and keeps
+// nothing beyond the run. Clients reach it through the SmartFox client stand-in (stubs/Sfs2X), which
+// connects here for 127.0.0.1 or localhost and Port.
+using System;
+using System.Collections.Generic;
+using Sfs2X;
+
+namespace ServerStandIn
+{
+	public static class GameServer
+	{
+		/// <summary>
+		/// The game's server port (SFSAPIAdditionalConfig.SERVER_PORT).
+		/// </summary>
+		public const int Port = 9933;
+
+		/// <summary>
+		/// The game's zone (SFSAPIAdditionalConfig.ZONE_NAME).
+		/// </summary>
+		public const string Zone = "tanks";
+
+		internal static readonly List<UserRecord> Users = new List<UserRecord>();
+		internal static readonly Dictionary<string, GameRecord> Games = new Dictionary<string, GameRecord>();
+		internal static readonly List<Session> Sessions = new List<Session>();
+		internal static Random Random = new Random();
+
+		/// <summary>
+		/// Forgets every user, friendship and game of the run and closes every connection (without
+		/// events), as a freshly started server. For tests.
+		/// </summary>
+		public static void Reset()
+		{
+			foreach (Session session in Sessions.ToArray())
+			{
+				session.Close();
+			}
+			Sessions.Clear();
+			Users.Clear();
+			Games.Clear();
+			Random = new Random();
+		}
+
+		internal static Session Accept(SmartFox client)
+		{
+			Session session = new Session(client);
+			Sessions.Add(session);
+			return session;
+		}
+
+		/// <summary>
+		/// Milliseconds since 1970-01-01 UTC by this machine's clock, as the game reads server time.
+		/// </summary>
+		internal static long Now()
+		{
+			return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+		}
+
+		#region Users
+		internal static UserRecord FindByUuid(string uuid)
+		{
+			return Users.Find(u => u.Uuid == uuid);
+		}
+
+		internal static UserRecord FindByNick(string nick)
+		{
+			return string.IsNullOrEmpty(nick) ? null : Users.Find(u => string.Equals(u.Nick, nick, StringComparison.OrdinalIgnoreCase));
+		}
+
+		internal static UserRecord FindByEmail(string email)
+		{
+			return string.IsNullOrEmpty(email) ? null : Users.Find(u => string.Equals(u.Email, email, StringComparison.OrdinalIgnoreCase));
+		}
+
+		internal static UserRecord FindByFbid(string fbid)
+		{
+			return string.IsNullOrEmpty(fbid) ? null : Users.Find(u => u.Fbid == fbid);
+		}
+
+		/// <summary>
+		/// The open connection the user is logged in on, or null when the user is offline.
+		/// </summary>
+		internal static Session SessionOf(UserRecord user)
+		{
+			return Sessions.Find(s => s.IsOpen && s.User == user);
+		}
+
+		internal static UserRecord Register(string uuid, string nick, string email, string password, string fbid)
+		{
+			UserRecord user = new UserRecord();
+			user.Uuid = string.IsNullOrEmpty(uuid) ? Guid.NewGuid().ToString() : uuid;
+			user.Nick = FreeNick(nick);
+			user.Email = string.IsNullOrEmpty(email) ? null : email;
+			user.Password = password ?? string.Empty;
+			user.Fbid = string.IsNullOrEmpty(fbid) ? null : fbid;
+			Users.Add(user);
+			return user;
+		}
+
+		/// <summary>
+		/// The wanted nick if no user has it, else the nick with the lowest free number appended;
+		/// "Player" when none is wanted.
+		/// </summary>
+		internal static string FreeNick(string wanted)
+		{
+			string stem = string.IsNullOrEmpty(wanted) ? "Player" : wanted;
+			if (!string.IsNullOrEmpty(wanted) && FindByNick(wanted) == null)
+			{
+				return wanted;
+			}
+			for (int i = 1; ; i++)
+			{
+				if (FindByNick(stem + i) == null)
+				{
+					return stem + i;
+				}
+			}
+		}
+
+		internal static string NewPassword()
+		{
+			const string letters = "abcdefghjkmnpqrstuvwxyz23456789";
+			char[] password = new char[6];
+			for (int i = 0; i < password.Length; i++)
+			{
+				password[i] = letters[Random.Next(letters.Length)];
+			}
+			return new string(password);
+		}
+		#endregion
+
+		#region Friends and games
+		internal static bool AreFriends(UserRecord a, UserRecord b)
+		{
+			return a.Friends.Contains(b.Uuid);
+		}
+
+		/// <summary>
+		/// Returns false when they already were friends.
+		/// </summary>
+		internal static bool MakeFriends(UserRecord a, UserRecord b)
+		{
+			if (a == b || AreFriends(a, b))
+			{
+				return false;
+			}
+			a.Friends.Add(b.Uuid);
+			b.Friends.Add(a.Uuid);
+			return true;
+		}
+
+		internal static void Unfriend(UserRecord a, UserRecord b)
+		{
+			a.Friends.Remove(b.Uuid);
+			b.Friends.Remove(a.Uuid);
+			Games.Remove(GameKey(a, b));
+		}
+
+		/// <summary>
+		/// The one game two friends share, made on first use.
+		/// </summary>
+		internal static GameRecord GameOf(UserRecord a, UserRecord b)
+		{
+			string key = GameKey(a, b);
+			GameRecord game;
+			if (!Games.TryGetValue(key, out game))
+			{
+				game = new GameRecord();
+				Games[key] = game;
+			}
+			return game;
+		}
+
+		internal static GameRecord FindGame(UserRecord a, UserRecord b)
+		{
+			GameRecord game;
+			Games.TryGetValue(GameKey(a, b), out game);
+			return game;
+		}
+
+		private static string GameKey(UserRecord a, UserRecord b)
+		{
+			return string.CompareOrdinal(a.Uuid, b.Uuid) < 0 ? a.Uuid + "|" + b.Uuid : b.Uuid + "|" + a.Uuid;
+		}
+		#endregion
+	}
+}

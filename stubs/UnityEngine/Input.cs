@@ -1,0 +1,153 @@
+// Stand-in for UnityEngine's Input, Touch, KeyCode, Screen and iPhoneSettings: no device here, so nothing is pressed,
+// touched or tilted unless a host sets it (Input.SimulatedTouches, SimulatedKeys..., acceleration, deviceOrientation).
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+
+    public enum DeviceOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, FaceUp = 5, FaceDown = 6 }
+
+    public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
+
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        Alpha0 = 48, Alpha1 = 49, Alpha2 = 50, Alpha3 = 51, Alpha4 = 52, Alpha5 = 53, Alpha6 = 54, Alpha7 = 55, Alpha8 = 56, Alpha9 = 57,
+        A = 97, B = 98, C = 99, D = 100, E = 101, F = 102, G = 103, H = 104, I = 105, J = 106, K = 107, L = 108, M = 109,
+        N = 110, O = 111, P = 112, Q = 113, R = 114, S = 115, T = 116, U = 117, V = 118, W = 119, X = 120, Y = 121, Z = 122,
+        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Menu = 319
+    }
+
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public Vector2 deltaPosition { get; set; }
+        public float deltaTime { get; set; }
+        public int tapCount { get; set; }
+        public TouchPhase phase { get; set; }
+    }
+
+    public static class Input
+    {
+        /// <summary>Touches the host presents this frame (none by default).</summary>
+        public static readonly List<Touch> SimulatedTouches = new List<Touch>();
+
+        /// <summary>Keys the host holds, pressed this frame, released this frame (the last two are emptied at the end of each frame).</summary>
+        public static readonly HashSet<KeyCode> SimulatedKeys = new HashSet<KeyCode>();
+        public static readonly HashSet<KeyCode> SimulatedKeysDown = new HashSet<KeyCode>();
+        public static readonly HashSet<KeyCode> SimulatedKeysUp = new HashSet<KeyCode>();
+
+        /// <summary>Axis values by name (0 unless set).</summary>
+        public static readonly Dictionary<string, float> SimulatedAxes = new Dictionary<string, float>();
+
+        public static Vector3 acceleration = new Vector3(0f, 0f, -1f);
+        public static DeviceOrientation deviceOrientation = DeviceOrientation.Unknown;
+        public static bool multiTouchEnabled = true;
+        public static Vector3 mousePosition = Vector3.zero;
+
+        public static int touchCount => SimulatedTouches.Count;
+        public static Touch[] touches => SimulatedTouches.ToArray();
+        public static Touch GetTouch(int index) => SimulatedTouches[index];
+
+        public static bool GetKey(KeyCode key) => SimulatedKeys.Contains(key);
+        public static bool GetKeyDown(KeyCode key) => SimulatedKeysDown.Contains(key);
+        public static bool GetKeyUp(KeyCode key) => SimulatedKeysUp.Contains(key);
+        public static bool GetMouseButton(int button) => false;
+        public static bool GetMouseButtonDown(int button) => false;
+        public static bool GetMouseButtonUp(int button) => false;
+        public static float GetAxis(string axisName) => SimulatedAxes.TryGetValue(axisName, out float v) ? v : 0f;
+        public static bool anyKey => SimulatedKeys.Count > 0 || SimulatedKeysDown.Count > 0;
+
+        /// <summary>Keys pressed or released "this frame" are over when the frame ends.</summary>
+        internal static void EndFrame()
+        {
+            SimulatedKeysDown.Clear();
+            SimulatedKeysUp.Clear();
+        }
+
+        internal static void Reset()
+        {
+            SimulatedTouches.Clear();
+            SimulatedKeys.Clear();
+            SimulatedKeysDown.Clear();
+            SimulatedKeysUp.Clear();
+            SimulatedAxes.Clear();
+            acceleration = new Vector3(0f, 0f, -1f);
+            deviceOrientation = DeviceOrientation.Unknown;
+            mousePosition = Vector3.zero;
+        }
+    }
+
+    /// <summary>The display: 960x640 unless a host sets another size.</summary>
+    public static class Screen
+    {
+        public static int width = 960;
+        public static int height = 640;
+        public static float dpi = 326f;
+        public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
+        public static int sleepTimeout = -1;
+        public static bool autorotateToPortrait, autorotateToPortraitUpsideDown, autorotateToLandscapeLeft = true, autorotateToLandscapeRight = true;
+        public static bool fullScreen = true;
+
+        public static void SetResolution(int w, int h, bool full)
+        {
+            width = w;
+            height = h;
+            fullScreen = full;
+        }
+
+        internal static void Reset()
+        {
+            width = 960;
+            height = 640;
+            orientation = ScreenOrientation.LandscapeLeft;
+        }
+    }
+
+    public enum iPhoneNetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaWiFiNetwork = 2 }
+
+    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+
+    public static class iPhoneSettings
+    {
+        /// <summary>Reachable over a local network unless a host says otherwise.</summary>
+        public static iPhoneNetworkReachability internetReachability = iPhoneNetworkReachability.ReachableViaWiFiNetwork;
+        public static string uniqueIdentifier => SystemInfo.deviceUniqueIdentifier;
+        public static string name => SystemInfo.deviceName;
+        public static string model => SystemInfo.deviceModel;
+    }
+}
+
+namespace UnityEngine
+{
+    public enum TouchScreenKeyboardType { Default = 0, ASCIICapable = 1, NumbersAndPunctuation = 2, URL = 3, NumberPad = 4, PhonePad = 5, NamePhonePad = 6, EmailAddress = 7 }
+
+    /// <summary>The on-screen keyboard: holds the text; a host types by setting text and done (or wasCanceled) on <see cref="Last"/>.</summary>
+    public class TouchScreenKeyboard
+    {
+        public string text;
+        public bool active;
+        public bool done;
+        public bool wasCanceled;
+        public TouchScreenKeyboardType type;
+        public bool secure;
+
+        /// <summary>The keyboard opened last (null before any).</summary>
+        public static TouchScreenKeyboard Last { get; private set; }
+
+        public static bool visible => Last != null && Last.active && !Last.done && !Last.wasCanceled;
+
+        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection, bool multiline, bool secure)
+        {
+            Last = new TouchScreenKeyboard { text = text, active = true, type = keyboardType, secure = secure };
+            return Last;
+        }
+
+        public static TouchScreenKeyboard Open(string text) => Open(text, TouchScreenKeyboardType.Default, true, false, false);
+
+        internal static void Reset() => Last = null;
+    }
+}

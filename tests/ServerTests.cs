@@ -1,0 +1,277 @@
+using System;
+using System.Collections.Generic;
+using Sfs2X;
+using Sfs2X.Entities.Data;
+using ServerStandIn;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The server layer as the game uses it: a request from SFSAPIExtensionRequests goes through the
+/// request queue and the SmartFox client to the server stand-in, and its reply comes back through
+/// SFSAPIExtensionResponses.onRequestResponse and into SFSAPIData.
+/// </summary>
+public class ServerTests : IDisposable
+{
+	private class Reply
+	{
+		public RequestType Type;
+		public SFSAPIExtensionResponses.ExtensionResponseErrorCode Code;
+		public SFSObject Parameters;
+	}
+
+	private readonly List<Reply> replies = new List<Reply>();
+
+	// The static delegates as they were before the test, put back afterwards.
+	private readonly SFSAPIExtensionResponses.RequestResponseDelegate savedResponses = SFSAPIExtensionResponses.onRequestResponse;
+	private readonly SFSAPIConnectionResponses.ConnectStartDelegate savedConnectStart = SFSAPIConnectionResponses.ConnectStart;
+	private readonly SFSAPIConnectionResponses.ConnectResponseDelegate savedConnectResponse = SFSAPIConnectionResponses.ConnectResponse;
+	private readonly SFSAPIConnectionResponses.ConnectionLostDelegate savedConnectionLost = SFSAPIConnectionResponses.ConnectionLost;
+	private readonly SFSAPIData.FriendListDelegate savedFriendListChanged = SFSAPIData.delegateFriendListChanged;
+	private readonly bool savedOffline = OfflineMode.IsOffline;
+
+	public ServerTests()
+	{
+		Engine.Reset();
+		GameServer.Reset();
+		SmartFox.ServerAddress = "127.0.0.1";
+		// The server list is not fetched: the address stays the one above.
+		SFSAPIServerConfig.URL_LIST_OF_SERVERS = "file:///nonexistent/servers.properties";
+
+		// As the scene holds them: the client singleton and the request queue.
+		GameObject server = new GameObject("SFSAPI");
+		server.AddComponent<SFSAPICoreInternal>();
+		server.AddComponent<SFSAPIRequestQueue>();
+
+		SFSAPIExtensionResponses.onRequestResponse += Record;
+	}
+
+	public void Dispose()
+	{
+		SFSAPIExtensionResponses.onRequestResponse = savedResponses;
+		SFSAPIConnectionResponses.ConnectStart = savedConnectStart;
+		SFSAPIConnectionResponses.ConnectResponse = savedConnectResponse;
+		SFSAPIConnectionResponses.ConnectionLost = savedConnectionLost;
+		SFSAPIData.delegateFriendListChanged = savedFriendListChanged;
+		typeof(OfflineMode).GetProperty("IsOffline").SetValue(null, savedOffline);
+		typeof(OfflineMode).GetProperty("OnlyGame").SetValue(null, false);
+		SFSAPIRequestQueue.Instance.ClearDataToSynchronize();
+		Engine.Reset();
+		GameServer.Reset();
+		SmartFox.ServerAddress = null;
+	}
+
+	[Fact]
+	public void LoginRegistersAndTheAccountLogsInAgainByNickAndPassword()
+	{
+		SFSAPIExtensionRequests.Login("en");
+		Reply registered = Await(RequestType.REQUEST_LOGIN);
+
+		Assert.Equal(SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR, registered.Code);
+		Assert.Equal(SFSApiResponseParser.VersionCompare.ClientVersionEqual, SFSApiResponseParser.GetClientVersionStatus(registered.Parameters));
+		string uuid = SFSAPIData.UUID;
+		string nick = SFSAPIData.Nick();
+		string password = SFSApiResponseParser.GetPassword(registered.Parameters);
+		Assert.NotEqual(string.Empty, uuid);
+		Assert.NotEqual(string.Empty, nick);
+		Assert.NotNull(password);
+		Assert.True(SFSAPIExtensionRequests.CanAutoLogin());
+
+		SFSAPIExtensionRequests.Logout();
+		Await(RequestType.REQUEST_LOGOUT);
+		Assert.False(SFSAPIExtensionRequests.CanAutoLogin());
+
+		SFSAPIExtensionRequests.LoginByNick(nick, password + "x", false, "en", null);
+		Assert.Equal(SFSAPIExtensionResponses.ExtensionResponseErrorCode.LOGIN_BAD_PASSWORD, Await(RequestType.REQUEST_LOGIN).Code);
+
+		SFSAPIExtensionRequests.LoginByNick(nick, password, false, "en", null);
+		Assert.Equal(SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR, Await(RequestType.REQUEST_LOGIN).Code);
+		Assert.Equal(uuid, SFSAPIData.UUID);
+	}
+
+	[Fact]
+	public void InviteByNickAddsTheUserToTheFriendList()
+	{
+		string[] other = RegisterAndLogout();
+		Register();
+		SFSAPIFriend added = null;
+		SFSAPIData.delegateFriendListChanged += (friend, removed, alert) => added = friend;
+
+		SFSAPIExtensionRequests.InviteByNick(other[1]);
+		Reply invited = Await(RequestType.REQUEST_INVITE_FRIEND);
+
+		Assert.Equal(SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR, invited.Code);
+		Assert.Equal(0, invited.Parameters.GetByte(SFSAPIExtensionResponses.FRIEND_INVITE_STATUS));
+		Assert.Same(SFSAPIData.FriendList[other[0]], added);
+		Assert.Equal(other[1], added.Nick);
+
+		// A nick nobody has: status 1 (Lobby's "no such player"), and the list stays as it was.
+		SFSAPIExtensionRequests.InviteByNick("nobody-has-this-nick");
+		Assert.Equal(1, Await(RequestType.REQUEST_INVITE_FRIEND).Parameters.GetByte(SFSAPIExtensionResponses.FRIEND_INVITE_STATUS));
+		Assert.Single(SFSAPIData.FriendList);
+	}
+
+	[Fact]
+	public void StartGameAndMakeMoveKeepTheMoveForTheFriend()
+	{
+		string[] other = RegisterAndLogout();
+		Register();
+		Befriend(other[1]);
+
+		SFSAPIExtensionRequests.StartGame(other[0]);
+		// Lobby and FinalScreen go on to the battle when "m" is 1.
+		Assert.Equal(1, Await(RequestType.REQUEST_START_GAME).Parameters.GetByte("m"));
+
+		SFSObject gameState = GameState(3);
+		SFSObject playerInfo = new SFSObject();
+		playerInfo.PutInt("c", 250);
+		SFSAPIExtensionRequests.MakeMove(other[0], gameState, playerInfo);
+
+		Assert.Equal(SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR, Await(RequestType.REQUEST_MAKE_MOVE).Code);
+		Assert.Same(gameState, SFSAPIData.FriendList[other[0]].GameState);
+		Assert.Same(playerInfo, SFSAPIData.PlayerInfo);
+	}
+
+	[Fact]
+	public void LobbyLoadBringsTheFriendTheGameAndTheServerTime()
+	{
+		string[] other = RegisterAndLogout();
+		string[] me = Register();
+		Befriend(other[1]);
+		SFSAPIExtensionRequests.StartGame(other[0]);
+		Await(RequestType.REQUEST_START_GAME);
+		SFSAPIExtensionRequests.MakeMove(other[0], GameState(5), new SFSObject());
+		Await(RequestType.REQUEST_MAKE_MOVE);
+		SFSAPIExtensionRequests.Logout();
+		Await(RequestType.REQUEST_LOGOUT);
+
+		// The other player logs in and loads his lobby.
+		SFSAPIExtensionRequests.LoginByNick(other[1], other[2], false, "en", null);
+		Await(RequestType.REQUEST_LOGIN);
+		SFSAPIExtensionRequests.LoadFriendList();
+		Reply lobby = Await(RequestType.REQUEST_SYNCHRONIZE_FRIEND_LIST);
+
+		Assert.Equal(SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR, lobby.Code);
+		Assert.True(lobby.Parameters.ContainsKey(SFSAPIExtensionResponses.SERVER_TIME));
+		SFSAPIFriend friend = Assert.Single(SFSAPIData.FriendList.Values);
+		Assert.Equal(me[0], friend.UUID);
+		Assert.Equal(me[1], friend.Name);
+		Assert.Equal(5, friend.GameState.GetInt("v"));
+		Assert.True(friend.CanBePoked());
+	}
+
+	[Fact]
+	public void UnreachableServerEndsTheLoginInTimeoutAndTheNextLoginConnectsAgain()
+	{
+		SmartFox.ServerAddress = "server.invalid";
+		bool? connected = null;
+		string lostReason = null;
+		SFSAPIConnectionResponses.ConnectResponse += (success, message, timedOut) => connected = success;
+		SFSAPIConnectionResponses.ConnectionLost += reason => lostReason = reason;
+
+		SFSAPIExtensionRequests.Login("en");
+		Reply login = Await(RequestType.REQUEST_LOGIN, 1000);
+
+		Assert.False(connected);
+		Assert.Equal(SFSAPIExtensionResponses.ExtensionResponseErrorCode.TIMEOUT, login.Code);
+		Assert.Contains("REQUEST_LOGIN", lostReason);
+		Assert.False(SFSAPICoreInternal.Instance.LoggedIn);
+		Assert.False(SFSAPIExtensionRequests.CanAutoLogin());
+
+		// The server is back: the queue was emptied, so the next login connects anew.
+		SmartFox.ServerAddress = "127.0.0.1";
+		SFSAPIExtensionRequests.Login("en");
+		Assert.Equal(SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR, Await(RequestType.REQUEST_LOGIN).Code);
+		Assert.True(connected);
+	}
+
+	[Fact]
+	public void OfflineGameSynchronizesTimeWithoutTheServer()
+	{
+		// A game started from WorldScene runs offline; the server cannot be reached either.
+		SmartFox.ServerAddress = "server.invalid";
+		bool connectStarted = false;
+		SFSAPIConnectionResponses.ConnectStart += isReconnect => connectStarted = true;
+		SceneManager scenes = new GameObject("SceneManager").AddComponent<SceneManager>();
+		scenes.InitialScene = "WorldScene";
+		new GameObject("OfflineMode").AddComponent<OfflineMode>();
+		new GameObject("Scheduler").AddComponent<Scheduler>();
+		ServerTimer timer = new GameObject("ServerTimer").AddComponent<ServerTimer>();
+		Engine.Frame();
+		Assert.True(OfflineMode.IsOffline);
+
+		bool finished = false;
+		timer.SynchronizeTimeWithServer(() => finished = true);
+		Frames(10);
+
+		Assert.True(finished);
+		Assert.True(timer.IsSynchronized);
+		Assert.InRange((timer.Now - DateTime.Now).TotalSeconds, -5, 5);
+		Assert.False(connectStarted);
+		Assert.Empty(replies);
+	}
+
+	#region Helpers
+	private void Record(RequestType type, SFSAPIExtensionResponses.ExtensionResponseErrorCode code, SFSObject parameters)
+	{
+		replies.Add(new Reply { Type = type, Code = code, Parameters = parameters });
+	}
+
+	/// <summary>
+	/// Runs frames until the first reply of this type since the last one taken.
+	/// </summary>
+	private Reply Await(RequestType type, int maxFrames = 300)
+	{
+		for (int frame = 0; frame < maxFrames; frame++)
+		{
+			Reply reply = replies.Find(r => r.Type == type);
+			if (reply != null)
+			{
+				replies.Clear();
+				return reply;
+			}
+			Engine.Frame();
+		}
+		throw new Xunit.Sdk.XunitException("No reply to " + type + " in " + maxFrames + " frames");
+	}
+
+	private static void Frames(int count)
+	{
+		for (int i = 0; i < count; i++)
+		{
+			Engine.Frame();
+		}
+	}
+
+	/// <summary>
+	/// A new account: { uuid, nick, password }.
+	/// </summary>
+	private string[] Register()
+	{
+		SFSAPIExtensionRequests.Login("en");
+		Reply login = Await(RequestType.REQUEST_LOGIN);
+		return new[] { SFSAPIData.UUID, SFSAPIData.Nick(), SFSApiResponseParser.GetPassword(login.Parameters) };
+	}
+
+	private string[] RegisterAndLogout()
+	{
+		string[] account = Register();
+		SFSAPIExtensionRequests.Logout();
+		Await(RequestType.REQUEST_LOGOUT);
+		return account;
+	}
+
+	private void Befriend(string nick)
+	{
+		SFSAPIExtensionRequests.InviteByNick(nick);
+		Await(RequestType.REQUEST_INVITE_FRIEND);
+	}
+
+	private static SFSObject GameState(int version)
+	{
+		SFSObject gameState = new SFSObject();
+		gameState.PutInt("v", version);
+		return gameState;
+	}
+	#endregion
+}
