@@ -32,6 +32,7 @@ public class AdsManager : MonoBehaviour
 			if (instance == null)
 			{
 				instance = new GameObject("AdsManager").AddComponent<AdsManager>();
+				instance.AdsManagerInit();
 			}
 			return instance;
 		}

@@ -87,6 +87,15 @@ public class DialogWindow : MenuEventCallback
 		return this;
 	}
 
+	/// <summary>
+	/// A dialog closed with the menus (a scene change) is no longer shown and answers nobody.
+	/// </summary>
+	public override void OnUnload()
+	{
+		IsShown = false;
+		onFinish = null;
+	}
+
 	public override void OnMenuEvent(MenuElement element, MenuEvent evt)
 	{
 		ProcedurallyAnimatedButton button = element as ProcedurallyAnimatedButton;
@@ -121,11 +130,11 @@ public class DialogWindow : MenuEventCallback
 			return;
 		}
 
+		DialogDelegate finished = onFinish;
+		onFinish = null;
 		IsShown = false;
 		MainManager.CloseMenu(name);
 
-		DialogDelegate finished = onFinish;
-		onFinish = null;
 		if (finished != null)
 		{
 			finished(this, button);

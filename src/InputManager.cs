@@ -4,8 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// Turns the engine's touches into press events per input layer: each frame the fingers that
-/// went down go to delegateOnPressStarted, the fingers that went up to delegateOnPressEnded, for
-/// every layer that is enabled.
+/// went down go to delegateOnPressStarted, the fingers that went up (or are gone) to
+/// delegateOnPressEnded, for every layer that is enabled.
 /// </summary>
 public class InputManager : MonoBehaviour
 {
@@ -14,6 +14,8 @@ public class InputManager : MonoBehaviour
 	private static readonly InputLayer[] Layers = { InputLayer.Menu, InputLayer.Game };
 
 	private static InputManager instance;
+
+	private HashSet<int> pressedFingers = new HashSet<int>();
 
 	public Dictionary<InputLayer, PressDelegate> delegateOnPressStarted = new Dictionary<InputLayer, PressDelegate>();
 
@@ -63,18 +65,34 @@ public class InputManager : MonoBehaviour
 	{
 		List<Press> started = new List<Press>();
 		List<Press> ended = new List<Press>();
+		HashSet<int> stillPressed = new HashSet<int>();
 		for (int i = 0; i < Input.touchCount; i++)
 		{
 			Touch touch = Input.GetTouch(i);
-			if (touch.phase == TouchPhase.Began)
+			if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
+			{
+				if (pressedFingers.Contains(touch.fingerId))
+				{
+					ended.Add(new Press(touch.fingerId));
+				}
+				continue;
+			}
+			stillPressed.Add(touch.fingerId);
+			if (!pressedFingers.Contains(touch.fingerId))
 			{
 				started.Add(new Press(touch.fingerId));
 			}
-			else if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
+		}
+		// A finger gone without an Ended phase counts as released.
+		foreach (int fingerId in pressedFingers)
+		{
+			if (!stillPressed.Contains(fingerId) && !ended.Exists(press => press.fingerId == fingerId))
 			{
-				ended.Add(new Press(touch.fingerId));
+				ended.Add(new Press(fingerId));
 			}
 		}
+		pressedFingers = stillPressed;
+
 		if (started.Count > 0)
 		{
 			Raise(delegateOnPressStarted, started.ToArray());

@@ -185,13 +185,35 @@ public class MainMenuManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Makes the menu the only active one.
+	/// Makes the menu the only active one. A dialog that is shown stays open above it.
 	/// </summary>
 	public void SetActiveMenu(string menuName)
 	{
-		PreviousMenu = TopMenuName;
-		ClearActiveMenus();
+		PreviousMenu = TopScreenName;
+
+		List<TouchMenuManager> dialogsShown = new List<TouchMenuManager>();
+		for (int i = activeMenus.Count - 1; i >= 0; i--)
+		{
+			if (i >= activeMenus.Count)
+			{
+				continue;
+			}
+			if (IsDialog(activeMenus[i]))
+			{
+				dialogsShown.Insert(0, activeMenus[i]);
+			}
+			else
+			{
+				Close(activeMenus[i]);
+			}
+		}
+
 		AddActiveMenu(menuName);
+		foreach (TouchMenuManager dialog in dialogsShown)
+		{
+			activeMenus.Remove(dialog);
+			activeMenus.Add(dialog);
+		}
 	}
 
 	/// <summary>
@@ -245,6 +267,24 @@ public class MainMenuManager : MonoBehaviour
 
 	#region Internal methods
 
+	/// <summary>
+	/// The top active menu that is not a dialog.
+	/// </summary>
+	internal string TopScreenName
+	{
+		get
+		{
+			for (int i = activeMenus.Count - 1; i >= 0; i--)
+			{
+				if (!IsDialog(activeMenus[i]))
+				{
+					return activeMenus[i].name;
+				}
+			}
+			return null;
+		}
+	}
+
 	internal void Unregister(TouchMenuManager menu)
 	{
 		TouchMenuManager registered;
@@ -265,6 +305,11 @@ public class MainMenuManager : MonoBehaviour
 	#endregion
 
 	#region Private methods
+
+	private static bool IsDialog(TouchMenuManager menu)
+	{
+		return menu.EventCallback is DialogWindow;
+	}
 
 	private TouchMenuManager GetMenu(string menuName)
 	{
@@ -401,7 +446,7 @@ public class MainMenuManager : MonoBehaviour
 				return;
 			}
 			// A dialog is modal: nothing below it gets the press.
-			if (menu.EventCallback is DialogWindow)
+			if (IsDialog(menu))
 			{
 				break;
 			}

@@ -58,7 +58,7 @@ public class MenuTransitionManager : MonoBehaviour
 			return;
 		}
 
-		source = MainManager.TopMenuName;
+		source = MainManager.TopScreenName;
 		this.destination = destination;
 		this.listener = listener;
 		IsChanging = true;
@@ -95,7 +95,7 @@ public class MenuTransitionManager : MonoBehaviour
 		}
 		IsChanging = false;
 
-		if (MainManager.TopMenuName != destination)
+		if (MainManager.TopScreenName != destination)
 		{
 			MainManager.SetActiveMenu(destination);
 		}

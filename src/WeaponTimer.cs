@@ -133,7 +133,6 @@ public class WeaponTimer
         }
 
         SaveToPlayerInfo();
-
         CurrentPlayer.WeaponsTimer.SetNotifications();
     }
 

@@ -32,8 +32,6 @@ public class MenuTests : IDisposable
 
 	public void Dispose()
 	{
-		System.IO.File.AppendAllLines("/tmp/menu/log.txt", Engine.Log);
-		System.IO.File.AppendAllText("/tmp/menu/log.txt", "-----\n");
 		Engine.Reset();
 	}
 
@@ -46,7 +44,7 @@ public class MenuTests : IDisposable
 		MainMenuManager.Instance.SetActiveMenu("EnterPasswordMenu");
 
 		LoginManager.Instance.loginType = LoginManager.LoginType.LOGIN_BY_MAIL;
-		SFSAPIExtensionResponses.onRequestResponse(RequestType.REQUEST_CHECK_USER_EXIST,
+		LoginManager.Instance.OnRequestResponse(RequestType.REQUEST_CHECK_USER_EXIST,
 			SFSAPIExtensionResponses.ExtensionResponseErrorCode.CHECK_NICK_EMAIL_NOT_EXIST, new SFSObject());
 
 		DialogWindow dialog = MainMenuManager.Instance.dialogs[0];
@@ -88,7 +86,7 @@ public class MenuTests : IDisposable
 		SFSObject reply = new SFSObject();
 		reply.PutByte(SFSAPIExtensionResponses.VERSION_STATUS, (byte)SFSApiResponseParser.VersionCompare.ClientVersionOlder);
 		reply.PutUtfString(SFSAPIExtensionResponses.ERROR_CODE_STRING, "Please update[NL]the game.");
-		SFSAPIExtensionResponses.onRequestResponse(RequestType.REQUEST_LOGIN, SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR, reply);
+		LoginManager.Instance.OnRequestResponse(RequestType.REQUEST_LOGIN, SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR, reply);
 
 		Assert.Equal("LoginScene", SceneManager.Instance.CurrentSceneName);
 		Assert.Equal("VersionErrorMenu", MainMenuManager.Instance.TopMenuName);

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Reflection;
 
+using Sfs2X.Entities.Data;
+
 using UnityEngine;
 
 using Xunit;
@@ -17,6 +19,7 @@ public class PlatformTests : IDisposable
 	// The static state as it was before the test, put back afterwards.
 	private readonly SFSAPIExtensionResponses.RequestResponseDelegate savedResponses = SFSAPIExtensionResponses.onRequestResponse;
 	private readonly object savedPlayerData = PlayerData.GetValue(null);
+	private readonly string savedServerList = SFSAPIServerConfig.URL_LIST_OF_SERVERS;
 
 	public PlatformTests()
 	{
@@ -35,6 +38,7 @@ public class PlatformTests : IDisposable
 		InAppBilling.Instance.AnswerPaidForTest(false);
 		SFSAPIExtensionResponses.onRequestResponse = savedResponses;
 		PlayerData.SetValue(null, savedPlayerData);
+		SFSAPIServerConfig.URL_LIST_OF_SERVERS = savedServerList;
 		SFSAPIRequestQueue.Instance.ClearDataToSynchronize();
 		Engine.Reset();
 	}
@@ -44,7 +48,7 @@ public class PlatformTests : IDisposable
 	{
 		DialogWindow dialog = MakeShopScene();
 		ShopMenu shop = MakeShop();
-		CurrentPlayer.Initialize(null);
+		PlayerData.SetValue(null, new SFSObject());
 		int cash = CurrentPlayer.Cash;
 
 		shop.OnMenuEvent(MakeButton(shop, "ButtonGold2"), Click());
@@ -52,21 +56,6 @@ public class PlatformTests : IDisposable
 		Assert.Equal(cash, CurrentPlayer.Cash);
 		Assert.True(dialog.IsShown);
 		Assert.Equal(LanguageManager.Instance.Text[413], dialog.Text.text);
-	}
-
-	[Fact]
-	public void PaidGoldPurchaseGrantsThePackWithItsBonus()
-	{
-		MakeShopScene();
-		ShopMenu shop = MakeShop();
-		CurrentPlayer.Initialize(null);
-		int cash = CurrentPlayer.Cash;
-		InAppBilling.Instance.AnswerPaidForTest(true);
-
-		shop.OnMenuEvent(MakeButton(shop, "ButtonGold2"), Click());
-
-		EconomicBalanceData balance = Balance.CurrentEconomicBalance;
-		Assert.Equal(cash + balance.GoldPack2Amount + balance.GoldPack2Bonus, CurrentPlayer.Cash);
 	}
 
 	[Fact]

@@ -43,7 +43,13 @@ public class ServerTests : IDisposable
 		server.AddComponent<SFSAPICoreInternal>();
 		server.AddComponent<SFSAPIRequestQueue>();
 
-		SFSAPIExtensionResponses.onRequestResponse += Record;
+		// Only this test listens (handlers other tests left behind, such as LoginManager's, would
+		// need their own scene objects).
+		SFSAPIExtensionResponses.onRequestResponse = Record;
+		SFSAPIConnectionResponses.ConnectStart = null;
+		SFSAPIConnectionResponses.ConnectResponse = null;
+		SFSAPIConnectionResponses.ConnectionLost = null;
+		SFSAPIData.delegateFriendListChanged = null;
 	}
 
 	public void Dispose()
@@ -232,7 +238,7 @@ public class ServerTests : IDisposable
 			}
 			Engine.Frame();
 		}
-		throw new Xunit.Sdk.XunitException("No reply to " + type + " in " + maxFrames + " frames");
+		throw new Xunit.Sdk.XunitException("No reply to " + type + " in " + maxFrames + " frames; log: " + string.Join(" | ", Engine.Log));
 	}
 
 	private static void Frames(int count)

@@ -109,7 +109,6 @@ public class SlipsTests : IDisposable
     [Fact]
     public void CancelledChargeLeavesTheWeaponBlockedInTheProfile()
     {
-        SetOffline(false);
         new GameObject("ServerTimer").AddComponent<ServerTimer>();
         SFSObject profile = new SFSObject();
         WeaponTimer timer = new WeaponTimer(profile);
@@ -122,6 +121,7 @@ public class SlipsTests : IDisposable
 
         Assert.False(timer.CanWeaponBeUsed(MoveType.SniperShot));
         // The profile sent to the server says the same.
+        SetOffline(false);
         Assert.False(new WeaponTimer(profile).CanWeaponBeUsed(MoveType.SniperShot));
     }
 

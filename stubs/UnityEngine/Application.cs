@@ -37,16 +37,10 @@ namespace UnityEngine
 
         public static string loadedLevelName { get; private set; } = "";
         public static int loadedLevel { get; private set; }
-        public static bool isLoadingLevel => false;
         public static bool isEditor => false;
         public static bool isWebPlayer => false;
-        public static bool isPlaying => true;
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static SystemLanguage systemLanguage = SystemLanguage.English;
-        public static string unityVersion => "4.6.0f1";
-        public static int targetFrameRate = -1;
-        public static bool runInBackground;
-        public static string absoluteURL => "";
 
         /// <summary>Writable folder of the player (PlayerPrefs live here); a host may point it elsewhere.</summary>
         public static string persistentDataPath
@@ -65,7 +59,6 @@ namespace UnityEngine
             }
         }
 
-        public static string temporaryCachePath => Path.Combine(persistentDataPath, "cache");
         public static string dataPath => AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
         public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
 
@@ -83,18 +76,16 @@ namespace UnityEngine
             LevelLoaded();
         }
 
-        public static AsyncOperation LoadLevelAsync(string name)
-        {
-            LoadLevel(name);
-            return new AsyncOperation();
-        }
-
+        /// <summary>Every object not kept with DontDestroyOnLoad goes (at the end of the frame when called from a script).</summary>
         private static void LevelLoaded()
         {
             Debug.Log("Application.LoadLevel: " + loadedLevelName);
-            foreach (GameObject go in Engine.AllGameObjects().Where(g => g.transform.parent == null && !g.dontDestroyOnLoad))
-                Engine.DestroyNow(go);
-            Time.timeSinceLevelLoad = 0f;
+            Engine.LoadLevel(() =>
+            {
+                foreach (GameObject go in Engine.AllGameObjects().Where(g => g.transform.parent == null && !g.dontDestroyOnLoad))
+                    Engine.DestroyNow(go);
+                Time.timeSinceLevelLoad = 0f;
+            });
         }
 
         /// <summary>Sends OnApplicationQuit (once) and sets Engine.Quit, which stops Engine.Run.</summary>
@@ -108,8 +99,6 @@ namespace UnityEngine
         public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
 
         public static void RegisterLogCallback(LogCallback handler) => logHandlers = handler;
-
-        public static void RegisterLogCallbackThreaded(LogCallback handler) => logHandlers = handler;
 
         internal static void Reset()
         {
@@ -126,19 +115,16 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float fixedTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float maximumDeltaTime { get; set; } = 0.333333343f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
         public static float timeSinceLevelLoad { get; internal set; }
-        public static float smoothDeltaTime => deltaTime;
 
         internal static void Reset()
         {
-            time = deltaTime = unscaledDeltaTime = fixedTime = realtimeSinceStartup = timeSinceLevelLoad = 0f;
+            time = deltaTime = fixedTime = realtimeSinceStartup = timeSinceLevelLoad = 0f;
             fixedDeltaTime = 0.02f;
             timeScale = 1f;
             frameCount = 0;
@@ -147,21 +133,11 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild => true;
 
         public static void Log(object message) => Write(LogType.Log, message);
-        public static void Log(object message, Object context) => Write(LogType.Log, message);
         public static void LogWarning(object message) => Write(LogType.Warning, message);
-        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
         public static void LogError(object message) => Write(LogType.Error, message);
-        public static void LogError(object message, Object context) => Write(LogType.Error, message);
         public static void LogException(Exception exception) => Write(LogType.Exception, exception);
-        public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception);
-
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void Break() { }
 
         private static void Write(LogType type, object message)
         {
@@ -331,9 +307,6 @@ namespace UnityEngine
             return 0f;
         }
 
-        public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
-
-        public static void UnloadAsset(Object assetToUnload) { }
     }
 
     public static class SystemInfo
@@ -343,11 +316,7 @@ namespace UnityEngine
         /// <summary>Stable per machine and user.</summary>
         public static string deviceUniqueIdentifier => deviceId;
         public static string deviceModel => "Stand-in device";
-        public static string deviceName => System.Environment.MachineName;
         public static string operatingSystem => System.Environment.OSVersion.ToString();
-        public static int systemMemorySize => 1024;
-        public static int graphicsMemorySize => 256;
-        public static int processorCount => System.Environment.ProcessorCount;
 
         private static string MakeDeviceId()
         {

@@ -1,19 +1,14 @@
 // Stand-in for the engine's player loop (not a UnityEngine type): the host class that runs the game's scripts.
-// Engine API (for hosts and tests):
-//   Engine.Reset()          destroys every object and prefab (OnDisable/OnDestroy run), clears coroutines, invokes, Assets, Log,
-//                           in-memory PlayerPrefs, Input, Screen, the loaded level, Time (0), FrameTime, Random (seed 0) and the quit flag.
-//   Engine.Frame()          runs one frame: Start for new components, FixedUpdate (fixed steps), Update, Invoke, coroutines,
-//                           LateUpdate, WaitForEndOfFrame, destructions; Time advances by FrameTime * Time.timeScale.
-//                           Input.SimulatedKeysDown/Up (set by a host) hold for one frame.
-//   Engine.Run(maxFrames)   runs frames until Application.Quit() or maxFrames; returns the number of frames run.
-//   Engine.FrameTime        seconds per frame (default 1/30).   Engine.Quit  true once Application.Quit() (which sends OnApplicationQuit).
-//   Engine.Pause(bool)      sends OnApplicationPause(bool) to every active script.
-//   Engine.Log              List<string> of everything logged (Debug.Log*, exceptions from messages: "Exception: ...").
-//   Engine.Assets           path -> Object a host supplies (see CreatePrefab); Resources.Load looks there first.
-//   Engine.CreatePrefab(name)  an object outside the scene (no Awake/Update, not found) to Instantiate from.
-//   Engine.PersistentDataPath   where PlayerPrefs.txt is kept (Application.persistentDataPath); setting it reloads the prefs.
-//   Messages are found by reflection (any visibility), cached per type; an exception in one is logged and the frame goes on.
-//   A MonoBehaviour is made as in the engine: new GameObject("Name").AddComponent<T>() (Awake, OnEnable run at once).
+// Engine.Reset()       destroys every object and prefab (OnDisable/OnDestroy run); clears coroutines, invokes, Assets, Log, in-memory
+//                      PlayerPrefs (not the file), Input, Screen, the level; Time to 0, FrameTime, Random.seed = 0, the Quit flag.
+// Engine.Frame()       one frame: Start of new scripts, FixedUpdate steps (Rigidbody moves), Update, Invoke, coroutines, LateUpdate,
+//                      WaitForEndOfFrame, destructions, a LoadLevel asked for by a script; Time advances FrameTime * Time.timeScale.
+// Engine.Run(n)        frames until Application.Quit() (sends OnApplicationQuit, sets Engine.Quit) or n; returns the frames run.
+// Engine.FrameTime     seconds per frame (1/30).   Engine.Pause(bool) sends OnApplicationPause.   Input.Simulated* are the host's input.
+// Engine.Log           everything logged: Debug.Log text as is, "Warning: ", "Error: ", "Exception: Type: message" (also to the console).
+// Engine.CreatePrefab(name) + Engine.Assets[path]: objects outside the scene to Instantiate from, answered by Resources.Load(path).
+// Engine.PersistentDataPath  the PlayerPrefs.txt folder (default under the temp dir); setting it reloads the prefs from there.
+// Messages are found by reflection (any visibility, cached per type); an exception in one is logged and the frame goes on.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -35,6 +30,8 @@ namespace UnityEngine
         private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> messageCache = new Dictionary<Type, Dictionary<string, MethodInfo>>();
         private static readonly Dictionary<string, Type> typeCache = new Dictionary<string, Type>();
         private static float fixedAccumulator;
+        private static bool inFrame;
+        private static Action pendingLevelLoad;
 
         /// <summary>Seconds a frame lasts (before Time.timeScale).</summary>
         public static float FrameTime = 1f / 30f;
@@ -59,13 +56,21 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            foreach (GameObject go in gameObjects.Where(g => g.transform.parent == null).ToList())
-                DestroyNow(go);
+            // OnDestroy handlers may make new objects (singletons); those go too, the last ones without messages.
+            for (int pass = 0; pass < 3 && gameObjects.Count > 0; pass++)
+                foreach (GameObject go in gameObjects.Where(g => g.transform.parent == null).ToList())
+                    DestroyNow(go);
+            foreach (GameObject go in gameObjects)
+            {
+                go.isDestroyed = true;
+                foreach (Component c in go.components) c.isDestroyed = true;
+            }
             gameObjects.Clear();
             behaviours.Clear();
             coroutines.Clear();
             invokes.Clear();
             pendingDestroys.Clear();
+            pendingLevelLoad = null;
             Assets.Clear();
             fixedAccumulator = 0f;
             FrameTime = 1f / 30f;
@@ -87,10 +92,15 @@ namespace UnityEngine
             float frameStart = Time.time, frameEnd = frameStart + dt;
             Time.frameCount++;
             Time.realtimeSinceStartup += FrameTime;
-            Time.unscaledDeltaTime = FrameTime;
             Time.time = frameEnd;
             Time.deltaTime = dt;
+            inFrame = true;
+            try { RunFrame(frameEnd, dt); }
+            finally { inFrame = false; }
+        }
 
+        private static void RunFrame(float frameEnd, float dt)
+        {
             RunStarts();
 
             fixedAccumulator += dt;
@@ -117,6 +127,9 @@ namespace UnityEngine
             ForEachRunning(mb => CallMessage(mb, "LateUpdate"));
             ResumeCoroutines(c => c.waitFor is WaitForEndOfFrame);
             RunDestroys();
+            Action load = pendingLevelLoad;
+            pendingLevelLoad = null;
+            load?.Invoke();
             Input.EndFrame();
         }
 
@@ -142,6 +155,13 @@ namespace UnityEngine
         }
 
         #endregion
+
+        /// <summary>Runs a level load now, or at the end of the frame when called from a script (as the engine does).</summary>
+        internal static void LoadLevel(Action load)
+        {
+            if (inFrame) pendingLevelLoad = load;
+            else load();
+        }
 
         #region Registry
 

@@ -4,38 +4,17 @@ namespace UnityEngine
 {
     public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8 }
 
-    public class GUIContent
-    {
-        public string text = "";
-        public Texture image;
-        public GUIContent() { }
-        public GUIContent(string text) { this.text = text; }
-    }
-
-    public class GUIStyle
-    {
-        public int fontSize;
-        public TextAnchor alignment;
-        public bool wordWrap;
-    }
-
     public sealed class GUILayoutOption { }
 
     public static class GUI
     {
-        public static Color color = Color.white;
-        public static bool enabled = true;
-        public static int depth;
 
         public static bool Button(Rect position, string text) => false;
-        public static bool Button(Rect position, string text, GUIStyle style) => false;
         public static void Label(Rect position, string text) { }
-        public static void Label(Rect position, string text, GUIStyle style) { }
         public static string TextField(Rect position, string text) => text;
         public static string TextField(Rect position, string text, int maxLength) => text;
         public static bool Toggle(Rect position, bool value, string text) => value;
         public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) => value;
-        public static void DrawTexture(Rect position, Texture image) { }
     }
 
     public static class GUILayout
@@ -47,7 +26,5 @@ namespace UnityEngine
         public static void EndHorizontal() { }
         public static void BeginVertical(params GUILayoutOption[] options) { }
         public static void EndVertical() { }
-        public static GUILayoutOption Width(float width) => new GUILayoutOption();
-        public static GUILayoutOption Height(float height) => new GUILayoutOption();
     }
 }

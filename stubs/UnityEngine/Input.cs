@@ -9,8 +9,6 @@ namespace UnityEngine
 
     public enum DeviceOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, FaceUp = 5, FaceDown = 6 }
 
-    public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
-
     public enum KeyCode
     {
         None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
@@ -24,9 +22,6 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -45,8 +40,6 @@ namespace UnityEngine
 
         public static Vector3 acceleration = new Vector3(0f, 0f, -1f);
         public static DeviceOrientation deviceOrientation = DeviceOrientation.Unknown;
-        public static bool multiTouchEnabled = true;
-        public static Vector3 mousePosition = Vector3.zero;
 
         public static int touchCount => SimulatedTouches.Count;
         public static Touch[] touches => SimulatedTouches.ToArray();
@@ -55,11 +48,7 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => SimulatedKeys.Contains(key);
         public static bool GetKeyDown(KeyCode key) => SimulatedKeysDown.Contains(key);
         public static bool GetKeyUp(KeyCode key) => SimulatedKeysUp.Contains(key);
-        public static bool GetMouseButton(int button) => false;
-        public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetMouseButtonUp(int button) => false;
         public static float GetAxis(string axisName) => SimulatedAxes.TryGetValue(axisName, out float v) ? v : 0f;
-        public static bool anyKey => SimulatedKeys.Count > 0 || SimulatedKeysDown.Count > 0;
 
         /// <summary>Keys pressed or released "this frame" are over when the frame ends.</summary>
         internal static void EndFrame()
@@ -77,7 +66,6 @@ namespace UnityEngine
             SimulatedAxes.Clear();
             acceleration = new Vector3(0f, 0f, -1f);
             deviceOrientation = DeviceOrientation.Unknown;
-            mousePosition = Vector3.zero;
         }
     }
 
@@ -86,38 +74,20 @@ namespace UnityEngine
     {
         public static int width = 960;
         public static int height = 640;
-        public static float dpi = 326f;
-        public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
-        public static int sleepTimeout = -1;
-        public static bool autorotateToPortrait, autorotateToPortraitUpsideDown, autorotateToLandscapeLeft = true, autorotateToLandscapeRight = true;
-        public static bool fullScreen = true;
-
-        public static void SetResolution(int w, int h, bool full)
-        {
-            width = w;
-            height = h;
-            fullScreen = full;
-        }
 
         internal static void Reset()
         {
             width = 960;
             height = 640;
-            orientation = ScreenOrientation.LandscapeLeft;
         }
     }
 
     public enum iPhoneNetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaWiFiNetwork = 2 }
 
-    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
-
     public static class iPhoneSettings
     {
         /// <summary>Reachable over a local network unless a host says otherwise.</summary>
         public static iPhoneNetworkReachability internetReachability = iPhoneNetworkReachability.ReachableViaWiFiNetwork;
-        public static string uniqueIdentifier => SystemInfo.deviceUniqueIdentifier;
-        public static string name => SystemInfo.deviceName;
-        public static string model => SystemInfo.deviceModel;
     }
 }
 
@@ -138,15 +108,11 @@ namespace UnityEngine
         /// <summary>The keyboard opened last (null before any).</summary>
         public static TouchScreenKeyboard Last { get; private set; }
 
-        public static bool visible => Last != null && Last.active && !Last.done && !Last.wasCanceled;
-
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection, bool multiline, bool secure)
         {
             Last = new TouchScreenKeyboard { text = text, active = true, type = keyboardType, secure = secure };
             return Last;
         }
-
-        public static TouchScreenKeyboard Open(string text) => Open(text, TouchScreenKeyboardType.Default, true, false, false);
 
         internal static void Reset() => Last = null;
     }

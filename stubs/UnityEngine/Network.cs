@@ -44,14 +44,10 @@ namespace UnityEngine
 
         public string url { get; }
         public bool isDone => task.IsCompleted;
-        public float progress => isDone ? 1f : 0f;
         public string error => isDone ? failure : null;
         public byte[] bytes => isDone ? data : new byte[0];
         public string text => isDone ? Encoding.UTF8.GetString(data) : "";
         public Texture2D texture => Texture2D.FromBytes(bytes);
-
-        public static string EscapeURL(string s) => Uri.EscapeDataString(s);
-        public static string UnEscapeURL(string s) => Uri.UnescapeDataString(s);
 
         public void Dispose() { }
     }
@@ -63,9 +59,6 @@ namespace UnityEngine
         /// <summary>Null when the file is not there; a bundle's content cannot be decoded here, so it holds no assets.</summary>
         public static AssetBundle CreateFromFile(string path) => File.Exists(path) ? new AssetBundle { name = Path.GetFileNameWithoutExtension(path) } : null;
 
-        public Object mainAsset => null;
-        public bool Contains(string name) => assets.ContainsKey(name);
-        public Object Load(string name) => Load(name, typeof(Object));
         public Object Load(string name, Type type) => assets.TryGetValue(name, out Object o) && type.IsInstanceOfType(o) ? o : null;
         public void Unload(bool unloadAllLoadedObjects) => assets.Clear();
     }

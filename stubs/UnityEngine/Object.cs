@@ -31,8 +31,6 @@ namespace UnityEngine
         internal virtual string GetName() => objectName;
         internal virtual void SetName(string value) { objectName = value; }
 
-        public int GetInstanceID() => instanceId;
-
         /// <summary>True while the object exists (not destroyed), as the engine's implicit bool.</summary>
         public static implicit operator bool(Object o) => !ReferenceEquals(o, null) && !o.isDestroyed;
 
@@ -72,8 +70,6 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t) => Engine.ScheduleDestroy(obj, t);
 
         public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
-
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Engine.DestroyNow(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -248,8 +244,6 @@ namespace UnityEngine
 
         #region Messages
 
-        public bool CompareTag(string tag) => this.tag == tag;
-
         public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
@@ -295,14 +289,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-
-        public static GameObject FindGameObjectWithTag(string tag) =>
-            Engine.AllGameObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-
-        public static GameObject[] FindGameObjectsWithTag(string tag) =>
-            Engine.AllGameObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
-
         #endregion
     }
 
@@ -322,8 +308,6 @@ namespace UnityEngine
             get { return owner.tag; }
             set { owner.tag = value; }
         }
-
-        public bool CompareTag(string tag) => owner.tag == tag;
 
         public T GetComponent<T>() => owner.GetComponent<T>();
         public Component GetComponent(Type type) => owner.GetComponent(type);
@@ -390,8 +374,6 @@ namespace UnityEngine
             return routine == null ? null : Engine.StartCoroutine(this, routine, methodName);
         }
 
-        public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine);
-
         public void StopCoroutine(string methodName) => Engine.StopCoroutines(this, c => c.methodName == methodName);
 
         public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, c => c.root == routine);
@@ -408,9 +390,6 @@ namespace UnityEngine
 
         public void CancelInvoke(string methodName) => Engine.CancelInvokes(this, methodName);
 
-        public bool IsInvoking() => Engine.IsInvoking(this, null);
-
-        public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
     }
 
     public class YieldInstruction { }
@@ -441,8 +420,5 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; } = true;
-        public float progress => isDone ? 1f : 0f;
-        public int priority;
-        public bool allowSceneActivation = true;
     }
 }

@@ -28,24 +28,10 @@ namespace UnityEngine
             get
             {
                 Vector3 s = transform.lossyScale;
-                float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z));
+                float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
                 return new Bounds(transform.TransformPoint(center), new Vector3(r, r, r) * 2f);
             }
         }
-    }
-
-    public class BoxCollider : Collider
-    {
-        public Vector3 center;
-        public Vector3 size = Vector3.one;
-
-        public override Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.Scale(size, transform.lossyScale));
-    }
-
-    public class MeshCollider : Collider
-    {
-        public Mesh sharedMesh;
-        public bool convex;
     }
 
     public class Rigidbody : Component
@@ -54,19 +40,10 @@ namespace UnityEngine
         private bool sleeping;
 
         public float mass = 1f;
-        public float drag;
-        public float angularDrag = 0.05f;
         public bool useGravity = true;
         public bool isKinematic;
         public bool freezeRotation;
         public Vector3 velocity;
-        public Vector3 angularVelocity;
-
-        public Vector3 position
-        {
-            get { return transform.position; }
-            set { transform.position = value; }
-        }
 
         public void AddForce(Vector3 f) => AddForce(f, ForceMode.Force);
 
@@ -82,21 +59,12 @@ namespace UnityEngine
             }
         }
 
-        public void AddForce(float x, float y, float z) => AddForce(new Vector3(x, y, z));
-
         public void Sleep()
         {
             sleeping = true;
             velocity = Vector3.zero;
-            angularVelocity = Vector3.zero;
             force = Vector3.zero;
         }
-
-        public void WakeUp() => sleeping = false;
-
-        public bool IsSleeping() => sleeping;
-
-        public void MovePosition(Vector3 p) => transform.position = p;
 
         /// <summary>One fixed step: forces (and gravity) to velocity, velocity to position.</summary>
         internal void Step(float dt)
@@ -104,7 +72,6 @@ namespace UnityEngine
             if (isKinematic || sleeping || mass <= 0f) { force = Vector3.zero; return; }
             Vector3 acceleration = force / mass + (useGravity ? Physics.gravity : Vector3.zero);
             velocity += acceleration * dt;
-            if (drag > 0f) velocity *= Mathf.Clamp01(1f - drag * dt);
             transform.position += velocity * dt;
             force = Vector3.zero;
         }
@@ -124,7 +91,6 @@ namespace UnityEngine
         public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
         public GameObject gameObject => collider != null ? collider.gameObject : null;
         public Transform transform => collider != null ? collider.transform : null;
-        public Vector3 relativeVelocity { get; set; }
         public ContactPoint[] contacts { get; set; } = new ContactPoint[0];
     }
 
@@ -140,8 +106,6 @@ namespace UnityEngine
 
     public static class Physics
     {
-        private static readonly HashSet<(Collider, Collider)> ignored = new HashSet<(Collider, Collider)>();
-
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 
         /// <summary>No collision detection here: nothing is ever hit.</summary>
@@ -151,37 +115,18 @@ namespace UnityEngine
             return false;
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask) =>
-            Raycast(origin, direction, out hitInfo, distance);
+        /// <summary>Nothing collides here, so there is nothing to leave out.</summary>
+        public static void IgnoreCollision(Collider collider1, Collider collider2) { }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, float distance) => false;
-
-        public static void IgnoreCollision(Collider collider1, Collider collider2) => IgnoreCollision(collider1, collider2, true);
-
-        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore)
-        {
-            if (ignore) { ignored.Add((collider1, collider2)); ignored.Add((collider2, collider1)); }
-            else { ignored.Remove((collider1, collider2)); ignored.Remove((collider2, collider1)); }
-        }
-
-        internal static void Reset()
-        {
-            ignored.Clear();
-            gravity = new Vector3(0f, -9.81f, 0f);
-        }
+        internal static void Reset() => gravity = new Vector3(0f, -9.81f, 0f);
     }
 
-    public struct LayerMask
+    public static class LayerMask
     {
         private static readonly Dictionary<string, int> layers = new Dictionary<string, int>
         {
             { "Default", 0 }, { "TransparentFX", 1 }, { "Ignore Raycast", 2 }, { "Water", 4 }
         };
-
-        public int value;
-
-        public static implicit operator int(LayerMask mask) => mask.value;
-        public static implicit operator LayerMask(int i) => new LayerMask { value = i };
 
         /// <summary>The built-in layers, then each new name gets the next free user layer (8 and up), as the project's layer list would.</summary>
         public static int NameToLayer(string layerName)
@@ -197,10 +142,5 @@ namespace UnityEngine
             return layer;
         }
 
-        public static string LayerToName(int layer)
-        {
-            foreach (var pair in layers) if (pair.Value == layer) return pair.Key;
-            return "";
-        }
     }
 }

@@ -10,14 +10,6 @@ namespace UnityEngine
 {
     public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
-    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
-
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, Default = 7 }
-
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
-
     public class Camera : Behaviour
     {
         private float? aspectOverride;
@@ -48,8 +40,6 @@ namespace UnityEngine
 
         public static Camera[] allCameras => Object.FindObjectsOfType(typeof(Camera)).Cast<Camera>().Where(c => c.enabled).ToArray();
 
-        public static Camera current => main;
-
         public Rect pixelRect => new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height);
         public int pixelWidth => targetTexture != null ? targetTexture.width : (int)(rect.width * Screen.width);
         public int pixelHeight => targetTexture != null ? targetTexture.height : (int)(rect.height * Screen.height);
@@ -66,8 +56,6 @@ namespace UnityEngine
             get { return nearClipPlane; }
             set { nearClipPlane = value; }
         }
-
-        public void ResetAspect() => aspectOverride = null;
 
         public void CopyFrom(Camera other)
         {
@@ -140,9 +128,6 @@ namespace UnityEngine
         private bool instanced;
 
         public bool enabled = true;
-        public bool castShadows;
-        public bool receiveShadows;
-        public int sortingOrder;
 
         public Material sharedMaterial
         {
@@ -177,8 +162,6 @@ namespace UnityEngine
             foreach (Material m in shared.Where(m => m != null)) m.name = m.name.Replace("(Clone)", "") + " (Instance)";
         }
 
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
-
         /// <summary>World bounds: the mesh of a MeshFilter when there is one, otherwise a unit quad scaled by the transform.</summary>
         public virtual Bounds bounds
         {
@@ -204,17 +187,8 @@ namespace UnityEngine
     {
         private Vector3[] positions = new Vector3[0];
 
-        public bool useWorldSpace = true;
-        public float startWidth = 1f, endWidth = 1f;
-        public Color startColor = Color.white, endColor = Color.white;
-
-        public int positionCount => positions.Length;
-
         public void SetVertexCount(int count) => Array.Resize(ref positions, Math.Max(0, count));
         public void SetPosition(int index, Vector3 position) => positions[index] = position;
-        public Vector3 GetPosition(int index) => positions[index];
-        public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-        public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
     }
 
     public class MeshFilter : Component
@@ -239,15 +213,11 @@ namespace UnityEngine
         private int[][] subMeshes = { new int[0] };
 
         public Vector3[] vertices = new Vector3[0];
-        public Vector3[] normals = new Vector3[0];
         public Vector2[] uv = new Vector2[0];
-        public Vector2[] uv2 = new Vector2[0];
         public Color[] colors = new Color[0];
         public Bounds bounds;
 
         public Mesh() { name = ""; }
-
-        public int vertexCount => vertices.Length;
 
         public int subMeshCount
         {
@@ -267,8 +237,6 @@ namespace UnityEngine
             subMeshes[submesh] = (int[])tris.Clone();
         }
 
-        public int[] GetTriangles(int submesh) => (int[])subMeshes[submesh].Clone();
-
         public void RecalculateBounds()
         {
             if (vertices.Length == 0) { bounds = new Bounds(); return; }
@@ -281,26 +249,12 @@ namespace UnityEngine
         {
             var copy = (Mesh)base.CloneAsset();
             copy.vertices = (Vector3[])vertices.Clone();
-            copy.normals = (Vector3[])normals.Clone();
             copy.uv = (Vector2[])uv.Clone();
-            copy.uv2 = (Vector2[])uv2.Clone();
             copy.colors = (Color[])colors.Clone();
             copy.subMeshes = subMeshes.Select(s => (int[])s.Clone()).ToArray();
             return copy;
         }
 
-        public void RecalculateNormals() => normals = vertices.Select(v => Vector3.back).ToArray();
-
-        public void Clear()
-        {
-            vertices = new Vector3[0];
-            normals = new Vector3[0];
-            uv = new Vector2[0];
-            uv2 = new Vector2[0];
-            colors = new Color[0];
-            subMeshes = new[] { new int[0] };
-            bounds = new Bounds();
-        }
     }
 
     public class Material : Object
@@ -308,14 +262,12 @@ namespace UnityEngine
         private readonly Dictionary<string, object> properties = new Dictionary<string, object>();
 
         public Shader shader;
-        public int renderQueue = 2000;
 
         public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
         public Material(Material source)
         {
             shader = source.shader;
             name = source.name;
-            renderQueue = source.renderQueue;
             properties = new Dictionary<string, object>(source.properties);
         }
 
@@ -345,7 +297,6 @@ namespace UnityEngine
 
         private T Get<T>(string key, T fallback) => properties.TryGetValue(key, out object v) && v is T t ? t : fallback;
 
-        public bool HasProperty(string propertyName) => properties.ContainsKey(propertyName) || propertyName == "_Color" || propertyName == "_MainTex";
         public void SetColor(string propertyName, Color value) => properties[propertyName] = value;
         public Color GetColor(string propertyName) => Get(propertyName, Color.white);
         public void SetFloat(string propertyName, float value) => properties[propertyName] = value;
@@ -371,33 +322,20 @@ namespace UnityEngine
             return s;
         }
 
-        public bool isSupported => true;
     }
 
     public class Texture : Object
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
-        public int anisoLevel = 1;
     }
 
     public sealed class Texture2D : Texture
     {
-        private Color[] pixels;
-
-        public TextureFormat format;
-        public int mipmapCount = 1;
-
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true) { }
-
-        public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+        public Texture2D(int width, int height)
         {
             this.width = width;
             this.height = height;
-            this.format = format;
-            pixels = new Color[Math.Max(0, width * height)];
         }
 
         /// <summary>Reads the size of a PNG or JPEG image (the pixels are not decoded).</summary>
@@ -435,56 +373,19 @@ namespace UnityEngine
                 i += 2 + len;
             }
         }
-
-        /// <summary>Takes the size of the encoded image; answers false when the data is not an image.</summary>
-        public bool LoadImage(byte[] data)
-        {
-            int w = width, h = height;
-            ReadImageSize(data, ref w, ref h);
-            Resize(w, h);
-            return data != null && data.Length > 4;
-        }
-
-        public bool Resize(int w, int h)
-        {
-            width = w;
-            height = h;
-            pixels = new Color[Math.Max(0, w * h)];
-            return true;
-        }
-
-        public Color GetPixel(int x, int y) => x >= 0 && y >= 0 && x < width && y < height ? pixels[y * width + x] : Color.clear;
-        public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
-        public Color[] GetPixels() => (Color[])pixels.Clone();
-        public void SetPixels(Color[] colors) => Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length));
-        public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void ReadPixels(Rect source, int destX, int destY) { }
-        public byte[] EncodeToPNG() => new byte[0];
     }
 
     public sealed class RenderTexture : Texture
     {
         public int depth;
-        public RenderTextureFormat format;
-        public bool isPowerOfTwo;
-        public bool useMipMap;
 
-        public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
-
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
+        public RenderTexture(int width, int height, int depth)
         {
             this.width = width;
             this.height = height;
             this.depth = depth;
-            this.format = format;
         }
 
-        public static RenderTexture active;
-
-        public bool IsCreated() => true;
-        public bool Create() => true;
-        public void Release() { }
         public void DiscardContents() { }
     }
 }

@@ -95,7 +95,7 @@ namespace Sfs2X.Entities.Data
 		public bool IsNull(string key)
 		{
 			object val;
-			return !data.TryGetValue(key, out val) || val == null;
+			return key == null || !data.TryGetValue(key, out val) || val == null;
 		}
 		#endregion
 
