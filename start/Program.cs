@@ -7,7 +7,7 @@
 //   --login       logs in by nick, registering an unknown nick as the "register as a new player"
 //                 answer does (the login menus and dialogs are prefabs, absent here)
 //   --fresh       forgets the stored prefs first (first run: language detection, no stored user)
-//   --no-server   the server can't be reached (the game goes on offline)
+//   --no-server   the server can't be reached (the connection fails; the game's own handling runs)
 using System;
 using System.Linq;
 using Sfs2X;
@@ -63,12 +63,20 @@ internal static class Program
 				break;
 			}
 			// --login stands in for the login menus: once the login scene is up, log in by nick.
+			// A stored user signs in by itself (AutoLogin); then the option is left unused.
 			if (nick != null && !loginSent && SceneManager.Instance != null && SceneManager.Instance.CurrentSceneName == "LoginScene")
 			{
 				loginSent = true;
-				Console.WriteLine("Start: login as " + nick);
-				LoginManager.Instance.loginType = LoginManager.LoginType.LOGIN_BY_NICK;
-				LoginManager.Instance.LoginByNick(nick, password, true, null);
+				if (LoginManager.Instance.CanAutoLogin())
+				{
+					Console.WriteLine("Start: a stored user logs in automatically; --login not used (add --fresh)");
+				}
+				else
+				{
+					Console.WriteLine("Start: login as " + nick);
+					LoginManager.Instance.loginType = LoginManager.LoginType.LOGIN_BY_NICK;
+					LoginManager.Instance.LoginByNick(nick, password, true, null);
+				}
 			}
 			frames += Engine.Run(1);
 		}

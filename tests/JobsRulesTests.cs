@@ -5,8 +5,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Rules the menu and social jobs rest on: the version check answer that picks the error menu,
-/// the balance version a reply makes current, and the friend limit of a random invitation.
+/// Rules the menu and social jobs rest on: the version check answer that picks the error menu
+/// and the balance version a reply makes current.
 /// </summary>
 public class JobsRulesTests : IDisposable
 {
@@ -70,27 +70,6 @@ public class JobsRulesTests : IDisposable
 		Assert.Equal(4.5f, Balance.CurrentBalance.Gravity);
 		Balance.LoadGameplayBalance(SFSAPIBalance.CurrentGameplayBalanceVersion);
 		Assert.Equal(3.5f, Balance.CurrentBalance.Gravity);
-	}
-
-	[Fact]
-	public void RandomInvitationIsRefusedAtTheFriendLimit()
-	{
-		GameObject managers = new GameObject("TequilaManagers");
-		managers.AddComponent<Camera>().orthographic = true;
-		managers.AddComponent<MainMenuManager>();
-		GameObject window = new GameObject("DialogWindow");
-		window.AddComponent<TouchMenuManager>();
-		TankDialogWindow dialog = window.AddComponent<TankDialogWindow>();
-		dialog.Text = new GameObject("Text").AddComponent<tk2dTextMesh>();
-		MainMenuManager.Instance.dialogs = new DialogWindow[] { dialog };
-		new GameObject("Loading").AddComponent<TankLoading>();
-		Lobby lobby = new GameObject("Lobby").AddComponent<Lobby>();
-		Balance.CurrentBalance.MaxFriendsToUseRandom = SFSAPIData.FriendList.Count;
-
-		typeof(Lobby).GetMethod("OnRandom", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(lobby, null);
-
-		Assert.Equal(LanguageManager.Instance.Text[164], dialog.Text.text);
-		Assert.False(Loading.Instance.IsEnabled);
 	}
 
 	private static SFSObject Reply(string key, int version, string field, string value)

@@ -218,6 +218,26 @@ public class JobsTests : IDisposable
 	}
 
 	[Fact]
+	public void RandomInvitationIsRefusedAtTheFriendLimit()
+	{
+		Register();
+		Lobby lobby = new GameObject("Lobby").AddComponent<Lobby>();
+		Balance.CurrentBalance.MaxFriendsToUseRandom = SFSAPIData.FriendList.Count;
+		try
+		{
+			typeof(Lobby).GetMethod("OnRandom", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(lobby, null);
+		}
+		finally
+		{
+			Balance.CurrentBalance.LoadDefaultBalance();
+		}
+
+		Assert.Equal(LanguageManager.Instance.Text[164], dialog.Text.text);
+		Frames(5);
+		Assert.Empty(replies);
+	}
+
+	[Fact]
 	public void SecondRunShowsTheLobbyAdThroughThePluginOncePerSession()
 	{
 		List<int> hidden = new List<int>();
@@ -230,6 +250,7 @@ public class JobsTests : IDisposable
 		AdsManager.Instance.ShowAd(AdsManager.PlacementStart);
 
 		Assert.DoesNotContain("Ads plugin not initialized!", string.Join("|", Engine.Log));
+		Assert.True(hidden.Count == 1, string.Join(" | ", Engine.Log));
 		Assert.Equal(new[] { AdsManager.Chartboost }, hidden);
 	}
 

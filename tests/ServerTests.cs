@@ -29,6 +29,8 @@ public class ServerTests : IDisposable
 	private readonly SFSAPIConnectionResponses.ConnectionLostDelegate savedConnectionLost = SFSAPIConnectionResponses.ConnectionLost;
 	private readonly SFSAPIData.FriendListDelegate savedFriendListChanged = SFSAPIData.delegateFriendListChanged;
 	private readonly bool savedOffline = OfflineMode.IsOffline;
+	private readonly bool savedOnlyGame = OfflineMode.OnlyGame;
+	private readonly string savedServerList = SFSAPIServerConfig.URL_LIST_OF_SERVERS;
 
 	public ServerTests()
 	{
@@ -60,7 +62,8 @@ public class ServerTests : IDisposable
 		SFSAPIConnectionResponses.ConnectionLost = savedConnectionLost;
 		SFSAPIData.delegateFriendListChanged = savedFriendListChanged;
 		typeof(OfflineMode).GetProperty("IsOffline").SetValue(null, savedOffline);
-		typeof(OfflineMode).GetProperty("OnlyGame").SetValue(null, false);
+		typeof(OfflineMode).GetProperty("OnlyGame").SetValue(null, savedOnlyGame);
+		SFSAPIServerConfig.URL_LIST_OF_SERVERS = savedServerList;
 		SFSAPIRequestQueue.Instance.ClearDataToSynchronize();
 		Engine.Reset();
 		GameServer.Reset();

@@ -3,6 +3,7 @@
 // "more apps" page is shown here: each request is answered at once, as the Java side answers, by a
 // message to the plug-in's object (UnitySendMessage) saying the ad is gone ("AdHidden", with the
 // network: "0" PlayHaven, "1" Chartboost). There is no device, so there is no Android id.
+// It compiles with the game because the bridge looks for Java stand-ins outside the engine's assembly.
 using UnityEngine;
 
 public class AdvertsHelper
