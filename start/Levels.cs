@@ -56,6 +56,8 @@ internal static class Levels
 		// listens to the server's replies from then on).
 		object[] singletons = { LanguageManager.Instance, Scheduler.Instance, TransformManager.Instance, SoundManager.Instance,
 			InputManager.Instance, TouchManager.Instance, LoginManager.Instance };
+		// The game's log file: TankRemote keeps every logged line under its header.
+		new TankRemote();
 
 		GameObject menuCamera = new GameObject("MenuCamera");
 		menuCamera.AddComponent<Camera>();

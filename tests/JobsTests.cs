@@ -238,7 +238,7 @@ public class JobsTests : IDisposable
 	}
 
 	[Fact]
-	public void SecondRunShowsTheLobbyAdThroughThePluginOncePerSession()
+	public void FromTheSecondRunTheGameStartAdReachesTheAdsPlugin()
 	{
 		List<int> hidden = new List<int>();
 		AdsManager.Instance.OnAdHide += network => hidden.Add(network);
@@ -250,7 +250,6 @@ public class JobsTests : IDisposable
 		AdsManager.Instance.ShowAd(AdsManager.PlacementStart);
 
 		Assert.DoesNotContain("Ads plugin not initialized!", string.Join("|", Engine.Log));
-		Assert.True(hidden.Count == 1, string.Join(" | ", Engine.Log));
 		Assert.Equal(new[] { AdsManager.Chartboost }, hidden);
 	}
 
