@@ -22,7 +22,7 @@ public class GradientPlane : MonoBehaviour
 	public Color[] Colors
 	{
 		get { return (Color[])colors.Clone(); }
-		set { colors = (value != null && value.Length > 0) ? (Color[])value.Clone() : colors; }
+		set { colors = value; }
 	}
 
 	#endregion

@@ -40,13 +40,5 @@ public class ImmutableDictionary<K, V>
         return dictionary.ContainsKey(key);
     }
 
-    /// <summary>
-    /// A menu's Elements dictionary is handed out as a read-only view.
-    /// </summary>
-    public static implicit operator ImmutableDictionary<K, V>(Dictionary<K, V> dictionary)
-    {
-        return dictionary == null ? null : new ImmutableDictionary<K, V>(dictionary);
-    }
-
     #endregion Public methods
 }

@@ -22,11 +22,6 @@ public class InputField : MenuElement
 	/// </summary>
 	public float MaxLineLength = float.MaxValue;
 
-	/// <summary>
-	/// Most characters the keyboard may enter; 0 means no limit.
-	/// </summary>
-	public int MaxCharacters;
-
 	private string text = string.Empty;
 
 	private bool fitText;
@@ -69,10 +64,6 @@ public class InputField : MenuElement
 		}
 
 		string typed = keyboard.text ?? string.Empty;
-		if (MaxCharacters > 0 && typed.Length > MaxCharacters)
-		{
-			typed = typed.Substring(0, MaxCharacters);
-		}
 		if (typed != text)
 		{
 			SetText(typed, true);

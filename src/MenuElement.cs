@@ -106,12 +106,29 @@ public class MenuElement : MonoBehaviour
 	}
 
 	/// <summary>
+	/// For an element that follows one finger: it takes a press in its touch box while it holds
+	/// none, then the moves and the release of the finger that pressed it.
+	/// </summary>
+	protected bool CheckHeldPress(MenuEvent e, bool isPressed, int pressId)
+	{
+		if (e.Type == MenuEventType.Press)
+		{
+			return !isPressed && IsInTouchBox(e.WorldPosition.x, e.WorldPosition.y);
+		}
+		if (e.Type == MenuEventType.Move || e.Type == MenuEventType.Release)
+		{
+			return isPressed && e.Id == pressId;
+		}
+		return false;
+	}
+
+	/// <summary>
 	/// Tells the menu that owns this element about something the element did (value as in
 	/// MenuEvent). The event goes straight to the menu's OnMenuEvent.
 	/// </summary>
 	public void SendSpecialEvent(int value)
 	{
-		TouchMenuManager menu = FindMenu();
+		TouchMenuManager menu = gameObject.GetComponentInAncestor<TouchMenuManager>();
 		if (menu == null || menu.EventCallback == null)
 		{
 			return;
@@ -122,25 +139,6 @@ public class MenuElement : MonoBehaviour
 		e.WorldPosition = transform.position;
 		e.Receivers.Add(this);
 		menu.EventCallback.OnMenuEvent(this, e);
-	}
-
-	#endregion
-
-	#region Private methods
-
-	private TouchMenuManager FindMenu()
-	{
-		Transform current = transform;
-		while (current != null)
-		{
-			TouchMenuManager menu = current.GetComponent<TouchMenuManager>();
-			if (menu != null)
-			{
-				return menu;
-			}
-			current = current.parent;
-		}
-		return null;
 	}
 
 	#endregion

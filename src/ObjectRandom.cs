@@ -32,12 +32,12 @@ public class ObjectRandom<T>
     #region Properties
 
     /// <summary>
-    /// The weight of an object of the set; a negative weight counts as 0.
+    /// The weight of an object of the set.
     /// </summary>
     public float this[T obj]
     {
-        get { return weights[IndexOf(obj)]; }
-        set { weights[IndexOf(obj)] = value; }
+        get { return weights[Array.IndexOf(objects, obj)]; }
+        set { weights[Array.IndexOf(objects, obj)] = value; }
     }
 
     #endregion Properties
@@ -51,7 +51,7 @@ public class ObjectRandom<T>
 
     /// <summary>
     /// Picks among the objects the filter accepts. When all of their weights are 0 each of them is
-    /// equally likely. Throws InvalidOperationException when the filter accepts none.
+    /// equally likely.
     /// </summary>
     public T Random(Func<T, bool> filter)
     {
@@ -62,13 +62,8 @@ public class ObjectRandom<T>
             if (filter == null || filter(objects[i]))
             {
                 candidates.Add(i);
-                sum += Math.Max(weights[i], 0f);
+                sum += weights[i];
             }
-        }
-
-        if (candidates.Count == 0)
-        {
-            throw new InvalidOperationException("No object to pick from");
         }
 
         if (sum <= 0f)
@@ -79,12 +74,11 @@ public class ObjectRandom<T>
         float r = UnityEngine.Random.value * sum;
         foreach (int i in candidates)
         {
-            float weight = Math.Max(weights[i], 0f);
-            if (r < weight)
+            if (r < weights[i])
             {
                 return objects[i];
             }
-            r -= weight;
+            r -= weights[i];
         }
 
         // Random.value may be 1, which falls past the last weight.
@@ -99,18 +93,4 @@ public class ObjectRandom<T>
     }
 
     #endregion Public methods
-
-    #region Private methods
-
-    private int IndexOf(T obj)
-    {
-        int index = Array.IndexOf(objects, obj);
-        if (index < 0)
-        {
-            throw new KeyNotFoundException("Not an object of this set: " + obj);
-        }
-        return index;
-    }
-
-    #endregion Private methods
 }

@@ -52,7 +52,7 @@ public class OptionsSynchronizer
 		}
 	}
 
-	public OptionsSynchronizer()
+	private OptionsSynchronizer()
 	{
 		SFSAPIExtensionResponses.onRequestResponse += OnRequestResponse;
 	}

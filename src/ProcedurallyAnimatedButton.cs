@@ -41,15 +41,7 @@ public class ProcedurallyAnimatedButton : MenuElement
 
 	public override bool CheckEvent(MenuEvent e)
 	{
-		if (e.Type == MenuEventType.Press)
-		{
-			return !isPressed && IsInTouchBox(e.WorldPosition.x, e.WorldPosition.y);
-		}
-		if (e.Type == MenuEventType.Move || e.Type == MenuEventType.Release)
-		{
-			return isPressed && e.Id == pressId;
-		}
-		return false;
+		return CheckHeldPress(e, isPressed, pressId);
 	}
 
 	public override void ProcessEvent(MenuEvent e)
@@ -94,7 +86,7 @@ public class ProcedurallyAnimatedButton : MenuElement
 	/// </summary>
 	public void CancelTransform()
 	{
-		if (transformId >= 0 && TransformManager.Instance != null)
+		if (transformId >= 0)
 		{
 			TransformManager.Instance.Cancel(transformId);
 		}
@@ -117,10 +109,7 @@ public class ProcedurallyAnimatedButton : MenuElement
 
 	private void Click()
 	{
-		if (SoundManager.Instance != null)
-		{
-			SoundManager.Instance.PlaySound("Button");
-		}
+		SoundManager.Instance.PlaySound("Button");
 		SendSpecialEvent((int)MenuEventSpecialValue.ButtonPressed);
 	}
 
@@ -134,7 +123,7 @@ public class ProcedurallyAnimatedButton : MenuElement
 		}
 
 		ITransform animation = CreateTransform(transformName);
-		if (animation == null || TransformManager.Instance == null)
+		if (animation == null)
 		{
 			return;
 		}

@@ -6,14 +6,18 @@ using UnityEngine;
 /// </summary>
 public class ResizableDialogWindow : DialogWindow
 {
-	#region Fields
-
-	public GameObject Frame;
+	#region Constants
 
 	/// <summary>
 	/// Space around the text and the buttons, in world units.
 	/// </summary>
-	public float Margin = 0.1f;
+	private const float Margin = 0.1f;
+
+	#endregion
+
+	#region Fields
+
+	public GameObject Frame;
 
 	#endregion
 

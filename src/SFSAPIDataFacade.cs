@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// Static view of the logged-in player's data and friend lists. Everything is read from and
 /// written to SFSAPICoreInternal.Instance.GetDataInternal(), so it lives as long as that
-/// singleton. (Declared in its own file because SFSAPIData.cs holds the request queue classes.)
+/// singleton.
 /// </summary>
 public class SFSAPIData
 {

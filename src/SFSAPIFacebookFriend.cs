@@ -64,7 +64,7 @@ public class SFSAPIFacebookFriend
 
 	public bool CanBeRemindedAboutInvitation()
 	{
-		return inviteTimePOSIX == 0 || CurrentPOSIXTimeSeconds() >= inviteTimePOSIX + INVITE_DELAY_SECONDS;
+		return SecondsLeftOfDelay(inviteTimePOSIX, INVITE_DELAY_SECONDS) == 0;
 	}
 
 	/// <summary>
@@ -80,8 +80,7 @@ public class SFSAPIFacebookFriend
 	/// </summary>
 	public TimeSpan TimeToNextInviteFormatted()
 	{
-		long secondsLeft = CanBeRemindedAboutInvitation() ? 0 : inviteTimePOSIX + INVITE_DELAY_SECONDS - CurrentPOSIXTimeSeconds();
-		return TimeSpan.FromSeconds(secondsLeft);
+		return TimeSpan.FromSeconds(SecondsLeftOfDelay(inviteTimePOSIX, INVITE_DELAY_SECONDS));
 	}
 
 	/// <summary>
@@ -132,6 +131,15 @@ public class SFSAPIFacebookFriend
 	public static DateTime UnixTimeStampToDateTime(int timeStamp)
 	{
 		return epoch.AddSeconds(timeStamp).ToLocalTime();
+	}
+
+	/// <summary>
+	/// Seconds left of a wait of delaySeconds that started at startPOSIX; 0 when it is over or
+	/// never started (startPOSIX 0).
+	/// </summary>
+	internal static long SecondsLeftOfDelay(int startPOSIX, int delaySeconds)
+	{
+		return startPOSIX == 0 ? 0 : Math.Max(0, startPOSIX + delaySeconds - CurrentPOSIXTimeSeconds());
 	}
 	#endregion
 

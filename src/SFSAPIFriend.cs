@@ -100,7 +100,7 @@ public class SFSAPIFriend
 	#region Poke
 	public bool CanBePoked()
 	{
-		return pokeTimePOSIX == 0 || SFSAPIFacebookFriend.CurrentPOSIXTimeSeconds() >= pokeTimePOSIX + POKE_DELAY_SECONDS;
+		return SFSAPIFacebookFriend.SecondsLeftOfDelay(pokeTimePOSIX, POKE_DELAY_SECONDS) == 0;
 	}
 
 	public void SetPokeSent()
@@ -121,8 +121,7 @@ public class SFSAPIFriend
 	/// </summary>
 	public TimeSpan TimeToNextPokeFormatted()
 	{
-		long secondsLeft = CanBePoked() ? 0 : pokeTimePOSIX + POKE_DELAY_SECONDS - SFSAPIFacebookFriend.CurrentPOSIXTimeSeconds();
-		return TimeSpan.FromSeconds(secondsLeft);
+		return TimeSpan.FromSeconds(SFSAPIFacebookFriend.SecondsLeftOfDelay(pokeTimePOSIX, POKE_DELAY_SECONDS));
 	}
 
 	public void LoadPokeStatusFromRMS()

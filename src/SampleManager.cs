@@ -31,11 +31,6 @@ public class SampleManager<T>
 
     public void AddSample(T sample)
     {
-        if (samples.Length == 0)
-        {
-            return;
-        }
-
         samples[next] = sample;
         next = (next + 1) % samples.Length;
         if (count < samples.Length)
@@ -50,7 +45,7 @@ public class SampleManager<T>
     public T MakeStats(System.Func<T[], T> statistic)
     {
         T[] kept = new T[count];
-        int first = (next - count + samples.Length) % System.Math.Max(samples.Length, 1);
+        int first = (next - count + samples.Length) % samples.Length;
         for (int i = 0; i < count; i++)
         {
             kept[i] = samples[(first + i) % samples.Length];

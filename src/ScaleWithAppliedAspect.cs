@@ -12,7 +12,7 @@ public static class ScaleWithAppliedAspect
     /// <summary>
     /// Width over height of the screen the menu fractions were made for.
     /// </summary>
-    public const float ReferenceAspect = 2f / 3f;
+    private const float ReferenceAspect = 2f / 3f;
 
     #endregion Constants
 

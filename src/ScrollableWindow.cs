@@ -107,15 +107,7 @@ public class ScrollableWindow : MenuElement
 
 	public override bool CheckEvent(MenuEvent e)
 	{
-		if (e.Type == MenuEventType.Press)
-		{
-			return !isPressed && IsInTouchBox(e.WorldPosition.x, e.WorldPosition.y);
-		}
-		if (e.Type == MenuEventType.Move || e.Type == MenuEventType.Release)
-		{
-			return isPressed && e.Id == pressId;
-		}
-		return false;
+		return CheckHeldPress(e, isPressed, pressId);
 	}
 
 	public override void ProcessEvent(MenuEvent e)

@@ -166,12 +166,6 @@ public class ShopHelper
     /// </summary>
     public void BuyGold(int pack, BuyCurrencyDelegate onBought)
     {
-        if (pack < 0 || pack >= GoldPackCount)
-        {
-            onBought(ShopPurchaseStatus.Failed, 0, null, pack);
-            return;
-        }
-
         InAppBilling.Instance.Purchase(ProductIds[pack], (ShopPurchaseStatus status) =>
         {
             int count = (status == ShopPurchaseStatus.Purchased) ? GPAmounts[pack] + GetBonus(pack) : 0;
@@ -185,12 +179,6 @@ public class ShopHelper
     /// </summary>
     public void BuyItem(int product, BuyCurrencyDelegate onBought)
     {
-        if (product < GoldPackCount || product >= ProductIds.Length)
-        {
-            onBought(ShopPurchaseStatus.Failed, 0, null, product);
-            return;
-        }
-
         InAppBilling.Instance.Purchase(ProductIds[product], (ShopPurchaseStatus status) =>
         {
             onBought(status, (status == ShopPurchaseStatus.Purchased) ? 1 : 0, GPPrices[product], product);

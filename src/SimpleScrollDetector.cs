@@ -31,15 +31,7 @@ public class SimpleScrollDetector : MenuElement
 
 	public override bool CheckEvent(MenuEvent e)
 	{
-		if (e.Type == MenuEventType.Press)
-		{
-			return !IsPressed && IsInTouchBox(e.WorldPosition.x, e.WorldPosition.y);
-		}
-		if (e.Type == MenuEventType.Move || e.Type == MenuEventType.Release)
-		{
-			return IsPressed && e.Id == pressId;
-		}
-		return false;
+		return CheckHeldPress(e, IsPressed, pressId);
 	}
 
 	public override void ProcessEvent(MenuEvent e)

@@ -7,9 +7,9 @@ using System.Text;
 /// The text form in which UserPlayerPrefs keeps arrays, since PlayerPrefs stores only strings.
 /// A byte array is Base64. Any other array is its length, ':' and the elements separated by ',',
 /// each element escaped ('\' before '\' and ','), so "2:a\,b,c" is { "a,b", "c" }.
-/// Without a converter an element is written in invariant culture: numbers, bools, chars and
-/// strings as text, enums by name, DateTime as its binary form so the Kind is kept. A null string
-/// element reads back as "". Decoding "" or null gives an empty array (a key never set).
+/// Without a converter an element is written as text in invariant culture (numbers round-trip).
+/// A null string element reads back as "". Decoding "" or null gives an empty array (a key never
+/// set).
 /// </summary>
 public static class StringEncoder
 {
@@ -75,9 +75,6 @@ public static class StringEncoder
         return DecodeArray<T>(data, ElementFromString<T>);
     }
 
-    /// <summary>
-    /// Throws FormatException when data is not in the form EncodeArray writes.
-    /// </summary>
     public static T[] DecodeArray<T>(string data, ConvertDelegate<string, T> converter)
     {
         if (string.IsNullOrEmpty(data))
@@ -86,11 +83,7 @@ public static class StringEncoder
         }
 
         int lengthEnd = data.IndexOf(LengthEnd);
-        int length;
-        if (lengthEnd < 0 || !int.TryParse(data.Substring(0, lengthEnd), NumberStyles.None, CultureInfo.InvariantCulture, out length))
-        {
-            throw new FormatException("Not an encoded array: " + data);
-        }
+        int length = int.Parse(data.Substring(0, lengthEnd), CultureInfo.InvariantCulture);
 
         List<string> elements = new List<string>();
         if (length > 0)
@@ -116,11 +109,6 @@ public static class StringEncoder
             elements.Add(element.ToString());
         }
 
-        if (elements.Count != length)
-        {
-            throw new FormatException("Encoded array of " + length + " has " + elements.Count + " elements");
-        }
-
         T[] result = new T[length];
         for (int i = 0; i < length; i++)
         {
@@ -135,42 +123,12 @@ public static class StringEncoder
 
     private static string ElementToString<T>(T element)
     {
-        object value = element;
-        if (value == null)
-        {
-            return string.Empty;
-        }
-        if (value is DateTime)
-        {
-            return ((DateTime)value).ToBinary().ToString(CultureInfo.InvariantCulture);
-        }
-        if (value is float)
-        {
-            return ((float)value).ToString("R", CultureInfo.InvariantCulture);
-        }
-        if (value is double)
-        {
-            return ((double)value).ToString("R", CultureInfo.InvariantCulture);
-        }
-        return Convert.ToString(value, CultureInfo.InvariantCulture);
+        return Convert.ToString(element, CultureInfo.InvariantCulture);
     }
 
     private static T ElementFromString<T>(string text)
     {
-        Type type = typeof(T);
-        if (type == typeof(string))
-        {
-            return (T)(object)text;
-        }
-        if (type.IsEnum)
-        {
-            return (T)Enum.Parse(type, text);
-        }
-        if (type == typeof(DateTime))
-        {
-            return (T)(object)DateTime.FromBinary(long.Parse(text, CultureInfo.InvariantCulture));
-        }
-        return (T)Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+        return (T)Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture);
     }
 
     #endregion Private methods

@@ -121,15 +121,11 @@ public class SwipeChoose2 : MenuElement
 
 	public override bool CheckEvent(MenuEvent e)
 	{
-		if (e.Type == MenuEventType.Press)
+		if (e.Type == MenuEventType.Press && (!AllowSwipe || isMoving))
 		{
-			return AllowSwipe && !isPressed && !isMoving && IsInTouchBox(e.WorldPosition.x, e.WorldPosition.y);
+			return false;
 		}
-		if (e.Type == MenuEventType.Move || e.Type == MenuEventType.Release)
-		{
-			return isPressed && e.Id == pressId;
-		}
-		return false;
+		return CheckHeldPress(e, isPressed, pressId);
 	}
 
 	public override void ProcessEvent(MenuEvent e)

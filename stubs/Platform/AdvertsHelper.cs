@@ -1,8 +1,8 @@
 // Stands in for the Java ads helper (AdvertsHelper) that AdsPluginAND reaches through the engine's
 // Android bridge (AndroidJavaObject), which drives the PlayHaven and Chartboost SDKs. No ad and no
-// "more apps" page is shown here: each request is answered at once, as the Java side answers, by a
-// message to the plug-in's object (UnitySendMessage) saying the ad is gone ("AdHidden", with the
-// network: "0" PlayHaven, "1" Chartboost). There is no device, so there is no Android id.
+// "more apps" page is shown here: each request is answered at once, as the Java side answers, by
+// telling the plug-in on its object that the ad is gone (AdHidden, with the network: "0" PlayHaven,
+// "1" Chartboost). There is no device, so there is no Android id.
 // It compiles with the game because the bridge looks for Java stand-ins outside the engine's assembly.
 using UnityEngine;
 
@@ -57,7 +57,7 @@ public class AdvertsHelper
         GameObject plugin = GameObject.Find(PluginObject);
         if (plugin != null)
         {
-            plugin.SendMessage("AdHidden", network);
+            plugin.GetComponent<IAdsPlugin>().AdHidden(network);
         }
     }
 }

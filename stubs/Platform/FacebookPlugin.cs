@@ -5,10 +5,9 @@
 // the game's own failure paths run.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 
-public class FacebookPlugin : MonoBehaviour, IFacebookPlugin
+public class FacebookPlugin : LaterAnswers, IFacebookPlugin
 {
     private const string NotLoggedIn = "No Facebook session: Facebook is not available here";
 
@@ -24,8 +23,6 @@ public class FacebookPlugin : MonoBehaviour, IFacebookPlugin
     public static Action<string> OnGetFBFriendsListFail;
 
     private static FacebookPlugin instance;
-
-    private readonly List<Action> answers = new List<Action>();
 
     public static FacebookPlugin Instance
     {
@@ -107,25 +104,5 @@ public class FacebookPlugin : MonoBehaviour, IFacebookPlugin
     private void AnswerUserDataFailed()
     {
         Answer(() => { if (OnUserDataReceivedFailed != null) OnUserDataReceivedFailed(NotLoggedIn); });
-    }
-
-    private void Answer(Action answer)
-    {
-        answers.Add(answer);
-    }
-
-    /// <summary>Answers go out in the order they were asked, the callback slots being read then.</summary>
-    protected void Update()
-    {
-        if (answers.Count == 0)
-        {
-            return;
-        }
-        Action[] due = answers.ToArray();
-        answers.Clear();
-        foreach (Action answer in due)
-        {
-            answer();
-        }
     }
 }

@@ -1,6 +1,6 @@
 // Stands in for the ads plug-in's base class (IAdsPlugin) that AdsPluginAND derives from. The
-// native ads helper reports back by messages to the plug-in's object (AdShown / AdHidden, with
-// the network: "0" PlayHaven, "1" Chartboost), which raise the events AdsManager listens to.
+// native ads helper reports back to the plug-in (AdHidden, with the network: "0" PlayHaven,
+// "1" Chartboost), which raises the event AdsManager listens to; no ad is ever shown here.
 using UnityEngine;
 
 public abstract class IAdsPlugin : MonoBehaviour
@@ -12,14 +12,6 @@ public abstract class IAdsPlugin : MonoBehaviour
     public abstract void ShowAd(string placement);
 
     public abstract void ShowMoreApps();
-
-    public void AdShown(string network)
-    {
-        if (OnAdShown != null)
-        {
-            OnAdShown(int.Parse(network));
-        }
-    }
 
     public void AdHidden(string network)
     {

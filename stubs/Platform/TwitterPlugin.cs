@@ -4,10 +4,9 @@
 // (SFSAPICoreInternal.AddSocialEventListeners), with a failure, so the game's own failure paths
 // run.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
-public class TwitterPlugin : MonoBehaviour, ITwitterPlugin
+public class TwitterPlugin : LaterAnswers, ITwitterPlugin
 {
     private const string NotLoggedIn = "No Twitter session: Twitter is not available here";
 
@@ -19,8 +18,6 @@ public class TwitterPlugin : MonoBehaviour, ITwitterPlugin
     public static Action<string> RequestDidFailEvent;
 
     private static TwitterPlugin instance;
-
-    private readonly List<Action> answers = new List<Action>();
 
     public static TwitterPlugin Instance
     {
@@ -42,7 +39,7 @@ public class TwitterPlugin : MonoBehaviour, ITwitterPlugin
 
     public void Login()
     {
-        answers.Add(() => { if (OnLoginFail != null) OnLoginFail(NotLoggedIn); });
+        Answer(() => { if (OnLoginFail != null) OnLoginFail(NotLoggedIn); });
     }
 
     public void Logout()
@@ -56,21 +53,6 @@ public class TwitterPlugin : MonoBehaviour, ITwitterPlugin
 
     public void PostStatusUpdate(string msg)
     {
-        answers.Add(() => { if (OnPostFailed != null) OnPostFailed(NotLoggedIn); });
-    }
-
-    /// <summary>Answers go out in the order they were asked, the callback slots being read then.</summary>
-    protected void Update()
-    {
-        if (answers.Count == 0)
-        {
-            return;
-        }
-        Action[] due = answers.ToArray();
-        answers.Clear();
-        foreach (Action answer in due)
-        {
-            answer();
-        }
+        Answer(() => { if (OnPostFailed != null) OnPostFailed(NotLoggedIn); });
     }
 }

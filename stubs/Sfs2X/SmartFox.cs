@@ -34,21 +34,12 @@ namespace Sfs2X
 		private readonly List<BaseEvent> queue = new List<BaseEvent>();
 		private Session session;
 
-		public SmartFox() : this(false)
-		{
-		}
-
 		/// <summary>
 		/// With debug on, DEBUG log messages are produced too.
 		/// </summary>
 		public SmartFox(bool debug)
 		{
 			this.debug = debug;
-		}
-
-		public bool Debug
-		{
-			get { return debug; }
 		}
 
 		public bool IsConnected
@@ -148,13 +139,7 @@ namespace Sfs2X
 		#region Events
 		public void AddEventListener(string eventType, EventListenerDelegate listener)
 		{
-			List<EventListenerDelegate> list;
-			if (!listeners.TryGetValue(eventType, out list))
-			{
-				list = new List<EventListenerDelegate>();
-				listeners[eventType] = list;
-			}
-			list.Add(listener);
+			AddListener(listeners, eventType, listener);
 		}
 
 		public void RemoveAllEventListeners()
@@ -164,11 +149,16 @@ namespace Sfs2X
 
 		public void AddLogListener(LogLevel level, EventListenerDelegate listener)
 		{
+			AddListener(logListeners, level, listener);
+		}
+
+		private static void AddListener<TKey>(Dictionary<TKey, List<EventListenerDelegate>> byKey, TKey key, EventListenerDelegate listener)
+		{
 			List<EventListenerDelegate> list;
-			if (!logListeners.TryGetValue(level, out list))
+			if (!byKey.TryGetValue(key, out list))
 			{
 				list = new List<EventListenerDelegate>();
-				logListeners[level] = list;
+				byKey[key] = list;
 			}
 			list.Add(listener);
 		}

@@ -3,7 +3,6 @@
 // from the Resources folder next to the running assembly.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -11,20 +10,11 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+    public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }
 
     public enum SystemLanguage
     {
-        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese,
-        Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian,
-        Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish,
-        Ukrainian, Vietnamese, Unknown, Hungarian = 18
-    }
-
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXWebPlayer = 3, OSXDashboardPlayer = 4, WindowsWebPlayer = 5,
-        WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13
+        English = 10, French = 14, German = 15, Italian = 21, Polish = 27, Portuguese = 28, Russian = 30, Spanish = 34, Turkish = 37
     }
 
     public static class Application
@@ -36,13 +26,11 @@ namespace UnityEngine
         internal static event LogCallback logHandlers;
 
         public static string loadedLevelName { get; private set; } = "";
-        public static int loadedLevel { get; private set; }
         public static bool isEditor => false;
         public static bool isWebPlayer => false;
-        public static RuntimePlatform platform => RuntimePlatform.Android;
         public static SystemLanguage systemLanguage = SystemLanguage.English;
 
-        /// <summary>Writable folder of the player (PlayerPrefs live here); a host may point it elsewhere.</summary>
+        /// <summary>Writable folder of the player (PlayerPrefs live here).</summary>
         public static string persistentDataPath
         {
             get
@@ -52,39 +40,19 @@ namespace UnityEngine
                 Directory.CreateDirectory(dataFolder);
                 return dataFolder;
             }
-            set
-            {
-                dataFolder = value;
-                PlayerPrefs.Reload();
-            }
         }
 
-        public static string dataPath => AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
-        public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
+        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 
         /// <summary>Records the level and destroys every object that was not kept with DontDestroyOnLoad.</summary>
         public static void LoadLevel(string name)
         {
             loadedLevelName = name;
-            LevelLoaded();
-        }
-
-        public static void LoadLevel(int index)
-        {
-            loadedLevel = index;
-            loadedLevelName = index.ToString(CultureInfo.InvariantCulture);
-            LevelLoaded();
-        }
-
-        /// <summary>Every object not kept with DontDestroyOnLoad goes (at the end of the frame when called from a script).</summary>
-        private static void LevelLoaded()
-        {
             Debug.Log("Application.LoadLevel: " + loadedLevelName);
             Engine.LoadLevel(() =>
             {
                 foreach (GameObject go in Engine.AllGameObjects().Where(g => g.transform.parent == null && !g.dontDestroyOnLoad))
                     Engine.DestroyNow(go);
-                Time.timeSinceLevelLoad = 0f;
             });
         }
 
@@ -93,7 +61,7 @@ namespace UnityEngine
         {
             if (Engine.Quit) return;
             Engine.Quit = true;
-            Engine.Broadcast("OnApplicationQuit", null);
+            Engine.Broadcast("OnApplicationQuit");
         }
 
         public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
@@ -103,7 +71,6 @@ namespace UnityEngine
         internal static void Reset()
         {
             loadedLevelName = "";
-            loadedLevel = 0;
             systemLanguage = SystemLanguage.English;
             logHandlers = null;
         }
@@ -115,16 +82,14 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float fixedTime { get; internal set; }
+        internal static float fixedTime { get; set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
-        public static float realtimeSinceStartup { get; internal set; }
-        public static float timeSinceLevelLoad { get; internal set; }
 
         internal static void Reset()
         {
-            time = deltaTime = fixedTime = realtimeSinceStartup = timeSinceLevelLoad = 0f;
+            time = deltaTime = fixedTime = 0f;
             fixedDeltaTime = 0.02f;
             timeScale = 1f;
             frameCount = 0;
@@ -133,7 +98,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-
         public static void Log(object message) => Write(LogType.Log, message);
         public static void LogWarning(object message) => Write(LogType.Warning, message);
         public static void LogError(object message) => Write(LogType.Error, message);
@@ -196,8 +160,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void Reload() => values = null;
-
         /// <summary>Engine.Reset: empties the prefs in memory without touching the file.</summary>
         internal static void ClearMemory() => values = new Dictionary<string, object>();
 
@@ -218,7 +180,6 @@ namespace UnityEngine
 
         public static void Save()
         {
-            var sb = new StringBuilder();
             using (var stream = new MemoryStream())
             {
                 using (var w = new Utf8JsonWriter(stream, new JsonWriterOptions { Indented = true }))
@@ -246,12 +207,9 @@ namespace UnityEngine
     {
         private readonly byte[] data;
 
-        public TextAsset() : this(new byte[0]) { }
-
         internal TextAsset(byte[] data) { this.data = data; }
 
         public string text => Encoding.UTF8.GetString(data);
-        public byte[] bytes => data;
         public override string ToString() => text;
     }
 
@@ -264,13 +222,9 @@ namespace UnityEngine
 
         internal static string Folder => Path.Combine(AppContext.BaseDirectory, "Resources");
 
-        public static Object Load(string path) => Load(path, typeof(Object));
-
-        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-
-        public static Object Load(string path, Type systemTypeInstance)
+        public static Object Load(string path)
         {
-            if (Engine.Assets.TryGetValue(path, out Object supplied) && supplied && systemTypeInstance.IsInstanceOfType(supplied)) return supplied;
+            if (Engine.Assets.TryGetValue(path, out Object supplied) && supplied) return supplied;
             string basePath = Path.Combine(Folder, path.Replace('/', Path.DirectorySeparatorChar));
             string dir = Path.GetDirectoryName(basePath);
             if (!Directory.Exists(dir)) return null;
@@ -282,7 +236,7 @@ namespace UnityEngine
                 if (TextExtensions.Contains(ext)) asset = new TextAsset(File.ReadAllBytes(file));
                 else if (ImageExtensions.Contains(ext)) asset = Texture2D.FromFile(file);
                 else if (AudioExtensions.Contains(ext)) asset = new AudioClip(stem, ext == ".wav" ? WavLength(file) : 0f);
-                if (asset != null && systemTypeInstance.IsInstanceOfType(asset))
+                if (asset != null)
                 {
                     asset.name = stem;
                     return asset;
@@ -311,23 +265,12 @@ namespace UnityEngine
 
     public static class SystemInfo
     {
-        private static readonly string deviceId = MakeDeviceId();
-
-        /// <summary>Stable per machine and user.</summary>
-        public static string deviceUniqueIdentifier => deviceId;
         public static string deviceModel => "Stand-in device";
         public static string operatingSystem => System.Environment.OSVersion.ToString();
-
-        private static string MakeDeviceId()
-        {
-            byte[] hash = System.Security.Cryptography.SHA1.HashData(Encoding.UTF8.GetBytes(System.Environment.MachineName + "/" + System.Environment.UserName));
-            return BitConverter.ToString(hash).Replace("-", "").ToLowerInvariant();
-        }
     }
 
     public static class Security
     {
-        public static bool PrefetchSocketPolicy(string ip, int atPort) => true;
         public static bool PrefetchSocketPolicy(string ip, int atPort, int timeout) => true;
     }
 }

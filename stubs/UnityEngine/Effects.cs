@@ -9,13 +9,11 @@ namespace UnityEngine
         public bool emit = true;
         public float minEnergy = 3f, maxEnergy = 3f;
         public float minEmission = 50f, maxEmission = 50f;
-        public Vector3 worldVelocity, localVelocity, rndVelocity;
+        public Vector3 rndVelocity;
         public bool rndRotation;
 
-        /// <summary>Bursts requested through Emit (no particles exist here).</summary>
-        public int particleCount { get; private set; }
-
-        public void Emit() => particleCount += (int)Random.Range(minEmission, maxEmission);
+        /// <summary>A burst of particles: none exist here.</summary>
+        public void Emit() { }
     }
 
     public class EllipsoidParticleEmitter : ParticleEmitter
@@ -24,7 +22,7 @@ namespace UnityEngine
 
     public class ParticleAnimator : Component
     {
-        public Vector3 rndForce, force;
+        public Vector3 force;
     }
 
     public sealed class AudioClip : Object

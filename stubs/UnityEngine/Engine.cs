@@ -2,12 +2,11 @@
 // Engine.Reset()       destroys every object and prefab (OnDisable/OnDestroy run); clears coroutines, invokes, Assets, Log, in-memory
 //                      PlayerPrefs (not the file), Input, Screen, the level; Time to 0, FrameTime, Random.seed = 0, the Quit flag.
 // Engine.Frame()       one frame: Start of new scripts, FixedUpdate steps (Rigidbody moves), Update, Invoke, coroutines, LateUpdate,
-//                      WaitForEndOfFrame, destructions, a LoadLevel asked for by a script; Time advances FrameTime * Time.timeScale.
+//                      destructions, a LoadLevel asked for by a script; Time advances FrameTime * Time.timeScale.
 // Engine.Run(n)        frames until Application.Quit() (sends OnApplicationQuit, sets Engine.Quit) or n; returns the frames run.
-// Engine.FrameTime     seconds per frame (1/30).   Engine.Pause(bool) sends OnApplicationPause.   Input.Simulated* are the host's input.
+// Engine.FrameTime     seconds per frame (1/30).   Input.Simulated* are the host's input.
 // Engine.Log           everything logged: Debug.Log text as is, "Warning: ", "Error: ", "Exception: Type: message" (also to the console).
 // Engine.CreatePrefab(name) + Engine.Assets[path]: objects outside the scene to Instantiate from, answered by Resources.Load(path).
-// Engine.PersistentDataPath  the PlayerPrefs.txt folder (default under the temp dir); setting it reloads the prefs from there.
 // Messages are found by reflection (any visibility, cached per type); an exception in one is logged and the frame goes on.
 using System;
 using System.Collections;
@@ -26,7 +25,7 @@ namespace UnityEngine
         private static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
         private static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
-        private static readonly List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
+        private static readonly List<Object> pendingDestroys = new List<Object>();
         private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> messageCache = new Dictionary<Type, Dictionary<string, MethodInfo>>();
         private static readonly Dictionary<string, Type> typeCache = new Dictionary<string, Type>();
         private static float fixedAccumulator;
@@ -44,13 +43,6 @@ namespace UnityEngine
 
         /// <summary>Set by Application.Quit().</summary>
         public static bool Quit;
-
-        /// <summary>The folder of Application.persistentDataPath (PlayerPrefs file); setting it reloads the prefs from there.</summary>
-        public static string PersistentDataPath
-        {
-            get { return Application.persistentDataPath; }
-            set { Application.persistentDataPath = value; }
-        }
 
         #region Host API
 
@@ -80,7 +72,6 @@ namespace UnityEngine
             Random.seed = 0;
             PlayerPrefs.ClearMemory();
             Input.Reset();
-            Physics.Reset();
             TouchScreenKeyboard.Reset();
             Screen.Reset();
             Application.Reset();
@@ -91,7 +82,6 @@ namespace UnityEngine
             float dt = FrameTime * Time.timeScale;
             float frameStart = Time.time, frameEnd = frameStart + dt;
             Time.frameCount++;
-            Time.realtimeSinceStartup += FrameTime;
             Time.time = frameEnd;
             Time.deltaTime = dt;
             inFrame = true;
@@ -114,18 +104,15 @@ namespace UnityEngine
                 foreach (GameObject go in AllGameObjects())
                     if (go.activeInHierarchy)
                         foreach (Rigidbody body in go.GetComponents<Rigidbody>()) body.Step(Time.fixedDeltaTime);
-                ResumeCoroutines(c => c.waitFor is WaitForFixedUpdate);
             }
 
             Time.time = frameEnd;
             Time.deltaTime = dt;
-            Time.timeSinceLevelLoad += dt;
 
             ForEachRunning(mb => CallMessage(mb, "Update"));
             RunInvokes();
             ResumeCoroutines(IsReadyInUpdate);
             ForEachRunning(mb => CallMessage(mb, "LateUpdate"));
-            ResumeCoroutines(c => c.waitFor is WaitForEndOfFrame);
             RunDestroys();
             Action load = pendingLevelLoad;
             pendingLevelLoad = null;
@@ -133,14 +120,11 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
-        /// <summary>The application goes to the background (true) or comes back (false): OnApplicationPause(bool) for every active script.</summary>
-        public static void Pause(bool paused) => Broadcast("OnApplicationPause", paused);
-
-        /// <summary>Sends a message with an optional argument to every script of the active objects.</summary>
-        internal static void Broadcast(string message, object arg)
+        /// <summary>Sends a message to every script of the active objects.</summary>
+        internal static void Broadcast(string message)
         {
             foreach (MonoBehaviour mb in behaviours.ToList())
-                if (!mb.isDestroyed && mb.gameObject.activeInHierarchy && !IsPrefab(mb.gameObject)) CallMessage(mb, message, arg, true);
+                if (!mb.isDestroyed && mb.gameObject.activeInHierarchy && !IsPrefab(mb.gameObject)) CallMessage(mb, message);
         }
 
         public static int Run(int maxFrames)
@@ -330,19 +314,18 @@ namespace UnityEngine
 
         #region Destruction
 
-        internal static void ScheduleDestroy(Object obj, float delay)
+        internal static void ScheduleDestroy(Object obj)
         {
             if (ReferenceEquals(obj, null) || obj.isDestroyed || obj is Transform) return;
-            pendingDestroys.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
+            pendingDestroys.Add(obj);
         }
 
         private static void RunDestroys()
         {
-            foreach (var pair in pendingDestroys.ToList())
+            foreach (Object obj in pendingDestroys.ToList())
             {
-                if (pair.Value > Time.time) continue;
-                pendingDestroys.Remove(pair);
-                DestroyNow(pair.Key);
+                pendingDestroys.Remove(obj);
+                DestroyNow(obj);
             }
         }
 
@@ -382,7 +365,7 @@ namespace UnityEngine
             {
                 if (mb.awakened) CallMessage(mb, "OnDestroy");
                 StopCoroutines(mb, x => true);
-                CancelInvokes(mb, null);
+                invokes.RemoveAll(i => i.Owner == (object)mb);
                 behaviours.Remove(mb);
             }
             c.isDestroyed = true;
@@ -410,12 +393,12 @@ namespace UnityEngine
         }
 
         /// <summary>Calls a message on one behaviour if it has it; a returned IEnumerator runs as a coroutine.</summary>
-        internal static bool CallMessage(MonoBehaviour mb, string name, object arg = null, bool allowArg = false)
+        internal static bool CallMessage(MonoBehaviour mb, string name, bool allowArg = false)
         {
             MethodInfo m = FindMessage(mb.GetType(), name, allowArg);
             if (m == null) return false;
-            object result = Invoke(mb, m, arg);
-            if (result is IEnumerator e && !mb.isDestroyed && mb.gameObject.activeInHierarchy) StartCoroutine(mb, e, name);
+            object result = Invoke(mb, m, null);
+            if (result is IEnumerator e && !mb.isDestroyed && mb.gameObject.activeInHierarchy) StartCoroutine(mb, e);
             return true;
         }
 
@@ -429,11 +412,11 @@ namespace UnityEngine
             return null;
         }
 
-        internal static bool SendMessageTo(GameObject go, string name, object value)
+        internal static bool SendMessageTo(GameObject go, string name)
         {
             bool received = false;
             foreach (MonoBehaviour mb in go.components.OfType<MonoBehaviour>().ToList())
-                if (!mb.isDestroyed) received |= CallMessage(mb, name, value, true);
+                if (!mb.isDestroyed) received |= CallMessage(mb, name, true);
             return received;
         }
 
@@ -454,7 +437,7 @@ namespace UnityEngine
 
         #region Coroutines
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) return null;
             if (owner.gameObject == null || !owner.gameObject.activeInHierarchy || owner.isDestroyed)
@@ -462,7 +445,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = owner, methodName = methodName, root = routine };
+            var c = new Coroutine { owner = owner };
             c.stack.Push(routine);
             coroutines.Add(c);
             Step(c);
@@ -516,9 +499,6 @@ namespace UnityEngine
                 case WaitForSeconds _: return Time.time >= c.resumeTime && c.stepFrame < Time.frameCount;
                 case Coroutine other: return other.done;
                 case WWW www: return www.isDone;
-                case AsyncOperation op: return op.isDone;
-                case WaitForEndOfFrame _: return false;
-                case WaitForFixedUpdate _: return false;
                 default: return c.stepFrame < Time.frameCount;
             }
         }
@@ -561,12 +541,6 @@ namespace UnityEngine
 
         internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float rate) =>
             invokes.Add(new InvokeEntry { Owner = owner, Method = method, Time = Time.time + delay, Rate = rate });
-
-        internal static void CancelInvokes(MonoBehaviour owner, string method) =>
-            invokes.RemoveAll(i => i.Owner == (object)owner && (method == null || i.Method == method));
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method) =>
-            invokes.Any(i => i.Owner == (object)owner && (method == null || i.Method == method));
 
         private static void RunInvokes()
         {

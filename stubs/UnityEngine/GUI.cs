@@ -2,7 +2,7 @@
 // nothing is drawn and nothing is clicked; controls give back their current value.
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8 }
+    public enum TextAnchor { UpperRight = 2, LowerLeft = 6 }
 
     public sealed class GUILayoutOption { }
 

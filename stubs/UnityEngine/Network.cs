@@ -20,7 +20,6 @@ namespace UnityEngine
 
         public WWW(string url, byte[] postData)
         {
-            this.url = url;
             task = Task.Run(() => Fetch(url, postData));
         }
 
@@ -42,12 +41,10 @@ namespace UnityEngine
             }
         }
 
-        public string url { get; }
         public bool isDone => task.IsCompleted;
         public string error => isDone ? failure : null;
         public byte[] bytes => isDone ? data : new byte[0];
         public string text => isDone ? Encoding.UTF8.GetString(data) : "";
-        public Texture2D texture => Texture2D.FromBytes(bytes);
 
         public void Dispose() { }
     }

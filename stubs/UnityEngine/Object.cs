@@ -10,8 +10,6 @@ namespace UnityEngine
 {
     public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
 
-    public enum Space { World = 0, Self = 1 }
-
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute { }
 
@@ -65,9 +63,7 @@ namespace UnityEngine
         }
 
         /// <summary>Removes the object at the end of the frame (OnDisable and OnDestroy run then).</summary>
-        public static void Destroy(Object obj) => Engine.ScheduleDestroy(obj, 0f);
-
-        public static void Destroy(Object obj, float t) => Engine.ScheduleDestroy(obj, t);
+        public static void Destroy(Object obj) => Engine.ScheduleDestroy(obj);
 
         public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
 
@@ -110,14 +106,7 @@ namespace UnityEngine
         public int layer;
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, true) { }
-
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
 
         internal GameObject(string name, bool register)
         {
@@ -131,8 +120,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
 
         #region Activity
-
-        public bool activeSelf => activeSelfFlag;
 
         public bool activeInHierarchy
         {
@@ -217,53 +204,29 @@ namespace UnityEngine
 
         public T[] GetComponents<T>() => components.Where(c => !c.isDestroyed).OfType<T>().ToArray();
 
-        public Component[] GetComponents(Type type) => components.Where(c => !c.isDestroyed && type.IsInstanceOfType(c)).ToArray();
-
-        public T GetComponentInChildren<T>() => (T)(object)GetComponentInChildren(typeof(T));
-
-        public Component GetComponentInChildren(Type type) =>
-            Engine.Descendants(transform, false).Select(t => t.gameObject.GetComponent(type)).FirstOrDefault(c => c != null);
-
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
-
         public T[] GetComponentsInChildren<T>(bool includeInactive) =>
             Engine.Descendants(transform, includeInactive).SelectMany(t => t.gameObject.GetComponents<T>()).ToArray();
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive) =>
-            Engine.Descendants(transform, includeInactive).SelectMany(t => t.gameObject.GetComponents(type)).ToArray();
-
-        public Component[] GetComponentsInChildren(Type type) => GetComponentsInChildren(type, false);
 
         public Renderer renderer => GetComponent<Renderer>();
         public Collider collider => GetComponent<Collider>();
         public Rigidbody rigidbody => GetComponent<Rigidbody>();
         public Camera camera => GetComponent<Camera>();
-        public ParticleEmitter particleEmitter => GetComponent<ParticleEmitter>();
 
         #endregion
 
         #region Messages
 
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        public void SendMessage(string methodName)
         {
-            bool received = Engine.SendMessageTo(this, methodName, value);
-            if (!received && options == SendMessageOptions.RequireReceiver)
+            if (!Engine.SendMessageTo(this, methodName))
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
-        public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-        public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
-
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+        public void BroadcastMessage(string methodName, SendMessageOptions options)
         {
             bool received = false;
             foreach (Transform t in Engine.Descendants(transform, false).ToList())
-                received |= Engine.SendMessageTo(t.gameObject, methodName, parameter);
+                received |= Engine.SendMessageTo(t.gameObject, methodName);
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
         }
@@ -310,30 +273,16 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => owner.GetComponent<T>();
-        public Component GetComponent(Type type) => owner.GetComponent(type);
         public Component GetComponent(string type) => owner.GetComponent(type);
-        public T[] GetComponents<T>() => owner.GetComponents<T>();
-        public Component[] GetComponents(Type type) => owner.GetComponents(type);
-        public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>();
-        public Component GetComponentInChildren(Type type) => owner.GetComponentInChildren(type);
         public T[] GetComponentsInChildren<T>() => owner.GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => owner.GetComponentsInChildren<T>(includeInactive);
-        public Component[] GetComponentsInChildren(Type type) => owner.GetComponentsInChildren(type, false);
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive) => owner.GetComponentsInChildren(type, includeInactive);
 
         public Renderer renderer => owner.renderer;
         public Collider collider => owner.collider;
         public Rigidbody rigidbody => owner.rigidbody;
         public Camera camera => owner.camera;
-        public ParticleEmitter particleEmitter => owner.particleEmitter;
 
         public void SendMessage(string methodName) => owner.SendMessage(methodName);
-        public void SendMessage(string methodName, object value) => owner.SendMessage(methodName, value);
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => owner.SendMessage(methodName, value, options);
-        public void SendMessage(string methodName, SendMessageOptions options) => owner.SendMessage(methodName, options);
-        public void BroadcastMessage(string methodName) => owner.BroadcastMessage(methodName);
-        public void BroadcastMessage(string methodName, object parameter) => owner.BroadcastMessage(methodName, parameter);
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) => owner.BroadcastMessage(methodName, parameter, options);
         public void BroadcastMessage(string methodName, SendMessageOptions options) => owner.BroadcastMessage(methodName, options);
     }
 
@@ -360,65 +309,36 @@ namespace UnityEngine
         internal bool started;
         internal bool enableCalled;
 
-        public bool useGUILayout = true;
-
         public static void print(object message) => Debug.Log(message);
 
-        public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine, null);
-
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
+        public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
 
         public Coroutine StartCoroutine(string methodName, object value)
         {
             IEnumerator routine = Engine.CallForCoroutine(this, methodName, value);
-            return routine == null ? null : Engine.StartCoroutine(this, routine, methodName);
+            return routine == null ? null : Engine.StartCoroutine(this, routine);
         }
-
-        public void StopCoroutine(string methodName) => Engine.StopCoroutines(this, c => c.methodName == methodName);
-
-        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, c => c.root == routine);
-
-        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(this, c => c == routine);
 
         public void StopAllCoroutines() => Engine.StopCoroutines(this, c => true);
 
-        public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, -1f);
-
         public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, repeatRate);
-
-        public void CancelInvoke() => Engine.CancelInvokes(this, null);
-
-        public void CancelInvoke(string methodName) => Engine.CancelInvokes(this, methodName);
 
     }
 
-    public class YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
     /// <summary>A running coroutine; yielding it waits until it has finished.</summary>
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour owner;
-        internal string methodName;
-        internal IEnumerator root;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitFor;
         internal float resumeTime;
         internal int stepFrame;
         internal bool done;
-    }
-
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone { get; internal set; } = true;
     }
 }

@@ -5,14 +5,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
+    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1 }
 
     public class Collider : Component
     {
         public bool enabled = true;
         public bool isTrigger;
-
-        public Rigidbody attachedRigidbody => GetComponent<Rigidbody>();
 
         /// <summary>World bounds: the transform's position and scale.</summary>
         public virtual Bounds bounds => new Bounds(transform.position, transform.lossyScale);
@@ -36,12 +34,12 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
+        private static readonly Vector3 Gravity = new Vector3(0f, -9.81f, 0f);
+
         private Vector3 force;
         private bool sleeping;
 
         public float mass = 1f;
-        public bool useGravity = true;
-        public bool isKinematic;
         public bool freezeRotation;
         public Vector3 velocity;
 
@@ -69,45 +67,37 @@ namespace UnityEngine
         /// <summary>One fixed step: forces (and gravity) to velocity, velocity to position.</summary>
         internal void Step(float dt)
         {
-            if (isKinematic || sleeping || mass <= 0f) { force = Vector3.zero; return; }
-            Vector3 acceleration = force / mass + (useGravity ? Physics.gravity : Vector3.zero);
+            if (sleeping || mass <= 0f) { force = Vector3.zero; return; }
+            Vector3 acceleration = force / mass + Gravity;
             velocity += acceleration * dt;
             transform.position += velocity * dt;
             force = Vector3.zero;
         }
     }
 
+    /// <summary>Nothing collides here, so no Collision or RaycastHit is ever filled in: they only give what the code reads.</summary>
     public struct ContactPoint
     {
-        public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
-        public Collider thisCollider { get; set; }
-        public Collider otherCollider { get; set; }
+        public Vector3 point { get; }
+        public Collider otherCollider { get; }
     }
 
     public class Collision
     {
-        public Collider collider { get; set; }
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
-        public GameObject gameObject => collider != null ? collider.gameObject : null;
+        public Collider collider { get; }
         public Transform transform => collider != null ? collider.transform : null;
-        public ContactPoint[] contacts { get; set; } = new ContactPoint[0];
+        public ContactPoint[] contacts { get; } = new ContactPoint[0];
     }
 
     public struct RaycastHit
     {
-        public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
-        public float distance { get; set; }
-        public Collider collider { get; set; }
+        public Vector3 point { get; }
+        public Collider collider { get; }
         public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 
     public static class Physics
     {
-        public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
-
         /// <summary>No collision detection here: nothing is ever hit.</summary>
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance)
         {
@@ -117,8 +107,6 @@ namespace UnityEngine
 
         /// <summary>Nothing collides here, so there is nothing to leave out.</summary>
         public static void IgnoreCollision(Collider collider1, Collider collider2) { }
-
-        internal static void Reset() => gravity = new Vector3(0f, -9.81f, 0f);
     }
 
     public static class LayerMask
@@ -141,6 +129,5 @@ namespace UnityEngine
             }
             return layer;
         }
-
     }
 }

@@ -8,23 +8,21 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
 
     public class Camera : Behaviour
     {
+        private const float FieldOfView = 60f;
+
         private float? aspectOverride;
 
         public bool orthographic;
         public float orthographicSize = 5f;
-        public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
         public float depth;
         public int cullingMask = -1;
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public Color backgroundColor = new Color(0.192f, 0.302f, 0.475f, 0.02f);
         public RenderTexture targetTexture;
-        public Rect rect = new Rect(0f, 0f, 1f, 1f);
 
         /// <summary>The first enabled camera tagged or named MainCamera, else the first camera.</summary>
         public static Camera main
@@ -40,9 +38,8 @@ namespace UnityEngine
 
         public static Camera[] allCameras => Object.FindObjectsOfType(typeof(Camera)).Cast<Camera>().Where(c => c.enabled).ToArray();
 
-        public Rect pixelRect => new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height);
-        public int pixelWidth => targetTexture != null ? targetTexture.width : (int)(rect.width * Screen.width);
-        public int pixelHeight => targetTexture != null ? targetTexture.height : (int)(rect.height * Screen.height);
+        public int pixelWidth => targetTexture != null ? targetTexture.width : Screen.width;
+        public int pixelHeight => targetTexture != null ? targetTexture.height : Screen.height;
 
         public float aspect
         {
@@ -50,26 +47,18 @@ namespace UnityEngine
             set { aspectOverride = value; }
         }
 
-        /// <summary>Old engine name of nearClipPlane.</summary>
-        public float near
-        {
-            get { return nearClipPlane; }
-            set { nearClipPlane = value; }
-        }
+        /// <summary>Old engine name of the near clip plane.</summary>
+        public float near => 0.3f;
 
         public void CopyFrom(Camera other)
         {
             orthographic = other.orthographic;
             orthographicSize = other.orthographicSize;
-            fieldOfView = other.fieldOfView;
-            nearClipPlane = other.nearClipPlane;
-            farClipPlane = other.farClipPlane;
             depth = other.depth;
             cullingMask = other.cullingMask;
             clearFlags = other.clearFlags;
             backgroundColor = other.backgroundColor;
             targetTexture = other.targetTexture;
-            rect = other.rect;
             aspectOverride = other.aspectOverride;
             transform.position = other.transform.position;
             transform.rotation = other.transform.rotation;
@@ -83,18 +72,18 @@ namespace UnityEngine
         /// <summary>Half extents of the view at distance z in the camera's space.</summary>
         private Vector2 HalfExtents(float z)
         {
-            float halfHeight = orthographic ? orthographicSize : z * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+            float halfHeight = orthographic ? orthographicSize : z * Mathf.Tan(FieldOfView * 0.5f * Mathf.Deg2Rad);
             return new Vector2(halfHeight * aspect, halfHeight);
         }
 
-        public Vector3 ViewportToWorldPoint(Vector3 v)
+        private Vector3 ViewportToWorldPoint(Vector3 v)
         {
             Vector2 h = HalfExtents(v.z);
             Vector3 local = new Vector3((v.x * 2f - 1f) * h.x, (v.y * 2f - 1f) * h.y, v.z);
             return transform.position + transform.rotation * local;
         }
 
-        public Vector3 WorldToViewportPoint(Vector3 p)
+        private Vector3 WorldToViewportPoint(Vector3 p)
         {
             Vector3 local = Quaternion.Inverse(transform.rotation) * (p - transform.position);
             Vector2 h = HalfExtents(local.z);
@@ -107,17 +96,9 @@ namespace UnityEngine
 
         public Vector3 WorldToScreenPoint(Vector3 p) => ViewportToScreenPoint(WorldToViewportPoint(p));
 
-        public Vector3 ScreenToViewportPoint(Vector3 s)
-        {
-            Rect r = pixelRect;
-            return new Vector3((s.x - r.x) / pixelWidth, (s.y - r.y) / pixelHeight, s.z);
-        }
+        private Vector3 ScreenToViewportPoint(Vector3 s) => new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z);
 
-        public Vector3 ViewportToScreenPoint(Vector3 v)
-        {
-            Rect r = pixelRect;
-            return new Vector3(r.x + v.x * pixelWidth, r.y + v.y * pixelHeight, v.z);
-        }
+        private Vector3 ViewportToScreenPoint(Vector3 v) => new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
 
         #endregion
     }
@@ -135,12 +116,6 @@ namespace UnityEngine
             set { shared = new[] { value }; instanced = false; }
         }
 
-        public Material[] sharedMaterials
-        {
-            get { return (Material[])shared.Clone(); }
-            set { shared = (Material[])(value ?? new Material[0]).Clone(); instanced = false; }
-        }
-
         /// <summary>As in the engine, reading gives this renderer its own copy of the shared material.</summary>
         public Material material
         {
@@ -150,8 +125,7 @@ namespace UnityEngine
 
         public Material[] materials
         {
-            get { Instance(); return sharedMaterials; }
-            set { sharedMaterials = value; instanced = true; }
+            get { Instance(); return (Material[])shared.Clone(); }
         }
 
         private void Instance()
@@ -195,11 +169,7 @@ namespace UnityEngine
     {
         private Mesh meshValue;
 
-        public Mesh sharedMesh
-        {
-            get { return meshValue; }
-            set { meshValue = value; }
-        }
+        public Mesh sharedMesh => meshValue;
 
         public Mesh mesh
         {
@@ -219,21 +189,13 @@ namespace UnityEngine
 
         public Mesh() { name = ""; }
 
-        public int subMeshCount
-        {
-            get { return subMeshes.Length; }
-            set { Array.Resize(ref subMeshes, Math.Max(1, value)); for (int i = 0; i < subMeshes.Length; i++) subMeshes[i] = subMeshes[i] ?? new int[0]; }
-        }
-
-        public int[] triangles
-        {
-            get { return subMeshes.SelectMany(s => s).ToArray(); }
-            set { subMeshes = new[] { (int[])(value ?? new int[0]).Clone() }; }
-        }
-
         public void SetTriangles(int[] tris, int submesh)
         {
-            if (submesh >= subMeshes.Length) subMeshCount = submesh + 1;
+            if (submesh >= subMeshes.Length)
+            {
+                Array.Resize(ref subMeshes, submesh + 1);
+                for (int i = 0; i < subMeshes.Length; i++) subMeshes[i] = subMeshes[i] ?? new int[0];
+            }
             subMeshes[submesh] = (int[])tris.Clone();
         }
 
@@ -254,7 +216,6 @@ namespace UnityEngine
             copy.subMeshes = subMeshes.Select(s => (int[])s.Clone()).ToArray();
             return copy;
         }
-
     }
 
     public class Material : Object
@@ -271,42 +232,17 @@ namespace UnityEngine
             properties = new Dictionary<string, object>(source.properties);
         }
 
-        public Color color
-        {
-            get { return GetColor("_Color"); }
-            set { SetColor("_Color", value); }
-        }
-
-        public Texture mainTexture
-        {
-            get { return GetTexture("_MainTex"); }
-            set { SetTexture("_MainTex", value); }
-        }
-
-        public Vector2 mainTextureOffset
-        {
-            get { return GetTextureOffset("_MainTex"); }
-            set { SetTextureOffset("_MainTex", value); }
-        }
-
-        public Vector2 mainTextureScale
-        {
-            get { return GetTextureScale("_MainTex"); }
-            set { SetTextureScale("_MainTex", value); }
-        }
+        /// <summary>Properties by name; texture offset and scale under the texture's name + "_ST_Offset" / "_ST_Scale".</summary>
+        public Color color { get => Get("_Color", Color.white); set => properties["_Color"] = value; }
+        public Texture mainTexture { get => Get<Texture>("_MainTex", null); set => SetTexture("_MainTex", value); }
+        public Vector2 mainTextureOffset { get => Get("_MainTex_ST_Offset", Vector2.zero); set => SetTextureOffset("_MainTex", value); }
+        public Vector2 mainTextureScale { get => Get("_MainTex_ST_Scale", Vector2.one); set => properties["_MainTex_ST_Scale"] = value; }
 
         private T Get<T>(string key, T fallback) => properties.TryGetValue(key, out object v) && v is T t ? t : fallback;
 
-        public void SetColor(string propertyName, Color value) => properties[propertyName] = value;
-        public Color GetColor(string propertyName) => Get(propertyName, Color.white);
         public void SetFloat(string propertyName, float value) => properties[propertyName] = value;
-        public float GetFloat(string propertyName) => Get(propertyName, 0f);
         public void SetTexture(string propertyName, Texture value) => properties[propertyName] = value;
-        public Texture GetTexture(string propertyName) => Get<Texture>(propertyName, null);
         public void SetTextureOffset(string propertyName, Vector2 offset) => properties[propertyName + "_ST_Offset"] = offset;
-        public Vector2 GetTextureOffset(string propertyName) => Get(propertyName + "_ST_Offset", Vector2.zero);
-        public void SetTextureScale(string propertyName, Vector2 scale) => properties[propertyName + "_ST_Scale"] = scale;
-        public Vector2 GetTextureScale(string propertyName) => Get(propertyName + "_ST_Scale", Vector2.one);
 
         internal override Object CloneAsset() => new Material(this) { name = name + "(Clone)" };
     }
@@ -339,12 +275,10 @@ namespace UnityEngine
         }
 
         /// <summary>Reads the size of a PNG or JPEG image (the pixels are not decoded).</summary>
-        internal static Texture2D FromFile(string path) => FromBytes(File.ReadAllBytes(path));
-
-        internal static Texture2D FromBytes(byte[] data)
+        internal static Texture2D FromFile(string path)
         {
             int w = 2, h = 2;
-            ReadImageSize(data, ref w, ref h);
+            ReadImageSize(File.ReadAllBytes(path), ref w, ref h);
             return new Texture2D(w, h);
         }
 

@@ -19,10 +19,10 @@ namespace UnityEngine
         public Transform parent
         {
             get { return parentTransform; }
-            set { SetParent(value, true); }
+            set { SetParent(value); }
         }
 
-        public void SetParent(Transform newParent, bool worldPositionStays)
+        private void SetParent(Transform newParent)
         {
             if (newParent == parentTransform) return;
             for (Transform t = newParent; t != null; t = t.parentTransform)
@@ -35,13 +35,10 @@ namespace UnityEngine
                 parentTransform = newParent;
                 newParent?.children.Add(this);
             });
-            if (worldPositionStays)
-            {
-                position = pos;
-                rotation = rot;
-                Vector3 ps = newParent != null ? newParent.lossyScale : Vector3.one;
-                localScaleValue = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
-            }
+            position = pos;
+            rotation = rot;
+            Vector3 ps = newParent != null ? newParent.lossyScale : Vector3.one;
+            localScaleValue = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
         }
 
         internal void AttachTo(Transform newParent)
@@ -65,8 +62,6 @@ namespace UnityEngine
                 return t;
             }
         }
-
-        public int childCount => children.Count;
 
         public Transform GetChild(int index) => children[index];
 
@@ -127,11 +122,7 @@ namespace UnityEngine
             set { localRotationValue = parentTransform != null ? Quaternion.Inverse(parentTransform.rotation) * value : value; }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
+        public Vector3 eulerAngles => rotation.eulerAngles;
 
         public Vector3 lossyScale => parentTransform != null ? Vector3.Scale(parentTransform.lossyScale, localScaleValue) : localScaleValue;
 
@@ -145,12 +136,6 @@ namespace UnityEngine
         {
             get { return rotation * Vector3.up; }
             set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
-        }
-
-        public Vector3 forward
-        {
-            get { return rotation * Vector3.forward; }
-            set { rotation = Quaternion.LookRotation(value, Vector3.up); }
         }
 
         #endregion
@@ -170,40 +155,13 @@ namespace UnityEngine
             return new Vector3(Div(v.x, localScaleValue.x), Div(v.y, localScaleValue.y), Div(v.z, localScaleValue.z));
         }
 
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-
         private static float Div(float a, float b) => b == 0f ? 0f : a / b;
 
         #endregion
 
         #region Movement
 
-        public void Rotate(Vector3 eulerAngles) => Rotate(eulerAngles, Space.Self);
-
-        public void Rotate(Vector3 eulerAngles, Space relativeTo)
-        {
-            Quaternion q = Quaternion.Euler(eulerAngles);
-            if (relativeTo == Space.Self) localRotationValue = localRotationValue * q;
-            else rotation = q * rotation;
-        }
-
-        public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
-
-        public void Rotate(Vector3 axis, float angle) => Rotate(axis, angle, Space.Self);
-
-        public void Rotate(Vector3 axis, float angle, Space relativeTo)
-        {
-            if (relativeTo == Space.Self) localRotationValue = localRotationValue * Quaternion.AngleAxis(angle, axis);
-            else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-        }
-
-        /// <summary>Turns around a world axis through <paramref name="point"/> by degrees.</summary>
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
+        public void Rotate(float xAngle, float yAngle, float zAngle) => localRotationValue = localRotationValue * Quaternion.Euler(new Vector3(xAngle, yAngle, zAngle));
 
         /// <summary>Old engine form: turns around a world axis through the own position, angle in radians.</summary>
         public void RotateAround(Vector3 axis, float angle)
@@ -215,16 +173,6 @@ namespace UnityEngine
         public void RotateAroundLocal(Vector3 axis, float angle)
         {
             localRotationValue = localRotationValue * Quaternion.AngleAxis(angle * Mathf.Rad2Deg, axis);
-        }
-
-        public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-
-        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
-
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-        {
-            Vector3 d = worldPosition - position;
-            if (d.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(d, worldUp);
         }
 
         #endregion

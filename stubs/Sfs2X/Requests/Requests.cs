@@ -19,10 +19,6 @@ namespace Sfs2X.Requests
 			Parameters = parameters;
 		}
 
-		public LoginRequest(string userName, string password, string zoneName) : this(userName, password, zoneName, null)
-		{
-		}
-
 		internal string UserName { get; private set; }
 		internal string Password { get; private set; }
 		internal string ZoneName { get; private set; }

@@ -13,11 +13,6 @@ namespace Sfs2X.Entities.Data
 	{
 		private readonly Dictionary<string, object> data = new Dictionary<string, object>();
 
-		public static SFSObject NewInstance()
-		{
-			return new SFSObject();
-		}
-
 		/// <summary>
 		/// Reads an object written by ToBinary. Throws InvalidDataException on bytes that are not one.
 		/// </summary>
@@ -91,12 +86,6 @@ namespace Sfs2X.Entities.Data
 		{
 			return data.Count;
 		}
-
-		public bool IsNull(string key)
-		{
-			object val;
-			return key == null || !data.TryGetValue(key, out val) || val == null;
-		}
 		#endregion
 
 		#region Getters
@@ -114,11 +103,9 @@ namespace Sfs2X.Entities.Data
 		public SFSArray GetSFSArray(string key) { return GetValue<SFSArray>(key); }
 
 		ISFSObject ISFSObject.GetSFSObject(string key) { return GetSFSObject(key); }
-		ISFSArray ISFSObject.GetSFSArray(string key) { return GetSFSArray(key); }
 		#endregion
 
 		#region Setters
-		public void PutNull(string key) { PutValue(key, null); }
 		public void PutBool(string key, bool val) { PutValue(key, val); }
 		public void PutByte(string key, byte val) { PutValue(key, val); }
 		public void PutShort(string key, short val) { PutValue(key, val); }

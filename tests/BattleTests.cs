@@ -1,0 +1,370 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Sfs2X;
+using Sfs2X.Entities.Data;
+using ServerStandIn;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The battle's jobs as the program joins them: the player's turn recorded from the simulator's
+/// events, saved by the summary and sent through the server to the friend, whose provider replays
+/// it; the simulator playing the opponent's queued moves in turn; the offline bot's and the
+/// tutorial's move queues built by the battle scene; a new map; the login bonus; the weapon timers.
+/// The battle's menus, tanks, planet scenery and bullets are prefabs, so the field is made here as
+/// the loaded map holds it: a planet, two tanks and the managers.
+/// </summary>
+public class BattleTests : IDisposable
+{
+	private static readonly FieldInfo PlayerData = typeof(CurrentPlayer).GetField("data", BindingFlags.NonPublic | BindingFlags.Static);
+
+	private readonly List<RequestType> replies = new List<RequestType>();
+	private readonly SFSAPIExtensionResponses.RequestResponseDelegate savedResponses = SFSAPIExtensionResponses.onRequestResponse;
+	private readonly bool savedOffline = OfflineMode.IsOffline;
+	private readonly object savedPlayerData = PlayerData.GetValue(null);
+
+	public BattleTests()
+	{
+		Engine.Reset();
+		GameServer.Reset();
+		SmartFox.ServerAddress = "127.0.0.1";
+		SFSAPIServerConfig.URL_LIST_OF_SERVERS = "file:///nonexistent/servers.properties";
+		// As the scenes hold them: the SmartFox client and its request queue.
+		GameObject server = new GameObject("SFSAPI");
+		server.AddComponent<SFSAPICoreInternal>();
+		server.AddComponent<SFSAPIRequestQueue>();
+		new GameObject("ServerTimer").AddComponent<ServerTimer>();
+		new GameObject("Scheduler").AddComponent<Scheduler>();
+		// Only the battle's own handlers listen (menus of earlier tests are gone).
+		SFSAPIExtensionResponses.onRequestResponse = (type, code, parameters) => replies.Add(type);
+	}
+
+	public void Dispose()
+	{
+		GameManager.QuitGame();
+		SFSAPIExtensionResponses.onRequestResponse = savedResponses;
+		SetOffline(savedOffline);
+		PlayerData.SetValue(null, savedPlayerData);
+		TutorialMode.DeactivateTutorial();
+		Balance.CurrentBalance.LoadDefaultBalance();
+		if (SFSAPIRequestQueue.Instance != null)
+		{
+			SFSAPIRequestQueue.Instance.ClearDataToSynchronize();
+		}
+		Engine.Reset();
+		GameServer.Reset();
+		SmartFox.ServerAddress = null;
+	}
+
+	[Fact]
+	public void PlayersTurnIsSavedSentThroughTheServerAndReplayedByTheFriend()
+	{
+		SetOffline(false);
+		string[] friend = Register();
+		Logout();
+		string[] me = Register();
+		SFSAPIExtensionRequests.InviteByNick(friend[1]);
+		Await(RequestType.REQUEST_INVITE_FRIEND);
+		InitializeCurrentPlayer();
+		GameManager.InitializeGameWithEnemy(new TankPlayer(SFSAPIData.FriendList[friend[0]]));
+		SFSAPIExtensionRequests.StartGame(friend[0]);
+		Await(RequestType.REQUEST_START_GAME);
+		// The battle scene is the current one while the summary synchronizes.
+		new GameObject("SceneManager").AddComponent<SceneManager>();
+		new GameObject("WorldScene").AddComponent<Scene>();
+		SceneManager.Instance.LoadScene("WorldScene");
+
+		Map map = MakeBattlefield();
+		Simulator simulator = new Simulator(new ServerDataProvider(), new UserDataProvider());
+		GameManager.InitializeGameWithSimulator(simulator);
+		// The turn comes to the player, who drives and shoots (ShotSimulator notes the weapon).
+		simulator.OnMoveFinished(new ChangePlayer { ChangeToPlayer = true }, true);
+		map.PlayerTank.MoveToPositionImmediately(0.8f);
+		map.PlayerTank.SetFuelImmediately(20f);
+		Shot shot = new Shot { MoveId = MoveType.SniperShot, Angle = 33f, Power = 12f };
+		simulator.OnMoveStarted(shot);
+		GameManager.DataToSynchronize.LastMove = shot.MoveId;
+		GameManager.DataToSynchronize.LastMoveServerTime = DateTime.Now;
+		GameManager.DataToSynchronize.CashToSynchronize = 7;
+
+		// The summary saves the turn and sends it with OK.
+		GameManager.SaveDataToSynchronize();
+		bool? sent = null;
+		GameManager.SynchronizeWithServer((success, code) => sent = success);
+		Frames(200, () => sent != null);
+
+		Assert.True(sent);
+		Assert.False(GameManager.DataToSynchronize.HasDataToSynchronize);
+		Assert.Equal(7, CurrentPlayer.Cash);
+		Assert.False(CurrentPlayer.WeaponsTimer.CanWeaponBeUsed(MoveType.SniperShot));
+
+		// The friend loads the lobby and starts the battle on the moves the server kept.
+		Logout();
+		SFSAPIExtensionRequests.LoginByNick(friend[1], friend[2], false, "en", null);
+		Await(RequestType.REQUEST_LOGIN);
+		SFSAPIExtensionRequests.LoadFriendList();
+		Await(RequestType.REQUEST_SYNCHRONIZE_FRIEND_LIST);
+		TankPlayer enemy = new TankPlayer(SFSAPIData.FriendList[me[0]]);
+		ServerDataProvider replay = new ServerDataProvider();
+		replay.InitMoves(enemy.Game.MoveRawData);
+		replay.InitMap(enemy.Game.MapRawData);
+
+		Assert.Equal(GameTurn.MyTurn, enemy.Game.Turn);
+		List<Move> moves = Drain(replay);
+		Assert.Equal(new[] { MoveType.ChangePlayer, MoveType.Drive, MoveType.SniperShot, MoveType.ChangePlayer }, moves.Select(m => m.MoveId));
+		Assert.True(((ChangePlayer)moves[0]).IsInitialChange);
+		Assert.False(((ChangePlayer)moves[0]).ChangeToPlayer);
+		Drive drive = (Drive)moves[1];
+		Assert.Equal(0.8f, drive.Position, 4);
+		Assert.Equal(20f, drive.Fuel);
+		Assert.Equal(33f, ((Shot)moves[2]).Angle);
+		Assert.True(((ChangePlayer)moves[3]).ChangeToPlayer);
+		Assert.Equal(2, replay.GetInitialMap().objects.OfType<TankData>().Count());
+	}
+
+	[Fact]
+	public void SimulatorPlaysTheOpponentsQueuedMovesOneAfterAnother()
+	{
+		SetOffline(true);
+		Map map = MakeBattlefield();
+		map.CurrentTank = map.EnemyTank;
+		map.EnemyTank.Fuel = 1f;
+		// The opponent bought fuel and then waited for its mines, as GameManager recorded it.
+		byte[] buyFuel = new BuyFuel().ToBytes();
+		byte[] wait = new WaitMove { Time = 2f }.ToBytes();
+		byte[] raw = new byte[] { 2 }.Concat(BitConverter.GetBytes(0)).Concat(buyFuel)
+			.Concat(BitConverter.GetBytes(0)).Concat(wait).ToArray();
+		DataProvider opponent = new OfflineDataProvider();
+		opponent.InitMoves(raw);
+		Simulator simulator = new Simulator(opponent, new UserDataProvider());
+		List<string> events = new List<string>();
+		simulator.OnMoveStarted += move => events.Add("start " + move.MoveId + " " + Time.time.ToString("0.0"));
+		simulator.OnMoveFinished += (move, ok) => events.Add("end " + move.MoveId + " " + Time.time.ToString("0.0"));
+
+		simulator.StartSimulation();
+		Frames(15);
+		Assert.Equal(1f, map.EnemyTank.Fuel);
+		Frames(105);
+
+		Assert.Equal(Balance.CurrentBalance.InitialTankFuel + map.EnemyTank.FuelModifier, map.EnemyTank.Fuel);
+		Assert.Equal(new[] { "start BuyFuel 0.0", "end BuyFuel 1.0", "start Wait 1.0", "end Wait 3.0" }, events);
+	}
+
+	[Fact]
+	public void OfflineBotShootsOnceWithALifeBonusOnTheMap()
+	{
+		SetOffline(true);
+		new GameObject("UserInput").AddComponent<UserInput>();
+		WorldScene scene = new GameObject("WorldScene").AddComponent<WorldScene>();
+
+		DataProvider bot = FirstProvider(scene);
+
+		IndependentObjectData bonus = Assert.Single(bot.GetIndependentObjects());
+		Assert.IsType<IndependentLifeData>(bonus);
+		List<Move> moves = Drain(bot);
+		Assert.Equal(new[] { MoveType.ChangePlayer, MoveType.BaseShot, MoveType.ChangePlayer }, moves.Select(m => m.MoveId));
+		Assert.Equal(17.4f, ((Shot)moves[1]).Angle);
+		Assert.Equal(56.2f, ((Shot)moves[1]).Power);
+	}
+
+	[Fact]
+	public void TutorialQueuesItsStepsOnTheTutorialMap()
+	{
+		TutorialMode.ActivateTutorial();
+		new GameObject("UserInput").AddComponent<UserInput>();
+		WorldScene scene = new GameObject("WorldScene").AddComponent<WorldScene>();
+		MapCreator creator = new GameObject("Map").AddComponent<MapCreator>();
+
+		DataProvider tutorial = FirstProvider(scene);
+		MapData map = creator.CreateTutorialMap();
+
+		Assert.IsType<TutorialDataProvider>(tutorial);
+		Assert.Equal(new[] { MoveType.TutorialBegin, MoveType.TutorialScale, MoveType.TutorialMove, MoveType.TutorialShop,
+		                     MoveType.TutorialMove, MoveType.TutorialShot, MoveType.TutorialSpecialWeapons },
+		             Drain(tutorial).Select(m => m.MoveId));
+		TankData tank = Assert.Single(map.objects.OfType<TankData>());
+		Assert.Equal(TankType.Tank1, tank.TankId);
+		Assert.Single(map.objects.OfType<TreeData>());
+		Assert.Single(map.objects.OfType<StoneData>());
+		Assert.Single(map.objects.OfType<TowerData>());
+	}
+
+	[Fact]
+	public void NewMapGivesEachSideItsChosenTankAndReachesTheFriendAsBytes()
+	{
+		// An offline game against a bot, as WorldScene.BeforeLoad starts it.
+		SetOffline(true);
+		TankPlayer bot = TankPlayer.CreateRandom();
+		bot.ChoosenTank = TankType.Tank8;
+		GameManager.InitializeGameWithEnemy(bot);
+		CurrentPlayer.Initialize(null);
+		CurrentPlayer.ChoosenTank = TankType.Tank3;
+		MapCreator creator = new GameObject("Map").AddComponent<MapCreator>();
+
+		MapData created = creator.CreateMap();
+		MapData received = new MapData();
+		received.InitWithBytes(created.ToBytes());
+
+		// The same UUID rule as Map.RegisterTank: here tank 0 is the enemy's; offline the player
+		// always drives Tank1.
+		TankData[] tanks = received.objects.OfType<TankData>().OrderBy(t => t.TankNumber).ToArray();
+		Assert.Equal(new[] { TankType.Tank8, TankType.Tank1 }, tanks.Select(t => t.TankId));
+		Assert.Equal(Mathf.PI, CircleHelper.GetDistance(tanks[0].Position, tanks[1].Position), 3);
+		Assert.All(tanks, t => Assert.Equal(Balance.CurrentBalance.InitialTankLife, t.Life));
+		Assert.Equal(2, received.objects.OfType<BridgeData>().Count());
+		Assert.Equal(created.objects.Select(o => o.GetType()), received.objects.Select(o => o.GetType()));
+		Assert.Equal(created.objects.Select(o => o.Position), received.objects.Select(o => o.Position));
+		Assert.Equal(1, GameManager.CurrentEnemy.Game.Version);
+	}
+
+	[Fact]
+	public void LoginBonusIsCreditedOnceAndKeptByTheServer()
+	{
+		SetOffline(false);
+		Register();
+		InitializeCurrentPlayer();
+		int cash = CurrentPlayer.Cash;
+		bool finished = false;
+
+		GameManager.SynchronizeLoginBonus(() => finished = true);
+		Frames(200, () => finished);
+
+		Assert.Equal(cash + Balance.CurrentEconomicBalance.GoldOnStart, CurrentPlayer.Cash);
+		Assert.True(CurrentPlayer.Bonus.WasBonusAwarded(TankBonus.Type.Login));
+		Assert.Same(PlayerData.GetValue(null), SFSAPIData.PlayerInfo);
+
+		// A second login of the day is not paid again, and nothing is sent.
+		replies.Clear();
+		finished = false;
+		GameManager.SynchronizeLoginBonus(() => finished = true);
+		Assert.True(finished);
+		Assert.Equal(cash + Balance.CurrentEconomicBalance.GoldOnStart, CurrentPlayer.Cash);
+		Frames(10);
+		Assert.Empty(replies);
+	}
+
+	[Fact]
+	public void OfflineWeaponsStartPartlyChargedAndAChargeMakesOneReady()
+	{
+		SetOffline(true);
+		CurrentPlayer.Initialize(null);
+		WeaponTimer timer = CurrentPlayer.WeaponsTimer;
+
+		// Sniper: 60 s at half charge; mega: 5000 s at 95 %.
+		Assert.False(timer.CanWeaponBeUsed(MoveType.SniperShot));
+		Assert.InRange(timer.GetWeaponChargePercent(MoveType.SniperShot), 0.49f, 0.51f);
+		Assert.InRange(timer.GetWeaponChargePercent(MoveType.MegaShot), 0.94f, 0.96f);
+		Assert.True(timer.CanWeaponBeUsed(MoveType.BaseShot));
+
+		timer.ChargeWeapon(MoveType.MegaShot);
+
+		Assert.True(timer.CanWeaponBeUsed(MoveType.MegaShot));
+		Assert.Equal(1f, timer.GetWeaponChargePercent(MoveType.MegaShot));
+		Assert.False(timer.CanWeaponBeUsed(MoveType.SniperShot));
+	}
+
+	#region Helpers
+
+	/// <summary>
+	/// The loaded battle map: managers, a planet of radius 8.7 and both tanks, the player's current.
+	/// </summary>
+	internal static Map MakeBattlefield()
+	{
+		if (TransformManager.Instance == null)
+		{
+			new GameObject("TransformManager").AddComponent<TransformManager>();
+		}
+		new GameObject("UserInput").AddComponent<UserInput>().IsEnabled = false;
+		GameObject mapObject = new GameObject("Map");
+		mapObject.AddComponent<MapCreator>();
+		Map map = mapObject.AddComponent<Map>();
+		GameObject planet = new GameObject("Planet");
+		new GameObject("PlanetSprite").transform.parent = planet.transform;
+		planet.AddComponent<SphereCollider>().radius = 8.7f;
+		typeof(Map).GetProperty("Planet").SetValue(map, planet.AddComponent<Planet>());
+		map.PlayerTank = MakeTank(map, 0.5f);
+		map.EnemyTank = MakeTank(map, 3.5f);
+		map.CurrentTank = map.PlayerTank;
+		return map;
+	}
+
+	private static Tank MakeTank(Map map, float position)
+	{
+		Tank tank = new GameObject("Tank").AddComponent<Tank>();
+		tank.MoveToPositionImmediately(position);
+		tank.SetLifeImmediately(Balance.CurrentBalance.InitialTankLife);
+		tank.Fuel = Balance.CurrentBalance.InitialTankFuel;
+		map.AddWorldObject(tank);
+		return tank;
+	}
+
+	private static DataProvider FirstProvider(WorldScene scene)
+	{
+		return (DataProvider)typeof(WorldScene).GetMethod("CreateFirstProvider", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(scene, null);
+	}
+
+	private static List<Move> Drain(DataProvider provider)
+	{
+		List<Move> moves = new List<Move>();
+		for (Move move = provider.GetMove(); move != null; move = provider.GetMove())
+		{
+			moves.Add(move);
+		}
+		return moves;
+	}
+
+	private static void SetOffline(bool offline)
+	{
+		typeof(OfflineMode).GetProperty("IsOffline").SetValue(null, offline);
+	}
+
+
+	private static void InitializeCurrentPlayer()
+	{
+		bool ready = false;
+		CurrentPlayer.Initialize(() => ready = true);
+		Frames(200, () => ready);
+		Assert.True(ready);
+	}
+
+	/// <summary>
+	/// A new account, logged in: { uuid, nick, password }.
+	/// </summary>
+	private string[] Register()
+	{
+		replies.Clear();
+		SFSAPIExtensionRequests.Login("en");
+		Await(RequestType.REQUEST_LOGIN);
+		return new[] { SFSAPIData.UUID, SFSAPIData.Nick(), SFSApiResponseParser.GetPassword(lastLogin) };
+	}
+
+	private SFSObject lastLogin;
+
+	private void Logout()
+	{
+		SFSAPIExtensionRequests.Logout();
+		Await(RequestType.REQUEST_LOGOUT);
+	}
+
+	private void Await(RequestType type)
+	{
+		SFSAPIExtensionResponses.RequestResponseDelegate keep = (t, code, parameters) => { if (t == RequestType.REQUEST_LOGIN) lastLogin = parameters; };
+		SFSAPIExtensionResponses.onRequestResponse += keep;
+		Frames(300, () => replies.Contains(type));
+		SFSAPIExtensionResponses.onRequestResponse -= keep;
+		Assert.Contains(type, replies);
+		replies.Clear();
+	}
+
+	private static void Frames(int count, Func<bool> until = null)
+	{
+		for (int i = 0; i < count && (until == null || !until()); i++)
+		{
+			Engine.Frame();
+		}
+	}
+
+	#endregion
+}
