@@ -70,7 +70,7 @@ public class CameraTargetTransform : ITransform
 		angularDistance = CircleHelper.GetDistance(num, to_regular_angle, out direction);
 		// A leftward turn is stored as a negative distance, so the rotation velocity carries its
 		// direction.
-		if (direction == RotateDirection.Counterclockwise)
+		if (direction == RotateDirection.Clockwise)
 		{
 			angularDistance *= -1f;
 		}

@@ -265,7 +265,7 @@ public class GameCamera : MonoBehaviour
 		if (!attachRotationToObject && distance > 0.35f * num)
 		{
 			float num2 = num;
-			if (direction == RotateDirection.Counterclockwise)
+			if (direction == RotateDirection.Clockwise)
 			{
 				num2 *= -1f;
 			}

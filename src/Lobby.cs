@@ -480,7 +480,7 @@ public class Lobby : TankMenu
 		
 		if (operationResult2 != ManagedInputField.Operation.None)
 		{
-			if (operationResult2 == ManagedInputField.Operation.Closed && !string.IsNullOrEmpty(((InputField)Elements["EmailInput"]).Text))
+			if ((operationResult2 == ManagedInputField.Operation.Closed || operationResult2 == ManagedInputField.Operation.OkButton) && !string.IsNullOrEmpty(((InputField)Elements["EmailInput"]).Text))
 			{
 				OnInviteByMail(((InputField)Elements["EmailInput"]).Text);
 			}
@@ -518,7 +518,7 @@ public class Lobby : TankMenu
 		
 		if (operationResult != ManagedInputField.Operation.None)
 		{
-			if (operationResult == ManagedInputField.Operation.Closed && !string.IsNullOrEmpty(((InputField)Elements["NickInput"]).Text))
+			if ((operationResult == ManagedInputField.Operation.Closed || operationResult == ManagedInputField.Operation.OkButton) && !string.IsNullOrEmpty(((InputField)Elements["NickInput"]).Text))
 			{
 				OnInviteByNick(((InputField)Elements["NickInput"]).Text);
 			}

@@ -12,8 +12,9 @@ public class TankDriveTransform : ITransform
 
 	public TankDriveTransform(float angularVelocity, RotateDirection direction)
 	{
-		// Left gives a negative angular step, right a positive one.
-		velocity = (float)(direction == RotateDirection.Counterclockwise ? (-1) : 1) * angularVelocity;
+		// Clockwise (a falling angle, as CircleHelper counts it) gives a negative angular step,
+		// counterclockwise a positive one.
+		velocity = (float)(direction == RotateDirection.Clockwise ? (-1) : 1) * angularVelocity;
 	}
 
 	protected override void DoActivate(GameObject obj)

@@ -65,9 +65,9 @@ public class WorldObjectPositionTransform : ITransform
         // Duration is path length over speed, e.g. length 2 at speed 4 takes 0.5 seconds.
         time = delta.magnitude / velocityMagnitude;
         velocity = velocityMagnitude * delta.normalized;
-        if (direction == RotateDirection.Counterclockwise)
+        if (direction == RotateDirection.Clockwise)
         {
-            // Counterclockwise moves make angular velocity negative.
+            // Clockwise moves make angular velocity negative.
             velocity.x *= -1;
         }
     }

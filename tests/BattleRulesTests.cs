@@ -92,6 +92,33 @@ public class BattleRulesTests : IDisposable
 		Assert.Equal(2.5f, tank.Fuel);
 	}
 
+	[Fact]
+	public void AnimatedMoveAndDriveGoTheWayTheirDirectionNamesFrameByFrame()
+	{
+		Map map = BattleTests.MakeBattlefield();
+		Tank tank = map.PlayerTank;
+		tank.Fuel = 50f;
+		bool arrived = false;
+
+		// Counterclockwise is a rising angle (CircleHelper): 0.5 -> 1.5 closes the arc every frame.
+		tank.MoveToPosition(1.5f, RotateDirection.Counterclockwise, 1f, t => arrived = true);
+		float left = 1f;
+		for (int i = 0; i < 60 && !arrived; i++)
+		{
+			Engine.Frame();
+			float now = CircleHelper.GetDistance(tank.Position, 1.5f, RotateDirection.Counterclockwise);
+			Assert.True(now < left, "frame " + i + ": " + now + " left after " + left);
+			left = now;
+		}
+		Assert.True(arrived);
+		Assert.Equal(1.5f, tank.Position, 3);
+
+		// A drive the same way (Tank.StartMoving adds this transform) raises the angle too.
+		TransformManager.Instance.AddTransform(tank.gameObject, new TankDriveTransform(1f, RotateDirection.Counterclockwise));
+		Frames(3);
+		Assert.Equal(1.6f, tank.Position, 2);
+	}
+
 	private static Target MakeTarget(Map map, float position)
 	{
 		Target target = new GameObject("Target").AddComponent<Target>();
