@@ -178,6 +178,7 @@ public class Battle2Tests : IDisposable
 	{
 		typeof(OfflineMode).GetProperty("IsOffline").SetValue(null, true);
 		new GameObject("SFSAPI").AddComponent<SFSAPICoreInternal>();
+		new GameObject("ServerTimer").AddComponent<ServerTimer>();
 		CurrentPlayer.Initialize(null);
 		TankBonus bonus = CurrentPlayer.Bonus;
 

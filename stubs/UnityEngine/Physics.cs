@@ -34,8 +34,6 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        private static readonly Vector3 Gravity = new Vector3(0f, -9.81f, 0f);
-
         private Vector3 force;
         private bool sleeping;
 
@@ -64,11 +62,12 @@ namespace UnityEngine
             force = Vector3.zero;
         }
 
-        /// <summary>One fixed step: forces (and gravity) to velocity, velocity to position.</summary>
+        /// <summary>One fixed step: forces to velocity, velocity to position. There is no world gravity: the game pulls
+        /// its bodies toward the planet itself.</summary>
         internal void Step(float dt)
         {
             if (sleeping || mass <= 0f) { force = Vector3.zero; return; }
-            Vector3 acceleration = force / mass + Gravity;
+            Vector3 acceleration = force / mass;
             velocity += acceleration * dt;
             transform.position += velocity * dt;
             force = Vector3.zero;
