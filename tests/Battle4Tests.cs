@@ -1,0 +1,418 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The end of a round and of a battle as ChangePlayerSimulator chains it: the summary, the level-up
+/// panel, the final screen with the next opponents, the victory/defeat screen after a tank is
+/// destroyed, and the hand-over of the turn with its turn text. The battle's menus and effects are
+/// prefabs, so they are made here as the prefabs hold them (the parts the code finds by name, the
+/// inspector fields set) on the loaded map of BattleTests.
+/// </summary>
+public class Battle4Tests : IDisposable
+{
+	private static readonly FieldInfo PlayerData = typeof(CurrentPlayer).GetField("data", BindingFlags.NonPublic | BindingFlags.Static);
+
+	private readonly bool savedOffline = OfflineMode.IsOffline;
+	private readonly object savedPlayerData = PlayerData.GetValue(null);
+	private readonly string savedServerList = SFSAPIServerConfig.URL_LIST_OF_SERVERS;
+
+	private Map map;
+
+	public Battle4Tests()
+	{
+		Engine.Reset();
+		SFSAPIServerConfig.URL_LIST_OF_SERVERS = "file:///nonexistent/servers.properties";
+	}
+
+	public void Dispose()
+	{
+		SetOffline(savedOffline);
+		PlayerData.SetValue(null, savedPlayerData);
+		SFSAPIServerConfig.URL_LIST_OF_SERVERS = savedServerList;
+		Balance.CurrentBalance.LoadDefaultBalance();
+		Engine.Reset();
+	}
+
+	[Fact]
+	public void EndOfThePlayersTurnShowsTheSummaryThenTheFinalScreenWhoseLobbyButtonLeavesTheBattle()
+	{
+		Battle();
+		Fire fire = new GameObject("Fire").AddComponent<Fire>();
+		fire.SetLifeImmediately(2f);
+		map.AddWorldObject(fire);
+		bool? finished = null;
+
+		new ChangePlayerSimulator().ProcessMove(new ChangePlayer { ChangeToPlayer = false }, ok => finished = ok);
+		Frames(90);
+
+		Assert.Equal("Summary", MainMenuManager.Instance.TopMenuName);
+		Assert.Equal(1f, fire.Life);
+		Assert.False(UserInput.Instance.IsEnabled);
+
+		Press("Summary", "OkButton");
+		Frames(120);
+		Assert.Equal("FinalScreen", MainMenuManager.Instance.TopMenuName);
+		Assert.False(MainMenuManager.Instance.Menus["Summary"].IsActive);
+
+		new GameObject("MenuScene").AddComponent<Scene>();
+		Press("FinalScreen", "LobbyButton");
+		Assert.True(Loading.Instance.IsEnabled);
+		Frames(5);
+		Assert.False(MainMenuManager.Instance.Menus["FinalScreen"].IsActive);
+		Assert.Equal("MenuScene", SceneManager.Instance.CurrentSceneName);
+		Assert.False(Loading.Instance.IsEnabled);
+		Assert.Null(finished);
+		Assert.Empty(Engine.Log.Where(l => l.Contains("rror") || l.StartsWith("Exception")));
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void TankDestroyedInTheRoundShowsTheVictoryOrDefeatScreenAndThenTheSummary(bool victory)
+	{
+		Battle();
+		Tank destroyed = victory ? map.EnemyTank : map.PlayerTank;
+		destroyed.SetLifeImmediately(0f);
+
+		new ChangePlayerSimulator().ProcessMove(new ChangePlayer { ChangeToPlayer = false }, null);
+		TankDestroyed wreck = (TankDestroyed)UnityEngine.Object.FindObjectOfType(typeof(TankDestroyed));
+		Assert.Equal(destroyed.Position, CircleHelper.ToBaseAngle(Complex.FromCartesian(wreck.transform.position).Argument), 3);
+		Frames(30);
+		Assert.False(MainMenuManager.Instance.Menus["EndOfBattle"].IsActive);
+		Frames(240);
+
+		Assert.Equal("EndOfBattle", MainMenuManager.Instance.TopMenuName);
+		EndOfBattle screen = (EndOfBattle)MainMenuManager.Instance.Menus["EndOfBattle"].EventCallback;
+		Transform bar = screen.transform.FindChild("ResultBar");
+		Assert.Equal(LanguageManager.Instance.Text[victory ? 281 : 282].Replace("[NAME]", CurrentPlayer.Name), bar.FindChild("ResultText").GetComponent<tk2dTextMesh>().text);
+		Assert.Equal(victory ? 0.28f : 0.84f, bar.GetComponent<tk2dSprite>().color.r, 2);
+		VictoryDefeat banner = (VictoryDefeat)UnityEngine.Object.FindObjectOfType(typeof(VictoryDefeat));
+		Assert.Equal(LanguageManager.Instance.Text[victory ? 245 : 246], banner.transform.FindChild("Transparent/Text").GetComponent<tk2dTextMesh>().text);
+
+		// The round was the player's: after the result its summary follows.
+		Press("EndOfBattle", "OkButton");
+		Frames(150);
+		Assert.False(screen.IsActive);
+		Assert.Equal("Summary", MainMenuManager.Instance.TopMenuName);
+		Assert.DoesNotContain(Engine.Log, line => line.StartsWith("Exception"));
+	}
+
+	[Fact]
+	public void TurnHandedToThePlayerRefuelsItsTankAnnouncesTheTurnAndGivesBackTheInput()
+	{
+		Battle();
+		map.CurrentTank = map.EnemyTank;
+		map.PlayerTank.Fuel = 1f;
+		map.PlayerTank.TankId = CurrentPlayer.ChoosenTank;
+		map.EnemyTank.TankId = GameManager.CurrentEnemy.ChoosenTank;
+		tk2dTextMesh text = GameGui.Instance.transform.FindChild("Text").GetComponent<tk2dTextMesh>();
+		bool? finished = null;
+
+		new ChangePlayerSimulator().ProcessMove(new ChangePlayer { ChangeToPlayer = true }, ok => finished = ok);
+		Frames(40);
+
+		Assert.Same(map.PlayerTank, map.CurrentTank);
+		Assert.Equal(Balance.CurrentBalance.InitialTankFuel + map.PlayerTank.FuelModifier, map.PlayerTank.Fuel);
+		Assert.True(text.renderer.enabled);
+		Assert.Equal(LanguageManager.Instance.Text[LanguageManager.YourTurnText], text.text);
+		Assert.Null(finished);
+		Frames(100);
+
+		Assert.False(text.renderer.enabled);
+		Assert.True(finished);
+		Assert.True(UserInput.Instance.IsEnabled);
+		Assert.True(MainMenuManager.Instance.Menus["GameGui"].Elements["TopSlider"].ResponseForEvents);
+	}
+
+	#region Helpers
+
+	/// <summary>
+	/// The battle scene after the map loaded, offline: managers, game and menu cameras, the map of
+	/// BattleTests with a sky, the game GUI and the end-of-round menus.
+	/// </summary>
+	private void Battle()
+	{
+		SetOffline(true);
+		new GameObject("SFSAPI").AddComponent<SFSAPICoreInternal>();
+		new GameObject("ServerTimer").AddComponent<ServerTimer>();
+		CurrentPlayer.Initialize(null);
+		GameManager.InitializeGameWithEnemy(TankPlayer.CreateRandom());
+		new GameObject("Scheduler").AddComponent<Scheduler>();
+		new GameObject("AssetQualityManager").AddComponent<AssetQualityManager>();
+		new GameObject("SceneManager").AddComponent<SceneManager>();
+		new GameObject("Loading").AddComponent<TankLoading>();
+		GameObject managers = new GameObject("TequilaManagers");
+		Camera menuCamera = managers.AddComponent<Camera>();
+		menuCamera.orthographic = true;
+		managers.AddComponent<MainMenuManager>();
+		managers.AddComponent<TankMenuTransition>();
+
+		map = BattleTests.MakeBattlefield();
+		foreach (Tank tank in new[] { map.PlayerTank, map.EnemyTank })
+		{
+			Part(tank.gameObject, "Collider/ColliderBody").AddComponent<SphereCollider>();
+			Part(tank.gameObject, "Smoke").AddComponent<EllipsoidParticleEmitter>();
+			// Where AfterCreate (the whole tank prefab with its animations) finds the barrel's head.
+			typeof(Tank).GetField("head", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(tank, Part(tank.gameObject, "Head").transform);
+			Part(tank.gameObject, "Collider/Trigger").AddComponent<SphereCollider>().isTrigger = true;
+			Part(tank.gameObject, "Collider/Trigger").AddComponent<WorldObjectTrigger>();
+		}
+		GameObject camera = new GameObject("GameCamera");
+		camera.AddComponent<Camera>().orthographic = true;
+		camera.AddComponent<GameCamera>();
+		// The sky turns with the camera (Battle2Tests makes it whole); here it stands still.
+		Environment sky = new GameObject("Environment").AddComponent<Environment>();
+		sky.MoveSun = false;
+		sky.MoveClouds = false;
+		sky.Sun = new GameObject("Sun").AddComponent<Sun>();
+		foreach (string part in new[] { "Eyes", "Mouth", "Eyes/EyeLeft/EyeLeftAnimation", "Eyes/EyeRight/EyeRightAnimation" })
+		{
+			Part(sky.Sun.gameObject, part).AddComponent<tk2dAnimatedSprite>();
+		}
+		Part(sky.Sun.gameObject, "Eyes/EyeLeft/EyeLeftAnimation").AddComponent<RandomAnimationPlay>();
+		Part(sky.Sun.gameObject, "Eyes/EyeRight/EyeRightAnimation").AddComponent<RandomAnimationPlay>();
+		foreach (string part in new[] { "Eyes/TearLeft", "Eyes/TearRight", "Mouth/Zzz1", "Mouth/Zzz2", "Mouth/Zzz3" })
+		{
+			Part(sky.Sun.gameObject, part).AddComponent<tk2dSprite>();
+		}
+		typeof(Environment).GetField("background", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(sky, new GameObject("Background"));
+		typeof(Map).GetProperty("Environment").SetValue(map, sky);
+
+		MakeGameGui();
+		MakeSummary();
+		MakeFinalScreen();
+		MakeEndOfBattle();
+		Engine.Frame();
+		// The world scene opens on the game GUI (it moves the options menu to its layer).
+		new GameObject("OptionsMenu");
+		MainMenuManager.Instance.SetActiveMenu("GameGui");
+	}
+
+	/// <summary>
+	/// The game GUI as its scene object holds it: sliders and tank bars from their prefabs, the
+	/// mode window, the weapon panel's parts and the finger. Its screen fitting (Initialize) needs
+	/// the whole weapon panel laid out, so its menu is put in Menus as it registers, not started.
+	/// </summary>
+	private static void MakeGameGui()
+	{
+		foreach (string slider in new[] { "TopSlider", "BottomSlider" })
+		{
+			GameObject prefab = Prefab("Prefabs/Menus/" + slider);
+			prefab.AddComponent<MenuElement>();
+			foreach (string part in new[] { "Name", "Money", "RankNumber", "NextRankNumber", "RankName" })
+			{
+				Part(prefab, "Background/" + part).AddComponent<tk2dTextMesh>();
+			}
+			Part(prefab, "Background/Avatar");
+			Part(prefab, "Background/RankBar");
+		}
+		GameObject bars = Prefab("Prefabs/Menus/TankBars");
+		TankBars tankBars = bars.AddComponent<TankBars>();
+		tankBars.LifeBar = Bar(bars, "LifeBar");
+		tankBars.FuelBar = Bar(bars, "FuelBar");
+
+		GameObject gui = new GameObject("GameGui");
+		gui.SetActive(false);
+		gui.AddComponent<MeshRenderer>();
+		TouchMenuManager menu = gui.AddComponent<TouchMenuManager>();
+		menu.enabled = false;
+		GameGuiWindows windows = gui.AddComponent<GameGuiWindows>();
+		windows.ModeWindow = Part(gui, "ModeWindow").AddComponent<tk2dSprite>();
+		windows.ModeText = Part(gui, "ModeWindow/Text").AddComponent<tk2dTextMesh>();
+		GameGuiWeapons2 weapons = gui.AddComponent<GameGuiWeapons2>();
+		weapons.WeaponChoose = Part(gui, "Weapons/WeaponChoose").AddComponent<SwipeChoose2>();
+		weapons.WeaponChoose.ObjectList = new GameObject[0];
+		weapons.WeaponComponent = Part(gui, "Weapons");
+		gui.AddComponent<GameGuiText>();
+		Part(gui, "Text/TextShadow").AddComponent<tk2dTextMesh>();
+		Part(gui, "Text").AddComponent<tk2dTextMesh>();
+		Part(gui, "MoreGamesButton").AddComponent<MenuElement>();
+		Part(gui, "NameBouds").AddComponent<MenuElement>();
+		Part(gui, "Finger/Press");
+		Part(gui, "Finger").AddComponent<TutorialFinger>();
+		gui.AddComponent<GameGui>();
+		gui.SetActive(true);
+		MainMenuManager.Instance.Menus["GameGui"] = menu;
+	}
+
+	private static GuiBar Bar(GameObject bars, string name)
+	{
+		GuiBar bar = Part(bars, name).AddComponent<GuiBar>();
+		bar.Bar = Part(bars, name + "/Bar");
+		bar.NameText = Part(bars, name + "/Name").AddComponent<tk2dTextMesh>();
+		bar.Background = Part(bars, name + "/Background").AddComponent<tk2dSprite>();
+		return bar;
+	}
+
+	/// <summary>
+	/// The summary: the share panel with its Twitter and Facebook buttons, the chat window and OK.
+	/// </summary>
+	private static void MakeSummary()
+	{
+		GameObject menu = Menu("Summary");
+		Part(menu, "ShareBackground/ShareText").AddComponent<tk2dTextMesh>();
+		Part(menu, "ShareBackground/ChatWindow/ChatText").AddComponent<InputField>();
+		Part(menu, "ShareBackground/ChatWindow/RewardGold").AddComponent<tk2dTextMesh>();
+		Part(menu, "ShareBackground/ChatWindow/RewardIcon").AddComponent<tk2dSprite>();
+		Part(menu, "Buttons");
+		foreach (string name in new[] { "Twitter", "Facebook" })
+		{
+			Button(menu, name + "Button");
+			Part(menu, name + "Button/RewardGold").AddComponent<tk2dTextMesh>();
+			Part(menu, name + "Button/RewardIcon").AddComponent<tk2dSprite>();
+			Part(menu, name + "Button/RewardBackground").AddComponent<tk2dSprite>();
+			Part(menu, name + "Button/" + name + "Icon").AddComponent<tk2dSprite>();
+		}
+		Button(menu, "OkButton");
+		menu.AddComponent<Summary>();
+	}
+
+	/// <summary>
+	/// The final screen: the banner, three opponent slots and the lobby button.
+	/// </summary>
+	private static void MakeFinalScreen()
+	{
+		GameObject menu = Menu("FinalScreen");
+		Part(menu, "BannerButton/Text1").AddComponent<tk2dTextMesh>();
+		Part(menu, "BannerButton/Text2").AddComponent<tk2dTextMesh>();
+		Part(menu, "BannerButton/BannerBackground").AddComponent<tk2dSprite>();
+		Part(menu, "BannerButton/Icon").AddComponent<tk2dSprite>();
+		for (int i = 1; i <= 3; i++)
+		{
+			GameObject slot = Button(menu, "Enemy" + i);
+			Part(slot, "AvatarFrame").AddComponent<tk2dSprite>();
+			Part(slot, "AvatarFrame/Avatar");
+			foreach (string text in new[] { "Name", "Title", "Play" })
+			{
+				Part(slot, text).AddComponent<tk2dTextMesh>();
+			}
+		}
+		Button(menu, "LobbyButton");
+		menu.AddComponent<FinalScreen>();
+	}
+
+	/// <summary>
+	/// The result screen with both players on its bar, and the wreck and banner prefabs the map
+	/// shows before it.
+	/// </summary>
+	private static void MakeEndOfBattle()
+	{
+		GameObject menu = Menu("EndOfBattle");
+		Part(menu, "ResultBar").AddComponent<tk2dSprite>();
+		foreach (string text in new[] { "Player/Name", "Enemy/Name", "ResultText", "VS" })
+		{
+			Part(menu, "ResultBar/" + text).AddComponent<tk2dTextMesh>();
+		}
+		Part(menu, "ResultBar/Player/Avatar");
+		Part(menu, "ResultBar/Enemy/Avatar");
+		Button(menu, "OkButton");
+		menu.AddComponent<EndOfBattle>();
+
+		GameObject wreck = Prefab("Prefabs/WorldObjects/TankDestroyed");
+		wreck.AddComponent<TankDestroyed>();
+		Part(wreck, "DestructionAnimation").AddComponent<tk2dAnimatedSprite>();
+		Part(wreck, "TankDestroyedAnimation");
+		Part(wreck, "Spring");
+		Part(wreck, "Gear");
+		GameObject banner = Prefab("Prefabs/WorldObjects/VictoryDefeatTransparent");
+		banner.AddComponent<VictoryDefeat>();
+		Part(banner, "Ribbon").AddComponent<tk2dAnimatedSprite>();
+		foreach (string part in new[] { "LeftWing", "RightWing", "Crown", "Skull", "Transparent", "LeftLine", "RightLine" })
+		{
+			Part(banner, part).AddComponent<tk2dSprite>();
+		}
+		Part(banner, "Transparent/Text").AddComponent<tk2dTextMesh>();
+	}
+
+	/// <summary>
+	/// A drop-down menu of the battle: its window (background grid, title) sized by
+	/// VerticalButtonsWindow.
+	/// </summary>
+	private static GameObject Menu(string name)
+	{
+		GameObject menu = new GameObject(name);
+		menu.AddComponent<MeshRenderer>();
+		menu.AddComponent<TouchMenuManager>();
+		GameObject window = Part(menu, "ResizableMenuWindow");
+		window.SetActive(false);
+		GridTexture grid = Part(window, "Background").AddComponent<GridTexture>();
+		grid.RowHeights = new[] { 0.2f, 0.2f, 0.2f, 0.2f, 0.2f };
+		grid.UVy = new[] { 1f, 0.8f, 0.6f, 0.4f, 0.2f, 0f };
+		VerticalButtonsWindow buttons = window.AddComponent<VerticalButtonsWindow>();
+		buttons.Background = grid;
+		buttons.textMesh = Part(window, "Title").AddComponent<tk2dTextMesh>();
+		buttons.RowsForTitle = new[] { 1 };
+		buttons.Buttons = new GameObject[0];
+		window.SetActive(true);
+		return menu;
+	}
+
+	private static GameObject Button(GameObject menu, string name)
+	{
+		GameObject button = Part(menu, name);
+		button.AddComponent<tk2dSprite>();
+		button.AddComponent<ProcedurallyAnimatedButton>();
+		return button;
+	}
+
+	/// <summary>
+	/// A click released on the element, as its menu hands it on.
+	/// </summary>
+	private static void Press(string menu, string element)
+	{
+		TouchMenuManager manager = MainMenuManager.Instance.Menus[menu];
+		MenuEvent click = new MenuEvent(MenuEventType.Special);
+		click.SpecialValue = 2;
+		manager.EventCallback.OnMenuEvent(manager.Elements[element], click);
+	}
+
+	/// <summary>
+	/// A prefab where AssetQualityManager looks for it at low quality.
+	/// </summary>
+	private static GameObject Prefab(string path)
+	{
+		GameObject prefab = Engine.CreatePrefab(path.Substring(path.LastIndexOf('/') + 1));
+		Engine.Assets["Low/" + path] = prefab;
+		return prefab;
+	}
+
+	/// <summary>
+	/// The child at a path of names, made with a renderer where it is missing.
+	/// </summary>
+	private static GameObject Part(GameObject parent, string path)
+	{
+		Transform current = parent.transform;
+		foreach (string name in path.Split('/'))
+		{
+			Transform next = current.Find(name);
+			if (next == null)
+			{
+				next = new GameObject(name).transform;
+				next.gameObject.AddComponent<MeshFilter>();
+				next.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+				next.parent = current;
+			}
+			current = next;
+		}
+		return current.gameObject;
+	}
+
+	private static void SetOffline(bool offline)
+	{
+		typeof(OfflineMode).GetProperty("IsOffline").SetValue(null, offline);
+	}
+
+	private static void Frames(int count)
+	{
+		for (int i = 0; i < count; i++)
+		{
+			Engine.Frame();
+		}
+	}
+
+	#endregion
+}
