@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Sfs2X.Entities.Data;
 using UnityEngine;
 using Xunit;
 
@@ -19,6 +20,7 @@ public class Battle4Tests : IDisposable
 	private readonly bool savedOffline = OfflineMode.IsOffline;
 	private readonly object savedPlayerData = PlayerData.GetValue(null);
 	private readonly string savedServerList = SFSAPIServerConfig.URL_LIST_OF_SERVERS;
+	private readonly SFSAPIExtensionResponses.RequestResponseDelegate savedResponses = SFSAPIExtensionResponses.onRequestResponse;
 
 	private Map map;
 
@@ -30,9 +32,15 @@ public class Battle4Tests : IDisposable
 
 	public void Dispose()
 	{
+		GameManager.QuitGame();
+		if (SFSAPIRequestQueue.Instance != null)
+		{
+			SFSAPIRequestQueue.Instance.ClearDataToSynchronize();
+		}
 		SetOffline(savedOffline);
 		PlayerData.SetValue(null, savedPlayerData);
 		SFSAPIServerConfig.URL_LIST_OF_SERVERS = savedServerList;
+		SFSAPIExtensionResponses.onRequestResponse = savedResponses;
 		Balance.CurrentBalance.LoadDefaultBalance();
 		Engine.Reset();
 	}
@@ -128,16 +136,224 @@ public class Battle4Tests : IDisposable
 		Assert.True(MainMenuManager.Instance.Menus["GameGui"].Elements["TopSlider"].ResponseForEvents);
 	}
 
+	[Fact]
+	public void RoundThatPassesARankShowsTheNewRankAndItsRewardsBeforeTheSummary()
+	{
+		Battle();
+		MakeLevelUp();
+		SetOffline(false);
+		// The turn came to the player (GameManager keeps the map to send with the round).
+		Simulator simulator = new Simulator(new ServerDataProvider(), new UserDataProvider());
+		GameManager.InitializeGameWithSimulator(simulator);
+		simulator.OnMoveFinished(new ChangePlayer { ChangeToPlayer = true }, true);
+		CurrentPlayer.Experience = Balance.CurrentEconomicBalance.ExperienceRank3 - Balance.CurrentEconomicBalance.ExperiencePerRound;
+
+		new ChangePlayerSimulator().ProcessMove(new ChangePlayer { ChangeToPlayer = false }, null);
+		Frames(90);
+
+		Assert.Equal("LevelUp", MainMenuManager.Instance.TopMenuName);
+		Transform frame = MainMenuManager.Instance.Menus["LevelUp"].transform.FindChild("Frame");
+		Assert.Equal(LanguageManager.Instance.Text[288].Replace("[RANK]", LanguageManager.Instance.Text[33]), frame.FindChild("Rank").GetComponent<tk2dTextMesh>().text);
+		Assert.Equal(LanguageManager.Instance.Text[289].Replace("[REWARD]", LanguageManager.Instance.Text[49]), frame.FindChild("Unlocked").GetComponent<tk2dTextMesh>().text);
+		Assert.Equal(new[] { "2", "3", "4" }, new[] { 1, 2, 3 }.Select(i => frame.FindChild("Level" + i + "/Num").GetComponent<tk2dTextMesh>().text));
+		// Rank 3 unlocks a tank, so it can be claimed in the shop.
+		Assert.True(frame.FindChild("Claim").gameObject.active);
+		Assert.False(MainMenuManager.Instance.Menus["Summary"].IsActive);
+
+		Press("LevelUp", "OkButton");
+
+		Assert.False(MainMenuManager.Instance.Menus["LevelUp"].IsActive);
+		Assert.Equal("Summary", MainMenuManager.Instance.TopMenuName);
+		tk2dTextMesh share = MainMenuManager.Instance.Menus["Summary"].transform.FindChild("ShareBackground/ShareText").GetComponent<tk2dTextMesh>();
+		Assert.StartsWith(LanguageManager.Instance.Text[312].Substring(0, 10), share.text);
+		Assert.Equal(GameTurn.EnemyTurn, GameManager.CurrentEnemy.Game.Turn);
+		Assert.DoesNotContain(Engine.Log, line => line.StartsWith("Exception"));
+	}
+
+	[Fact]
+	public void FinalScreenOffersTheInvitedAFriendWaitingAndARandomPlayerAndStartsTheChosenBattle()
+	{
+		FinalScreen screen = OfferOpponents();
+
+		Func<int, string, string> slot = (i, part) => screen.transform.FindChild("Enemy" + i + "/" + part).GetComponent<tk2dTextMesh>().text;
+		Assert.Equal(new[] { "invited", "waiting", "random1" }, new[] { 1, 2, 3 }.Select(i => slot(i, "Name")));
+		Assert.Equal(new[] { 194, 194, 195 }.Select(id => LanguageManager.Instance.Text[id]), new[] { 1, 2, 3 }.Select(i => slot(i, "Title")));
+
+		new GameObject("WorldScene").AddComponent<Scene>();
+		Press("FinalScreen", "Enemy2");
+		Frames(3);
+
+		Assert.Equal("waiting", GameManager.CurrentEnemy.Name);
+		Assert.Equal("WorldScene", SceneManager.Instance.CurrentSceneName);
+		Assert.False(Loading.Instance.IsEnabled);
+		Assert.DoesNotContain(Engine.Log, line => line.StartsWith("Exception"));
+	}
+
+	[Fact]
+	public void FirstHandOverToTheEnemySetsTheCameraAtOnceAnnouncesItsTurnAndLeavesTheInputOff()
+	{
+		Battle();
+		GameCamera.Instance.SetCameraImmediately(new Complex(3f, 3f), 0f, Balance.CurrentBalance.MinCameraSize);
+		map.EnemyTank.Fuel = 1f;
+		// A battle loaded already lost is not ended again on its first hand-over.
+		map.PlayerTank.SetLifeImmediately(0f);
+		tk2dTextMesh text = GameGui.Instance.transform.FindChild("Text").GetComponent<tk2dTextMesh>();
+		bool? finished = null;
+
+		new ChangePlayerSimulator().ProcessMove(new ChangePlayer { ChangeToPlayer = false, IsInitialChange = true }, ok => finished = ok);
+		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(TankDestroyed)));
+
+		Assert.Same(map.EnemyTank, map.CurrentTank);
+		Assert.Equal(Balance.CurrentBalance.InitialTankFuel + map.EnemyTank.FuelModifier, map.EnemyTank.Fuel);
+		// The wide view over the planet is taken at once, then the camera closes in on the enemy.
+		Engine.Frame();
+		Assert.InRange(GameCamera.Instance.Position.Absolute, 0f, 1f);
+		Frames(40);
+		Assert.Equal(LanguageManager.Instance.Text[LanguageManager.PlayerCameText].Replace("[NAME]", "Hermenegilda"), text.text);
+		Frames(100);
+
+		Assert.True(finished);
+		Assert.False(UserInput.Instance.IsEnabled);
+		Assert.False(MainMenuManager.Instance.Menus["Summary"].IsActive);
+	}
+
+	[Fact]
+	public void SummarySharesTheRankOverAKillOverASpecialShotAndOnlyThePlayersOwnNews()
+	{
+		Battle();
+		Transform summary = MainMenuManager.Instance.Menus["Summary"].transform;
+		Func<string> shown = () =>
+		{
+			GameGui.Instance.Windows.ShowSummary(true);
+			string text = summary.FindChild("Buttons").renderer.enabled ? summary.FindChild("ShareBackground/ShareText").GetComponent<tk2dTextMesh>().text : null;
+			GameGui.Instance.Windows.ShowSummary(false);
+			return text;
+		};
+		Func<int, string> news = id => LanguageManager.Instance.Text[id].Split('[')[0];
+
+		// Nothing to share: the share panel stays hidden.
+		Assert.Null(shown());
+		Summary.ChangeShareState(ShareState.HIT);
+		Assert.StartsWith(news(310), shown());
+		Summary.ChangeShareState(ShareState.SPECIAL);
+		Summary.ChangeShareState(ShareState.HIT);
+		Assert.StartsWith(news(309), shown());
+		Summary.ChangeShareState(ShareState.KILL);
+		Assert.StartsWith(news(308), shown());
+		map.CurrentTank = map.EnemyTank;
+		Summary.ChangeShareState(ShareState.HIT);
+		Assert.StartsWith(news(308), shown());
+		Summary.ChangeShareState(ShareState.RANK);
+		map.CurrentTank = map.PlayerTank;
+		Summary.ChangeShareState(ShareState.KILL);
+		Assert.StartsWith(news(312), shown());
+	}
+
+	[Fact]
+	public void RandomPlayerChosenOnTheFinalScreenIsInvitedAndTheBattleStartsWhenTheServerAllowsTheMove()
+	{
+		OfferOpponents();
+		new GameObject("WorldScene").AddComponent<Scene>();
+
+		Press("FinalScreen", "Enemy3");
+		Assert.Equal("last", GameManager.CurrentEnemy.Name);
+		SFSObject invited = new SFSObject();
+		invited.PutByte("s", 0);
+		SFSObject friend = new SFSObject();
+		friend.PutUtfString("u", "random1-uuid");
+		invited.PutSFSObject("d", friend);
+		SFSAPIExtensionResponses.onRequestResponse(RequestType.REQUEST_INVITE_FRIEND, SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR, invited);
+		Frames(3);
+		Assert.Equal("random1", GameManager.CurrentEnemy.Name);
+		Assert.Null(SceneManager.Instance.CurrentSceneName);
+		SFSObject allowed = new SFSObject();
+		allowed.PutByte("m", 1);
+		SFSAPIExtensionResponses.onRequestResponse(RequestType.REQUEST_START_GAME, SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR, allowed);
+		Frames(3);
+
+		Assert.Equal("WorldScene", SceneManager.Instance.CurrentSceneName);
+		Assert.False(Loading.Instance.IsEnabled);
+	}
+
+	[Theory]
+	[InlineData(2, 141)]
+	[InlineData(10, 418)]
+	public void LevelUpNamesTheRewardOfTheNewRankAndTheNextOneUpToTheLastRank(int rank, int reward)
+	{
+		Battle();
+		MakeLevelUp();
+		SetOffline(false);
+		CurrentPlayer.Experience = GameHelper.GetMinimalExpForRank(rank) - Balance.CurrentEconomicBalance.ExperiencePerRound;
+
+		GameGui.Instance.Windows.ShowLevelUp(true);
+
+		Transform frame = MainMenuManager.Instance.Menus["LevelUp"].transform.FindChild("Frame");
+		Assert.Equal(LanguageManager.Instance.Text[289].Replace("[REWARD]", LanguageManager.Instance.Text[reward]), frame.FindChild("Unlocked").GetComponent<tk2dTextMesh>().text);
+		string next = rank < 10 ? LanguageManager.Instance.Text[290].Replace("[NEXTREWARD]", LanguageManager.Instance.Text[49]).LineBreaks(40) + "\n\n\n" : LanguageManager.Instance.Text[328];
+		Assert.Equal(next, frame.FindChild("Next").GetComponent<tk2dTextMesh>().text);
+		Assert.False(frame.FindChild("Claim").gameObject.active);
+	}
+
 	#region Helpers
+
+	/// <summary>
+	/// Online, after a round: one friend waits for the player, one plays, the last opponent is the
+	/// current enemy, one player was invited and the server previews two random players; then the
+	/// final screen is shown.
+	/// </summary>
+	private FinalScreen OfferOpponents()
+	{
+		Battle(() =>
+		{
+			CurrentPlayer.Bonus.MarkTBonusAsAwarded(TankBonus.Type.Login);
+			SetOffline(false);
+			Friend("waiting", GameTurn.EnemyTurn);
+			Friend("playing", GameTurn.MyTurn);
+			GameManager.InitializeGameWithEnemy(Friend("last", GameTurn.EnemyTurn));
+		});
+		FinalScreen screen = (FinalScreen)MainMenuManager.Instance.Menus["FinalScreen"].EventCallback;
+		screen.AddInvitedEnemy(new TankPlayer(new SFSAPIFriend("invited-uuid", "invited", null)));
+		// One friend is waiting, so two random players are asked for.
+		SFSObject reply = new SFSObject();
+		reply.PutByte("p", (byte)ServerStatus.ON);
+		SFSArray players = new SFSArray();
+		foreach (string nick in new[] { "random1", "random2" })
+		{
+			SFSObject player = new SFSObject();
+			player.PutUtfString("u", nick + "-uuid");
+			player.PutUtfString("n", nick);
+			SFSObject item = new SFSObject();
+			item.PutSFSObject("d", player);
+			players.AddSFSObject(item);
+		}
+		reply.PutSFSArray("pf", players);
+		SFSAPIExtensionResponses.onRequestResponse(RequestType.REQUEST_PREVIEW_RANDOM, SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR, reply);
+		GameGui.Instance.Windows.ShowFinalScreen(true);
+		return screen;
+	}
+
+	/// <summary>
+	/// A friend in the friend list whose game is at the given turn.
+	/// </summary>
+	private static TankPlayer Friend(string nick, GameTurn turn)
+	{
+		SFSAPIFriend friend = new SFSAPIFriend(nick + "-uuid", nick, null);
+		SFSAPIData.FriendList[friend.UUID] = friend;
+		TankPlayer player = new TankPlayer(friend);
+		player.Game.Turn = turn;
+		return player;
+	}
 
 	/// <summary>
 	/// The battle scene after the map loaded, offline: managers, game and menu cameras, the map of
 	/// BattleTests with a sky, the game GUI and the end-of-round menus.
 	/// </summary>
-	private void Battle()
+	private void Battle(Action beforeStart = null)
 	{
 		SetOffline(true);
-		new GameObject("SFSAPI").AddComponent<SFSAPICoreInternal>();
+		GameObject server = new GameObject("SFSAPI");
+		server.AddComponent<SFSAPICoreInternal>();
+		server.AddComponent<SFSAPIRequestQueue>();
 		new GameObject("ServerTimer").AddComponent<ServerTimer>();
 		CurrentPlayer.Initialize(null);
 		GameManager.InitializeGameWithEnemy(TankPlayer.CreateRandom());
@@ -186,6 +402,10 @@ public class Battle4Tests : IDisposable
 		MakeSummary();
 		MakeFinalScreen();
 		MakeEndOfBattle();
+		if (beforeStart != null)
+		{
+			beforeStart();
+		}
 		Engine.Frame();
 		// The world scene opens on the game GUI (it moves the options menu to its layer).
 		new GameObject("OptionsMenu");
@@ -326,6 +546,27 @@ public class Battle4Tests : IDisposable
 			Part(banner, part).AddComponent<tk2dSprite>();
 		}
 		Part(banner, "Transparent/Text").AddComponent<tk2dTextMesh>();
+	}
+
+	/// <summary>
+	/// The level-up panel: the previous, new and next rank with their rewards, and the claim button.
+	/// </summary>
+	private static void MakeLevelUp()
+	{
+		GameObject menu = Menu("LevelUp");
+		for (int i = 1; i <= 3; i++)
+		{
+			Part(menu, "Frame/Unlock" + i).AddComponent<tk2dSprite>();
+			Part(menu, "Frame/Level" + i + "/Num").AddComponent<tk2dTextMesh>();
+		}
+		foreach (string text in new[] { "Next", "Rank", "Unlocked" })
+		{
+			Part(menu, "Frame/" + text).AddComponent<tk2dTextMesh>();
+		}
+		Part(menu, "Frame/Claim");
+		Button(menu, "OkButton");
+		menu.AddComponent<LevelUp>();
+		Engine.Frame();
 	}
 
 	/// <summary>
