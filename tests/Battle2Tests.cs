@@ -11,36 +11,14 @@ using Xunit;
 /// grenade's flight and burst breaking a stone, a mine's fuse, the fires burning out round by round
 /// and the bonus flags of the profile. The battle's camera, sky, shells and scenery are prefabs, so
 /// they are made here as the prefabs hold them (the parts the code finds by name), on the loaded map
-/// of BattleTests.
+/// of GameScene.MakeBattlefield.
 /// </summary>
-public class Battle2Tests : IDisposable
+public class Battle2Tests : GameScene
 {
-	private static readonly FieldInfo PlayerData = typeof(CurrentPlayer).GetField("data", BindingFlags.NonPublic | BindingFlags.Static);
-
-	private readonly bool savedOffline = OfflineMode.IsOffline;
-	private readonly object savedPlayerData = PlayerData.GetValue(null);
-	private readonly string savedServerList = SFSAPIServerConfig.URL_LIST_OF_SERVERS;
-
-	public Battle2Tests()
-	{
-		Engine.Reset();
-		SFSAPIServerConfig.URL_LIST_OF_SERVERS = "file:///nonexistent/servers.properties";
-	}
-
-	public void Dispose()
-	{
-		typeof(OfflineMode).GetProperty("IsOffline").SetValue(null, savedOffline);
-		PlayerData.SetValue(null, savedPlayerData);
-		SFSAPIServerConfig.URL_LIST_OF_SERVERS = savedServerList;
-		Mine.ResetCounters();
-		Balance.CurrentBalance.LoadDefaultBalance();
-		Engine.Reset();
-	}
-
 	[Fact]
 	public void CameraTurnsMovesAndZoomsToItsTargetTogetherThenCallsBack()
 	{
-		Map map = Field();
+		Map map = MakeBattleScene();
 		GameCamera camera = GameCamera.Instance;
 		camera.SetCameraImmediately(Complex.Zero, 0f, Balance.CurrentBalance.MinCameraSize);
 		int finished = 0;
@@ -64,7 +42,7 @@ public class Battle2Tests : IDisposable
 	[Fact]
 	public void FollowedObjectIsChasedOnlyOutsideTheMiddleOfTheViewAndZoomStopsAtItsLimit()
 	{
-		Field();
+		MakeBattleScene();
 		GameCamera camera = GameCamera.Instance;
 		camera.SetCameraImmediately(Complex.Zero, 0f, 10f);
 		GameObject shell = new GameObject("Shell");
@@ -93,7 +71,7 @@ public class Battle2Tests : IDisposable
 	[Fact]
 	public void GrenadeFliesBurstsBesideAStoneAndBreaksIt()
 	{
-		Map map = Field();
+		Map map = MakeBattleScene();
 		Balance.CurrentBalance.BulletOrbitTime = 0.5f;
 		GameObject stonePrefab = Prefab("Prefabs/WorldObjects/Stone1");
 		stonePrefab.AddComponent<SphereCollider>();
@@ -132,7 +110,7 @@ public class Battle2Tests : IDisposable
 	[Fact]
 	public void MineTouchedByATankExplodesAfterItsFuseAndLeavesTheMap()
 	{
-		Map map = Field();
+		Map map = MakeBattleScene();
 		GameObject prefab = Prefab("Prefabs/Effects/MineObstacle");
 		prefab.AddComponent<SphereCollider>().isTrigger = true;
 		prefab.AddComponent<Mine>();
@@ -162,7 +140,7 @@ public class Battle2Tests : IDisposable
 	[Fact]
 	public void FiresBurnOutOneLifeARoundAndLeaveTheMap()
 	{
-		Map map = BattleTests.MakeBattlefield();
+		Map map = MakeBattlefield();
 		Fire dying = MakeFire(map, 1f);
 		Fire burning = MakeFire(map, 2f);
 
@@ -176,7 +154,7 @@ public class Battle2Tests : IDisposable
 	[Fact]
 	public void BonusFlagsAreKeptBitByBitInTheProfile()
 	{
-		typeof(OfflineMode).GetProperty("IsOffline").SetValue(null, true);
+		SetOffline(true);
 		new GameObject("SFSAPI").AddComponent<SFSAPICoreInternal>();
 		new GameObject("ServerTimer").AddComponent<ServerTimer>();
 		CurrentPlayer.Initialize(null);
@@ -199,71 +177,6 @@ public class Battle2Tests : IDisposable
 	#region Helpers
 
 	/// <summary>
-	/// The loaded map of BattleTests with the battle scene's scheduler, asset manager and game
-	/// camera, and the sky the map makes from its prefabs (background, clouds, the sun's face).
-	/// </summary>
-	private static Map Field()
-	{
-		Map map = BattleTests.MakeBattlefield();
-		new GameObject("Scheduler").AddComponent<Scheduler>();
-		new GameObject("AssetQualityManager").AddComponent<AssetQualityManager>();
-		GameObject camera = new GameObject("GameCamera");
-		camera.AddComponent<Camera>().orthographic = true;
-		camera.AddComponent<GameCamera>();
-		Prefab("Prefabs/Environment/Environment").AddComponent<Environment>();
-		Prefab("Prefabs/Environment/Background");
-		GameObject cloud = Prefab("Prefabs/Environment/Cloud");
-		cloud.AddComponent<tk2dSprite>();
-		cloud.AddComponent<Cloud>();
-		GameObject sun = Prefab("Prefabs/Environment/Sun");
-		sun.AddComponent<Sun>();
-		foreach (string part in new[] { "Eyes", "Mouth", "Eyes/EyeLeft/EyeLeftAnimation", "Eyes/EyeRight/EyeRightAnimation" })
-		{
-			Child(sun, part).AddComponent<tk2dAnimatedSprite>();
-		}
-		foreach (string part in new[] { "Eyes/EyeLeft/EyeLeftAnimation", "Eyes/EyeRight/EyeRightAnimation" })
-		{
-			Child(sun, part).AddComponent<RandomAnimationPlay>();
-		}
-		foreach (string part in new[] { "Eyes/TearLeft", "Eyes/TearRight", "Mouth/Zzz1", "Mouth/Zzz2", "Mouth/Zzz3" })
-		{
-			Child(sun, part).AddComponent<tk2dSprite>();
-		}
-		typeof(Map).GetMethod("CreateEnvironment", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(map, null);
-		Engine.Frame();
-		return map;
-	}
-
-	/// <summary>
-	/// A prefab where AssetQualityManager looks for it at low quality.
-	/// </summary>
-	private static GameObject Prefab(string path)
-	{
-		GameObject prefab = Engine.CreatePrefab(path.Substring(path.LastIndexOf('/') + 1));
-		Engine.Assets["Low/" + path] = prefab;
-		return prefab;
-	}
-
-	/// <summary>
-	/// The child at a path of names, made where it is missing.
-	/// </summary>
-	private static GameObject Child(GameObject parent, string path)
-	{
-		Transform current = parent.transform;
-		foreach (string name in path.Split('/'))
-		{
-			Transform next = current.Find(name);
-			if (next == null)
-			{
-				next = new GameObject(name).transform;
-				next.parent = current;
-			}
-			current = next;
-		}
-		return current.gameObject;
-	}
-
-	/// <summary>
 	/// A map object made from its data as the map loads it.
 	/// </summary>
 	private static WorldObject CreateObject(Map map, WorldObjectData data)
@@ -278,14 +191,6 @@ public class Battle2Tests : IDisposable
 		fire.SetLifeImmediately(life);
 		map.AddWorldObject(fire);
 		return fire;
-	}
-
-	private static void Frames(int count)
-	{
-		for (int i = 0; i < count; i++)
-		{
-			Engine.Frame();
-		}
 	}
 
 	#endregion

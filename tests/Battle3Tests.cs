@@ -9,43 +9,13 @@ using Xunit;
 /// drives, aims and shots, and the weapon panel (GameGuiWeapons2) choosing, arming and charging
 /// weapons. The game screen, the virtual pad and the tank's parts are prefabs, so they are made
 /// here as the prefabs hold them (the parts the code finds by name, the inspector fields set), on
-/// the field of Battle2Tests.
+/// the battle scene of GameScene.MakeBattleScene.
 /// </summary>
-public class Battle3Tests : IDisposable
+public class Battle3Tests : GameScene
 {
-	private static readonly FieldInfo PlayerData = typeof(CurrentPlayer).GetField("data", BindingFlags.NonPublic | BindingFlags.Static);
-
-	private readonly bool savedOffline = OfflineMode.IsOffline;
-	private readonly object savedPlayerData = PlayerData.GetValue(null);
-	private readonly string savedServerList = SFSAPIServerConfig.URL_LIST_OF_SERVERS;
-	private readonly int savedCashToSynchronize = GameManager.DataToSynchronize.CashToSynchronize;
-
 	private Map map;
 	private GameGui gui;
 	private readonly List<Move> moves = new List<Move>();
-
-	public Battle3Tests()
-	{
-		Engine.Reset();
-		SFSAPIServerConfig.URL_LIST_OF_SERVERS = "file:///nonexistent/servers.properties";
-	}
-
-	public void Dispose()
-	{
-		GameManager.QuitGame();
-		if (SFSAPIRequestQueue.Instance != null)
-		{
-			SFSAPIRequestQueue.Instance.ClearDataToSynchronize();
-		}
-		typeof(OfflineMode).GetProperty("IsOffline").SetValue(null, savedOffline);
-		PlayerData.SetValue(null, savedPlayerData);
-		SFSAPIServerConfig.URL_LIST_OF_SERVERS = savedServerList;
-		GameManager.DataToSynchronize.CashToSynchronize = savedCashToSynchronize;
-		TutorialMode.DeactivateTutorial();
-		Mine.ResetCounters();
-		Balance.CurrentBalance.LoadDefaultBalance();
-		Engine.Reset();
-	}
 
 	[Fact]
 	public void DragBesideTheTankDrivesItThenTheArmedWeaponIsAimedAndFiredOnRelease()
@@ -159,24 +129,17 @@ public class Battle3Tests : IDisposable
 	/// </summary>
 	private void Battle()
 	{
-		typeof(OfflineMode).GetProperty("IsOffline").SetValue(null, true);
-		GameObject server = new GameObject("SFSAPI");
-		server.AddComponent<SFSAPICoreInternal>();
-		server.AddComponent<SFSAPIRequestQueue>();
+		SetOffline(true);
+		MakeClient();
 		new GameObject("ServerTimer").AddComponent<ServerTimer>();
 		CurrentPlayer.Initialize(null);
-		map = (Map)typeof(Battle2Tests).GetMethod("Field", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+		map = MakeBattleScene();
 		ArmTank(map.PlayerTank);
 		ArmTank(map.EnemyTank);
 		Engine.Log.Clear();
 		GameManager.InitializeGameWithEnemy(TankPlayer.CreateRandom());
 
-		GameObject managers = new GameObject("TequilaManagers");
-		managers.AddComponent<Camera>().orthographic = true;
-		managers.AddComponent<MainMenuManager>();
-		managers.AddComponent<TankMenuTransition>();
-		new GameObject("Loading").AddComponent<TankLoading>();
-		new GameObject("SceneManager").AddComponent<SceneManager>();
+		MakeMenuManagers();
 		gui = MakeGameGui();
 		GameObject pad = new GameObject("VirtualPad");
 		pad.AddComponent<tk2dSprite>();
@@ -307,34 +270,12 @@ public class Battle3Tests : IDisposable
 	}
 
 	/// <summary>
-	/// A prefab where AssetQualityManager looks for it at low quality.
-	/// </summary>
-	private static GameObject Prefab(string path)
-	{
-		GameObject prefab = Engine.CreatePrefab(path.Substring(path.LastIndexOf('/') + 1));
-		Engine.Assets["Low/" + path] = prefab;
-		return prefab;
-	}
-
-	/// <summary>
 	/// The child at a path of names (made where missing) with a renderer of a unit quad and the
 	/// given components.
 	/// </summary>
 	private static GameObject Part(GameObject parent, string path, params Type[] components)
 	{
-		Transform current = parent.transform;
-		foreach (string name in path.Split('/'))
-		{
-			Transform next = current.Find(name);
-			if (next == null)
-			{
-				next = new GameObject(name).transform;
-				next.parent = current;
-				next.localPosition = Vector3.zero;
-			}
-			current = next;
-		}
-		GameObject part = current.gameObject;
+		GameObject part = Child(parent, path);
 		if (part.GetComponent<Renderer>() == null && Array.IndexOf(components, typeof(LineRenderer)) < 0)
 		{
 			part.AddComponent<MeshRenderer>();
@@ -345,13 +286,6 @@ public class Battle3Tests : IDisposable
 		}
 		part.renderer.sharedMaterial = part.renderer.sharedMaterial ?? new Material((Shader)null);
 		return part;
-	}
-
-	private static MenuEvent Click()
-	{
-		MenuEvent click = new MenuEvent(MenuEventType.Special);
-		click.SpecialValue = 2;
-		return click;
 	}
 
 	/// <summary>
@@ -372,14 +306,6 @@ public class Battle3Tests : IDisposable
 	{
 		Input.SimulatedTouches.Clear();
 		Engine.Frame();
-	}
-
-	private static void Frames(int count)
-	{
-		for (int i = 0; i < count; i++)
-		{
-			Engine.Frame();
-		}
 	}
 
 	#endregion

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Sfs2X;
-using Sfs2X.Entities.Data;
-using ServerStandIn;
 using UnityEngine;
 using Xunit;
 
@@ -16,46 +13,16 @@ using Xunit;
 /// The battle's menus, tanks, planet scenery and bullets are prefabs, so the field is made here as
 /// the loaded map holds it: a planet, two tanks and the managers.
 /// </summary>
-public class BattleTests : IDisposable
+public class BattleTests : GameScene
 {
-	private static readonly FieldInfo PlayerData = typeof(CurrentPlayer).GetField("data", BindingFlags.NonPublic | BindingFlags.Static);
-
-	private readonly List<RequestType> replies = new List<RequestType>();
-	private readonly SFSAPIExtensionResponses.RequestResponseDelegate savedResponses = SFSAPIExtensionResponses.onRequestResponse;
-	private readonly bool savedOffline = OfflineMode.IsOffline;
-	private readonly object savedPlayerData = PlayerData.GetValue(null);
-
 	public BattleTests()
 	{
-		Engine.Reset();
-		GameServer.Reset();
-		SmartFox.ServerAddress = "127.0.0.1";
-		SFSAPIServerConfig.URL_LIST_OF_SERVERS = "file:///nonexistent/servers.properties";
 		// As the scenes hold them: the SmartFox client and its request queue.
-		GameObject server = new GameObject("SFSAPI");
-		server.AddComponent<SFSAPICoreInternal>();
-		server.AddComponent<SFSAPIRequestQueue>();
+		MakeClient();
 		new GameObject("ServerTimer").AddComponent<ServerTimer>();
 		new GameObject("Scheduler").AddComponent<Scheduler>();
 		// Only the battle's own handlers listen (menus of earlier tests are gone).
-		SFSAPIExtensionResponses.onRequestResponse = (type, code, parameters) => replies.Add(type);
-	}
-
-	public void Dispose()
-	{
-		GameManager.QuitGame();
-		SFSAPIExtensionResponses.onRequestResponse = savedResponses;
-		SetOffline(savedOffline);
-		PlayerData.SetValue(null, savedPlayerData);
-		TutorialMode.DeactivateTutorial();
-		Balance.CurrentBalance.LoadDefaultBalance();
-		if (SFSAPIRequestQueue.Instance != null)
-		{
-			SFSAPIRequestQueue.Instance.ClearDataToSynchronize();
-		}
-		Engine.Reset();
-		GameServer.Reset();
-		SmartFox.ServerAddress = null;
+		SFSAPIExtensionResponses.onRequestResponse = Record;
 	}
 
 	[Fact]
@@ -236,13 +203,13 @@ public class BattleTests : IDisposable
 		Assert.Same(PlayerData.GetValue(null), SFSAPIData.PlayerInfo);
 
 		// A second login of the day is not paid again, and nothing is sent.
-		replies.Clear();
+		Replies.Clear();
 		finished = false;
 		GameManager.SynchronizeLoginBonus(() => finished = true);
 		Assert.True(finished);
 		Assert.Equal(cash + Balance.CurrentEconomicBalance.GoldOnStart, CurrentPlayer.Cash);
 		Frames(10);
-		Assert.Empty(replies);
+		Assert.Empty(Replies);
 	}
 
 	[Fact]
@@ -267,39 +234,6 @@ public class BattleTests : IDisposable
 
 	#region Helpers
 
-	/// <summary>
-	/// The loaded battle map: managers, a planet of radius 8.7 and both tanks, the player's current.
-	/// </summary>
-	internal static Map MakeBattlefield()
-	{
-		if (TransformManager.Instance == null)
-		{
-			new GameObject("TransformManager").AddComponent<TransformManager>();
-		}
-		new GameObject("UserInput").AddComponent<UserInput>().IsEnabled = false;
-		GameObject mapObject = new GameObject("Map");
-		mapObject.AddComponent<MapCreator>();
-		Map map = mapObject.AddComponent<Map>();
-		GameObject planet = new GameObject("Planet");
-		new GameObject("PlanetSprite").transform.parent = planet.transform;
-		planet.AddComponent<SphereCollider>().radius = 8.7f;
-		typeof(Map).GetProperty("Planet").SetValue(map, planet.AddComponent<Planet>());
-		map.PlayerTank = MakeTank(map, 0.5f);
-		map.EnemyTank = MakeTank(map, 3.5f);
-		map.CurrentTank = map.PlayerTank;
-		return map;
-	}
-
-	private static Tank MakeTank(Map map, float position)
-	{
-		Tank tank = new GameObject("Tank").AddComponent<Tank>();
-		tank.MoveToPositionImmediately(position);
-		tank.SetLifeImmediately(Balance.CurrentBalance.InitialTankLife);
-		tank.Fuel = Balance.CurrentBalance.InitialTankFuel;
-		map.AddWorldObject(tank);
-		return tank;
-	}
-
 	private static DataProvider FirstProvider(WorldScene scene)
 	{
 		return (DataProvider)typeof(WorldScene).GetMethod("CreateFirstProvider", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(scene, null);
@@ -313,57 +247,6 @@ public class BattleTests : IDisposable
 			moves.Add(move);
 		}
 		return moves;
-	}
-
-	private static void SetOffline(bool offline)
-	{
-		typeof(OfflineMode).GetProperty("IsOffline").SetValue(null, offline);
-	}
-
-
-	private static void InitializeCurrentPlayer()
-	{
-		bool ready = false;
-		CurrentPlayer.Initialize(() => ready = true);
-		Frames(200, () => ready);
-		Assert.True(ready);
-	}
-
-	/// <summary>
-	/// A new account, logged in: { uuid, nick, password }.
-	/// </summary>
-	private string[] Register()
-	{
-		replies.Clear();
-		SFSAPIExtensionRequests.Login("en");
-		Await(RequestType.REQUEST_LOGIN);
-		return new[] { SFSAPIData.UUID, SFSAPIData.Nick(), SFSApiResponseParser.GetPassword(lastLogin) };
-	}
-
-	private SFSObject lastLogin;
-
-	private void Logout()
-	{
-		SFSAPIExtensionRequests.Logout();
-		Await(RequestType.REQUEST_LOGOUT);
-	}
-
-	private void Await(RequestType type)
-	{
-		SFSAPIExtensionResponses.RequestResponseDelegate keep = (t, code, parameters) => { if (t == RequestType.REQUEST_LOGIN) lastLogin = parameters; };
-		SFSAPIExtensionResponses.onRequestResponse += keep;
-		Frames(300, () => replies.Contains(type));
-		SFSAPIExtensionResponses.onRequestResponse -= keep;
-		Assert.Contains(type, replies);
-		replies.Clear();
-	}
-
-	private static void Frames(int count, Func<bool> until = null)
-	{
-		for (int i = 0; i < count && (until == null || !until()); i++)
-		{
-			Engine.Frame();
-		}
 	}
 
 	#endregion

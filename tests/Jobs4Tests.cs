@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using Sfs2X;
-using Sfs2X.Entities.Data;
-using ServerStandIn;
 using UnityEngine;
 using Xunit;
 
@@ -12,60 +9,21 @@ using Xunit;
 /// prefabs, the summary's Facebook and Twitter shares, the final screen's ad counter, the credits
 /// opened from the options and the developer screen that moves the current tank.
 /// </summary>
-public class Jobs4Tests : IDisposable
+public class Jobs4Tests : GameScene
 {
-	private static readonly FieldInfo PlayerData = typeof(CurrentPlayer).GetField("data", BindingFlags.NonPublic | BindingFlags.Static);
-
-	private readonly List<RequestType> replies = new List<RequestType>();
-
-	// The static state as it was before the test, put back afterwards.
-	private readonly SFSAPIExtensionResponses.RequestResponseDelegate savedResponses = SFSAPIExtensionResponses.onRequestResponse;
-	private readonly SFSAPISocialRequestsAndResponses.FacebookResultDelegate savedFacebookPost = SFSAPISocialRequestsAndResponses.onFacebookPostDelegate;
-	private readonly SFSAPISocialRequestsAndResponses.TwitterResultDelegate savedTwitterLogin = SFSAPISocialRequestsAndResponses.onTwitterLoginDelegate;
-	private readonly bool savedOffline = OfflineMode.IsOffline;
-	private readonly object savedPlayerData = PlayerData.GetValue(null);
-	private readonly string savedServerList = SFSAPIServerConfig.URL_LIST_OF_SERVERS;
-
 	public Jobs4Tests()
 	{
-		Engine.Reset();
-		GameServer.Reset();
-		SmartFox.ServerAddress = "127.0.0.1";
-		SFSAPIServerConfig.URL_LIST_OF_SERVERS = "file:///nonexistent/servers.properties";
-		SFSAPIExtensionResponses.onRequestResponse += (type, code, parameters) => replies.Add(type);
+		SFSAPIExtensionResponses.onRequestResponse += Record;
 
 		// As the scenes hold them: the client, the menus, overlays, timers and the sliders' prefabs.
-		GameObject server = new GameObject("SFSAPI");
-		server.AddComponent<SFSAPICoreInternal>();
-		server.AddComponent<SFSAPIRequestQueue>();
-		GameObject managers = new GameObject("TequilaManagers");
-		managers.AddComponent<Camera>().orthographic = true;
-		managers.AddComponent<MainMenuManager>();
-		managers.AddComponent<TankMenuTransition>();
-		new GameObject("SceneManager").AddComponent<SceneManager>();
-		new GameObject("Loading").AddComponent<TankLoading>();
+		MakeClient();
+		MakeMenuManagers();
 		new GameObject("Scheduler").AddComponent<Scheduler>();
 		new GameObject("ServerTimer").AddComponent<ServerTimer>();
 		new GameObject("TransformManager").AddComponent<TransformManager>();
 		new GameObject("AssetQualityManager").AddComponent<AssetQualityManager>();
 		MakeSliderPrefab("TopSlider", "Name", "RankNumber", "NextRankNumber", "RankName");
 		MakeSliderPrefab("BottomSlider", "Money");
-	}
-
-	public void Dispose()
-	{
-		GameManager.QuitGame();
-		SFSAPIExtensionResponses.onRequestResponse = savedResponses;
-		SFSAPISocialRequestsAndResponses.onFacebookPostDelegate = savedFacebookPost;
-		SFSAPISocialRequestsAndResponses.onTwitterLoginDelegate = savedTwitterLogin;
-		SetOffline(savedOffline);
-		PlayerData.SetValue(null, savedPlayerData);
-		SFSAPIServerConfig.URL_LIST_OF_SERVERS = savedServerList;
-		SFSAPIRequestQueue.Instance.ClearDataToSynchronize();
-		Input.SimulatedKeysUp.Clear();
-		Engine.Reset();
-		GameServer.Reset();
-		SmartFox.ServerAddress = null;
 	}
 
 	[Fact]
@@ -77,7 +35,7 @@ public class Jobs4Tests : IDisposable
 		CurrentPlayer.Cash = 1234;
 		CurrentPlayer.Experience = 150;
 
-		OptionsMenuEvent options = MakeMenu("OptionsMenu").AddComponent<OptionsMenuEvent>();
+		OptionsMenuEvent options = MakeTankMenu("OptionsMenu").AddComponent<OptionsMenuEvent>();
 		options.RefreshTankMenu();
 
 		int rank;
@@ -98,20 +56,15 @@ public class Jobs4Tests : IDisposable
 	{
 		// The battle's enemy is a friend invited by nick; the battle's map has the player's tank.
 		SetOffline(false);
-		SFSAPIExtensionRequests.Login("en");
-		Await(RequestType.REQUEST_LOGIN);
-		string friend = SFSAPIData.UUID;
-		string friendNick = SFSAPIData.Nick();
-		SFSAPIExtensionRequests.Logout();
-		Await(RequestType.REQUEST_LOGOUT);
+		string[] friend = RegisterAndLogout();
 		Register();
-		SFSAPIExtensionRequests.InviteByNick(friendNick);
+		SFSAPIExtensionRequests.InviteByNick(friend[1]);
 		Await(RequestType.REQUEST_INVITE_FRIEND);
 		InitializeCurrentPlayer();
-		GameManager.InitializeGameWithEnemy(new TankPlayer(SFSAPIData.FriendList[friend]));
-		BattleTests.MakeBattlefield();
+		GameManager.InitializeGameWithEnemy(new TankPlayer(SFSAPIData.FriendList[friend[0]]));
+		MakeBattlefield();
 		Summary.ChangeShareState(ShareState.HIT);
-		Summary summary = MakeMenu("Summary").AddComponent<Summary>();
+		Summary summary = MakeTankMenu("Summary").AddComponent<Summary>();
 		foreach (string name in new[] { "FacebookButton", "TwitterButton" })
 		{
 			MakeChild(summary.gameObject, name).AddComponent<ProcedurallyAnimatedButton>();
@@ -142,7 +95,7 @@ public class Jobs4Tests : IDisposable
 		SetOffline(true);
 		List<int> ads = new List<int>();
 		AdsManager.Instance.OnAdHide += network => ads.Add(network);
-		GameObject menu = MakeMenu("FinalScreen");
+		GameObject menu = MakeTankMenu("FinalScreen");
 		menu.AddComponent<FinalScreen>();
 		// Registered as TouchMenuManager.Register does (its Initialize needs the banner).
 		MainMenuManager.Instance.Menus["FinalScreen"] = menu.GetComponent<TouchMenuManager>();
@@ -167,21 +120,10 @@ public class Jobs4Tests : IDisposable
 	[Fact]
 	public void AboutButtonOfTheOptionsOpensTheCreditsWhichScrollUntilOk()
 	{
-		OptionsMenuEvent options = MakeMenu("OptionsMenu").AddComponent<OptionsMenuEvent>();
+		OptionsMenuEvent options = MakeTankMenu("OptionsMenu").AddComponent<OptionsMenuEvent>();
 		MakeChild(options.gameObject, "AboutButton").AddComponent<ProcedurallyAnimatedButton>();
 		// The account fields every options event also passes through.
-		foreach (string[] names in new[] { new[] { "AdvanceNickChange", "NickInput" }, new[] { "AdvanceEmailChange", "EmailInput" }, new[] { "AdvancePassword", "PasswordInput", "RepeatPasswordInput" } })
-		{
-			ManagedInputField field = MakeChild(options.gameObject, names[0]).AddComponent<ManagedInputField>();
-			field.Button = MakeChild(field.gameObject, names[0] + "Button").AddComponent<ProcedurallyAnimatedButton>();
-			field.Inputs = new ManagedInputField.InputFieldInfo[names.Length - 1];
-			for (int i = 1; i < names.Length; i++)
-			{
-				InputField input = MakeChild(field.gameObject, names[i]).AddComponent<InputField>();
-				input.gameObject.AddComponent<tk2dTextMesh>();
-				field.Inputs[i - 1] = new ManagedInputField.InputFieldInfo { Field = input, ReplaceText = MakeChild(field.gameObject, "ReplaceText").AddComponent<tk2dTextMesh>() };
-			}
-		}
+		MakeAccountFields(options.gameObject);
 		options.MenuManager.RetrieveElements();
 		Credits credits = MakeCredits();
 		Engine.Frame();
@@ -216,7 +158,7 @@ public class Jobs4Tests : IDisposable
 	[Fact]
 	public void KeysAAndBOfTheDeveloperScreenMoveTheCurrentTank()
 	{
-		Map map = BattleTests.MakeBattlefield();
+		Map map = MakeBattlefield();
 		map.CurrentTank = map.EnemyTank;
 		GameObject prefab = Engine.CreatePrefab("ObnerixGarbageTest");
 		prefab.AddComponent<ObnerixGarbageTest>().objects = new GameObject[0];
@@ -269,7 +211,7 @@ public class Jobs4Tests : IDisposable
 	/// </summary>
 	private static Credits MakeCredits()
 	{
-		GameObject menu = MakeMenu("Credits");
+		GameObject menu = MakeTankMenu("Credits");
 		Credits credits = menu.AddComponent<Credits>();
 		credits.RenderPlane = MakeChild(menu, "RenderPlane");
 		credits.ObjectsToRenderRoot = MakeChild(menu, "Root").AddComponent<MenuElement>();
@@ -295,73 +237,14 @@ public class Jobs4Tests : IDisposable
 		return menu.transform.FindChild(path).GetComponent<tk2dTextMesh>().text;
 	}
 
-	private static MenuEvent Click()
-	{
-		MenuEvent click = new MenuEvent(MenuEventType.Special);
-		click.SpecialValue = 2;
-		return click;
-	}
-
-	private void Await(RequestType type)
-	{
-		for (int frame = 0; frame < 300 && !replies.Contains(type); frame++)
-		{
-			Engine.Frame();
-		}
-		Assert.Contains(type, replies);
-		replies.Clear();
-	}
-
-	private void Register()
-	{
-		SFSAPIExtensionRequests.Login("en");
-		Await(RequestType.REQUEST_LOGIN);
-	}
-
-	private static void InitializeCurrentPlayer()
-	{
-		bool ready = false;
-		CurrentPlayer.Initialize(() => ready = true);
-		for (int frame = 0; frame < 200 && !ready; frame++)
-		{
-			Engine.Frame();
-		}
-		Assert.True(ready);
-	}
-
-	private static void Frames(int count)
-	{
-		for (int i = 0; i < count; i++)
-		{
-			Engine.Frame();
-		}
-	}
-
-	private static void SetOffline(bool offline)
-	{
-		typeof(OfflineMode).GetProperty("IsOffline").SetValue(null, offline);
-	}
-
 	/// <summary>
 	/// A menu object with its manager and background, as the menu prefabs hold them.
 	/// </summary>
-	private static GameObject MakeMenu(string name)
+	private static GameObject MakeTankMenu(string name)
 	{
-		GameObject menu = MakeChild(null, name);
-		menu.AddComponent<TouchMenuManager>();
+		GameObject menu = MakeMenu(name);
 		MakeChild(menu, "Background");
 		return menu;
-	}
-
-	private static GameObject MakeChild(GameObject parent, string name)
-	{
-		GameObject child = new GameObject(name);
-		child.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
-		if (parent != null)
-		{
-			child.transform.parent = parent.transform;
-		}
-		return child;
 	}
 
 	#endregion

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using Sfs2X;
 using Sfs2X.Entities.Data;
 using ServerStandIn;
 using UnityEngine;
@@ -13,74 +12,15 @@ using Xunit;
 /// login, the timeout dialog after a lost connection, the nick check, the password reset, the
 /// server clock, the lobby poke and the ads.
 /// </summary>
-public class JobsTests : IDisposable
+public class JobsTests : GameScene
 {
-	private static readonly FieldInfo PlayerData = typeof(CurrentPlayer).GetField("data", BindingFlags.NonPublic | BindingFlags.Static);
-
-	private readonly List<KeyValuePair<RequestType, SFSObject>> replies = new List<KeyValuePair<RequestType, SFSObject>>();
-	private readonly List<SFSAPIExtensionResponses.ExtensionResponseErrorCode> codes = new List<SFSAPIExtensionResponses.ExtensionResponseErrorCode>();
-
-	// The static state as it was before the test, put back afterwards.
-	private readonly SFSAPIExtensionResponses.RequestResponseDelegate savedResponses;
-	private readonly SFSAPIConnectionResponses.ConnectStartDelegate savedConnectStart = SFSAPIConnectionResponses.ConnectStart;
-	private readonly SFSAPIConnectionResponses.ConnectionLostDelegate savedConnectionLost = SFSAPIConnectionResponses.ConnectionLost;
-	private readonly SFSAPIData.FriendListDelegate savedFriendListChanged = SFSAPIData.delegateFriendListChanged;
-	private readonly bool savedOffline = OfflineMode.IsOffline;
-	private readonly object savedPlayerData = PlayerData.GetValue(null);
-	private readonly string savedServerList = SFSAPIServerConfig.URL_LIST_OF_SERVERS;
-
 	private readonly DialogWindow dialog;
 
 	public JobsTests()
 	{
-		Engine.Reset();
-		GameServer.Reset();
-		SmartFox.ServerAddress = "127.0.0.1";
-		// The handlers LoginManager and OfflineMode attach once for the whole run.
-		SFSAPIExtensionResponses.RequestResponseDelegate offline = (SFSAPIExtensionResponses.RequestResponseDelegate)Delegate.CreateDelegate(
-			typeof(SFSAPIExtensionResponses.RequestResponseDelegate), typeof(OfflineMode).GetMethod("OnRequestResponse", BindingFlags.NonPublic | BindingFlags.Static));
-		SFSAPIExtensionResponses.onRequestResponse -= offline;
-		SFSAPIExtensionResponses.onRequestResponse += offline;
-		SFSAPIExtensionResponses.onRequestResponse -= LoginManager.Instance.OnRequestResponse;
-		SFSAPIExtensionResponses.onRequestResponse += LoginManager.Instance.OnRequestResponse;
-		savedResponses = SFSAPIExtensionResponses.onRequestResponse;
-		SFSAPIServerConfig.URL_LIST_OF_SERVERS = "file:///nonexistent/servers.properties";
-
-		// As the scenes hold them: the client, the queue, the menus, scenes, overlays and timers.
-		GameObject server = new GameObject("SFSAPI");
-		server.AddComponent<SFSAPICoreInternal>();
-		server.AddComponent<SFSAPIRequestQueue>();
-		GameObject managers = new GameObject("TequilaManagers");
-		Camera camera = managers.AddComponent<Camera>();
-		camera.orthographic = true;
-		managers.AddComponent<MainMenuManager>();
-		managers.AddComponent<TankMenuTransition>();
-		new GameObject("SceneManager").AddComponent<SceneManager>();
-		new GameObject("Loading").AddComponent<TankLoading>();
-		new GameObject("Scheduler").AddComponent<Scheduler>();
-		new GameObject("ServerTimer").AddComponent<ServerTimer>();
-		dialog = MakeDialog();
-		MainMenuManager.Instance.dialogs = new DialogWindow[] { dialog };
-
+		KeepGameHandlers();
+		dialog = MakeMenuScene();
 		SFSAPIExtensionResponses.onRequestResponse += Record;
-	}
-
-	public void Dispose()
-	{
-		SFSAPIExtensionResponses.onRequestResponse = savedResponses;
-		SFSAPIConnectionResponses.ConnectStart = savedConnectStart;
-		SFSAPIConnectionResponses.ConnectionLost = savedConnectionLost;
-		SFSAPIData.delegateFriendListChanged = savedFriendListChanged;
-		typeof(OfflineMode).GetProperty("IsOffline").SetValue(null, savedOffline);
-		typeof(OfflineMode).GetProperty("OnlyGame").SetValue(null, false);
-		PlayerData.SetValue(null, savedPlayerData);
-		SFSAPIServerConfig.URL_LIST_OF_SERVERS = savedServerList;
-		SFSAPIRequestQueue.Instance.ClearDataToSynchronize();
-		TutorialMode.DeactivateTutorial();
-		Lobby.NotifyLogout();
-		Engine.Reset();
-		GameServer.Reset();
-		SmartFox.ServerAddress = null;
 	}
 
 	[Fact]
@@ -101,7 +41,7 @@ public class JobsTests : IDisposable
 
 		Assert.False(OfflineMode.IsOffline);
 		Assert.Equal(LoginManager.LoginType.LOGIN_AUTO, LoginManager.Instance.loginType);
-		Assert.Equal(SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR, Await(RequestType.REQUEST_LOGIN).Value);
+		Assert.Equal(SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR, Await(RequestType.REQUEST_LOGIN).Code);
 		Assert.Equal("device-account", SFSAPIData.UUID);
 		// The menu scene is entered (its Lobby and FacebookMenu come from prefabs).
 		Assert.Equal("MenuScene", scenes.CurrentSceneName);
@@ -147,7 +87,7 @@ public class JobsTests : IDisposable
 		Assert.False(dialog.IsShown);
 
 		LoginManager.Instance.LoginByNick(account[1], account[2] + "x", false, null);
-		Assert.Equal(SFSAPIExtensionResponses.ExtensionResponseErrorCode.LOGIN_BAD_PASSWORD, Await(RequestType.REQUEST_LOGIN).Value);
+		Assert.Equal(SFSAPIExtensionResponses.ExtensionResponseErrorCode.LOGIN_BAD_PASSWORD, Await(RequestType.REQUEST_LOGIN).Code);
 		Assert.True(dialog.IsShown);
 		Assert.Equal(LanguageManager.Instance.Text[297], dialog.Text.text);
 	}
@@ -164,7 +104,7 @@ public class JobsTests : IDisposable
 		// EnterPasswordEvent's reset for a nick that has an e-mail.
 		LoginManager.Instance.LoginByNick(account[1], string.Empty, false, string.Empty);
 
-		Assert.Equal(SFSAPIExtensionResponses.ExtensionResponseErrorCode.LOGIN_PASSWORD_RESET_SENT, Await(RequestType.REQUEST_LOGIN).Value);
+		Assert.Equal(SFSAPIExtensionResponses.ExtensionResponseErrorCode.LOGIN_PASSWORD_RESET_SENT, Await(RequestType.REQUEST_LOGIN).Code);
 		Assert.Equal(LanguageManager.Instance.Text[16], dialog.Text.text);
 		Press(dialog, DialogWindow.DIALOG_OK);
 		Assert.Equal("EnterPasswordMenu", MainMenuManager.Instance.TopMenuName);
@@ -205,8 +145,7 @@ public class JobsTests : IDisposable
 		MethodInfo poke = typeof(Lobby).GetMethod("OnPokeClicked", BindingFlags.NonPublic | BindingFlags.Instance);
 
 		poke.Invoke(lobby, new object[] { element });
-		KeyValuePair<RequestType, SFSAPIExtensionResponses.ExtensionResponseErrorCode> reply = Await(RequestType.REQUEST_POKE);
-		Assert.Equal(SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR, reply.Value);
+		Assert.Equal(SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR, Await(RequestType.REQUEST_POKE).Code);
 		Assert.False(player.CanBePoked);
 		Assert.False(dialog.IsShown);
 
@@ -214,7 +153,7 @@ public class JobsTests : IDisposable
 		Assert.True(dialog.IsShown);
 		Assert.StartsWith(LanguageManager.Instance.Text[150].Replace("[X]", "23").Replace("[Y]", "59").Replace("[Z]s.", ""), dialog.Text.text);
 		Frames(5);
-		Assert.Empty(replies);
+		Assert.Empty(Replies);
 	}
 
 	[Fact]
@@ -234,7 +173,7 @@ public class JobsTests : IDisposable
 
 		Assert.Equal(LanguageManager.Instance.Text[164], dialog.Text.text);
 		Frames(5);
-		Assert.Empty(replies);
+		Assert.Empty(Replies);
 	}
 
 	[Fact]
@@ -255,61 +194,6 @@ public class JobsTests : IDisposable
 
 	#region Helpers
 
-	private void Record(RequestType type, SFSAPIExtensionResponses.ExtensionResponseErrorCode code, SFSObject parameters)
-	{
-		replies.Add(new KeyValuePair<RequestType, SFSObject>(type, parameters));
-		codes.Add(code);
-	}
-
-	/// <summary>
-	/// Runs frames until the first reply of this type; gives its error code.
-	/// </summary>
-	private KeyValuePair<RequestType, SFSAPIExtensionResponses.ExtensionResponseErrorCode> Await(RequestType type)
-	{
-		for (int frame = 0; frame < 300; frame++)
-		{
-			int index = replies.FindIndex(r => r.Key == type);
-			if (index >= 0)
-			{
-				SFSAPIExtensionResponses.ExtensionResponseErrorCode code = codes[index];
-				lastReply = replies[index].Value;
-				replies.Clear();
-				codes.Clear();
-				return new KeyValuePair<RequestType, SFSAPIExtensionResponses.ExtensionResponseErrorCode>(type, code);
-			}
-			Engine.Frame();
-		}
-		throw new Xunit.Sdk.XunitException("No reply to " + type + "; log: " + string.Join(" | ", Engine.Log));
-	}
-
-	private SFSObject lastReply;
-
-	private static void Frames(int count)
-	{
-		for (int i = 0; i < count; i++)
-		{
-			Engine.Frame();
-		}
-	}
-
-	/// <summary>
-	/// A new account: { uuid, nick, password }.
-	/// </summary>
-	private string[] Register()
-	{
-		SFSAPIExtensionRequests.Login("en");
-		Await(RequestType.REQUEST_LOGIN);
-		return new[] { SFSAPIData.UUID, SFSAPIData.Nick(), SFSApiResponseParser.GetPassword(lastReply) };
-	}
-
-	private string[] RegisterAndLogout()
-	{
-		string[] account = Register();
-		SFSAPIExtensionRequests.Logout();
-		Await(RequestType.REQUEST_LOGOUT);
-		return account;
-	}
-
 	/// <summary>
 	/// The login scene on its login menu, with the password menu beside it.
 	/// </summary>
@@ -320,67 +204,6 @@ public class JobsTests : IDisposable
 		MakeMenu("EnterPasswordMenu");
 		Engine.Frame();
 		SceneManager.Instance.LoadScene("LoginScene");
-	}
-
-	/// <summary>
-	/// Presses the button once the dialog has grown in, and lets it close.
-	/// </summary>
-	private static void Press(DialogWindow window, int button)
-	{
-		Frames(60);
-		MenuEvent click = new MenuEvent(MenuEventType.Special);
-		click.SpecialValue = 2;
-		window.OnMenuEvent(window.Buttons[button], click);
-		Frames(45);
-	}
-
-	private static GameObject MakeMenu(string name)
-	{
-		GameObject menu = MakeChild(null, name);
-		menu.AddComponent<TouchMenuManager>();
-		return menu;
-	}
-
-	private static GameObject MakeChild(GameObject parent, string name)
-	{
-		GameObject child = new GameObject(name);
-		child.AddComponent<MeshRenderer>();
-		if (parent != null)
-		{
-			child.transform.parent = parent.transform;
-		}
-		return child;
-	}
-
-	private static DialogWindow MakeDialog()
-	{
-		GameObject window = MakeMenu("DialogWindow");
-		ProcedurallyAnimatedButton[] buttons = new ProcedurallyAnimatedButton[3];
-		for (int i = 0; i < buttons.Length; i++)
-		{
-			buttons[i] = MakeChild(window, "Button" + i).AddComponent<ProcedurallyAnimatedButton>();
-		}
-		TankDialogWindow dialog = window.AddComponent<TankDialogWindow>();
-		dialog.Background = MakeChild(window, "Background");
-		dialog.Icon = MakeChild(window, "Icon");
-		dialog.Text = MakeChild(window, "Text").AddComponent<tk2dTextMesh>();
-		dialog.Buttons = buttons;
-		return dialog;
-	}
-
-	private static void MakeMenuBackground()
-	{
-		GameObject holder = new GameObject("MenuBackground");
-		holder.SetActive(false);
-		MenuBackground background = holder.AddComponent<MenuBackground>();
-		background.Gradient = MakeChild(holder, "Gradient");
-		background.Gradient.AddComponent<GradientPlane>();
-		background.Tanks = MakeChild(holder, "Tanks");
-		background.Clouds = MakeChild(holder, "Clouds");
-		background.Title = MakeChild(holder, "Title");
-		background.RenderedBackground = MakeChild(holder, "RenderedBackground");
-		background.RenderedBackground.renderer.sharedMaterial = new Material((Shader)null);
-		holder.SetActive(true);
 	}
 
 	#endregion

@@ -11,28 +11,15 @@ using Xunit;
 /// its OnMenuEvent, the game's dialogs answer the code that asked, and the game's own code
 /// reloads the login scene on a chosen menu.
 /// </summary>
-public class MenuTests : IDisposable
+public class MenuTests : GameScene
 {
 	private readonly Camera menuCamera;
 
 	public MenuTests()
 	{
-		Engine.Reset();
-
-		GameObject managers = new GameObject("TequilaManagers");
-		menuCamera = managers.AddComponent<Camera>();
-		menuCamera.orthographic = true;
+		menuCamera = MakeMenuManagers();
 		menuCamera.transform.position = new Vector3(0f, 0f, -10f);
-		managers.AddComponent<MainMenuManager>();
-		managers.AddComponent<TankMenuTransition>();
-		new GameObject("SceneManager").AddComponent<SceneManager>();
-		new GameObject("Loading").AddComponent<TankLoading>();
-		MainMenuManager.Instance.dialogs = new DialogWindow[] { MakeDialog() };
-	}
-
-	public void Dispose()
-	{
-		Engine.Reset();
+		MainMenuManager.Instance.dialogs = new DialogWindow[] { MakeTouchDialog() };
 	}
 
 	[Fact]
@@ -118,77 +105,31 @@ public class MenuTests : IDisposable
 		Input.SimulatedTouches.Clear();
 	}
 
-	private static void Frames(int count)
-	{
-		for (int i = 0; i < count; i++)
-		{
-			Engine.Frame();
-		}
-	}
-
-	private static GameObject MakeMenu(string name)
-	{
-		GameObject menu = new GameObject(name);
-		menu.AddComponent<MeshRenderer>();
-		menu.AddComponent<TouchMenuManager>();
-		return menu;
-	}
-
 	/// <summary>
-	/// A child with a unit-quad renderer whose touch box is its bounds, as the prefabs have it.
+	/// A child at a local position, as the prefabs have it.
 	/// </summary>
 	private static GameObject MakeChild(GameObject parent, string name, Vector3 localPosition)
 	{
-		GameObject child = new GameObject(name);
-		child.AddComponent<MeshRenderer>();
-		child.transform.parent = parent.transform;
+		GameObject child = MakeChild(parent, name);
 		child.transform.localPosition = localPosition;
 		return child;
 	}
 
 	/// <summary>
-	/// The common dialog window: text, icon, shade and the three buttons by id.
+	/// The common dialog as its prefab lays it out: a window of 6 by 4 with its three buttons
+	/// below the centre, each touched within its bounds.
 	/// </summary>
-	private static DialogWindow MakeDialog()
+	private static DialogWindow MakeTouchDialog()
 	{
-		GameObject window = MakeMenu("DialogWindow");
-		GameObject background = MakeChild(window, "Background", Vector3.zero);
-		GameObject icon = MakeChild(window, "Icon", Vector3.zero);
-		tk2dTextMesh text = MakeChild(window, "Text", Vector3.zero).AddComponent<tk2dTextMesh>();
-		ProcedurallyAnimatedButton[] buttons = new ProcedurallyAnimatedButton[3];
-		for (int i = 0; i < buttons.Length; i++)
+		DialogWindow dialog = MakeDialog();
+		dialog.transform.localScale = new Vector3(6f, 4f, 1f);
+		foreach (ProcedurallyAnimatedButton button in dialog.Buttons)
 		{
-			GameObject button = MakeChild(window, "Button" + i, new Vector3(0f, -0.3f, -0.1f));
+			button.transform.localPosition = new Vector3(0f, -0.3f, -0.1f);
 			button.transform.localScale = new Vector3(0.3f, 0.2f, 1f);
-			buttons[i] = button.AddComponent<ProcedurallyAnimatedButton>();
-		}
-
-		TankDialogWindow dialog = window.AddComponent<TankDialogWindow>();
-		dialog.Background = background;
-		dialog.Icon = icon;
-		dialog.Text = text;
-		dialog.Buttons = buttons;
-		window.transform.localScale = new Vector3(6f, 4f, 1f);
-		foreach (ProcedurallyAnimatedButton button in buttons)
-		{
 			button.GenerateTouchbox();
 		}
 		return dialog;
-	}
-
-	private static void MakeMenuBackground()
-	{
-		GameObject holder = new GameObject("MenuBackground");
-		holder.SetActive(false);
-		MenuBackground background = holder.AddComponent<MenuBackground>();
-		background.Gradient = MakeChild(holder, "Gradient", Vector3.zero);
-		background.Gradient.AddComponent<GradientPlane>();
-		background.Tanks = MakeChild(holder, "Tanks", Vector3.zero);
-		background.Clouds = MakeChild(holder, "Clouds", Vector3.zero);
-		background.Title = MakeChild(holder, "Title", Vector3.zero);
-		background.RenderedBackground = MakeChild(holder, "RenderedBackground", Vector3.zero);
-		background.RenderedBackground.renderer.sharedMaterial = new Material((Shader)null);
-		holder.SetActive(true);
 	}
 
 	#endregion

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 
 using Sfs2X.Entities.Data;
 
@@ -12,35 +11,18 @@ using Xunit;
 /// The game's own code on the platform stand-ins: the shop's gold purchase through ShopHelper and
 /// the store, which answers unpaid, and TankRemote keeping the game's log in a file.
 /// </summary>
-public class PlatformTests : IDisposable
+public class PlatformTests : GameScene
 {
-	private static readonly FieldInfo PlayerData = typeof(CurrentPlayer).GetField("data", BindingFlags.NonPublic | BindingFlags.Static);
-
-	// The static state as it was before the test, put back afterwards.
-	private readonly SFSAPIExtensionResponses.RequestResponseDelegate savedResponses = SFSAPIExtensionResponses.onRequestResponse;
-	private readonly object savedPlayerData = PlayerData.GetValue(null);
-	private readonly string savedServerList = SFSAPIServerConfig.URL_LIST_OF_SERVERS;
-
 	public PlatformTests()
 	{
-		Engine.Reset();
-		// The server list is not fetched.
-		SFSAPIServerConfig.URL_LIST_OF_SERVERS = "file:///nonexistent/servers.properties";
-
 		// As the scene holds them: the client singleton and the request queue.
-		GameObject server = new GameObject("SFSAPI");
-		server.AddComponent<SFSAPICoreInternal>();
-		server.AddComponent<SFSAPIRequestQueue>();
+		MakeClient();
 	}
 
-	public void Dispose()
+	public override void Dispose()
 	{
 		InAppBilling.Instance.AnswerPaidForTest(false);
-		SFSAPIExtensionResponses.onRequestResponse = savedResponses;
-		PlayerData.SetValue(null, savedPlayerData);
-		SFSAPIServerConfig.URL_LIST_OF_SERVERS = savedServerList;
-		SFSAPIRequestQueue.Instance.ClearDataToSynchronize();
-		Engine.Reset();
+		base.Dispose();
 	}
 
 	[Fact]
@@ -87,26 +69,8 @@ public class PlatformTests : IDisposable
 	/// </summary>
 	private static DialogWindow MakeShopScene()
 	{
-		GameObject managers = new GameObject("Managers");
-		Camera camera = managers.AddComponent<Camera>();
-		camera.orthographic = true;
-		managers.AddComponent<MainMenuManager>();
-		managers.AddComponent<TankMenuTransition>();
-		new GameObject("SceneManager").AddComponent<SceneManager>();
-		new GameObject("Loading").AddComponent<TankLoading>();
-
-		GameObject window = MakeChild(null, "DialogWindow");
-		window.AddComponent<TouchMenuManager>();
-		ProcedurallyAnimatedButton[] buttons = new ProcedurallyAnimatedButton[3];
-		for (int i = 0; i < buttons.Length; i++)
-		{
-			buttons[i] = MakeChild(window, "Button" + i).AddComponent<ProcedurallyAnimatedButton>();
-		}
-		TankDialogWindow dialog = window.AddComponent<TankDialogWindow>();
-		dialog.Background = MakeChild(window, "Background");
-		dialog.Icon = MakeChild(window, "Icon");
-		dialog.Text = MakeChild(window, "Text").AddComponent<tk2dTextMesh>();
-		dialog.Buttons = buttons;
+		MakeMenuManagers();
+		DialogWindow dialog = MakeDialog();
 		MainMenuManager.Instance.dialogs = new DialogWindow[] { dialog };
 		Engine.Frame();
 		return dialog;
@@ -114,32 +78,12 @@ public class PlatformTests : IDisposable
 
 	private static ShopMenu MakeShop()
 	{
-		GameObject menu = MakeChild(null, "Shop");
-		menu.AddComponent<TouchMenuManager>();
-		return menu.AddComponent<ShopMenu>();
+		return MakeMenu("Shop").AddComponent<ShopMenu>();
 	}
 
 	private static MenuElement MakeButton(ShopMenu shop, string name)
 	{
 		return MakeChild(shop.gameObject, name).AddComponent<ProcedurallyAnimatedButton>();
-	}
-
-	private static MenuEvent Click()
-	{
-		MenuEvent click = new MenuEvent(MenuEventType.Special);
-		click.SpecialValue = 2;
-		return click;
-	}
-
-	private static GameObject MakeChild(GameObject parent, string name)
-	{
-		GameObject child = new GameObject(name);
-		child.AddComponent<MeshRenderer>();
-		if (parent != null)
-		{
-			child.transform.parent = parent.transform;
-		}
-		return child;
 	}
 
 	#endregion

@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using Sfs2X;
 using Sfs2X.Entities.Data;
-using ServerStandIn;
 using UnityEngine;
 using Xunit;
 
@@ -11,39 +9,11 @@ using Xunit;
 /// request queue and the SmartFox client to the server stand-in, and its reply comes back through
 /// SFSAPIExtensionResponses.onRequestResponse and into SFSAPIData.
 /// </summary>
-public class ServerTests : IDisposable
+public class ServerTests : GameScene
 {
-	private class Reply
-	{
-		public RequestType Type;
-		public SFSAPIExtensionResponses.ExtensionResponseErrorCode Code;
-		public SFSObject Parameters;
-	}
-
-	private readonly List<Reply> replies = new List<Reply>();
-
-	// The static delegates as they were before the test, put back afterwards.
-	private readonly SFSAPIExtensionResponses.RequestResponseDelegate savedResponses = SFSAPIExtensionResponses.onRequestResponse;
-	private readonly SFSAPIConnectionResponses.ConnectStartDelegate savedConnectStart = SFSAPIConnectionResponses.ConnectStart;
-	private readonly SFSAPIConnectionResponses.ConnectResponseDelegate savedConnectResponse = SFSAPIConnectionResponses.ConnectResponse;
-	private readonly SFSAPIConnectionResponses.ConnectionLostDelegate savedConnectionLost = SFSAPIConnectionResponses.ConnectionLost;
-	private readonly SFSAPIData.FriendListDelegate savedFriendListChanged = SFSAPIData.delegateFriendListChanged;
-	private readonly bool savedOffline = OfflineMode.IsOffline;
-	private readonly bool savedOnlyGame = OfflineMode.OnlyGame;
-	private readonly string savedServerList = SFSAPIServerConfig.URL_LIST_OF_SERVERS;
-
 	public ServerTests()
 	{
-		Engine.Reset();
-		GameServer.Reset();
-		SmartFox.ServerAddress = "127.0.0.1";
-		// The server list is not fetched: the address stays the one above.
-		SFSAPIServerConfig.URL_LIST_OF_SERVERS = "file:///nonexistent/servers.properties";
-
-		// As the scene holds them: the client singleton and the request queue.
-		GameObject server = new GameObject("SFSAPI");
-		server.AddComponent<SFSAPICoreInternal>();
-		server.AddComponent<SFSAPIRequestQueue>();
+		MakeClient();
 
 		// Only this test listens (handlers other tests left behind, such as LoginManager's, would
 		// need their own scene objects).
@@ -52,22 +22,6 @@ public class ServerTests : IDisposable
 		SFSAPIConnectionResponses.ConnectResponse = null;
 		SFSAPIConnectionResponses.ConnectionLost = null;
 		SFSAPIData.delegateFriendListChanged = null;
-	}
-
-	public void Dispose()
-	{
-		SFSAPIExtensionResponses.onRequestResponse = savedResponses;
-		SFSAPIConnectionResponses.ConnectStart = savedConnectStart;
-		SFSAPIConnectionResponses.ConnectResponse = savedConnectResponse;
-		SFSAPIConnectionResponses.ConnectionLost = savedConnectionLost;
-		SFSAPIData.delegateFriendListChanged = savedFriendListChanged;
-		typeof(OfflineMode).GetProperty("IsOffline").SetValue(null, savedOffline);
-		typeof(OfflineMode).GetProperty("OnlyGame").SetValue(null, savedOnlyGame);
-		SFSAPIServerConfig.URL_LIST_OF_SERVERS = savedServerList;
-		SFSAPIRequestQueue.Instance.ClearDataToSynchronize();
-		Engine.Reset();
-		GameServer.Reset();
-		SmartFox.ServerAddress = null;
 	}
 
 	[Fact]
@@ -217,59 +171,10 @@ public class ServerTests : IDisposable
 		Assert.True(timer.IsSynchronized);
 		Assert.InRange((timer.Now - DateTime.Now).TotalSeconds, -5, 5);
 		Assert.False(connectStarted);
-		Assert.Empty(replies);
+		Assert.Empty(Replies);
 	}
 
 	#region Helpers
-	private void Record(RequestType type, SFSAPIExtensionResponses.ExtensionResponseErrorCode code, SFSObject parameters)
-	{
-		replies.Add(new Reply { Type = type, Code = code, Parameters = parameters });
-	}
-
-	/// <summary>
-	/// Runs frames until the first reply of this type since the last one taken.
-	/// </summary>
-	private Reply Await(RequestType type, int maxFrames = 300)
-	{
-		for (int frame = 0; frame < maxFrames; frame++)
-		{
-			Reply reply = replies.Find(r => r.Type == type);
-			if (reply != null)
-			{
-				replies.Clear();
-				return reply;
-			}
-			Engine.Frame();
-		}
-		throw new Xunit.Sdk.XunitException("No reply to " + type + " in " + maxFrames + " frames; log: " + string.Join(" | ", Engine.Log));
-	}
-
-	private static void Frames(int count)
-	{
-		for (int i = 0; i < count; i++)
-		{
-			Engine.Frame();
-		}
-	}
-
-	/// <summary>
-	/// A new account: { uuid, nick, password }.
-	/// </summary>
-	private string[] Register()
-	{
-		SFSAPIExtensionRequests.Login("en");
-		Reply login = Await(RequestType.REQUEST_LOGIN);
-		return new[] { SFSAPIData.UUID, SFSAPIData.Nick(), SFSApiResponseParser.GetPassword(login.Parameters) };
-	}
-
-	private string[] RegisterAndLogout()
-	{
-		string[] account = Register();
-		SFSAPIExtensionRequests.Logout();
-		Await(RequestType.REQUEST_LOGOUT);
-		return account;
-	}
-
 	private void Befriend(string nick)
 	{
 		SFSAPIExtensionRequests.InviteByNick(nick);
