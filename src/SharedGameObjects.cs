@@ -92,6 +92,8 @@ public class SharedGameObjects : MonoBehaviour
         Camera backgroundCamera = GameObject.Find("BackgroundCamera").camera;
 
         background.transform.parent = backgroundCamera.transform;
+        // A prefab cannot hold the scene's camera: the background is fitted to the one found here.
+        background.GetComponent<MenuBackground>().BackgroundCamera = backgroundCamera;
         // A local z of 5 places the background in front of the background camera.
         background.transform.localPosition = new Vector3(0.0f, 0.0f, 5.0f);
     }

@@ -187,24 +187,7 @@ public class Battle3Tests : GameScene
 	/// </summary>
 	private static GameGui MakeGameGui()
 	{
-		foreach (string name in new[] { "TopSlider", "BottomSlider" })
-		{
-			GameObject slider = Prefab("Prefabs/Menus/" + name);
-			MenuChangeSlider element = slider.AddComponent<MenuChangeSlider>();
-			element.Arrow = Part(slider, "Arrow");
-			element.Background = Part(slider, "Background");
-			foreach (string text in new[] { "Name", "Money", "RankNumber", "NextRankNumber", "RankName" })
-			{
-				Part(slider, "Background/" + text, typeof(tk2dTextMesh));
-			}
-			Part(slider, "Background/Avatar");
-			Part(slider, "Background/RankBar");
-		}
-		GameObject bars = Prefab("Prefabs/Menus/TankBars");
-		TankBars tankBars = bars.AddComponent<TankBars>();
-		tankBars.LifeBar = Bar(bars, "LifeBar");
-		tankBars.FuelBar = Bar(bars, "FuelBar");
-
+		MakeGameGuiPrefabs();
 		GameObject root = new GameObject("GameGui");
 		root.SetActive(false);
 		root.AddComponent<TouchMenuManager>();
@@ -258,34 +241,6 @@ public class Battle3Tests : GameScene
 		gui.Refuel = Part(root, "Refuel", typeof(Refuel)).GetComponent<Refuel>();
 		root.SetActive(true);
 		return gui;
-	}
-
-	private static GuiBar Bar(GameObject parent, string name)
-	{
-		GuiBar bar = Part(parent, name, typeof(GuiBar)).GetComponent<GuiBar>();
-		bar.NameText = Part(parent, name + "/Name", typeof(tk2dTextMesh)).GetComponent<tk2dTextMesh>();
-		bar.Bar = Part(parent, name + "/Bar");
-		bar.Background = Part(parent, name + "/Background", typeof(tk2dSprite)).GetComponent<tk2dSprite>();
-		return bar;
-	}
-
-	/// <summary>
-	/// The child at a path of names (made where missing) with a renderer of a unit quad and the
-	/// given components.
-	/// </summary>
-	private static GameObject Part(GameObject parent, string path, params Type[] components)
-	{
-		GameObject part = Child(parent, path);
-		if (part.GetComponent<Renderer>() == null && Array.IndexOf(components, typeof(LineRenderer)) < 0)
-		{
-			part.AddComponent<MeshRenderer>();
-		}
-		foreach (Type type in components)
-		{
-			part.AddComponent(type);
-		}
-		part.renderer.sharedMaterial = part.renderer.sharedMaterial ?? new Material((Shader)null);
-		return part;
 	}
 
 	/// <summary>

@@ -11,39 +11,11 @@ using Xunit;
 /// panel, the final screen with the next opponents, the victory/defeat screen after a tank is
 /// destroyed, and the hand-over of the turn with its turn text. The battle's menus and effects are
 /// prefabs, so they are made here as the prefabs hold them (the parts the code finds by name, the
-/// inspector fields set) on the loaded map of BattleTests.
+/// inspector fields set) on the loaded map of GameScene.MakeBattlefield.
 /// </summary>
-public class Battle4Tests : IDisposable
+public class Battle4Tests : GameScene
 {
-	private static readonly FieldInfo PlayerData = typeof(CurrentPlayer).GetField("data", BindingFlags.NonPublic | BindingFlags.Static);
-
-	private readonly bool savedOffline = OfflineMode.IsOffline;
-	private readonly object savedPlayerData = PlayerData.GetValue(null);
-	private readonly string savedServerList = SFSAPIServerConfig.URL_LIST_OF_SERVERS;
-	private readonly SFSAPIExtensionResponses.RequestResponseDelegate savedResponses = SFSAPIExtensionResponses.onRequestResponse;
-
 	private Map map;
-
-	public Battle4Tests()
-	{
-		Engine.Reset();
-		SFSAPIServerConfig.URL_LIST_OF_SERVERS = "file:///nonexistent/servers.properties";
-	}
-
-	public void Dispose()
-	{
-		GameManager.QuitGame();
-		if (SFSAPIRequestQueue.Instance != null)
-		{
-			SFSAPIRequestQueue.Instance.ClearDataToSynchronize();
-		}
-		SetOffline(savedOffline);
-		PlayerData.SetValue(null, savedPlayerData);
-		SFSAPIServerConfig.URL_LIST_OF_SERVERS = savedServerList;
-		SFSAPIExtensionResponses.onRequestResponse = savedResponses;
-		Balance.CurrentBalance.LoadDefaultBalance();
-		Engine.Reset();
-	}
 
 	[Fact]
 	public void EndOfThePlayersTurnShowsTheSummaryThenTheFinalScreenWhoseLobbyButtonLeavesTheBattle()
@@ -346,28 +318,20 @@ public class Battle4Tests : IDisposable
 
 	/// <summary>
 	/// The battle scene after the map loaded, offline: managers, game and menu cameras, the map of
-	/// BattleTests with a sky, the game GUI and the end-of-round menus.
+	/// GameScene.MakeBattlefield with a sky, the game GUI and the end-of-round menus.
 	/// </summary>
 	private void Battle(Action beforeStart = null)
 	{
 		SetOffline(true);
-		GameObject server = new GameObject("SFSAPI");
-		server.AddComponent<SFSAPICoreInternal>();
-		server.AddComponent<SFSAPIRequestQueue>();
+		MakeClient();
 		new GameObject("ServerTimer").AddComponent<ServerTimer>();
 		CurrentPlayer.Initialize(null);
 		GameManager.InitializeGameWithEnemy(TankPlayer.CreateRandom());
 		new GameObject("Scheduler").AddComponent<Scheduler>();
 		new GameObject("AssetQualityManager").AddComponent<AssetQualityManager>();
-		new GameObject("SceneManager").AddComponent<SceneManager>();
-		new GameObject("Loading").AddComponent<TankLoading>();
-		GameObject managers = new GameObject("TequilaManagers");
-		Camera menuCamera = managers.AddComponent<Camera>();
-		menuCamera.orthographic = true;
-		managers.AddComponent<MainMenuManager>();
-		managers.AddComponent<TankMenuTransition>();
+		MakeMenuManagers();
 
-		map = BattleTests.MakeBattlefield();
+		map = MakeBattlefield();
 		foreach (Tank tank in new[] { map.PlayerTank, map.EnemyTank })
 		{
 			Part(tank.gameObject, "Collider/ColliderBody").AddComponent<SphereCollider>();
@@ -419,21 +383,7 @@ public class Battle4Tests : IDisposable
 	/// </summary>
 	private static void MakeGameGui()
 	{
-		foreach (string slider in new[] { "TopSlider", "BottomSlider" })
-		{
-			GameObject prefab = Prefab("Prefabs/Menus/" + slider);
-			prefab.AddComponent<MenuElement>();
-			foreach (string part in new[] { "Name", "Money", "RankNumber", "NextRankNumber", "RankName" })
-			{
-				Part(prefab, "Background/" + part).AddComponent<tk2dTextMesh>();
-			}
-			Part(prefab, "Background/Avatar");
-			Part(prefab, "Background/RankBar");
-		}
-		GameObject bars = Prefab("Prefabs/Menus/TankBars");
-		TankBars tankBars = bars.AddComponent<TankBars>();
-		tankBars.LifeBar = Bar(bars, "LifeBar");
-		tankBars.FuelBar = Bar(bars, "FuelBar");
+		MakeGameGuiPrefabs();
 
 		GameObject gui = new GameObject("GameGui");
 		gui.SetActive(false);
@@ -459,21 +409,13 @@ public class Battle4Tests : IDisposable
 		MainMenuManager.Instance.Menus["GameGui"] = menu;
 	}
 
-	private static GuiBar Bar(GameObject bars, string name)
-	{
-		GuiBar bar = Part(bars, name).AddComponent<GuiBar>();
-		bar.Bar = Part(bars, name + "/Bar");
-		bar.NameText = Part(bars, name + "/Name").AddComponent<tk2dTextMesh>();
-		bar.Background = Part(bars, name + "/Background").AddComponent<tk2dSprite>();
-		return bar;
-	}
-
 	/// <summary>
 	/// The summary: the share panel with its Twitter and Facebook buttons, the chat window and OK.
 	/// </summary>
 	private static void MakeSummary()
 	{
 		GameObject menu = Menu("Summary");
+		Part(menu, "ShareBackground");
 		Part(menu, "ShareBackground/ShareText").AddComponent<tk2dTextMesh>();
 		Part(menu, "ShareBackground/ChatWindow/ChatText").AddComponent<InputField>();
 		Part(menu, "ShareBackground/ChatWindow/RewardGold").AddComponent<tk2dTextMesh>();
@@ -575,9 +517,7 @@ public class Battle4Tests : IDisposable
 	/// </summary>
 	private static GameObject Menu(string name)
 	{
-		GameObject menu = new GameObject(name);
-		menu.AddComponent<MeshRenderer>();
-		menu.AddComponent<TouchMenuManager>();
+		GameObject menu = MakeMenu(name);
 		GameObject window = Part(menu, "ResizableMenuWindow");
 		window.SetActive(false);
 		GridTexture grid = Part(window, "Background").AddComponent<GridTexture>();
@@ -606,53 +546,7 @@ public class Battle4Tests : IDisposable
 	private static void Press(string menu, string element)
 	{
 		TouchMenuManager manager = MainMenuManager.Instance.Menus[menu];
-		MenuEvent click = new MenuEvent(MenuEventType.Special);
-		click.SpecialValue = 2;
-		manager.EventCallback.OnMenuEvent(manager.Elements[element], click);
-	}
-
-	/// <summary>
-	/// A prefab where AssetQualityManager looks for it at low quality.
-	/// </summary>
-	private static GameObject Prefab(string path)
-	{
-		GameObject prefab = Engine.CreatePrefab(path.Substring(path.LastIndexOf('/') + 1));
-		Engine.Assets["Low/" + path] = prefab;
-		return prefab;
-	}
-
-	/// <summary>
-	/// The child at a path of names, made with a renderer where it is missing.
-	/// </summary>
-	private static GameObject Part(GameObject parent, string path)
-	{
-		Transform current = parent.transform;
-		foreach (string name in path.Split('/'))
-		{
-			Transform next = current.Find(name);
-			if (next == null)
-			{
-				next = new GameObject(name).transform;
-				next.gameObject.AddComponent<MeshFilter>();
-				next.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
-				next.parent = current;
-			}
-			current = next;
-		}
-		return current.gameObject;
-	}
-
-	private static void SetOffline(bool offline)
-	{
-		typeof(OfflineMode).GetProperty("IsOffline").SetValue(null, offline);
-	}
-
-	private static void Frames(int count)
-	{
-		for (int i = 0; i < count; i++)
-		{
-			Engine.Frame();
-		}
+		manager.EventCallback.OnMenuEvent(manager.Elements[element], Click());
 	}
 
 	#endregion

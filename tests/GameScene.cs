@@ -236,7 +236,14 @@ public abstract class GameScene : IDisposable
 	/// </summary>
 	protected static DialogWindow MakeDialog()
 	{
-		GameObject window = MakeMenu("DialogWindow");
+		return MakeDialog(MakeMenu("DialogWindow"));
+	}
+
+	/// <summary>
+	/// A dialog window's parts on a menu object (in the scene, or a prefab).
+	/// </summary>
+	protected static DialogWindow MakeDialog(GameObject window)
+	{
 		ProcedurallyAnimatedButton[] buttons = new ProcedurallyAnimatedButton[3];
 		for (int i = 0; i < buttons.Length; i++)
 		{
@@ -254,6 +261,16 @@ public abstract class GameScene : IDisposable
 	{
 		GameObject holder = new GameObject("MenuBackground");
 		holder.SetActive(false);
+		MakeMenuBackground(holder);
+		holder.SetActive(true);
+	}
+
+	/// <summary>
+	/// The menu backdrop's parts (gradient, tanks, clouds, title, rendered background) on an
+	/// inactive object or a prefab.
+	/// </summary>
+	protected static void MakeMenuBackground(GameObject holder)
+	{
 		MenuBackground background = holder.AddComponent<MenuBackground>();
 		background.Gradient = MakeChild(holder, "Gradient");
 		background.Gradient.AddComponent<GradientPlane>();
@@ -261,7 +278,6 @@ public abstract class GameScene : IDisposable
 		background.Clouds = MakeChild(holder, "Clouds");
 		background.Title = MakeChild(holder, "Title");
 		background.RenderedBackground = MakeChild(holder, "RenderedBackground");
-		holder.SetActive(true);
 	}
 
 	/// <summary>
@@ -432,6 +448,59 @@ public abstract class GameScene : IDisposable
 			current = next;
 		}
 		return current.gameObject;
+	}
+
+	/// <summary>
+	/// The child at a path of names (made where missing) with a renderer of a unit quad and the
+	/// given components.
+	/// </summary>
+	protected static GameObject Part(GameObject parent, string path, params Type[] components)
+	{
+		GameObject part = Child(parent, path);
+		if (part.GetComponent<Renderer>() == null && Array.IndexOf(components, typeof(LineRenderer)) < 0)
+		{
+			part.AddComponent<MeshRenderer>();
+		}
+		foreach (Type type in components)
+		{
+			part.AddComponent(type);
+		}
+		part.renderer.sharedMaterial = part.renderer.sharedMaterial ?? new Material((Shader)null);
+		return part;
+	}
+
+	/// <summary>
+	/// The prefabs the game screen loads: the top and bottom sliders with the player's name, money
+	/// and rank, and the tank bars (life and fuel).
+	/// </summary>
+	protected static void MakeGameGuiPrefabs()
+	{
+		foreach (string name in new[] { "TopSlider", "BottomSlider" })
+		{
+			GameObject slider = Prefab("Prefabs/Menus/" + name);
+			MenuChangeSlider element = slider.AddComponent<MenuChangeSlider>();
+			element.Arrow = Part(slider, "Arrow");
+			element.Background = Part(slider, "Background");
+			foreach (string text in new[] { "Name", "Money", "RankNumber", "NextRankNumber", "RankName" })
+			{
+				Part(slider, "Background/" + text, typeof(tk2dTextMesh));
+			}
+			Part(slider, "Background/Avatar");
+			Part(slider, "Background/RankBar");
+		}
+		GameObject bars = Prefab("Prefabs/Menus/TankBars");
+		TankBars tankBars = bars.AddComponent<TankBars>();
+		tankBars.LifeBar = Bar(bars, "LifeBar");
+		tankBars.FuelBar = Bar(bars, "FuelBar");
+	}
+
+	private static GuiBar Bar(GameObject parent, string name)
+	{
+		GuiBar bar = Part(parent, name, typeof(GuiBar)).GetComponent<GuiBar>();
+		bar.NameText = Part(parent, name + "/Name", typeof(tk2dTextMesh)).GetComponent<tk2dTextMesh>();
+		bar.Bar = Part(parent, name + "/Bar");
+		bar.Background = Part(parent, name + "/Background", typeof(tk2dSprite)).GetComponent<tk2dSprite>();
+		return bar;
 	}
 
 	#endregion

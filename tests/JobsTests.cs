@@ -192,6 +192,48 @@ public class JobsTests : GameScene
 		Assert.Equal(new[] { AdsManager.Chartboost }, hidden);
 	}
 
+	[Fact]
+	public void SharedObjectsAreMadeFromTheirPrefabsAndTheDialogsServeTheMenusUnderTheManagers()
+	{
+		// The scene's own dialog and loading screen give way to the shared ones.
+		UnityEngine.Object.DestroyImmediate(dialog.gameObject);
+		UnityEngine.Object.DestroyImmediate(GameObject.Find("Loading"));
+		new GameObject("AssetQualityManager").AddComponent<AssetQualityManager>();
+		Camera backgroundCamera = new GameObject("BackgroundCamera").AddComponent<Camera>();
+		MakeMenuBackground(Prefab("Prefabs/Menus/LoginMenuBackground"));
+		foreach (string path in new[] { "Loading", "Menus/OptionsMenu", "Menus/Shop", "Menu/MenuChangePlane", "Menus/Credits" })
+		{
+			Prefab("Prefabs/" + path);
+		}
+		string[] dialogs = { "DialogWindow", "DialogSurrendered", "TimeoutDialog" };
+		foreach (string name in dialogs)
+		{
+			GameObject window = Prefab("Prefabs/Menus/" + name);
+			window.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+			window.AddComponent<TouchMenuManager>();
+			MakeDialog(window);
+		}
+		Engine.Assets["Prefabs/PlayHeavenAndroidFree"] = Engine.CreatePrefab("PlayHeavenAndroidFree");
+		Engine.Assets["Sounds/AmbientDay"] = new AudioClip("AmbientDay", 0f);
+
+		GameObject managers = GameObject.Find("TequilaManagers");
+		managers.AddComponent<SharedGameObjects>();
+		Engine.Frame();
+
+		foreach (string name in new[] { "Loading", "OptionsMenu", "Shop", "MenuChangePlane", "Credits", "PlayHavenManager" })
+		{
+			Assert.NotNull(GameObject.Find(name));
+		}
+		Assert.Same(backgroundCamera.transform, GameObject.Find("LoginMenuBackground").transform.parent);
+		Assert.Equal(dialogs, Array.ConvertAll(MainMenuManager.Instance.dialogs, d => d.name));
+		Assert.All(MainMenuManager.Instance.dialogs, d => Assert.Same(managers.transform, d.transform.parent));
+		MainMenuManager.Instance.ShowDialog("Shared", null, DialogWindow.DIALOG_OK);
+		Assert.Equal("DialogWindow", MainMenuManager.Instance.TopMenuName);
+		Assert.Equal("Shared", MainMenuManager.Instance.dialogs[0].Text.text);
+		Assert.Contains(SoundManager.Instance.gameObject.GetComponents<AudioSource>(), source => source.clip.name == "AmbientDay" && source.isPlaying);
+		Assert.Equal("", string.Join("\n", Engine.Log.FindAll(l => l.StartsWith("Exception"))));
+	}
+
 	#region Helpers
 
 	/// <summary>
