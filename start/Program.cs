@@ -37,8 +37,10 @@ internal static class Program
 			}
 		}
 
-		// The game's own server name is never used: the client stand-in connects here instead.
+		// The game's own server name is never used: the client stand-in connects here instead, and the
+		// server list the game downloads at start is this machine's (start/servers.properties).
 		SmartFox.ServerAddress = noServer ? "unreachable.invalid" : "127.0.0.1";
+		SFSAPIServerConfig.URL_LIST_OF_SERVERS = new Uri(System.IO.Path.Combine(AppContext.BaseDirectory, "servers.properties")).AbsoluteUri;
 		if (fresh)
 		{
 			PlayerPrefs.DeleteAll();

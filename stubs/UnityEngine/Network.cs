@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine's WWW (real HTTP through System.Net.Http, in the background; isDone when finished) and
+// Stand-in for UnityEngine's WWW (real HTTP through System.Net.Http, in the background, and file:// URLs read from disk, as
+// the engine does; isDone when finished) and
 // AssetBundle (no bundle format can be read here: CreateFromFile answers null for a missing file, an empty bundle otherwise).
 using System;
 using System.Collections.Generic;
@@ -27,6 +28,11 @@ namespace UnityEngine
         {
             try
             {
+                if (address.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+                {
+                    data = File.ReadAllBytes(new Uri(address).LocalPath);
+                    return;
+                }
                 using (HttpResponseMessage response = postData == null
                     ? await client.GetAsync(address).ConfigureAwait(false)
                     : await client.PostAsync(address, new ByteArrayContent(postData)).ConfigureAwait(false))
