@@ -243,25 +243,6 @@ public class Battle3Tests : GameScene
 		return gui;
 	}
 
-	/// <summary>
-	/// Finger 1 in the given phase at a screen point, for one frame.
-	/// </summary>
-	private static void Touch(TouchPhase phase, float x, float y)
-	{
-		Input.SimulatedTouches.Clear();
-		Touch touch = new Touch();
-		touch.fingerId = 1;
-		touch.position = new Vector2(x, y);
-		touch.phase = phase;
-		Input.SimulatedTouches.Add(touch);
-		Engine.Frame();
-	}
-
-	private static void Release()
-	{
-		Input.SimulatedTouches.Clear();
-		Engine.Frame();
-	}
 
 	#endregion
 }

@@ -362,7 +362,7 @@ public class Battle4Tests : GameScene
 		typeof(Environment).GetField("background", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(sky, new GameObject("Background"));
 		typeof(Map).GetProperty("Environment").SetValue(map, sky);
 
-		MakeGameGui();
+		MakeGameGuiMenu();
 		MakeSummary();
 		MakeFinalScreen();
 		MakeEndOfBattle();
@@ -374,39 +374,6 @@ public class Battle4Tests : GameScene
 		// The world scene opens on the game GUI (it moves the options menu to its layer).
 		new GameObject("OptionsMenu");
 		MainMenuManager.Instance.SetActiveMenu("GameGui");
-	}
-
-	/// <summary>
-	/// The game GUI as its scene object holds it: sliders and tank bars from their prefabs, the
-	/// mode window, the weapon panel's parts and the finger. Its screen fitting (Initialize) needs
-	/// the whole weapon panel laid out, so its menu is put in Menus as it registers, not started.
-	/// </summary>
-	private static void MakeGameGui()
-	{
-		MakeGameGuiPrefabs();
-
-		GameObject gui = new GameObject("GameGui");
-		gui.SetActive(false);
-		gui.AddComponent<MeshRenderer>();
-		TouchMenuManager menu = gui.AddComponent<TouchMenuManager>();
-		menu.enabled = false;
-		GameGuiWindows windows = gui.AddComponent<GameGuiWindows>();
-		windows.ModeWindow = Part(gui, "ModeWindow").AddComponent<tk2dSprite>();
-		windows.ModeText = Part(gui, "ModeWindow/Text").AddComponent<tk2dTextMesh>();
-		GameGuiWeapons2 weapons = gui.AddComponent<GameGuiWeapons2>();
-		weapons.WeaponChoose = Part(gui, "Weapons/WeaponChoose").AddComponent<SwipeChoose2>();
-		weapons.WeaponChoose.ObjectList = new GameObject[0];
-		weapons.WeaponComponent = Part(gui, "Weapons");
-		gui.AddComponent<GameGuiText>();
-		Part(gui, "Text/TextShadow").AddComponent<tk2dTextMesh>();
-		Part(gui, "Text").AddComponent<tk2dTextMesh>();
-		Part(gui, "MoreGamesButton").AddComponent<MenuElement>();
-		Part(gui, "NameBouds").AddComponent<MenuElement>();
-		Part(gui, "Finger/Press");
-		Part(gui, "Finger").AddComponent<TutorialFinger>();
-		gui.AddComponent<GameGui>();
-		gui.SetActive(true);
-		MainMenuManager.Instance.Menus["GameGui"] = menu;
 	}
 
 	/// <summary>

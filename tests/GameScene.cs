@@ -504,4 +504,61 @@ public abstract class GameScene : IDisposable
 	}
 
 	#endregion
+
+	#region Game screen and touches
+
+	/// <summary>
+	/// The game screen with its sliders, tank bars, mode window, weapon panel, finger and refuel
+	/// button; put in Menus as it registers, without its screen fitting.
+	/// </summary>
+	protected static void MakeGameGuiMenu()
+	{
+		MakeGameGuiPrefabs();
+		GameObject gui = new GameObject("GameGui");
+		gui.SetActive(false);
+		gui.AddComponent<MeshRenderer>();
+		TouchMenuManager menu = gui.AddComponent<TouchMenuManager>();
+		menu.enabled = false;
+		GameGuiWindows windows = gui.AddComponent<GameGuiWindows>();
+		windows.ModeWindow = Part(gui, "ModeWindow").AddComponent<tk2dSprite>();
+		windows.ModeText = Part(gui, "ModeWindow/Text").AddComponent<tk2dTextMesh>();
+		GameGuiWeapons2 weapons = gui.AddComponent<GameGuiWeapons2>();
+		weapons.WeaponChoose = Part(gui, "Weapons/WeaponChoose").AddComponent<SwipeChoose2>();
+		weapons.WeaponChoose.ObjectList = new GameObject[0];
+		weapons.WeaponChoose.RenderPlane = Part(gui, "Weapons/WeaponChoose/RenderPlane");
+		weapons.WeaponComponent = Part(gui, "Weapons");
+		gui.AddComponent<GameGuiText>();
+		Part(gui, "Text/TextShadow").AddComponent<tk2dTextMesh>();
+		Part(gui, "Text").AddComponent<tk2dTextMesh>();
+		Part(gui, "MoreGamesButton").AddComponent<MenuElement>();
+		Part(gui, "NameBouds").AddComponent<MenuElement>();
+		Part(gui, "Finger/Press", typeof(tk2dSprite));
+		Part(gui, "Finger").AddComponent<TutorialFinger>();
+		GameGui game = gui.AddComponent<GameGui>();
+		game.Refuel = Part(gui, "Refuel", typeof(Refuel)).GetComponent<Refuel>();
+		gui.SetActive(true);
+		MainMenuManager.Instance.Menus["GameGui"] = menu;
+	}
+
+	/// <summary>
+	/// Finger 1 in the given phase at a screen point, for one frame.
+	/// </summary>
+	protected static void Touch(TouchPhase phase, float x, float y)
+	{
+		Input.SimulatedTouches.Clear();
+		Touch touch = new Touch();
+		touch.fingerId = 1;
+		touch.position = new Vector2(x, y);
+		touch.phase = phase;
+		Input.SimulatedTouches.Add(touch);
+		Engine.Frame();
+	}
+
+	protected static void Release()
+	{
+		Input.SimulatedTouches.Clear();
+		Engine.Frame();
+	}
+
+	#endregion
 }

@@ -75,7 +75,7 @@ public class TutorialTests : GameScene
 		ArmTank(map.PlayerTank);
 		ArmTank(map.EnemyTank);
 		MakeMenuManagers();
-		MakeGameGui();
+		MakeGameGuiMenu();
 		GameObject pad = new GameObject("VirtualPad");
 		pad.AddComponent<tk2dSprite>();
 		Joystick joystick = pad.AddComponent<Joystick>();
@@ -146,39 +146,6 @@ public class TutorialTests : GameScene
 	}
 
 	/// <summary>
-	/// The game screen with its sliders, tank bars, mode window, weapon panel, finger and refuel
-	/// button; put in Menus as it registers, without its screen fitting.
-	/// </summary>
-	private static void MakeGameGui()
-	{
-		MakeGameGuiPrefabs();
-		GameObject gui = new GameObject("GameGui");
-		gui.SetActive(false);
-		gui.AddComponent<MeshRenderer>();
-		TouchMenuManager menu = gui.AddComponent<TouchMenuManager>();
-		menu.enabled = false;
-		GameGuiWindows windows = gui.AddComponent<GameGuiWindows>();
-		windows.ModeWindow = Part(gui, "ModeWindow").AddComponent<tk2dSprite>();
-		windows.ModeText = Part(gui, "ModeWindow/Text").AddComponent<tk2dTextMesh>();
-		GameGuiWeapons2 weapons = gui.AddComponent<GameGuiWeapons2>();
-		weapons.WeaponChoose = Part(gui, "Weapons/WeaponChoose").AddComponent<SwipeChoose2>();
-		weapons.WeaponChoose.ObjectList = new GameObject[0];
-		weapons.WeaponChoose.RenderPlane = Part(gui, "Weapons/WeaponChoose/RenderPlane");
-		weapons.WeaponComponent = Part(gui, "Weapons");
-		gui.AddComponent<GameGuiText>();
-		Part(gui, "Text/TextShadow").AddComponent<tk2dTextMesh>();
-		Part(gui, "Text").AddComponent<tk2dTextMesh>();
-		Part(gui, "MoreGamesButton").AddComponent<MenuElement>();
-		Part(gui, "NameBouds").AddComponent<MenuElement>();
-		Part(gui, "Finger/Press", typeof(tk2dSprite));
-		Part(gui, "Finger").AddComponent<TutorialFinger>();
-		GameGui game = gui.AddComponent<GameGui>();
-		game.Refuel = Part(gui, "Refuel", typeof(Refuel)).GetComponent<Refuel>();
-		gui.SetActive(true);
-		MainMenuManager.Instance.Menus["GameGui"] = menu;
-	}
-
-	/// <summary>
 	/// Two fingers, on either side of the screen's centre at the given distance, for one frame.
 	/// </summary>
 	private static void Touches(TouchPhase phase, float distance)
@@ -195,22 +162,6 @@ public class TutorialTests : GameScene
 		Engine.Frame();
 	}
 
-	private static void Touch(TouchPhase phase, float x, float y)
-	{
-		Input.SimulatedTouches.Clear();
-		Touch touch = new Touch();
-		touch.fingerId = 1;
-		touch.position = new Vector2(x, y);
-		touch.phase = phase;
-		Input.SimulatedTouches.Add(touch);
-		Engine.Frame();
-	}
-
-	private static void Release()
-	{
-		Input.SimulatedTouches.Clear();
-		Engine.Frame();
-	}
 
 	#endregion
 }
