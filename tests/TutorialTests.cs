@@ -118,34 +118,6 @@ public class TutorialTests : GameScene
 	}
 
 	/// <summary>
-	/// The tank prefab's parts its drive finds by name: aim lines, head and barrel, emitters,
-	/// colliders, body, tracks and wheels.
-	/// </summary>
-	private static void ArmTank(Tank tank)
-	{
-		foreach (string line in new[] { "Line", "Line1", "Line2" })
-		{
-			Part(tank.gameObject, line, typeof(LineRenderer));
-			Part(tank.gameObject, line + "/EndOfTheLine", typeof(tk2dSprite));
-		}
-		foreach (string emitter in new[] { "Smoke", "MudLeft", "MudRight" })
-		{
-			Part(tank.gameObject, emitter, typeof(EllipsoidParticleEmitter));
-		}
-		foreach (string part in new[] { "Head/Barrel/EndOfBarrel", "Collider/ColliderBarrel/ColliderBarrelMesh", "Body2", "Body3", "Wheel1", "Wheel2", "Wheel3" })
-		{
-			Part(tank.gameObject, part);
-		}
-		Part(tank.gameObject, "Collider/ColliderBody", typeof(SphereCollider));
-		Part(tank.gameObject, "Collider/Trigger", typeof(SphereCollider), typeof(WorldObjectTrigger)).collider.isTrigger = true;
-		Part(tank.gameObject, "Tracks/Plane", typeof(TrackAnimation));
-		tank.transform.FindChild("Head").localPosition = new Vector3(0f, 0.5f, 0f);
-		float life = tank.Life;
-		tank.AfterCreate();
-		tank.SetLifeImmediately(life);
-	}
-
-	/// <summary>
 	/// Two fingers, on either side of the screen's centre at the given distance, for one frame.
 	/// </summary>
 	private static void Touches(TouchPhase phase, float distance)
