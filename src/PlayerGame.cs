@@ -45,9 +45,9 @@ public abstract class PlayerGame
 
     public bool CanStartGame()
     {
-        // Precedence is || then &&: the player can start on the opponent's turn, or when no turn
-        // is set and the enemy has not started.
-        return this.Turn == GameTurn.EnemyTurn || this.Turn == GameTurn.NotSpecified && this.DoesEnemyStartedGame == false;
+        // Precedence is || then &&: the local player can start on their own turn (the opponent's
+        // of this game's player), or when no turn is set and the enemy has not started.
+        return this.Turn == GameTurn.MyTurn || this.Turn == GameTurn.NotSpecified && this.DoesEnemyStartedGame == false;
     }
 
     public bool DoesEnemyStartedGame

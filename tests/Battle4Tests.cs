@@ -153,6 +153,10 @@ public class Battle4Tests : GameScene
 
 		new GameObject("WorldScene").AddComponent<Scene>();
 		Press("FinalScreen", "Enemy2");
+		// It is the player's turn with that friend, so the server is asked first and allows it.
+		SFSObject allowed = new SFSObject();
+		allowed.PutByte("m", 1);
+		SFSAPIExtensionResponses.onRequestResponse(RequestType.REQUEST_START_GAME, SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR, allowed);
 		Frames(3);
 
 		Assert.Equal("waiting", GameManager.CurrentEnemy.Name);
@@ -279,8 +283,8 @@ public class Battle4Tests : GameScene
 		{
 			CurrentPlayer.Bonus.MarkTBonusAsAwarded(TankBonus.Type.Login);
 			SetOffline(false);
-			Friend("waiting", GameTurn.EnemyTurn);
-			Friend("playing", GameTurn.MyTurn);
+			Friend("waiting", GameTurn.MyTurn);
+			Friend("playing", GameTurn.EnemyTurn);
 			GameManager.InitializeGameWithEnemy(Friend("last", GameTurn.EnemyTurn));
 		});
 		FinalScreen screen = (FinalScreen)MainMenuManager.Instance.Menus["FinalScreen"].EventCallback;

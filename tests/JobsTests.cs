@@ -10,7 +10,7 @@ using Xunit;
 /// The menu and social jobs as the program joins them, from the scene or the menu event that
 /// starts them through the SmartFox client to the server stand-in and back: start-up and auto
 /// login, the timeout dialog after a lost connection, the nick check, the password reset, the
-/// server clock, the lobby poke and the ads.
+/// server clock, the lobby poke, the lobby's turn bookmarks after a move and the ads.
 /// </summary>
 public class JobsTests : GameScene
 {
@@ -234,6 +234,49 @@ public class JobsTests : GameScene
 		Assert.Equal("", string.Join("\n", Engine.Log.FindAll(l => l.StartsWith("Exception"))));
 	}
 
+	[Fact]
+	public void AfterAMoveTheLobbyListsTheGameUnderYourTurnForTheFriendAndTheirTurnForThePlayer()
+	{
+		SetOffline(false);
+		string[] friend = RegisterAndLogout();
+		string[] me = Register();
+		SFSAPIExtensionRequests.InviteByNick(friend[1]);
+		Await(RequestType.REQUEST_INVITE_FRIEND);
+		InitializeCurrentPlayer();
+		GameManager.InitializeGameWithEnemy(new TankPlayer(SFSAPIData.FriendList[friend[0]]));
+		SFSAPIExtensionRequests.StartGame(friend[0]);
+		Await(RequestType.REQUEST_START_GAME);
+		new GameObject("WorldScene").AddComponent<Scene>();
+		SceneManager.Instance.LoadScene("WorldScene");
+		MakeBattlefield();
+		Simulator simulator = new Simulator(new ServerDataProvider(), new UserDataProvider());
+		GameManager.InitializeGameWithSimulator(simulator);
+
+		// The turn comes to the player, whose move is saved and sent as the summary does it.
+		simulator.OnMoveFinished(new ChangePlayer { ChangeToPlayer = true }, true);
+		Shot shot = new Shot { MoveId = MoveType.SniperShot, Angle = 33f, Power = 12f };
+		simulator.OnMoveStarted(shot);
+		GameManager.DataToSynchronize.LastMove = shot.MoveId;
+		GameManager.DataToSynchronize.LastMoveServerTime = DateTime.Now;
+		GameManager.SaveDataToSynchronize();
+		bool? sent = null;
+		GameManager.SynchronizeWithServer((success, code) => sent = success);
+		Frames(200, () => sent != null);
+		Assert.True(sent);
+		Lobby lobby = MakeLobbyWithRows();
+		lobby.Refresh(false);
+		Assert.Equal(new[] { "their turn " + friend[1] + " " + LanguageManager.Instance.Text[18] }, LobbyRows(lobby));
+
+		// The friend logs in and finds the game under your turn.
+		Logout();
+		SFSAPIExtensionRequests.LoginByNick(friend[1], friend[2], false, "en", null);
+		Await(RequestType.REQUEST_LOGIN);
+		SFSAPIExtensionRequests.LoadFriendList();
+		Await(RequestType.REQUEST_SYNCHRONIZE_FRIEND_LIST);
+		lobby.Refresh(false);
+		Assert.Equal(new[] { "your turn " + me[1] + " " + LanguageManager.Instance.Text[19] }, LobbyRows(lobby));
+	}
+
 	#region Helpers
 
 	/// <summary>
@@ -246,6 +289,68 @@ public class JobsTests : GameScene
 		MakeMenu("EnterPasswordMenu");
 		Engine.Frame();
 		SceneManager.Instance.LoadScene("LoginScene");
+	}
+
+	/// <summary>
+	/// The lobby with what its bookmarks lay their rows out in (grid, buttons window, add-more and
+	/// one-element buttons), the scroll window, the sliders and the row prefab.
+	/// </summary>
+	private static Lobby MakeLobbyWithRows()
+	{
+		new GameObject("AssetQualityManager").AddComponent<AssetQualityManager>();
+		Lobby lobby = MakeLobby();
+		GameObject row = Prefab("Prefabs/Menus/LobbyElement");
+		LobbyElement element = row.AddComponent<LobbyElement>();
+		element.Background = Part(row, "Background", typeof(tk2dSprite)).GetComponent<tk2dSprite>();
+		element.Avatar = Part(row, "Avatar");
+		tk2dTextMesh[] texts = Array.ConvertAll(new[] { "Name", "Battle", "Level", "Play", "Rank" }, name => Part(row, name, typeof(tk2dTextMesh)).GetComponent<tk2dTextMesh>());
+		element.NameText = texts[0];
+		element.BattleText = texts[1];
+		element.LevelText = texts[2];
+		element.PlayText = texts[3];
+		element.RankName = texts[4];
+		element.Button = Part(row, "Button", typeof(ProcedurallyAnimatedButton)).GetComponent<ProcedurallyAnimatedButton>();
+		element.DeleteButton = Part(row, "Delete", typeof(ProcedurallyAnimatedButton)).GetComponent<ProcedurallyAnimatedButton>();
+		foreach (LobbyBookmark bookmark in new[] { lobby.YourTurnBookmark, lobby.TheirTurnBookmark })
+		{
+			bookmark.Grid = Part(bookmark.gameObject, "Grid", typeof(GridTexture)).GetComponent<GridTexture>();
+			bookmark.Grid.RowHeights = new float[5];
+			bookmark.Grid.UVy = new float[6];
+			GameObject window = Child(bookmark.gameObject, "Window");
+			window.SetActive(false);
+			bookmark.ButtonsWindow = window.AddComponent<VerticalButtonsWindow>();
+			bookmark.ButtonsWindow.Background = bookmark.Grid;
+			bookmark.ButtonsWindow.RowsForTitle = new[] { 1 };
+			bookmark.ButtonsWindow.textMesh = bookmark.AddMoreText = Part(bookmark.gameObject, "Title", typeof(tk2dTextMesh)).GetComponent<tk2dTextMesh>();
+			window.SetActive(true);
+			bookmark.ScrollableElement = Part(bookmark.gameObject, "Scroll", typeof(ScrollableWindowElement)).GetComponent<ScrollableWindowElement>();
+			bookmark.AddMoreButton = Part(bookmark.gameObject, "AddMore", typeof(ProcedurallyAnimatedButton), typeof(tk2dSprite));
+			bookmark.OneElementButton = Part(bookmark.gameObject, "OneElement", typeof(ProcedurallyAnimatedButton));
+		}
+		lobby.Window = Part(lobby.gameObject, "Window", typeof(ScrollableWindow)).GetComponent<ScrollableWindow>();
+		foreach (string slider in new[] { "TopSlider", "BottomSlider" })
+		{
+			Part(Part(lobby.gameObject, slider, typeof(ProcedurallyAnimatedButton)), "Background");
+		}
+		lobby.MenuManager.RetrieveElements();
+		return lobby;
+	}
+
+	/// <summary>
+	/// The lobby's rows as shown: bookmark, name and play text.
+	/// </summary>
+	private static List<string> LobbyRows(Lobby lobby)
+	{
+		List<string> rows = new List<string>();
+		foreach (LobbyElement element in lobby.YourTurnBookmark.GetComponentsInChildren<LobbyElement>())
+		{
+			rows.Add("your turn " + element.Player.Name + " " + element.PlayText.text);
+		}
+		foreach (LobbyElement element in lobby.TheirTurnBookmark.GetComponentsInChildren<LobbyElement>())
+		{
+			rows.Add("their turn " + element.Player.Name + " " + element.PlayText.text);
+		}
+		return rows;
 	}
 
 	#endregion

@@ -57,10 +57,10 @@ public class RulesTests : IDisposable
     }
 
     [Theory]
-    [InlineData(GameTurn.EnemyTurn, true)]
-    [InlineData(GameTurn.MyTurn, false)]
+    [InlineData(GameTurn.MyTurn, true)]
+    [InlineData(GameTurn.EnemyTurn, false)]
     [InlineData(GameTurn.NotSpecified, true)]
-    public void GameCanBeStartedOnTheOpponentsTurnOrBeforeAnyTurn(GameTurn turn, bool canStart)
+    public void GameCanBeStartedOnTheLocalPlayersTurnOrBeforeAnyTurn(GameTurn turn, bool canStart)
     {
         TankPlayer player = new TankPlayer(new SFSAPIFriend("rules-uuid", "Nick", string.Empty));
         player.Game.Turn = turn;
