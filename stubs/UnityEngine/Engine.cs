@@ -1,10 +1,10 @@
 // Stand-in for the engine's player loop (not a UnityEngine type): the host class that runs the game's scripts.
 // Engine.Reset()       destroys every object and prefab (OnDisable/OnDestroy run); clears coroutines, invokes, Assets, Log, in-memory
-//                      PlayerPrefs (not the file), Input, Screen, the level; Time to 0, FrameTime, Random.seed = 0, the Quit flag.
+//                      PlayerPrefs (not the file), Input, GUI input, Screen, the level; Time to 0, FrameTime, Random.seed = 0, the Quit flag.
 // Engine.Frame()       one frame: Start of new scripts, FixedUpdate steps (Rigidbody moves), Update, Invoke, coroutines, LateUpdate,
-//                      destructions, a LoadLevel asked for by a script; Time advances FrameTime * Time.timeScale.
+//                      OnGUI (once), destructions, a LoadLevel asked for by a script; Time advances FrameTime * Time.timeScale.
 // Engine.Run(n)        frames until Application.Quit() (sends OnApplicationQuit, sets Engine.Quit) or n; returns the frames run.
-// Engine.FrameTime     seconds per frame (1/30).   Input.Simulated* are the host's input.
+// Engine.FrameTime     seconds per frame (1/30).   Input.Simulated* and GUI.Simulated* are the host's input.
 // Engine.Log           everything logged: Debug.Log text as is, "Warning: ", "Error: ", "Exception: Type: message" (also to the console).
 // Engine.CreatePrefab(name) + Engine.Assets[path]: objects outside the scene to Instantiate from, answered by Resources.Load(path).
 // Messages are found by reflection (any visibility, cached per type); an exception in one is logged and the frame goes on.
@@ -72,6 +72,7 @@ namespace UnityEngine
             Random.seed = 0;
             PlayerPrefs.ClearMemory();
             Input.Reset();
+            GUI.EndFrame();
             TouchScreenKeyboard.Reset();
             Screen.Reset();
             Application.Reset();
@@ -113,11 +114,13 @@ namespace UnityEngine
             RunInvokes();
             ResumeCoroutines(IsReadyInUpdate);
             ForEachRunning(mb => CallMessage(mb, "LateUpdate"));
+            ForEachRunning(mb => CallMessage(mb, "OnGUI"));
             RunDestroys();
             Action load = pendingLevelLoad;
             pendingLevelLoad = null;
             load?.Invoke();
             Input.EndFrame();
+            GUI.EndFrame();
         }
 
         /// <summary>Sends a message to every script of the active objects.</summary>
