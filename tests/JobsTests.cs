@@ -10,7 +10,7 @@ using Xunit;
 /// The menu and social jobs as the program joins them, from the scene or the menu event that
 /// starts them through the SmartFox client to the server stand-in and back: start-up and auto
 /// login, the timeout dialog after a lost connection, the nick check, the password reset, the
-/// server clock, the lobby poke and the ads.
+/// server clock, the lobby poke, the ads and the developer profile editor (through the GUI input).
 /// </summary>
 public class JobsTests : GameScene
 {
@@ -232,6 +232,28 @@ public class JobsTests : GameScene
 		Assert.Equal("Shared", MainMenuManager.Instance.dialogs[0].Text.text);
 		Assert.Contains(SoundManager.Instance.gameObject.GetComponents<AudioSource>(), source => source.clip.name == "AmbientDay" && source.isPlaying);
 		Assert.Equal("", string.Join("\n", Engine.Log.FindAll(l => l.StartsWith("Exception"))));
+	}
+
+	[Fact]
+	public void PlayerInfoEditorSynchronizesTheCashTypedIntoItsFieldWhenItsButtonIsPressed()
+	{
+		Register();
+		CurrentPlayer.Initialize(null);
+		Await(RequestType.REQUEST_SYNCHRONIZE_PLAYER_INFO);
+		new GameObject("MenuScene").AddComponent<Scene>();
+		SceneManager.Instance.LoadScene("MenuScene");
+		PlayerInfoEditor editor = new GameObject("Editor").AddComponent<PlayerInfoEditor>();
+
+		// Its first text field is the cash.
+		GUI.SimulatedTexts[0] = "1234";
+		GUI.SimulatedPresses.Add("Synchronize");
+		Engine.Frame();
+
+		Assert.False(editor.enabled);
+		Assert.Equal(SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR, Await(RequestType.REQUEST_SYNCHRONIZE_PLAYER_INFO).Code);
+		Assert.True(editor.enabled);
+		SFSAPIExtensionRequests.LoadFriendList();
+		Assert.Equal(1234, Await(RequestType.REQUEST_SYNCHRONIZE_FRIEND_LIST).Parameters.GetSFSObject("pi").GetInt("c"));
 	}
 
 	#region Helpers
