@@ -655,6 +655,16 @@ public class Lobby : TankMenu
 	
 	private void SynchronizeTapjoyCash(ActionDelegate onFinish)
 	{
+		// The tap points earned on the offer wall are asked for first: they are the cash to add.
+		TapjoyPlugin.GetTapPoints((int points) =>
+		{
+			TapjoyCash = points;
+			AddTapjoyCash(onFinish);
+		});
+	}
+	
+	private void AddTapjoyCash(ActionDelegate onFinish)
+	{
 		if (TapjoyCash > 0)
 		{
 			// Cash is added locally before syncing. Tap points are spent and the counter cleared

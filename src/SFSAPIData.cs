@@ -389,11 +389,11 @@ public class IncomingRequest
 			            if(SFSAPIExtensionInternal.playerInfoToSynchronize!=null)
 			            {
 			                SFSAPICoreInternal.Instance.GetDataInternal().PlayerInfo = SFSAPIExtensionInternal.playerInfoToSynchronize;
+			                // Cleared before the callback, so a sync that the callback starts keeps its info.
+			                SFSAPIExtensionInternal.playerInfoToSynchronize = null;
 
 				            if(SFSAPIExtensionResponses.onRequestResponse != null)
 					           	SFSAPIExtensionResponses.onRequestResponse(type, SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR, parameters);		    
-			            
-			                SFSAPIExtensionInternal.playerInfoToSynchronize = null;
 		                }
 			    }
 			    else

@@ -300,6 +300,31 @@ public class JobsTests : GameScene
 		Assert.Equal(1234, Await(RequestType.REQUEST_SYNCHRONIZE_FRIEND_LIST).Parameters.GetSFSObject("pi").GetInt("c"));
 	}
 
+	[Fact]
+	public void TapPointsEarnedOnTheOfferWallReachTheCashAtTheLobbysLoginSyncAndAreSpent()
+	{
+		SetOffline(false);
+		Register();
+		InitializeCurrentPlayer();
+		int cash = CurrentPlayer.Cash;
+		Lobby lobby = MakeLobbyWithRows();
+		// As a completed offer would; none can be completed here.
+		TapjoyPlugin.AwardTapPoints(25);
+
+		// The login chain syncs the login bonus, then asks for the points and syncs them.
+		lobby.LoadFriendsList();
+		Frames(300, () => Lobby.TapjoyCash == 25);
+		Frames(300, () => Lobby.TapjoyCash == 0);
+
+		Assert.Equal(cash + 25, CurrentPlayer.Cash);
+		Assert.Equal(0, Lobby.TapjoyCash);
+		int left = -1;
+		TapjoyPlugin.GetTapPoints(points => left = points);
+		Assert.Equal(0, left);
+		SFSAPIExtensionRequests.LoadFriendList();
+		Assert.Equal(cash + 25, Await(RequestType.REQUEST_SYNCHRONIZE_FRIEND_LIST).Parameters.GetSFSObject("pi").GetInt("c"));
+	}
+
 	#region Helpers
 
 	/// <summary>
