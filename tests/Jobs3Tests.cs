@@ -3,8 +3,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The menu and social jobs not yet covered, as the program joins them: the lobby's e-mail
-/// invitation, the weapons' local notifications, the summary's shares, the options, the menu
+/// The menu and social jobs not yet covered, as the program joins them: the lobby's e-mail and nick
+/// invitations, the weapons' local notifications, the summary's shares, the options, the menu
 /// sliders, the final screen's ads and the developer components.
 /// </summary>
 public class Jobs3Tests : GameScene
@@ -42,6 +42,29 @@ public class Jobs3Tests : GameScene
 		Assert.True(SFSAPIData.FriendList.ContainsKey(friend));
 		Assert.Equal(string.Empty, ((InputField)lobby.Elements["EmailInput"]).Text);
 		Assert.False(field.IsVisible());
+	}
+
+	[Fact]
+	public void NickInvitesOfAFriendAndOfAnUnknownNickShowTheirTexts()
+	{
+		string[] friend = RegisterAndLogout();
+		Register();
+		SFSAPIExtensionRequests.InviteByNick(friend[1]);
+		Await(RequestType.REQUEST_INVITE_FRIEND);
+		Lobby lobby = MakeLobby();
+		Engine.Frame();
+		ManagedInputField field = (ManagedInputField)lobby.Elements["AdvanceNickInvite"];
+
+		foreach (string[] invite in new[] { new[] { friend[1], "162" }, new[] { "nobody-has-this-nick", "163" } })
+		{
+			lobby.OnMenuEvent(field.Button, Click());
+			TouchScreenKeyboard.Last.text = invite[0];
+			TouchScreenKeyboard.Last.done = true;
+			Await(RequestType.REQUEST_INVITE_FRIEND);
+			// 162 "already your friend", 163 "no player with this nickname".
+			Assert.Equal(LanguageManager.Instance.Text[int.Parse(invite[1])], dialog.Text.text);
+			Press(dialog, DialogWindow.DIALOG_OK);
+		}
 	}
 
 	[Fact]

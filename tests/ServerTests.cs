@@ -68,9 +68,9 @@ public class ServerTests : GameScene
 		Assert.Same(SFSAPIData.FriendList[other[0]], added);
 		Assert.Equal(other[1], added.Nick);
 
-		// A nick nobody has: status 1 (Lobby's "no such player"), and the list stays as it was.
+		// A nick nobody has: status 2 (Lobby's "no such player"), and the list stays as it was.
 		SFSAPIExtensionRequests.InviteByNick("nobody-has-this-nick");
-		Assert.Equal(1, Await(RequestType.REQUEST_INVITE_FRIEND).Parameters.GetByte(SFSAPIExtensionResponses.FRIEND_INVITE_STATUS));
+		Assert.Equal(2, Await(RequestType.REQUEST_INVITE_FRIEND).Parameters.GetByte(SFSAPIExtensionResponses.FRIEND_INVITE_STATUS));
 		Assert.Single(SFSAPIData.FriendList);
 	}
 

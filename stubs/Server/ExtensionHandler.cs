@@ -6,9 +6,10 @@
 // - load_lobby: the user's player info, friends (with their player info and the shared game), the
 //   Facebook ids they invited, and the nicks of friends who removed them meanwhile; Facebook ids
 //   sent along that belong to users of the run make them friends;
-// - invite: by nick, email or Facebook id finds a user of the run ("s" 0 new friend with "d", 1 not
-//   found, 2 already a friend), random picks a user who is not a friend yet, preview lists such users
-//   without befriending them; the invited user, if logged in, is told (status 7);
+// - invite: by nick, email or Facebook id finds a user of the run ("s" 0 new friend with "d", 1
+//   already a friend, 2 not found, as Lobby.OnInviteError reads them), random picks a user who is
+//   not a friend yet, preview lists such users without befriending them; the invited user, if
+//   logged in, is told (status 7);
 // - del_friend: ends the friendship and the shared game; the other user is told (status 1) now or at
 //   their next lobby;
 // - game_handler: start ("m" 1 unless the friend started and has not moved yet), move (keeps the
@@ -23,8 +24,8 @@ namespace ServerStandIn
 	internal static class ExtensionHandler
 	{
 		private const byte INVITE_OK = 0;
-		private const byte INVITE_NOT_FOUND = 1;
-		private const byte INVITE_ALREADY_FRIENDS = 2;
+		private const byte INVITE_ALREADY_FRIENDS = 1;
+		private const byte INVITE_NOT_FOUND = 2;
 		private const byte INVITE_RECEIVED = 7;
 		private const byte DELETE_OK = 0;
 		private const byte DELETED_BY_FRIEND = 1;
