@@ -9,8 +9,8 @@ using Xunit;
 /// <summary>
 /// The menu and social jobs as the program joins them, from the scene or the menu event that
 /// starts them through the SmartFox client to the server stand-in and back: start-up and auto
-/// login, the timeout dialog after a lost connection, the nick check, the password reset, the
-/// server clock, the lobby poke and the ads.
+/// login, the version error menu, the timeout dialog after a lost connection, the nick check, the
+/// password reset, the server clock, the lobby poke and the ads.
 /// </summary>
 public class JobsTests : GameScene
 {
@@ -45,6 +45,20 @@ public class JobsTests : GameScene
 		Assert.Equal("device-account", SFSAPIData.UUID);
 		// The menu scene is entered (its Lobby and FacebookMenu come from prefabs).
 		Assert.Equal("MenuScene", scenes.CurrentSceneName);
+	}
+
+	[Fact]
+	public void ServerHoldingANewerClientVersionOpensTheVersionErrorMenu()
+	{
+		GameServer.ClientVersion = "1.0.1";
+		Scene loginScene = new GameObject("LoginScene").AddComponent<Scene>();
+		Engine.Frame();
+
+		SFSAPIExtensionRequests.Login("en");
+		Await(RequestType.REQUEST_LOGIN);
+
+		Assert.Equal("VersionErrorMenu", loginScene.InitMenu);
+		Assert.Equal("LoginScene", SceneManager.Instance.CurrentSceneName);
 	}
 
 	[Fact]

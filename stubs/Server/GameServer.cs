@@ -2,8 +2,9 @@
 // It runs in-process and lets the game's own client code work: it answers the login, the logout and
 // each extension command the game sends, in the form the client parses, from the request's values
 // and from what this run has seen (users, friendships, games). It applies no game rules and keeps
-// nothing beyond the run. Clients reach it through the SmartFox client stand-in (stubs/Sfs2X), which
-// connects here for 127.0.0.1 or localhost and Port.
+// nothing beyond the run. A host or a test sets what else it holds: the client version it holds as
+// current (ClientVersion). Clients reach it through the SmartFox client stand-in (stubs/Sfs2X),
+// which connects here for 127.0.0.1 or localhost and Port.
 using System;
 using System.Collections.Generic;
 using Sfs2X;
@@ -28,8 +29,14 @@ namespace ServerStandIn
 		internal static Random Random = new Random();
 
 		/// <summary>
-		/// Forgets every user, friendship and game of the run and closes every connection (without
-		/// events), as a freshly started server. For tests.
+		/// The client version this server holds as current: a login whose "v" is older is answered
+		/// "older", one newer "newer". By default (and after Reset) the version the game sends.
+		/// </summary>
+		public static string ClientVersion = PingAND.Instance.GetVersionName();
+
+		/// <summary>
+		/// Forgets every user, friendship and game of the run, closes every connection (without
+		/// events) and puts the settings back, as a freshly started server. For tests.
 		/// </summary>
 		public static void Reset()
 		{
@@ -41,6 +48,7 @@ namespace ServerStandIn
 			Users.Clear();
 			Games.Clear();
 			Random = new Random();
+			ClientVersion = PingAND.Instance.GetVersionName();
 		}
 
 		internal static Session Accept(SmartFox client)

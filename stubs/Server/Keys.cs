@@ -33,6 +33,7 @@ namespace ServerStandIn
 		public const string PREVIEW_FRIENDS = "pf";
 		public const string ALLOW_RANDOM = "r";
 		public const string GAMEPLAY_BALANCE_VERSION = "gv";
+		public const string APP_VERSION = "v";
 
 		// Keys of the game's SFSAPIExtensionResponses (LOGIN_STATUS, VERSION_STATUS, NICK_STATUS,
 		// SERVER_TIME, FRIEND_INVITE_STATUS); the game's class must use the same strings.
@@ -88,7 +89,9 @@ namespace ServerStandIn
 		public const byte INVITE_SMS = 6;
 
 		// Reply values.
+		public const byte VERSION_OLDER = 0;
 		public const byte VERSION_CURRENT = 1;
+		public const byte VERSION_NEWER = 2;
 		public const byte PREVIEW_NOT_FOUND = 5;
 		public const byte PREVIEW_FOUND = 6;
 	}

@@ -2,8 +2,9 @@
 // login registers a new user (automatic), finds or registers the user of a device uuid, finds the
 // user of a Facebook id, nick or email (registering them when the client forces it), or only checks
 // whether a nick or email is taken. It answers LOGIN with the user's uuid, nick, email, login status
-// and version status, or LOGIN_ERROR with the codes the client handles: 2 no such user (for the
-// check: the user exists), 3 wrong password (for the check: no such user), 28 password reset sent.
+// and version status (the login's "v" against GameServer.ClientVersion), or LOGIN_ERROR with the
+// codes the client handles: 2 no such user (for the check: the user exists), 3 wrong password (for
+// the check: no such user), 28 password reset sent.
 using System;
 using Sfs2X.Entities.Data;
 
@@ -191,13 +192,24 @@ namespace ServerStandIn
 				data.PutUtfString(Keys.PASSWORD, newPassword);
 			}
 			data.PutByte(Keys.LOGIN_STATUS, loginStatus);
-			// The server holds no other client or balance version, so the client's is the current one.
-			data.PutByte(Keys.VERSION_STATUS, Keys.VERSION_CURRENT);
+			data.PutByte(Keys.VERSION_STATUS, VersionStatus(p.GetUtfString(Keys.APP_VERSION)));
 			if (wantedNick != null)
 			{
 				data.PutByte(Keys.NICK_STATUS, string.Equals(wantedNick, user.Nick, StringComparison.OrdinalIgnoreCase) ? NICK_AS_ASKED : NICK_CHANGED);
 			}
 			session.LoginSucceeded(user, data);
+		}
+
+		/// <summary>
+		/// The client's version against GameServer.ClientVersion: by their numbers ("1.10" is newer
+		/// than "1.9"), or as text where either is not a version number.
+		/// </summary>
+		private static byte VersionStatus(string clientVersion)
+		{
+			Version client, current;
+			int order = Version.TryParse(clientVersion, out client) && Version.TryParse(GameServer.ClientVersion, out current)
+				? client.CompareTo(current) : string.CompareOrdinal(clientVersion, GameServer.ClientVersion);
+			return order < 0 ? Keys.VERSION_OLDER : order > 0 ? Keys.VERSION_NEWER : Keys.VERSION_CURRENT;
 		}
 
 		private static string NickFromEmail(string email)
