@@ -1,6 +1,7 @@
 using System;
 using Sfs2X;
 using Sfs2X.Entities.Data;
+using ServerStandIn;
 using UnityEngine;
 using Xunit;
 
@@ -50,6 +51,23 @@ public class ServerTests : GameScene
 		SFSAPIExtensionRequests.LoginByNick(nick, password, false, "en", null);
 		Assert.Equal(SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR, Await(RequestType.REQUEST_LOGIN).Code);
 		Assert.Equal(uuid, SFSAPIData.UUID);
+	}
+
+	[Fact]
+	public void PasswordResetMailsANewPasswordThatReplacesTheOldOne()
+	{
+		string[] me = RegisterAndLogout();
+
+		SFSAPIExtensionRequests.LoginByNick(me[1], string.Empty, false, "en", "me@mail.example");
+		Assert.Equal(SFSAPIExtensionResponses.ExtensionResponseErrorCode.LOGIN_PASSWORD_RESET_SENT, Await(RequestType.REQUEST_LOGIN).Code);
+		Mail mail = Assert.Single(GameServer.Mails);
+		Assert.Equal("me@mail.example", mail.To);
+
+		SFSAPIExtensionRequests.LoginByNick(me[1], me[2], false, "en", null);
+		Assert.Equal(SFSAPIExtensionResponses.ExtensionResponseErrorCode.LOGIN_BAD_PASSWORD, Await(RequestType.REQUEST_LOGIN).Code);
+		SFSAPIExtensionRequests.LoginByNick(me[1], mail.Password, false, "en", null);
+		Assert.Equal(SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR, Await(RequestType.REQUEST_LOGIN).Code);
+		Assert.Equal(me[0], SFSAPIData.UUID);
 	}
 
 	[Fact]

@@ -3,8 +3,8 @@
 // each extension command the game sends, in the form the client parses, from the request's values
 // and from what this run has seen (users, friendships, games). It applies no game rules and keeps
 // nothing beyond the run. A host or a test sets what else it holds: the client version it holds as
-// current (ClientVersion). Clients reach it through the SmartFox client stand-in (stubs/Sfs2X),
-// which connects here for 127.0.0.1 or localhost and Port.
+// current (ClientVersion). The mails it would send are kept in Mails. Clients reach it through the
+// SmartFox client stand-in (stubs/Sfs2X), which connects here for 127.0.0.1 or localhost and Port.
 using System;
 using System.Collections.Generic;
 using Sfs2X;
@@ -35,6 +35,12 @@ namespace ServerStandIn
 		public static string ClientVersion = PingAND.Instance.GetVersionName();
 
 		/// <summary>
+		/// The mails the server would have sent, in order (a password reset's address and new
+		/// password).
+		/// </summary>
+		public static readonly List<Mail> Mails = new List<Mail>();
+
+		/// <summary>
 		/// Forgets every user, friendship and game of the run, closes every connection (without
 		/// events) and puts the settings back, as a freshly started server. For tests.
 		/// </summary>
@@ -49,6 +55,7 @@ namespace ServerStandIn
 			Games.Clear();
 			Random = new Random();
 			ClientVersion = PingAND.Instance.GetVersionName();
+			Mails.Clear();
 		}
 
 		internal static Session Accept(SmartFox client)

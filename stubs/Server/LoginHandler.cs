@@ -4,7 +4,8 @@
 // whether a nick or email is taken. It answers LOGIN with the user's uuid, nick, email, login status
 // and version status (the login's "v" against GameServer.ClientVersion), or LOGIN_ERROR with the
 // codes the client handles: 2 no such user (for the check: the user exists), 3 wrong password (for
-// the check: no such user), 28 password reset sent.
+// the check: no such user), 28 password reset sent (the account gets a new password, kept in
+// GameServer.Mails).
 using System;
 using Sfs2X.Entities.Data;
 
@@ -121,8 +122,13 @@ namespace ServerStandIn
 				}
 				else
 				{
-					string email = p.GetUtfString(Keys.EMAIL_FOR_RESET_PASSWORD) ?? user.Email;
-					session.LoginFailed(Keys.ERROR_PASSWORD_RESET_SENT, "A new password was sent to " + email);
+					// The account gets a new password, mailed to the address the client named, else
+					// to the account's.
+					Mail mail = new Mail();
+					mail.To = p.GetUtfString(Keys.EMAIL_FOR_RESET_PASSWORD) ?? user.Email;
+					mail.Password = user.Password = GameServer.NewPassword();
+					GameServer.Mails.Add(mail);
+					session.LoginFailed(Keys.ERROR_PASSWORD_RESET_SENT, "A new password was sent to " + mail.To);
 				}
 				return;
 			}

@@ -1,5 +1,5 @@
 // Part of the stand-in for the game's server (see GameServer.cs): what the server keeps, for the run
-// only, about a user and about the game two friends share.
+// only, about a user, about the game two friends share and about a mail it would send.
 using System.Collections.Generic;
 using Sfs2X.Entities.Data;
 
@@ -53,5 +53,15 @@ namespace ServerStandIn
 		/// The uuid of the player who started the game and has not moved yet, or null.
 		/// </summary>
 		public string StartedBy;
+	}
+
+	/// <summary>
+	/// A mail the server would send: a password reset's new password, to the address it names
+	/// (null when the account has none and the client named none).
+	/// </summary>
+	public class Mail
+	{
+		public string To;
+		public string Password;
 	}
 }
