@@ -71,6 +71,24 @@ public class ServerTests : GameScene
 	}
 
 	[Fact]
+	public void GameplayBalanceTheClientLacksIsLoadedThroughTheSync()
+	{
+		Register();
+		SFSObject table = new SFSObject();
+		table.PutUtfString("Gravity", "4.5");
+		GameServer.GameplayBalances[9] = table;
+		SetOffline(false);
+		bool finished = false;
+
+		Balance.LoadGameplayBalance(9, () => finished = true);
+		Await(RequestType.REQUEST_SYNCHRONIZE_BALANCE);
+
+		Assert.True(finished);
+		Assert.Equal(9, Balance.CurrentBalance.Version);
+		Assert.Equal(4.5f, Balance.CurrentBalance.Gravity);
+	}
+
+	[Fact]
 	public void InviteByNickAddsTheUserToTheFriendList()
 	{
 		string[] other = RegisterAndLogout();

@@ -14,7 +14,8 @@
 //   their next lobby;
 // - game_handler: start ("m" 1 unless the friend started and has not moved yet), move (keeps the
 //   game state and player info sent; the friend is told), player info (kept; "m" 2 and the server
-//   time), balance (the client's version is the current one), server time (this machine's clock).
+//   time), balance (the table held for the asked version, see GameServer.GameplayBalances; a version
+//   not held goes unanswered), server time (this machine's clock).
 // Commands this server does not know go unanswered.
 using System.Collections.Generic;
 using Sfs2X.Entities.Data;
@@ -374,11 +375,18 @@ namespace ServerStandIn
 				}
 				case Keys.GAME_BALANCE:
 				{
-					// No balance data is sent: the version the client has is the current one.
-					SFSObject reply = new SFSObject();
-					reply.PutByte(Keys.ACTION, action);
-					reply.PutUtfString(Keys.GAMEPLAY_BALANCE_VERSION, p.GetUtfString(Keys.GAMEPLAY_BALANCE_VERSION));
-					session.Reply(Keys.REPLY_BALANCE, reply);
+					// A version not held is not answered: the client takes any answer as the table
+					// it asked for, and knows no error for this request but its timeout, after
+					// which the game shows its failure dialog.
+					int version;
+					SFSObject table;
+					if (int.TryParse(p.GetUtfString(Keys.GAMEPLAY_BALANCE_VERSION), out version) && GameServer.GameplayBalances.TryGetValue(version, out table))
+					{
+						SFSObject reply = new SFSObject();
+						reply.PutByte(Keys.ACTION, action);
+						reply.PutSFSObject(Keys.GAMEPLAY_BALANCE, GameServer.BalanceTable(version, table));
+						session.Reply(Keys.REPLY_BALANCE, reply);
+					}
 					break;
 				}
 				case Keys.GAME_SERVER_TIME:

@@ -3,11 +3,13 @@
 // each extension command the game sends, in the form the client parses, from the request's values
 // and from what this run has seen (users, friendships, games). It applies no game rules and keeps
 // nothing beyond the run. A host or a test sets what else it holds: the client version it holds as
-// current (ClientVersion). The mails it would send are kept in Mails. Clients reach it through the
-// SmartFox client stand-in (stubs/Sfs2X), which connects here for 127.0.0.1 or localhost and Port.
+// current (ClientVersion) and the balance tables it holds (GameplayBalances, EconomicBalances). The
+// mails it would send are kept in Mails. Clients reach it through the SmartFox client stand-in
+// (stubs/Sfs2X), which connects here for 127.0.0.1 or localhost and Port.
 using System;
 using System.Collections.Generic;
 using Sfs2X;
+using Sfs2X.Entities.Data;
 
 namespace ServerStandIn
 {
@@ -41,6 +43,14 @@ namespace ServerStandIn
 		public static readonly List<Mail> Mails = new List<Mail>();
 
 		/// <summary>
+		/// The gameplay and economic balance tables the server holds, by version; each holds the
+		/// values BalanceData and EconomicBalanceData read, as text under their names. None at
+		/// start: the game's built-in balance stays current.
+		/// </summary>
+		public static readonly Dictionary<int, SFSObject> GameplayBalances = new Dictionary<int, SFSObject>();
+		public static readonly Dictionary<int, SFSObject> EconomicBalances = new Dictionary<int, SFSObject>();
+
+		/// <summary>
 		/// Forgets every user, friendship and game of the run, closes every connection (without
 		/// events) and puts the settings back, as a freshly started server. For tests.
 		/// </summary>
@@ -56,6 +66,8 @@ namespace ServerStandIn
 			Random = new Random();
 			ClientVersion = PingAND.Instance.GetVersionName();
 			Mails.Clear();
+			GameplayBalances.Clear();
+			EconomicBalances.Clear();
 		}
 
 		internal static Session Accept(SmartFox client)
@@ -71,6 +83,18 @@ namespace ServerStandIn
 		internal static long Now()
 		{
 			return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+		}
+
+		/// <summary>
+		/// A balance table as the client reads it under "eb" or "gb": its version, as text, and its
+		/// data.
+		/// </summary>
+		internal static SFSObject BalanceTable(int version, SFSObject table)
+		{
+			SFSObject balance = new SFSObject();
+			balance.PutUtfString(Keys.BALANCE_VERSION, version.ToString());
+			balance.PutSFSObject(Keys.BALANCE_DATA, table);
+			return balance;
 		}
 
 		#region Users

@@ -1,7 +1,7 @@
 // Part of the stand-in for the game's server (see GameServer.cs): the command names, keys and
 // values the game's client code sends and reads (src/SFSAPIExtensionInternal.cs,
-// SFSAPICoreInternal.cs, SFSAPIData.cs, SFSAPIDataInternal.cs, Lobby.cs, GameManager.cs,
-// FinalScreen.cs). The stubs cannot see the game, so they are repeated here.
+// SFSAPICoreInternal.cs, SFSAPIData.cs, SFSAPIDataInternal.cs, SFSAPIBalanceInternal.cs, Lobby.cs,
+// GameManager.cs, FinalScreen.cs). The stubs cannot see the game, so they are repeated here.
 namespace ServerStandIn
 {
 	internal static class Keys
@@ -34,6 +34,11 @@ namespace ServerStandIn
 		public const string ALLOW_RANDOM = "r";
 		public const string GAMEPLAY_BALANCE_VERSION = "gv";
 		public const string APP_VERSION = "v";
+		public const string ECONOMIC_BALANCE_VERSION = "ev";
+		public const string ECONOMIC_BALANCE = "eb";
+		public const string GAMEPLAY_BALANCE = "gb";
+		public const string BALANCE_VERSION = "version";
+		public const string BALANCE_DATA = "data";
 
 		// Keys of the game's SFSAPIExtensionResponses (LOGIN_STATUS, VERSION_STATUS, NICK_STATUS,
 		// SERVER_TIME, FRIEND_INVITE_STATUS); the game's class must use the same strings.

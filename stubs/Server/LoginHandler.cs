@@ -2,11 +2,14 @@
 // login registers a new user (automatic), finds or registers the user of a device uuid, finds the
 // user of a Facebook id, nick or email (registering them when the client forces it), or only checks
 // whether a nick or email is taken. It answers LOGIN with the user's uuid, nick, email, login status
-// and version status (the login's "v" against GameServer.ClientVersion), or LOGIN_ERROR with the
-// codes the client handles: 2 no such user (for the check: the user exists), 3 wrong password (for
-// the check: no such user), 28 password reset sent (the account gets a new password, kept in
+// and version status (the login's "v" against GameServer.ClientVersion), with the newest balance
+// tables held when they are newer than the client's ("ev", "gv"), or LOGIN_ERROR with the codes
+// the client handles: 2 no such user (for the check: the user exists), 3 wrong password (for the
+// check: no such user), 28 password reset sent (the account gets a new password, kept in
 // GameServer.Mails).
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Sfs2X.Entities.Data;
 
 namespace ServerStandIn
@@ -199,6 +202,8 @@ namespace ServerStandIn
 			}
 			data.PutByte(Keys.LOGIN_STATUS, loginStatus);
 			data.PutByte(Keys.VERSION_STATUS, VersionStatus(p.GetUtfString(Keys.APP_VERSION)));
+			PutNewerBalance(data, Keys.ECONOMIC_BALANCE, GameServer.EconomicBalances, p.GetUtfString(Keys.ECONOMIC_BALANCE_VERSION));
+			PutNewerBalance(data, Keys.GAMEPLAY_BALANCE, GameServer.GameplayBalances, p.GetUtfString(Keys.GAMEPLAY_BALANCE_VERSION));
 			if (wantedNick != null)
 			{
 				data.PutByte(Keys.NICK_STATUS, string.Equals(wantedNick, user.Nick, StringComparison.OrdinalIgnoreCase) ? NICK_AS_ASKED : NICK_CHANGED);
@@ -216,6 +221,20 @@ namespace ServerStandIn
 			int order = Version.TryParse(clientVersion, out client) && Version.TryParse(GameServer.ClientVersion, out current)
 				? client.CompareTo(current) : string.CompareOrdinal(clientVersion, GameServer.ClientVersion);
 			return order < 0 ? Keys.VERSION_OLDER : order > 0 ? Keys.VERSION_NEWER : Keys.VERSION_CURRENT;
+		}
+
+		/// <summary>
+		/// Puts the newest table held under the key when it is newer than the client's version.
+		/// </summary>
+		private static void PutNewerBalance(SFSObject data, string key, Dictionary<int, SFSObject> tables, string clientVersion)
+		{
+			int client;
+			int.TryParse(clientVersion, out client);
+			int held = tables.Count > 0 ? tables.Keys.Max() : 0;
+			if (held > client)
+			{
+				data.PutSFSObject(key, GameServer.BalanceTable(held, tables[held]));
+			}
 		}
 
 		private static string NickFromEmail(string email)
