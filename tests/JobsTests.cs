@@ -9,9 +9,9 @@ using Xunit;
 /// <summary>
 /// The menu and social jobs as the program joins them, from the scene or the menu event that
 /// starts them through the SmartFox client to the server stand-in and back: start-up and auto
-/// login, the timeout dialog after a lost connection, the nick check, the password reset, the
-/// server clock, the lobby poke, the lobby's turn bookmarks after a move, the ads and the
-/// developer profile editor (through the GUI input).
+/// login, the version error menu, the timeout dialog after a lost connection, the nick check, the
+/// password reset, the server clock, the lobby poke, the lobby's turn bookmarks after a move, the
+/// offer wall's tap points at login, the ads and the developer profile editor (through the GUI input).
 /// </summary>
 public class JobsTests : GameScene
 {
@@ -46,6 +46,20 @@ public class JobsTests : GameScene
 		Assert.Equal("device-account", SFSAPIData.UUID);
 		// The menu scene is entered (its Lobby and FacebookMenu come from prefabs).
 		Assert.Equal("MenuScene", scenes.CurrentSceneName);
+	}
+
+	[Fact]
+	public void ServerHoldingANewerClientVersionOpensTheVersionErrorMenu()
+	{
+		GameServer.ClientVersion = "1.0.1";
+		Scene loginScene = new GameObject("LoginScene").AddComponent<Scene>();
+		Engine.Frame();
+
+		SFSAPIExtensionRequests.Login("en");
+		Await(RequestType.REQUEST_LOGIN);
+
+		Assert.Equal("VersionErrorMenu", loginScene.InitMenu);
+		Assert.Equal("LoginScene", SceneManager.Instance.CurrentSceneName);
 	}
 
 	[Fact]

@@ -1,6 +1,7 @@
 using System;
 using Sfs2X;
 using Sfs2X.Entities.Data;
+using ServerStandIn;
 using UnityEngine;
 using Xunit;
 
@@ -53,6 +54,45 @@ public class ServerTests : GameScene
 	}
 
 	[Fact]
+	public void PasswordResetMailsANewPasswordThatReplacesTheOldOne()
+	{
+		string[] me = RegisterAndLogout();
+
+		SFSAPIExtensionRequests.LoginByNick(me[1], string.Empty, false, "en", "me@mail.example");
+		Assert.Equal(SFSAPIExtensionResponses.ExtensionResponseErrorCode.LOGIN_PASSWORD_RESET_SENT, Await(RequestType.REQUEST_LOGIN).Code);
+		Mail mail = Assert.Single(GameServer.Mails);
+		Assert.Equal("me@mail.example", mail.To);
+
+		SFSAPIExtensionRequests.LoginByNick(me[1], me[2], false, "en", null);
+		Assert.Equal(SFSAPIExtensionResponses.ExtensionResponseErrorCode.LOGIN_BAD_PASSWORD, Await(RequestType.REQUEST_LOGIN).Code);
+		SFSAPIExtensionRequests.LoginByNick(me[1], mail.Password, false, "en", null);
+		Assert.Equal(SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR, Await(RequestType.REQUEST_LOGIN).Code);
+		Assert.Equal(me[0], SFSAPIData.UUID);
+	}
+
+	[Fact]
+	public void GameplayBalanceTheClientLacksIsLoadedThroughTheSync()
+	{
+		Register();
+		SFSObject table = new SFSObject();
+		table.PutUtfString("Gravity", "4.5");
+		GameServer.GameplayBalances[9] = table;
+		SetOffline(false);
+		bool finished = false;
+		// As in a new run: the balance attaches its reply handler on its first sync.
+		typeof(BalanceData).GetField("first", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, true);
+
+		Balance.LoadGameplayBalance(9, () => finished = true);
+		Await(RequestType.REQUEST_SYNCHRONIZE_BALANCE);
+
+		Assert.True(finished);
+		Assert.Equal(9, Balance.CurrentBalance.Version);
+		Assert.Equal(4.5f, Balance.CurrentBalance.Gravity);
+		// The built-in balance again for the other tests.
+		Balance.LoadGameplayBalance(0);
+	}
+
+	[Fact]
 	public void InviteByNickAddsTheUserToTheFriendList()
 	{
 		string[] other = RegisterAndLogout();
@@ -68,9 +108,9 @@ public class ServerTests : GameScene
 		Assert.Same(SFSAPIData.FriendList[other[0]], added);
 		Assert.Equal(other[1], added.Nick);
 
-		// A nick nobody has: status 1 (Lobby's "no such player"), and the list stays as it was.
+		// A nick nobody has: status 2 (Lobby's "no such player"), and the list stays as it was.
 		SFSAPIExtensionRequests.InviteByNick("nobody-has-this-nick");
-		Assert.Equal(1, Await(RequestType.REQUEST_INVITE_FRIEND).Parameters.GetByte(SFSAPIExtensionResponses.FRIEND_INVITE_STATUS));
+		Assert.Equal(2, Await(RequestType.REQUEST_INVITE_FRIEND).Parameters.GetByte(SFSAPIExtensionResponses.FRIEND_INVITE_STATUS));
 		Assert.Single(SFSAPIData.FriendList);
 	}
 

@@ -6,14 +6,16 @@
 // - load_lobby: the user's player info, friends (with their player info and the shared game), the
 //   Facebook ids they invited, and the nicks of friends who removed them meanwhile; Facebook ids
 //   sent along that belong to users of the run make them friends;
-// - invite: by nick, email or Facebook id finds a user of the run ("s" 0 new friend with "d", 1 not
-//   found, 2 already a friend), random picks a user who is not a friend yet, preview lists such users
-//   without befriending them; the invited user, if logged in, is told (status 7);
+// - invite: by nick, email or Facebook id finds a user of the run ("s" 0 new friend with "d", 1
+//   already a friend, 2 not found, as Lobby.OnInviteError reads them), random picks a user who is
+//   not a friend yet, preview lists such users without befriending them; the invited user, if
+//   logged in, is told (status 7);
 // - del_friend: ends the friendship and the shared game; the other user is told (status 1) now or at
 //   their next lobby;
 // - game_handler: start ("m" 1 unless the friend started and has not moved yet), move (keeps the
 //   game state and player info sent; the friend is told), player info (kept; "m" 2 and the server
-//   time), balance (the client's version is the current one), server time (this machine's clock).
+//   time), balance (the table held for the asked version, see GameServer.GameplayBalances; a version
+//   not held goes unanswered), server time (this machine's clock).
 // Commands this server does not know go unanswered.
 using System.Collections.Generic;
 using Sfs2X.Entities.Data;
@@ -23,8 +25,8 @@ namespace ServerStandIn
 	internal static class ExtensionHandler
 	{
 		private const byte INVITE_OK = 0;
-		private const byte INVITE_NOT_FOUND = 1;
-		private const byte INVITE_ALREADY_FRIENDS = 2;
+		private const byte INVITE_ALREADY_FRIENDS = 1;
+		private const byte INVITE_NOT_FOUND = 2;
 		private const byte INVITE_RECEIVED = 7;
 		private const byte DELETE_OK = 0;
 		private const byte DELETED_BY_FRIEND = 1;
@@ -373,11 +375,18 @@ namespace ServerStandIn
 				}
 				case Keys.GAME_BALANCE:
 				{
-					// No balance data is sent: the version the client has is the current one.
-					SFSObject reply = new SFSObject();
-					reply.PutByte(Keys.ACTION, action);
-					reply.PutUtfString(Keys.GAMEPLAY_BALANCE_VERSION, p.GetUtfString(Keys.GAMEPLAY_BALANCE_VERSION));
-					session.Reply(Keys.REPLY_BALANCE, reply);
+					// A version not held is not answered: the client takes any answer as the table
+					// it asked for, and knows no error for this request but its timeout, after
+					// which the game shows its failure dialog.
+					int version;
+					SFSObject table;
+					if (int.TryParse(p.GetUtfString(Keys.GAMEPLAY_BALANCE_VERSION), out version) && GameServer.GameplayBalances.TryGetValue(version, out table))
+					{
+						SFSObject reply = new SFSObject();
+						reply.PutByte(Keys.ACTION, action);
+						reply.PutSFSObject(Keys.GAMEPLAY_BALANCE, GameServer.BalanceTable(version, table));
+						session.Reply(Keys.REPLY_BALANCE, reply);
+					}
 					break;
 				}
 				case Keys.GAME_SERVER_TIME:

@@ -2,11 +2,14 @@
 // It runs in-process and lets the game's own client code work: it answers the login, the logout and
 // each extension command the game sends, in the form the client parses, from the request's values
 // and from what this run has seen (users, friendships, games). It applies no game rules and keeps
-// nothing beyond the run. Clients reach it through the SmartFox client stand-in (stubs/Sfs2X), which
-// connects here for 127.0.0.1 or localhost and Port.
+// nothing beyond the run. A host or a test sets what else it holds: the client version it holds as
+// current (ClientVersion) and the balance tables it holds (GameplayBalances, EconomicBalances). The
+// mails it would send are kept in Mails. Clients reach it through the SmartFox client stand-in
+// (stubs/Sfs2X), which connects here for 127.0.0.1 or localhost and Port.
 using System;
 using System.Collections.Generic;
 using Sfs2X;
+using Sfs2X.Entities.Data;
 
 namespace ServerStandIn
 {
@@ -28,8 +31,28 @@ namespace ServerStandIn
 		internal static Random Random = new Random();
 
 		/// <summary>
-		/// Forgets every user, friendship and game of the run and closes every connection (without
-		/// events), as a freshly started server. For tests.
+		/// The client version this server holds as current: a login whose "v" is older is answered
+		/// "older", one newer "newer". By default (and after Reset) the version the game sends.
+		/// </summary>
+		public static string ClientVersion = PingAND.Instance.GetVersionName();
+
+		/// <summary>
+		/// The mails the server would have sent, in order (a password reset's address and new
+		/// password).
+		/// </summary>
+		public static readonly List<Mail> Mails = new List<Mail>();
+
+		/// <summary>
+		/// The gameplay and economic balance tables the server holds, by version; each holds the
+		/// values BalanceData and EconomicBalanceData read, as text under their names. None at
+		/// start: the game's built-in balance stays current.
+		/// </summary>
+		public static readonly Dictionary<int, SFSObject> GameplayBalances = new Dictionary<int, SFSObject>();
+		public static readonly Dictionary<int, SFSObject> EconomicBalances = new Dictionary<int, SFSObject>();
+
+		/// <summary>
+		/// Forgets every user, friendship and game of the run, closes every connection (without
+		/// events) and puts the settings back, as a freshly started server. For tests.
 		/// </summary>
 		public static void Reset()
 		{
@@ -41,6 +64,10 @@ namespace ServerStandIn
 			Users.Clear();
 			Games.Clear();
 			Random = new Random();
+			ClientVersion = PingAND.Instance.GetVersionName();
+			Mails.Clear();
+			GameplayBalances.Clear();
+			EconomicBalances.Clear();
 		}
 
 		internal static Session Accept(SmartFox client)
@@ -56,6 +83,18 @@ namespace ServerStandIn
 		internal static long Now()
 		{
 			return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+		}
+
+		/// <summary>
+		/// A balance table as the client reads it under "eb" or "gb": its version, as text, and its
+		/// data.
+		/// </summary>
+		internal static SFSObject BalanceTable(int version, SFSObject table)
+		{
+			SFSObject balance = new SFSObject();
+			balance.PutUtfString(Keys.BALANCE_VERSION, version.ToString());
+			balance.PutSFSObject(Keys.BALANCE_DATA, table);
+			return balance;
 		}
 
 		#region Users
