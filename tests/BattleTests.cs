@@ -28,16 +28,8 @@ public class BattleTests : GameScene
 	[Fact]
 	public void PlayersTurnIsSavedSentThroughTheServerAndReplayedByTheFriend()
 	{
-		SetOffline(false);
-		string[] friend = Register();
-		Logout();
-		string[] me = Register();
-		SFSAPIExtensionRequests.InviteByNick(friend[1]);
-		Await(RequestType.REQUEST_INVITE_FRIEND);
-		InitializeCurrentPlayer();
-		GameManager.InitializeGameWithEnemy(new TankPlayer(SFSAPIData.FriendList[friend[0]]));
-		SFSAPIExtensionRequests.StartGame(friend[0]);
-		Await(RequestType.REQUEST_START_GAME);
+		string[][] accounts = StartGameWithNewFriend();
+		string[] friend = accounts[0], me = accounts[1];
 		// The battle scene is the current one while the summary synchronizes.
 		new GameObject("SceneManager").AddComponent<SceneManager>();
 		new GameObject("WorldScene").AddComponent<Scene>();

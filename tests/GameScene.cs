@@ -163,6 +163,24 @@ public abstract class GameScene : IDisposable
 		server.AddComponent<SFSAPIRequestQueue>();
 	}
 
+	/// <summary>
+	/// Online: two new accounts, the second logged in, inviting the first by nick and starting
+	/// their game on the server with the first as the current enemy; gives { friend, me }.
+	/// </summary>
+	protected string[][] StartGameWithNewFriend()
+	{
+		SetOffline(false);
+		string[] friend = RegisterAndLogout();
+		string[] me = Register();
+		SFSAPIExtensionRequests.InviteByNick(friend[1]);
+		Await(RequestType.REQUEST_INVITE_FRIEND);
+		InitializeCurrentPlayer();
+		GameManager.InitializeGameWithEnemy(new TankPlayer(SFSAPIData.FriendList[friend[0]]));
+		SFSAPIExtensionRequests.StartGame(friend[0]);
+		Await(RequestType.REQUEST_START_GAME);
+		return new[] { friend, me };
+	}
+
 	protected static void InitializeCurrentPlayer()
 	{
 		bool ready = false;

@@ -252,15 +252,8 @@ public class JobsTests : GameScene
 	[Fact]
 	public void AfterAMoveTheLobbyListsTheGameUnderYourTurnForTheFriendAndTheirTurnForThePlayer()
 	{
-		SetOffline(false);
-		string[] friend = RegisterAndLogout();
-		string[] me = Register();
-		SFSAPIExtensionRequests.InviteByNick(friend[1]);
-		Await(RequestType.REQUEST_INVITE_FRIEND);
-		InitializeCurrentPlayer();
-		GameManager.InitializeGameWithEnemy(new TankPlayer(SFSAPIData.FriendList[friend[0]]));
-		SFSAPIExtensionRequests.StartGame(friend[0]);
-		Await(RequestType.REQUEST_START_GAME);
+		string[][] accounts = StartGameWithNewFriend();
+		string[] friend = accounts[0], me = accounts[1];
 		new GameObject("WorldScene").AddComponent<Scene>();
 		SceneManager.Instance.LoadScene("WorldScene");
 		MakeBattlefield();
