@@ -28,43 +28,23 @@ public class BattleTests : GameScene
 	[Fact]
 	public void PlayersTurnIsSavedSentThroughTheServerAndReplayedByTheFriend()
 	{
-		string[][] accounts = StartGameWithNewFriend();
-		string[] friend = accounts[0], me = accounts[1];
-		// The battle scene is the current one while the summary synchronizes.
 		new GameObject("SceneManager").AddComponent<SceneManager>();
-		new GameObject("WorldScene").AddComponent<Scene>();
-		SceneManager.Instance.LoadScene("WorldScene");
+		string[][] accounts = SendTurnToNewFriend(map =>
+		{
+			// The player drives first.
+			map.PlayerTank.MoveToPositionImmediately(0.8f);
+			map.PlayerTank.SetFuelImmediately(20f);
+			GameManager.DataToSynchronize.CashToSynchronize = 7;
+		});
+		string[] friend = accounts[0], me = accounts[1];
 
-		Map map = MakeBattlefield();
-		Simulator simulator = new Simulator(new ServerDataProvider(), new UserDataProvider());
-		GameManager.InitializeGameWithSimulator(simulator);
-		// The turn comes to the player, who drives and shoots (ShotSimulator notes the weapon).
-		simulator.OnMoveFinished(new ChangePlayer { ChangeToPlayer = true }, true);
-		map.PlayerTank.MoveToPositionImmediately(0.8f);
-		map.PlayerTank.SetFuelImmediately(20f);
-		Shot shot = new Shot { MoveId = MoveType.SniperShot, Angle = 33f, Power = 12f };
-		simulator.OnMoveStarted(shot);
-		GameManager.DataToSynchronize.LastMove = shot.MoveId;
-		GameManager.DataToSynchronize.LastMoveServerTime = DateTime.Now;
-		GameManager.DataToSynchronize.CashToSynchronize = 7;
-
-		// The summary saves the turn and sends it with OK.
-		GameManager.SaveDataToSynchronize();
-		bool? sent = null;
-		GameManager.SynchronizeWithServer((success, code) => sent = success);
-		Frames(200, () => sent != null);
-
-		Assert.True(sent);
 		Assert.False(GameManager.DataToSynchronize.HasDataToSynchronize);
 		Assert.Equal(7, CurrentPlayer.Cash);
 		Assert.False(CurrentPlayer.WeaponsTimer.CanWeaponBeUsed(MoveType.SniperShot));
 
 		// The friend loads the lobby and starts the battle on the moves the server kept.
 		Logout();
-		SFSAPIExtensionRequests.LoginByNick(friend[1], friend[2], false, "en", null);
-		Await(RequestType.REQUEST_LOGIN);
-		SFSAPIExtensionRequests.LoadFriendList();
-		Await(RequestType.REQUEST_SYNCHRONIZE_FRIEND_LIST);
+		LoginAndLoadFriends(friend);
 		TankPlayer enemy = new TankPlayer(SFSAPIData.FriendList[me[0]]);
 		ServerDataProvider replay = new ServerDataProvider();
 		replay.InitMoves(enemy.Game.MoveRawData);

@@ -165,9 +165,10 @@ public abstract class GameScene : IDisposable
 
 	/// <summary>
 	/// Online: two new accounts, the second logged in, inviting the first by nick and starting
-	/// their game on the server with the first as the current enemy; gives { friend, me }.
+	/// their game on the server; in the battle scene the turn comes to the player, who makes the
+	/// given moves and a sniper shot, and the summary saves the turn and sends it. Gives { friend, me }.
 	/// </summary>
-	protected string[][] StartGameWithNewFriend()
+	protected string[][] SendTurnToNewFriend(Action<Map> moves)
 	{
 		SetOffline(false);
 		string[] friend = RegisterAndLogout();
@@ -178,7 +179,39 @@ public abstract class GameScene : IDisposable
 		GameManager.InitializeGameWithEnemy(new TankPlayer(SFSAPIData.FriendList[friend[0]]));
 		SFSAPIExtensionRequests.StartGame(friend[0]);
 		Await(RequestType.REQUEST_START_GAME);
+		// The battle scene is the current one while the summary synchronizes.
+		new GameObject("WorldScene").AddComponent<Scene>();
+		SceneManager.Instance.LoadScene("WorldScene");
+
+		Map map = MakeBattlefield();
+		Simulator simulator = new Simulator(new ServerDataProvider(), new UserDataProvider());
+		GameManager.InitializeGameWithSimulator(simulator);
+		// The turn comes to the player, who moves and shoots (ShotSimulator notes the weapon).
+		simulator.OnMoveFinished(new ChangePlayer { ChangeToPlayer = true }, true);
+		moves(map);
+		Shot shot = new Shot { MoveId = MoveType.SniperShot, Angle = 33f, Power = 12f };
+		simulator.OnMoveStarted(shot);
+		GameManager.DataToSynchronize.LastMove = shot.MoveId;
+		GameManager.DataToSynchronize.LastMoveServerTime = DateTime.Now;
+
+		// The summary saves the turn and sends it with OK.
+		GameManager.SaveDataToSynchronize();
+		bool? sent = null;
+		GameManager.SynchronizeWithServer((success, code) => sent = success);
+		Frames(200, () => sent != null);
+		Assert.True(sent);
 		return new[] { friend, me };
+	}
+
+	/// <summary>
+	/// Logs the account in by nick and loads its lobby.
+	/// </summary>
+	protected void LoginAndLoadFriends(string[] account)
+	{
+		SFSAPIExtensionRequests.LoginByNick(account[1], account[2], false, "en", null);
+		Await(RequestType.REQUEST_LOGIN);
+		SFSAPIExtensionRequests.LoadFriendList();
+		Await(RequestType.REQUEST_SYNCHRONIZE_FRIEND_LIST);
 	}
 
 	protected static void InitializeCurrentPlayer()

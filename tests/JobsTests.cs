@@ -252,35 +252,15 @@ public class JobsTests : GameScene
 	[Fact]
 	public void AfterAMoveTheLobbyListsTheGameUnderYourTurnForTheFriendAndTheirTurnForThePlayer()
 	{
-		string[][] accounts = StartGameWithNewFriend();
+		string[][] accounts = SendTurnToNewFriend(map => { });
 		string[] friend = accounts[0], me = accounts[1];
-		new GameObject("WorldScene").AddComponent<Scene>();
-		SceneManager.Instance.LoadScene("WorldScene");
-		MakeBattlefield();
-		Simulator simulator = new Simulator(new ServerDataProvider(), new UserDataProvider());
-		GameManager.InitializeGameWithSimulator(simulator);
-
-		// The turn comes to the player, whose move is saved and sent as the summary does it.
-		simulator.OnMoveFinished(new ChangePlayer { ChangeToPlayer = true }, true);
-		Shot shot = new Shot { MoveId = MoveType.SniperShot, Angle = 33f, Power = 12f };
-		simulator.OnMoveStarted(shot);
-		GameManager.DataToSynchronize.LastMove = shot.MoveId;
-		GameManager.DataToSynchronize.LastMoveServerTime = DateTime.Now;
-		GameManager.SaveDataToSynchronize();
-		bool? sent = null;
-		GameManager.SynchronizeWithServer((success, code) => sent = success);
-		Frames(200, () => sent != null);
-		Assert.True(sent);
 		Lobby lobby = MakeLobbyWithRows();
 		lobby.Refresh(false);
 		Assert.Equal(new[] { "their turn " + friend[1] + " " + LanguageManager.Instance.Text[18] }, LobbyRows(lobby));
 
 		// The friend logs in and finds the game under your turn.
 		Logout();
-		SFSAPIExtensionRequests.LoginByNick(friend[1], friend[2], false, "en", null);
-		Await(RequestType.REQUEST_LOGIN);
-		SFSAPIExtensionRequests.LoadFriendList();
-		Await(RequestType.REQUEST_SYNCHRONIZE_FRIEND_LIST);
+		LoginAndLoadFriends(friend);
 		lobby.Refresh(false);
 		Assert.Equal(new[] { "your turn " + me[1] + " " + LanguageManager.Instance.Text[19] }, LobbyRows(lobby));
 	}
