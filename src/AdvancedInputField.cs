@@ -46,10 +46,10 @@ public class AdvancedInputField : MenuElement {
     private void SetVisible(bool visible)
     {
         if(ClosedIcon != null)
-            ClosedIcon.renderer.enabled = visible;
+            ClosedIcon.renderer.enabled = !visible;
 
         if(OpenIcon != null)
-            OpenIcon.renderer.enabled = !visible;
+            OpenIcon.renderer.enabled = visible;
 
         if(FieldBackground != null)
             FieldBackground.renderer.enabled = visible;
