@@ -133,9 +133,9 @@ public class AnimationHelper {
 		}
 		else if(timeAct >= timeStart + animLength)
 		{
-			// After the animation ends this resets to defaultAngle, not defaultAngle+angle, unlike
-			// AnimatePosition, which stays at the destination.
-			AnimatePartRotation(go, defaultAngle);
+			// After the animation ends this stays at defaultAngle+angle, like AnimatePosition,
+			// which stays at the destination.
+			AnimatePartRotation(go, defaultAngle+angle);
 		}
 	}
 
@@ -211,9 +211,7 @@ public class AnimationHelper {
     /// <param name="timeAct">Current time</param>
 	public void AnimateScale(GameObject go, float defaultScale, float scalex, float scaley, float timeStart, float animLength, float timeAct)
 	{
-		// The in-progress branch treats scalex and scaley as amounts added to defaultScale, while
-		// the end branch treats them as absolute scales. The two agree only when defaultScale is
-		// 0.
+		// Both branches treat scalex and scaley as amounts added to defaultScale.
 		if(timeAct >= timeStart && timeAct < timeStart + animLength)
 		{
 			float deltaTime = timeAct - timeStart; 
@@ -225,8 +223,8 @@ public class AnimationHelper {
 		}
 		else if(timeAct >= timeStart + animLength)
 		{
-			// Writes the scale arguments themselves, not defaultScale plus them.
-			AnimatePartScale(go, scalex, scaley);
+			// Writes defaultScale plus the scale arguments.
+			AnimatePartScale(go, defaultScale+scalex, defaultScale+scaley);
 		}
 
 	}
