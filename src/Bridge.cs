@@ -56,7 +56,8 @@ public class Bridge : WorldObject
         if (!CanBeDestroyed)
             return;
         //animacja znikania mostu
-        StartDesintegrationAnimation(null);                   
+        if (!Map.Instance.IsTankStandingOnBridge(Position) && Life > 0)
+            StartDesintegrationAnimation(null);                   
         OnBulletHitAndExplosion(bullet);
     }
 
