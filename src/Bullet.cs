@@ -493,8 +493,12 @@ public abstract class Bullet : MonoBehaviour
                     switches++;
                     if (switches > 1)
                     {
-                        // The task is scheduled again on every further sign change, but only the
-                        // last id is kept for cancelling.
+                        // The task is scheduled again on every further sign change, replacing the
+                        // previously scheduled one.
+                        if (switches > 2)
+                        {
+                            Scheduler.Instance.CancelTask(orbitTaskId);
+                        }
                         orbitTaskId = 
                             Scheduler.Instance.AddTask(0.2f, ()=>{wasOrbitDetected = true; 
                                                                   OnOrbitDetected();});
