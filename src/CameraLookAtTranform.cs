@@ -78,9 +78,9 @@ public class CameraLookAtTranform : ITransform
 		// per second). For example, a distance of 6 and a zoom change of 1 take max(2, 1) = 2
 		// seconds.
 		float a = (targetPosition - GameCamera.Instance.Position.ToVector2()).magnitude / 3f;
-		// The differences are signed, so a zoom-out or a negative rotation gives a negative time
-		// and never lengthens the move.
-		float b = (targetScale - GameCamera.Instance.Scale) / 1f;
+		// The rotation difference is signed, so a negative rotation gives a negative time and never
+		// lengthens the move.
+		float b = Mathf.Abs(targetScale - GameCamera.Instance.Scale) / 1f;
 		float c = (targetRotation - GameCamera.Instance.Rotation) / 3f;
 		time = Mathf.Max(new float[3] { a, b, c });
 	}
