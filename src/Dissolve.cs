@@ -25,6 +25,7 @@ public class Dissolve : MonoBehaviour
         dissolveAnimationTimerInitial = lengthSeconds;
         dissolveAnimationTimer = 0f;
         shouldReturnToNormalState = inShouldReturnToNormalState;
+        shouldUpdateAnimation = true;
     }
 
     private void UpdateAnimation()
