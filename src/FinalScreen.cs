@@ -688,6 +688,13 @@ public class FinalScreen : MenuEventCallback
 		// through and keep it subscribed.
 		SFSAPIExtensionResponses.onRequestResponse -= OnStartGameRequestResponse;
 		
+		if (errorCode == SFSAPIExtensionResponses.ExtensionResponseErrorCode.TIMEOUT)
+		{
+			Loading.Instance.Hide(TankLoading.StartGame);
+			OnBeginNextBattleError();
+			return;
+		}
+		
 	        // Only the value 1 allows the move. Any other value keeps the player here, notifies
 	        // the current game and shows a message.
 	        byte moveAllowed = parameters.GetByte("m");
