@@ -378,13 +378,13 @@ public class GameGuiWeapons2 : MonoBehaviour
         if (element.name == "ChangeWeaponButon" && evt.Type == MenuEventType.Special && evt.SpecialValue == 2)
         {
             // The check is deferred two frames so that the swipe state seen by IsDuringSwipe
-            // reflects this touch. If the weapon cannot be used when the task runs, nothing
-            // happens.
+            // reflects this touch. If the weapon cannot be used when the task runs, a recharge
+            // is started instead.
             Scheduler.Instance.AddTaskAtFrame(2, () =>
             {
-                if (CurrentPlayer.WeaponsTimer.CanWeaponBeUsed(currentWeapon))
+                if (!WeaponChoose.IsDuringSwipe)
                 {
-                    if (!WeaponChoose.IsDuringSwipe)
+                    if (CurrentPlayer.WeaponsTimer.CanWeaponBeUsed(currentWeapon))
                         OnUserChangedMode();
                     else
                         ChargeCurrentWeapon();
@@ -1428,7 +1428,8 @@ public class GameGuiWeapons2 : MonoBehaviour
 
                     // After a recharge the weapon is armed straight away, so a single tap pays and
                     // arms.
-                    OnUserChangedMode();
+                    if (succeeded)
+                        OnUserChangedMode();
                 });
             }
             else
