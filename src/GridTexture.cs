@@ -27,6 +27,7 @@ public class GridTexture : MonoBehaviour {
 	/// </summary>
 	public void Recreate() {
 		Mesh mesh = GetMesh();
+		mesh.Clear();
 		mesh.vertices = CreateVertices();
 		mesh.SetTriangles(CreateTriangles(), 0);
 		mesh.uv = CreateUV();

@@ -189,6 +189,14 @@ namespace UnityEngine
 
         public Mesh() { name = ""; }
 
+        public void Clear()
+        {
+            vertices = new Vector3[0];
+            uv = new Vector2[0];
+            colors = new Color[0];
+            subMeshes = new[] { new int[0] };
+        }
+
         public void SetTriangles(int[] tris, int submesh)
         {
             if (submesh >= subMeshes.Length)
