@@ -24,7 +24,7 @@ namespace ICSharpCode.SharpZipLib.Zip
 		/// <summary>
 		/// A BZip2 compression method.  BZip2 achieves high compression ratios but which can slow processing time.
 		/// </summary>
-		BZip2 = 11,
+		BZip2 = 12,
 		
 		/// <summary>
 		/// WinZip special for encrypted AES
