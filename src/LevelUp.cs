@@ -72,6 +72,9 @@ public override void OnLoad() {
 	level = GameHelper.GetRank(CurrentPlayer.Experience + Balance.CurrentEconomicBalance.ExperiencePerRound);
 	
 	setLevel(level);
+	
+	// Odd ranks from 3 up unlock a tank, so only they get the claim button.
+	claim.SetActiveRecursively(level >= 3 && level%2==1);
 			
 	// Layout is fitted only on first load; later fits happen through AfterTranslation.
 	if (firstLoad) {
