@@ -109,7 +109,10 @@ public class LocalAssetBundle : MonoBehaviour
 
     public T Load<T>(string name) where T : UnityEngine.Object
     {
-        LoadBundle();
+        if (!LoadBundle() || bundle == null)
+        {
+            return null;
+        }
         var obj = (bundle.Load(EncodeObjectNameInsideAssetBundle(name), typeof(T))) as T;
         return obj;
     }
