@@ -209,9 +209,9 @@ public class MenuChangeSlider : MenuElement
 		SummaryScreenDelta += LastFrameScreenDelta;
 		SummaryWorldDelta += LastFrameWorldDelta;
 		SummaryTime += LastFrameTime;
-		// Holds only the last move's length, not a running sum as the name suggests.
-		SummaryScreenLength = LastFrameScreenDelta.magnitude;
-		SummaryWorldLength = LastFrameWorldDelta.magnitude;
+		// Running sum of the move lengths since the press.
+		SummaryScreenLength += LastFrameScreenDelta.magnitude;
+		SummaryWorldLength += LastFrameWorldDelta.magnitude;
 	}
 
 	private void SaveParametersState()
