@@ -231,7 +231,7 @@ public class SFSAPIDataInternal {
     byte status = parameters.GetByte(SFSAPIExtensionResponses.FRIEND_INVITE_STATUS);
     // The friend object is built only when both "u" and "n" are present. The "f", "pi" and "g"
     // fields are applied to that object, and "f", "pi" and "g" depend on it existing.
-    if (friendData.ContainsKey("u")) {
+    if (friendData.ContainsKey("u") && friendData.ContainsKey("n")) {
       if (friendData.ContainsKey("n")) {
 	uuid = friendData.GetUtfString("u");
 	nick =  friendData.GetUtfString("n");
@@ -257,9 +257,9 @@ public class SFSAPIDataInternal {
 	}
       }
 
-      // Dictionary.Add throws if this UUID is already a friend, so a repeated reply for the same
-      // friend stops here before delegateFriendListChanged fires.
-      friendList.Add(friend.UUID, friend);
+      // If this UUID is already a friend, a repeated reply for the same friend replaces the
+      // stored entry.
+      friendList[friend.UUID] = friend;
     }
     // A value of 2 under "a" marks an automatic friend invite. The full friend list is
     // re-requested so the new friend's data arrives with everything else.
