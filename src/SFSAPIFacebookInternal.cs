@@ -438,9 +438,12 @@ public class SFSAPIFacebookInternal : MonoBehaviour
 	{
 		if(action == FacebookAction.POST_TO_WALL)
 		{
-			SFSAPISocialRequestsAndResponses.onFacebookPostDelegate(true
-			                                                        , SFSAPISocialRequestsAndResponses.SocialResponseErrorCode.NO_ERROR
-			                                                        , String.Empty);
+			if(SFSAPISocialRequestsAndResponses.onFacebookPostDelegate != null)
+			{
+				SFSAPISocialRequestsAndResponses.onFacebookPostDelegate(true
+				                                                        , SFSAPISocialRequestsAndResponses.SocialResponseErrorCode.NO_ERROR
+				                                                        , String.Empty);
+			}
 		}
 		
 		if(action == FacebookAction.INVITE_FRIEND)
