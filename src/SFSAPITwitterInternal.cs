@@ -115,13 +115,17 @@ public class SFSAPITwitterInternal
 			
 			if (hashtable.ContainsKey ((object)"error")) 
 			{
-				// An "error" entry with any other message sends no result to the listener.
+				// An "error" entry with any other message is reported as a failed post.
 				if (hashtable [(object)"error"].Equals ((object)"Status is a duplicate.") && SFSAPISocialRequestsAndResponses.onTwitterPostDelegate != null) 
 				{
 					SFSAPISocialRequestsAndResponses.onTwitterPostDelegate (false, SFSAPISocialRequestsAndResponses.SocialResponseErrorCode.TWITTER_STATUS_IS_A_DUPLICATE);
 				}
 
-				if (hashtable [(object)"error"].Equals ((object)"Status is over 140 characters.") && SFSAPISocialRequestsAndResponses.onTwitterPostDelegate != null) 
+				else if (hashtable [(object)"error"].Equals ((object)"Status is over 140 characters.") && SFSAPISocialRequestsAndResponses.onTwitterPostDelegate != null) 
+				{
+					SFSAPISocialRequestsAndResponses.onTwitterPostDelegate (false, SFSAPISocialRequestsAndResponses.SocialResponseErrorCode.TWITTER_POST_FAILED);
+				}
+				else if (SFSAPISocialRequestsAndResponses.onTwitterPostDelegate != null)
 				{
 					SFSAPISocialRequestsAndResponses.onTwitterPostDelegate (false, SFSAPISocialRequestsAndResponses.SocialResponseErrorCode.TWITTER_POST_FAILED);
 				}
