@@ -775,19 +775,26 @@ public class ShopMenu: TankMenu
 			if (CurrentPlayer.Cash >= GetTankPrice())
 			{
 				SoundManager.Instance.PlaySound("Button");
-				CurrentPlayer.Cash -= GetTankPrice();
-				CurrentPlayer.VirtualGoods.MarkTankAsBought(currentTank);
+				TankType boughtTank = currentTank;
+				int boughtPrice = GetTankPrice();
+				CurrentPlayer.Cash -= boughtPrice;
+				CurrentPlayer.VirtualGoods.MarkTankAsBought(boughtTank);
 				CurrentPlayer.Synchronize((bool successed, SFSAPIExtensionResponses.ExtensionResponseErrorCode obj) => {
 						if (successed)
 						{
 							SoundManager.Instance.PlaySound("Transaction");
 							FillPlayerInfo();
-							ChangeTank ();							
+							TankType shownTank = currentTank;
+							currentTank = boughtTank;
+							ChangeTank ();
+							currentTank = shownTank;
+							UpdateTankInfo();
 						}
 						else
 						{
-							CurrentPlayer.Cash += GetTankPrice();
-							CurrentPlayer.VirtualGoods.UnmarkTank(currentTank);
+							CurrentPlayer.Cash += boughtPrice;
+							CurrentPlayer.VirtualGoods.UnmarkTank(boughtTank);
+							UpdateTankInfo();
 						}
 				});
 			}
