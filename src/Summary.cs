@@ -49,6 +49,7 @@ public class Summary : MenuEventCallback
 	private Color colorGray;
 	private Color colorGrayText;
 	private bool wasChatTyped = false;
+	private bool chatGoldAdded = false;
 	private bool hideGoldForChat = false;
 	
 	#endregion
@@ -97,6 +98,7 @@ public class Summary : MenuEventCallback
 		}
 		
 		SetRewards();
+		chatGoldAdded = false;
 		
 		SetShareText();
 		ShareVisible(true);
@@ -578,7 +580,10 @@ public class Summary : MenuEventCallback
 		if(!OfflineMode.IsOffline) {
 			if(wasChatTyped) {
 				GameManager.CurrentEnemy.Game.LastChatMessage = (Elements["ChatText"] as InputField).Text;
-				GameManager.DataToSynchronize.CashToSynchronize += Balance.CurrentEconomicBalance.GoldForChat;
+				if(!chatGoldAdded) {
+					GameManager.DataToSynchronize.CashToSynchronize += Balance.CurrentEconomicBalance.GoldForChat;
+					chatGoldAdded = true;
+				}
 			} else {
 				GameManager.CurrentEnemy.Game.LastChatMessage = string.Empty;
 			}
