@@ -87,7 +87,7 @@ public class Tower : Obstacle
 	/// </summary>
 	protected override void SetAppropriateSprite()
 	{
-		int num = Math.Min(4, (int)base.Life);
+		int num = Math.Max(0, Math.Min(4, (int)base.Life));
 		string text = "tower1_" + Convert.ToString(5 - num);
 		sprite.spriteId = sprite.GetSpriteIdByName(text);
 		sprite.UpdateMeshCollider();
