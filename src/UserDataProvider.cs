@@ -9,6 +9,10 @@ public class UserDataProvider : DataProvider
     {
         // The most recently constructed instance becomes Instance, and it subscribes to input
         // immediately.
+        if (UserDataProvider.Instance != null)
+        {
+            UserDataProvider.Instance.RemoveListeners();
+        }
         UserDataProvider.Instance = this;
 
         AddListeners();
