@@ -556,6 +556,7 @@ public class UserInput : MonoBehaviour
 				{
 					isDriving = false;
 					isCurrentlyDriveRotationEnabled = false;
+					Scheduler.Instance.CancelTask(driveStartSchedulerId);
 					Map.Instance.PlayerTank.StopMoving();
 				}
 			}
@@ -586,6 +587,7 @@ public class UserInput : MonoBehaviour
 		
 		// The tank starts moving only after DelayBeforeTankDrive; the task id is kept so
 		// FinishDriveMode can cancel a drive that has not begun yet.
+		Scheduler.Instance.CancelTask(driveStartSchedulerId);
 		driveStartSchedulerId = Scheduler.Instance.AddTask(Balance.CurrentBalance.DelayBeforeTankDrive, () => 
 		{
 			isCurrentlyDriveRotationEnabled = false;
@@ -744,6 +746,8 @@ public class UserInput : MonoBehaviour
 	private bool ShouldCameraBeResizedAtTarget()
 	{
 		TouchInfo touch = TouchManager.Instance.GetTouch(InputLayer.Game, firstPressId);
+		if (touch == null)
+			return false;
 		Complex tp = ScreenToWorld(touch.Position);
 		
 		if (touch.Position.x < Balance.CurrentBalance.TargetAreaSizeWithResizeCamera 
