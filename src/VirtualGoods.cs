@@ -27,15 +27,18 @@ public class VirtualGoods
 	{
 		get
 		{
-			// An index beyond eight times the stored byte count throws, and a new empty array has
-			// no valid index.
+			// An index beyond eight times the stored byte count reads as unset.
+			if(index >= bitData.Length)
+				return false;
 			return bitData[index];
 		}
 
 		set
 		{
-			// Saves back and rebuilds after every single change. The array length never grows
-			// here.
+			// Saves back and rebuilds after every single change. The array length grows to fit
+			// the index here.
+			if(index >= bitData.Length)
+				bitData.Length = index + 1;
 			bitData[index] = value;
 			CopyBitDataToPlayerData();
 			InternalRenewBitData();
