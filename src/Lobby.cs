@@ -65,6 +65,12 @@ public class Lobby : TankMenu
 		
 		SFSAPIExtensionResponses.onRequestResponse -= OnStartGameRequestResponse;
 		
+		if (errorCode == SFSAPIExtensionResponses.ExtensionResponseErrorCode.TIMEOUT)
+		{
+			Loading.Instance.Hide(TankLoading.StartGame);
+			return;
+		}
+		
 		// Only "m" == 1 goes on to the world scene. Any other value stays in the lobby, marks the
 		// enemy as having started, and refreshes the list.
 		byte matchResult = parameters.GetByte("m");
