@@ -39,6 +39,15 @@ public class Battle3Tests : GameScene
 		Assert.Equal(stopped, tank.Position);
 		Assert.Empty(moves);
 
+		// A finger back at the pad's centre before the drive delay passes leaves the tank standing.
+		Touch(TouchPhase.Began, 480f, 200f);
+		Touch(TouchPhase.Moved, 600f, 200f);
+		Touch(TouchPhase.Moved, 480f, 200f);
+		Frames(30);
+		Assert.Equal(stopped, tank.Position);
+		Touch(TouchPhase.Ended, 480f, 200f);
+		Release();
+
 		// The mode window arms the chosen weapon; a drag then sets angle and power, release fires.
 		gui.OnMenuEvent(gui.Elements["ModeWindow"], Click());
 		Assert.Equal(GameGui.Mode.Aiming, gui.CurrentMode);
@@ -94,6 +103,15 @@ public class Battle3Tests : GameScene
 		Frames(30);
 		Assert.True(weapons.InfoPlane.transform.localScale.y > 0f);
 		Assert.True(InputManager.Instance.LayerEnabled[InputLayer.Menu]);
+
+		// Disarmed, a tap on the usable sniper while the carousel still turns pays no second charge.
+		gui.OnMenuEvent(gui.Elements["ModeWindow"], Click());
+		int cash = CurrentPlayer.Cash;
+		gui.OnMenuEvent(gui.Elements["RightArrow"], Click());
+		gui.OnMenuEvent(gui.Elements["ChangeWeaponButon"], Click());
+		Frames(10);
+		Assert.Equal(cash, CurrentPlayer.Cash);
+		Assert.Equal(GameGui.Mode.Moving, gui.CurrentMode);
 	}
 
 	[Fact]
