@@ -140,6 +140,24 @@ public class Battle4Tests : GameScene
 		Assert.StartsWith(LanguageManager.Instance.Text[312].Substring(0, 10), share.text);
 		Assert.Equal(GameTurn.EnemyTurn, GameManager.CurrentEnemy.Game.Turn);
 		Assert.DoesNotContain(Engine.Log, line => line.StartsWith("Exception"));
+
+		// A chat is typed; OK sends the move from the world scene, it times out and the summary
+		// stays; OK again: the chat's gold goes to the player's cash (sent with the move) once.
+		new GameObject("ScreenColorize").AddComponent<ScreenColorize>();
+		new GameObject("WorldScene").AddComponent<Scene>();
+		SceneManager.Instance.LoadScene("WorldScene");
+		GameManager.DataToSynchronize.LastMoveServerTime = DateTime.Now;
+		InputField chat = (InputField)MainMenuManager.Instance.Menus["Summary"].Elements["ChatText"];
+		chat.ProcessEvent(new MenuEvent(MenuEventType.Press));
+		TouchScreenKeyboard.Last.text = "gg";
+		TouchScreenKeyboard.Last.done = true;
+		Engine.Frame();
+		int cash = CurrentPlayer.Cash + GameManager.DataToSynchronize.CashToSynchronize;
+		Press("Summary", "OkButton");
+		SFSAPIExtensionResponses.onRequestResponse(RequestType.REQUEST_MAKE_MOVE, SFSAPIExtensionResponses.ExtensionResponseErrorCode.TIMEOUT, new SFSObject());
+		Assert.Equal("Summary", MainMenuManager.Instance.TopMenuName);
+		Press("Summary", "OkButton");
+		Assert.Equal(cash + Balance.CurrentEconomicBalance.GoldForChat, CurrentPlayer.Cash);
 	}
 
 	[Fact]

@@ -127,7 +127,13 @@ public class WorldObjectsTests : GameScene
 		Part(prefab, "BridgeWaterAnimation", typeof(tk2dAnimatedSprite));
 		Part(prefab, "WaterSplash", typeof(tk2dAnimatedSprite));
 		Part(prefab, "WaterCollider", typeof(SphereCollider));
+		Part(prefab, "BridgeSprite/BridgeSpriteHD");
+		Part(prefab, "BridgeShadow/BridgeShadowHD");
 		BulletPrefab("BaseShotBullet", typeof(BaseShotBullet));
+		BulletPrefab("NukeShotBullet", typeof(NukeShotBullet));
+		Prefab("Prefabs/Effects/NukeSmokeParticle");
+		Engine.Assets["Low/Materials/DisintegrationMaterialObstacle"] = new Material((Shader)null);
+		Balance.CurrentBalance.NukeShotExplosionDistance = 0.2f;
 		Bridge bridge = (Bridge)CreateObject(map, new BridgeData { CanBeDestroyed = true, Life = 1, Position = 3.4f });
 		Collider deck = bridge.transform.FindChild("BridgeSprite").collider;
 		Assert.Equal("bridge2_afront", bridge.transform.FindChild("BridgeSprite").GetComponent<tk2dSprite>().GetCurrentSpriteDef().name);
@@ -135,6 +141,11 @@ public class WorldObjectsTests : GameScene
 		// The enemy stands on it, out of the blast: the hit leaves it whole.
 		map.EnemyTank.MoveToPositionImmediately(3.65f);
 		Shoot(map, deck);
+		Assert.Equal(1f, bridge.Life);
+		// Nor does a nuke bursting on it (its blast short of the enemy): no dissolve starts.
+		Hit(NukeShotBullet.Create(OnSurface(3.4f, 0.3f), Vector3.zero, 0f), map.Planet.collider);
+		Frames(100);
+		Assert.Null(deck.GetComponent<Dissolve>());
 		Assert.Equal(1f, bridge.Life);
 
 		map.EnemyTank.MoveToPositionImmediately(3.7f);
