@@ -171,6 +171,11 @@ public class Battle4Tests : GameScene
 
 		new GameObject("WorldScene").AddComponent<Scene>();
 		Press("FinalScreen", "Enemy2");
+		// A start request that times out only hides the loading; the friend is not taken for one who started.
+		SFSAPIExtensionResponses.onRequestResponse(RequestType.REQUEST_START_GAME, SFSAPIExtensionResponses.ExtensionResponseErrorCode.TIMEOUT, new SFSObject());
+		Assert.False(GameManager.CurrentEnemy.Game.DoesEnemyStartedGame);
+		Assert.False(Loading.Instance.IsEnabled);
+		Press("FinalScreen", "Enemy2");
 		// It is the player's turn with that friend, so the server is asked first and allows it.
 		SFSObject allowed = new SFSObject();
 		allowed.PutByte("m", 1);
