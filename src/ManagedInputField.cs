@@ -65,8 +65,7 @@ public class ManagedInputField : MenuElement
 		// Hide the panel first so icons, description and screen tint start in the closed state
 		// before any input opens it.
 		SetVisible(false);
-		InputFieldInfo[] inputs = Inputs;
-		foreach (InputFieldInfo inputFieldInfo in inputs)
+		foreach (InputFieldInfo inputFieldInfo in Inputs)
 		{
 			inputFieldInfo.Field.ResponseForEvents = false;
 			if ((bool)inputFieldInfo.ReplaceText)
@@ -160,21 +159,21 @@ public class ManagedInputField : MenuElement
 
 	public void StartInput(string inputName)
 	{
-		int num = -1;
+		int inputIndex = -1;
 		// No break, so if names repeat the last matching field wins; an unknown name leaves the
 		// panel unchanged.
 		for (int i = 0; i < Inputs.Length; i++)
 		{
 			if (Inputs[i].Field.name == inputName)
 			{
-				num = i;
+				inputIndex = i;
 			}
 		}
-		if (num != -1)
+		if (inputIndex != -1)
 		{
 			SetVisible(true);
-			Inputs[num].Field.StartTyping();
-			currentInputNumber = num;
+			Inputs[inputIndex].Field.StartTyping();
+			currentInputNumber = inputIndex;
 			AfterInputStarted();
 		}
 	}
@@ -187,8 +186,7 @@ public class ManagedInputField : MenuElement
 
 	public void OnInputChanged(InputField input)
 	{
-		InputFieldInfo[] inputs = Inputs;
-		foreach (InputFieldInfo inputFieldInfo in inputs)
+		foreach (InputFieldInfo inputFieldInfo in Inputs)
 		{
 			if (inputFieldInfo.Field == input)
 			{
@@ -234,18 +232,18 @@ public class ManagedInputField : MenuElement
 	{
 		// Open, or closed with text entered after being opened: in both cases the decorations stay
 		// shown.
-		bool flag = HasAnyFieldContent();
+		bool hasContent = HasAnyFieldContent();
 		if ((bool)ClosedIcon)
 		{
-			ClosedIcon.renderer.enabled = visible || (wasVisible && flag);
+			ClosedIcon.renderer.enabled = visible || (wasVisible && hasContent);
 		}
 		if ((bool)OpenIcon)
 		{
-			OpenIcon.renderer.enabled = !(visible || (wasVisible && flag));
+			OpenIcon.renderer.enabled = !(visible || (wasVisible && hasContent));
 		}
 		if ((bool)Separator)
 		{
-			Separator.renderer.enabled = visible || (wasVisible && flag);
+			Separator.renderer.enabled = visible || (wasVisible && hasContent);
 		}
 	}
 
@@ -265,13 +263,12 @@ public class ManagedInputField : MenuElement
 
 	private void SetInputsVisible(bool visible)
 	{
-		bool flag = HasAnyFieldContent();
-		InputFieldInfo[] inputs = Inputs;
-		foreach (InputFieldInfo inputFieldInfo in inputs)
+		bool hasContent = HasAnyFieldContent();
+		foreach (InputFieldInfo inputFieldInfo in Inputs)
 		{
 			if ((bool)inputFieldInfo.Background)
 			{
-				inputFieldInfo.Background.renderer.enabled = visible || (wasVisible && flag);
+				inputFieldInfo.Background.renderer.enabled = visible || (wasVisible && hasContent);
 			}
 			FillInput(inputFieldInfo);
 		}
@@ -322,24 +319,24 @@ public class ManagedInputField : MenuElement
 		// exceed MaxLineLength.
 		for (int i = 0; i < info.Field.textProvider.Text.Length; i++)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(PasswordDot) as GameObject;
-			gameObject.transform.parent = base.transform;
-			Vector3 localPosition = gameObject.transform.localPosition;
+			GameObject dot = UnityEngine.Object.Instantiate(PasswordDot) as GameObject;
+			dot.transform.parent = base.transform;
+			Vector3 localPosition = dot.transform.localPosition;
 			// Pulls the dot slightly toward the camera so it draws over the background.
 			localPosition.z = -0.2f;
-			gameObject.transform.localPosition = localPosition;
-			PositionHelper.AdjustSizePerserveAspect(gameObject, info.Background, Axis.Y, 0.45f, Axis.X, Axis.Y);
+			dot.transform.localPosition = localPosition;
+			PositionHelper.AdjustSizePerserveAspect(dot, info.Background, Axis.Y, 0.45f, Axis.X, Axis.Y);
 			if (info.dots.Count > 0)
 			{
-				PositionHelper.AdjustElement(gameObject, PositionHelper.Left, info.dots[info.dots.Count - 1], new Vector3(1.1f, 0.5f, 0f), Axis.X, Axis.Y);
+				PositionHelper.AdjustElement(dot, PositionHelper.Left, info.dots[info.dots.Count - 1], new Vector3(1.1f, 0.5f, 0f), Axis.X, Axis.Y);
 			}
 			else
 			{
-				PositionHelper.AdjustElement(gameObject, PositionHelper.Left, info.Field.textProvider.gameObject, PositionHelper.Left, Axis.X);
-				PositionHelper.AdjustElement(gameObject, PositionHelper.Left, info.Background, PositionHelper.Left, Axis.Y);
+				PositionHelper.AdjustElement(dot, PositionHelper.Left, info.Field.textProvider.gameObject, PositionHelper.Left, Axis.X);
+				PositionHelper.AdjustElement(dot, PositionHelper.Left, info.Background, PositionHelper.Left, Axis.Y);
 			}
-			info.dots.Add(gameObject);
-			if (Mathf.Abs(info.dots[0].renderer.bounds.min.x - info.dots[info.dots.Count - 1].renderer.bounds.max.x) + gameObject.renderer.bounds.size.x > info.Field.MaxLineLength)
+			info.dots.Add(dot);
+			if (Mathf.Abs(info.dots[0].renderer.bounds.min.x - info.dots[info.dots.Count - 1].renderer.bounds.max.x) + dot.renderer.bounds.size.x > info.Field.MaxLineLength)
 			{
 				break;
 			}
@@ -357,8 +354,7 @@ public class ManagedInputField : MenuElement
 
 	private bool HasAnyFieldContent()
 	{
-		InputFieldInfo[] inputs = Inputs;
-		foreach (InputFieldInfo inputFieldInfo in inputs)
+		foreach (InputFieldInfo inputFieldInfo in Inputs)
 		{
 			if (!string.IsNullOrEmpty(inputFieldInfo.Field.Text))
 			{
