@@ -9,21 +9,21 @@ public class LoginSceneMenuEvent : MenuEventCallback
 	protected Vector3 FitToResolution()
 	{
 		Vector3 position = MenuCamera.transform.position;
-		GameObject gameObject = base.transform.FindChild("Frame").gameObject;
+		GameObject frame = base.transform.FindChild("Frame").gameObject;
 		PositionHelper.AdjustElement(MenuCamera.gameObject, PositionHelper.Center, base.gameObject, PositionHelper.Center, Axis.X, Axis.Y);
-		Vector3 result = PositionHelper.AdjustSizePerserveAspect(gameObject, MenuCamera, Axis.X, 0.8f, Axis.X, Axis.Y);
-		PositionHelper.AdjustElement(gameObject, PositionHelper.Top, MenuCamera, new Vector3(0.5f, 0.7f, 0f), Axis.Y);
+		Vector3 result = PositionHelper.AdjustSizePerserveAspect(frame, MenuCamera, Axis.X, 0.8f, Axis.X, Axis.Y);
+		PositionHelper.AdjustElement(frame, PositionHelper.Top, MenuCamera, new Vector3(0.5f, 0.7f, 0f), Axis.Y);
 		if (Elements.ContainsKey("BackButton"))
 		{
 			PositionHelper.AdjustSizePerserveAspect(Elements["BackButton"].gameObject, MenuCamera, Axis.X, 0.1f, Axis.X, Axis.Y);
 			Elements["BackButton"].GenerateTouchbox();
 			PositionHelper.AdjustElement(Elements["BackButton"].gameObject, PositionHelper.Left, MenuCamera, new Vector3(0f, 0.2f, 0f), Axis.X, Axis.Y);
-			GridTexture component = base.transform.FindChild("Frame").GetComponent<GridTexture>();
+			GridTexture frameGrid = base.transform.FindChild("Frame").GetComponent<GridTexture>();
 			// The back button's top sits 0.866 of the first row below the frame top. With rows
 			// 100, 200 and 100, that is 1 - 86.6/400 = 0.7835 of the frame height.
-			float num = component.RowHeights[0] + component.RowHeights[1] + component.RowHeights[2];
-			float num2 = 0.866f * component.RowHeights[0];
-			PositionHelper.AdjustElement(Elements["BackButton"].gameObject, PositionHelper.Top, component.gameObject, new Vector3(0f, 1f - num2 / num, 0f), Axis.Y);
+			float frameHeight = frameGrid.RowHeights[0] + frameGrid.RowHeights[1] + frameGrid.RowHeights[2];
+			float backButtonTop = 0.866f * frameGrid.RowHeights[0];
+			PositionHelper.AdjustElement(Elements["BackButton"].gameObject, PositionHelper.Top, frameGrid.gameObject, new Vector3(0f, 1f - backButtonTop / frameHeight, 0f), Axis.Y);
 		}
 		MenuCamera.transform.position = position;
 		return result;
@@ -34,10 +34,10 @@ public class LoginSceneMenuEvent : MenuEventCallback
 	/// </summary>
 	protected void FitBackButton()
 	{
-		GameObject gameObject = base.transform.FindChild("BackButton").gameObject;
-		Vector3 result = PositionHelper.AdjustSizePerserveAspect(gameObject, MainMenuManager.Instance.MenuCamera, Axis.X, 0.2f, Axis.X, Axis.Y);
-		PositionHelper.AdjustElement(gameObject, PositionHelper.Top, MenuCamera, new Vector3(0.2f, 0.12f, 0f), Axis.X, Axis.Y);
-		gameObject.GetComponent<MenuElement>().ResizeTouchBox(result.x);
+		GameObject backButton = base.transform.FindChild("BackButton").gameObject;
+		Vector3 scale = PositionHelper.AdjustSizePerserveAspect(backButton, MainMenuManager.Instance.MenuCamera, Axis.X, 0.2f, Axis.X, Axis.Y);
+		PositionHelper.AdjustElement(backButton, PositionHelper.Top, MenuCamera, new Vector3(0.2f, 0.12f, 0f), Axis.X, Axis.Y);
+		backButton.GetComponent<MenuElement>().ResizeTouchBox(scale.x);
 	}
 
 	public override void AfterTransition(bool isDestination)

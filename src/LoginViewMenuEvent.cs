@@ -41,28 +41,28 @@ public class LoginViewMenuEvent : LoginSceneMenuEvent
 
 	private void FitToResolution()
 	{
-		Vector3 vector = base.FitToResolution();
+		Vector3 scale = base.FitToResolution();
 		// Touch boxes scale with the frame fit, so they must follow base.FitToResolution.
-		Elements["EmailInputField"].ResizeTouchBox(vector.x);
-		Elements["NickInputField"].ResizeTouchBox(vector.x);
-		Elements["LoginFBButton"].ResizeTouchBox(vector.x);
-		Elements["EmailButtonOk"].ResizeTouchBox(vector.x);
-		Elements["NickButtonOk"].ResizeTouchBox(vector.x);
+		Elements["EmailInputField"].ResizeTouchBox(scale.x);
+		Elements["NickInputField"].ResizeTouchBox(scale.x);
+		Elements["LoginFBButton"].ResizeTouchBox(scale.x);
+		Elements["EmailButtonOk"].ResizeTouchBox(scale.x);
+		Elements["NickButtonOk"].ResizeTouchBox(scale.x);
 		Elements["EnterMailText"].GenerateTouchbox();
 		Elements["EnterMailText"].GenerateTouchbox(Elements["EnterMailText"].transform.parent.renderer.bounds);
 		Elements["EnterNickText"].GenerateTouchbox(Elements["EnterNickText"].transform.parent.renderer.bounds);
 		Vector3 localPosition = Elements["LoginFBButton"].transform.localPosition;
 		localPosition.x = -0.004f;
 		Elements["LoginFBButton"].transform.localPosition = localPosition;
-		GameObject gameObject = base.transform.FindChild("BackButton").gameObject;
-		if (gameObject != null)
+		GameObject backButton = base.transform.FindChild("BackButton").gameObject;
+		if (backButton != null)
 		{
-			GridTexture component = base.transform.FindChild("Frame").GetComponent<GridTexture>();
-			float num = component.RowHeights[0] + component.RowHeights[1] + component.RowHeights[2];
-			float num2 = 0.866f * component.RowHeights[0];
+			GridTexture frameGrid = base.transform.FindChild("Frame").GetComponent<GridTexture>();
+			float frameHeight = frameGrid.RowHeights[0] + frameGrid.RowHeights[1] + frameGrid.RowHeights[2];
+			float backButtonTop = 0.866f * frameGrid.RowHeights[0];
 			// This repeats the base class placement for a back button found by child name rather
 			// than through Elements.
-			PositionHelper.AdjustElement(gameObject, PositionHelper.Top, component.gameObject, new Vector3(0f, 1f - num2 / num, 0f), Axis.Y);
+			PositionHelper.AdjustElement(backButton, PositionHelper.Top, frameGrid.gameObject, new Vector3(0f, 1f - backButtonTop / frameHeight, 0f), Axis.Y);
 		}
 	}
 
@@ -88,19 +88,19 @@ public class LoginViewMenuEvent : LoginSceneMenuEvent
 		// with a blank field.
 		if (element.name == "EnterMailText" && evt.Type == MenuEventType.Special && evt.SpecialValue == 3)
 		{
-			InputField inputField = Elements["EnterMailText"] as InputField;
-			if (string.IsNullOrEmpty(inputField.Text) || inputField.Text == LanguageManager.Instance.Text[305])
+			InputField mailField = Elements["EnterMailText"] as InputField;
+			if (string.IsNullOrEmpty(mailField.Text) || mailField.Text == LanguageManager.Instance.Text[305])
 			{
-				inputField.SetText(string.Empty);
+				mailField.SetText(string.Empty);
 			}
 		}
 		// On event 0, the placeholder is cleared and input is ended. Typed text is kept.
 		if (element.name == "EnterMailText" && evt.Type == MenuEventType.Special && evt.SpecialValue == 0)
 		{
-			InputField inputField2 = Elements["EnterMailText"] as InputField;
-			if (inputField2.Text == LanguageManager.Instance.Text[305])
+			InputField mailField = Elements["EnterMailText"] as InputField;
+			if (mailField.Text == LanguageManager.Instance.Text[305])
 			{
-				inputField2.SetText(string.Empty);
+				mailField.SetText(string.Empty);
 				(Elements["AdvancedEmailField"] as ManagedInputField).FinishInput();
 			}
 		}
@@ -112,18 +112,18 @@ public class LoginViewMenuEvent : LoginSceneMenuEvent
 		}
 		if (element.name == "EnterNickText" && evt.Type == MenuEventType.Special && evt.SpecialValue == 3)
 		{
-			InputField inputField3 = Elements["EnterNickText"] as InputField;
-			if (string.IsNullOrEmpty(inputField3.Text) || inputField3.Text == LanguageManager.Instance.Text[306])
+			InputField nickField = Elements["EnterNickText"] as InputField;
+			if (string.IsNullOrEmpty(nickField.Text) || nickField.Text == LanguageManager.Instance.Text[306])
 			{
-				inputField3.SetText(string.Empty);
+				nickField.SetText(string.Empty);
 			}
 		}
 		if (element.name == "EnterNickText" && evt.Type == MenuEventType.Special && evt.SpecialValue == 0)
 		{
-			InputField inputField4 = Elements["EnterNickText"] as InputField;
-			if (inputField4.Text == LanguageManager.Instance.Text[306])
+			InputField nickField = Elements["EnterNickText"] as InputField;
+			if (nickField.Text == LanguageManager.Instance.Text[306])
 			{
-				inputField4.SetText(string.Empty);
+				nickField.SetText(string.Empty);
 				(Elements["AdvancedNickField"] as ManagedInputField).FinishInput();
 			}
 		}
