@@ -195,8 +195,8 @@ public class LoginManager
 			string initMenu = (versionStatus != 0) ? "NewVersionErrorMenu" : "VersionErrorMenu";
 			// InitMenu is set before LoadScene so the reloaded scene opens on the error menu.
 			// GameObject.Find returns null if no active LoginScene object exists.
-			Scene component = GameObject.Find("LoginScene").GetComponent<Scene>();
-			component.InitMenu = initMenu;
+			Scene loginScene = GameObject.Find("LoginScene").GetComponent<Scene>();
+			loginScene.InitMenu = initMenu;
 			SceneManager.Instance.LoadScene("LoginScene");
 			Loading.Instance.HideAll();
 		}
@@ -240,10 +240,10 @@ public class LoginManager
 				Loading.Instance.Show(TankLoading.Logging, 1, LanguageManager.Instance.Text[279]);
 				Password = null;
 				// Password was just cleared, so the retry always sends an empty string.
-				string text = (Password == null) ? string.Empty : Password;
+				string password = (Password == null) ? string.Empty : Password;
 				if (loginType == LoginType.LOGIN_BY_NICK)
 				{
-					LoginByNick(Nick, text, true, null);
+					LoginByNick(Nick, password, true, null);
 				}
 				else if (loginType == LoginType.LOGIN_BY_FB)
 				{
@@ -251,7 +251,7 @@ public class LoginManager
 				}
 				else if (loginType == LoginType.LOGIN_BY_MAIL)
 				{
-					LoginByEmail(Email, text, true, null);
+					LoginByEmail(Email, password, true, null);
 				}
 				else
 				{
