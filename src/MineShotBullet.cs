@@ -59,8 +59,8 @@ public class MineShotBullet : BouncingBullet
                                                 float targetUpAngle = Map.Instance.CurrentTank.Position - GameCamera.Instance.GetUpAngle();
                                                 // The lerp factor is 0, so this is always
                                                 // MinCameraSize.
-                                                float targetAngle = Mathf.Lerp(Balance.CurrentBalance.MinCameraSize, Balance.CurrentBalance.MaxCameraSize, 0);
-                                                GameCamera.Instance.SetCamera(targetPosition, targetUpAngle, targetAngle, null);},
+                                                float targetSize = Mathf.Lerp(Balance.CurrentBalance.MinCameraSize, Balance.CurrentBalance.MaxCameraSize, 0);
+                                                GameCamera.Instance.SetCamera(targetPosition, targetUpAngle, targetSize, null);},
                                             new int[] { 2 });
     }
 
@@ -73,8 +73,8 @@ public class MineShotBullet : BouncingBullet
 	
 	private void LeaveMine()
     {
-         Vector3 vector = new Vector3(transform.position.x, transform.position.y, 0);
-         Complex complexVector = Complex.FromCartesian(vector);
+         Vector3 flatPosition = new Vector3(transform.position.x, transform.position.y, 0);
+         Complex complexVector = Complex.FromCartesian(flatPosition);
 
          MineData mineData = new MineData();         
          mineData.Position = complexVector.Argument;
