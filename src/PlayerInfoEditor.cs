@@ -160,9 +160,9 @@ public class PlayerInfoEditor : MonoBehaviour
 		LoginManager.Instance.Logout();
 		// InitMenu is set to LoginMenu only while the scene is loading, then restored to
 		// WelcomeMenu.
-		Scene component = GameObject.Find("LoginScene").GetComponent<Scene>();
-		component.InitMenu = "LoginMenu";
+		Scene loginScene = GameObject.Find("LoginScene").GetComponent<Scene>();
+		loginScene.InitMenu = "LoginMenu";
 		SceneManager.Instance.LoadScene("LoginScene");
-		component.InitMenu = "WelcomeMenu";
+		loginScene.InitMenu = "WelcomeMenu";
 	}
 }
