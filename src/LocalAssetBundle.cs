@@ -259,14 +259,14 @@ public class LocalAssetBundle : MonoBehaviour
 
     private void CheckBundleComplete()
     {
-        int val = 0;
+        int unzipSuccess = 0;
 
         if(PlayerPrefs.HasKey(unzipFullSuccess))
         {
-            val = PlayerPrefs.GetInt(unzipFullSuccess);
+            unzipSuccess = PlayerPrefs.GetInt(unzipFullSuccess);
         }
 
-        if(val == 0)
+        if(unzipSuccess == 0)
         {
             RemoveAssetBundle();
         }
