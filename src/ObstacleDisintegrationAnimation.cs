@@ -18,10 +18,10 @@ public class ObstacleDisintegrationAnimation : ExplosionAnimation
 		// The explosion is placed one unit nearer the camera than InitialPosition so it draws in
 		// front of the obstacle.
 		explosion.transform.position = new Vector3(InitialPosition.x, InitialPosition.y, InitialPosition.z - 1f);
-		float num = 15f;
-		explosion.transform.localScale = new Vector3(num, num, base.transform.localScale.z);
-		tk2dAnimatedSprite tk2dAnimatedSprite2 = explosion.GetComponent(typeof(tk2dAnimatedSprite)) as tk2dAnimatedSprite;
-		tk2dAnimatedSprite2.Play();
+		float scale = 15f;
+		explosion.transform.localScale = new Vector3(scale, scale, base.transform.localScale.z);
+		tk2dAnimatedSprite explosionSprite = explosion.GetComponent(typeof(tk2dAnimatedSprite)) as tk2dAnimatedSprite;
+		explosionSprite.Play();
 		// After the explosion time, any disintegrator bullet's smoke trail is removed with the
 		// explosion and then onFinish runs.
 		Scheduler.Instance.AddTask(ExplosionTime, delegate
@@ -31,8 +31,8 @@ public class ObstacleDisintegrationAnimation : ExplosionAnimation
 			{
 				// If the bullet has no child named "Smoke Trail", FindChild returns null and this
 				// line throws.
-				GameObject gameObject = disintegratorShotBullet.transform.FindChild("Smoke Trail").gameObject;
-				UnityEngine.Object.Destroy(gameObject);
+				GameObject smokeTrail = disintegratorShotBullet.transform.FindChild("Smoke Trail").gameObject;
+				UnityEngine.Object.Destroy(smokeTrail);
 			}
 			UnityEngine.Object.Destroy(explosion);
 			if (onFinish != null)
