@@ -31,14 +31,14 @@ public abstract class IndependentObjectData : WorldObjectData
 
     public override byte[] ToBytes()
     {
-        var arrow = new[]
+        var typeBytes = new[]
                         {
                             (byte) Type
                         };
 
-        var p = BitConverter.GetBytes(Position);
+        var positionBytes = BitConverter.GetBytes(Position);
 
-        var bytes = new[] {arrow, p};
+        var bytes = new[] {typeBytes, positionBytes};
 
         return bytes.Merge();
     }
@@ -47,16 +47,16 @@ public abstract class IndependentObjectData : WorldObjectData
     {
         var oryginalObject = GetOryginalObject();
         var newObject = UnityEngine.Object.Instantiate(oryginalObject) as GameObject;
-        var obstacle = newObject.GetComponent<IndependentObject>();
+        var independentObject = newObject.GetComponent<IndependentObject>();
 
-        obstacle.MoveToPositionImmediately(Position, Balance.CurrentBalance.IndependentObjectHeight);
-        obstacle.Velocity = Velocity;
+        independentObject.MoveToPositionImmediately(Position, Balance.CurrentBalance.IndependentObjectHeight);
+        independentObject.Velocity = Velocity;
 
         // Any type other than IndependentLife maps to Money.
-        obstacle.Type = (IndependentObjectType) (Type == WorldObjectType.IndependentLife
+        independentObject.Type = Type == WorldObjectType.IndependentLife
                                                      ? IndependentObjectType.Life
-                                                     : IndependentObjectType.Money);
+                                                     : IndependentObjectType.Money;
 
-        return obstacle;
+        return independentObject;
     }
 }
