@@ -47,15 +47,15 @@ public class PlayerInfoEditor : MonoBehaviour
 		ShowIntOptions("CASH", PlayerInfoEditorDelegates.SetCash, PlayerInfoEditorDelegates.GetCash);
 		ShowIntOptions("EXP", PlayerInfoEditorDelegates.SetExp, PlayerInfoEditorDelegates.GetExp);
 		ShowLabel("====++ BONUS", string.Empty);
-		foreach (TankBonus.Type value in Enum.GetValues(typeof(TankBonus.Type)))
+		foreach (TankBonus.Type bonusType in Enum.GetValues(typeof(TankBonus.Type)))
 		{
-			ShowBonusOptions(value);
+			ShowBonusOptions(bonusType);
 		}
 		AdvanceLine();
 		ShowLabel("====++ TANKS", string.Empty);
-		foreach (TankType value2 in Enum.GetValues(typeof(TankType)))
+		foreach (TankType tankType in Enum.GetValues(typeof(TankType)))
 		{
-			ShowTankOptions(value2);
+			ShowTankOptions(tankType);
 		}
 		AdvanceLine();
 		ShowButton("Synchronize", Synchronize);
@@ -72,10 +72,10 @@ public class PlayerInfoEditor : MonoBehaviour
 	private void ShowIntOptions(string title, Setter<int> setter, Getter<int> getter)
 	{
 		GUI.Label(new Rect(x, y, 0.3f * lineWidth, lineHeight), title);
-		string s = GUI.TextField(new Rect(x + 0.3f * lineWidth, y, 0.7f * lineWidth, lineHeight), getter().ToString());
+		string typed = GUI.TextField(new Rect(x + 0.3f * lineWidth, y, 0.7f * lineWidth, lineHeight), getter().ToString());
 		int result;
 		// Text that does not parse leaves the value unchanged.
-		if (int.TryParse(s, out result))
+		if (int.TryParse(typed, out result))
 		{
 			setter(result);
 		}
