@@ -137,20 +137,20 @@ public class Mine : Obstacle
 
     protected virtual float GetExplosionPower(float distance)
     {
-        float sizeMax = Balance.CurrentBalance.MineShotPowerMax;
-        float sizeMin = Balance.CurrentBalance.MineShotPowerMin;
+        float powerMax = Balance.CurrentBalance.MineShotPowerMax;
+        float powerMin = Balance.CurrentBalance.MineShotPowerMin;
         float distMax = Balance.CurrentBalance.MineShotExplosionDistance;
 
         // Power falls linearly with distance and is floored at the minimum, e.g. max 10, range 5,
         // distance 4 gives 2.
-        float res = (distMax - distance) / distMax * sizeMax;
+        float power = (distMax - distance) / distMax * powerMax;
         
-        if (res < sizeMin)
+        if (power < powerMin)
         {
-            res = sizeMin;
+            power = powerMin;
         }
         
-        return res;
+        return power;
     }
 
     protected float GetExplosionHeight()
