@@ -299,15 +299,15 @@ public class Map : MonoBehaviour
 
     private void CreatePlanet(PlanetType planetType)
     {
-        GameObject plantemGameObject = null;
+        GameObject planetPrefab = null;
 
         // Prefab names are one-based while PlanetType is zero-based, so Planet1 loads "Planet1".
         if (AssetQualityManager.Instance.Quality == AssetQuality.High)
-            plantemGameObject = AssetQualityManager.Instance.Load<Planet>("Prefabs/Planets/Planet" + ((int)planetType + 1)).gameObject;
+            planetPrefab = AssetQualityManager.Instance.Load<Planet>("Prefabs/Planets/Planet" + ((int)planetType + 1)).gameObject;
         else
-            plantemGameObject = AssetQualityManager.Instance.Load<GameObject>("Prefabs/Planets/Planet" + ((int)planetType + 1));
+            planetPrefab = AssetQualityManager.Instance.Load<GameObject>("Prefabs/Planets/Planet" + ((int)planetType + 1));
 
-        GameObject planetClone = Instantiate(plantemGameObject) as GameObject;
+        GameObject planetClone = Instantiate(planetPrefab) as GameObject;
 
         Planet = planetClone.GetComponent<Planet>();
         Planet.transform.parent = transform;
@@ -571,7 +571,7 @@ public class Map : MonoBehaviour
         if (angle <= 90.0f) { }
         else if (angle > 90.0f) { counterWise = true; }
         WorldObject objectFound = null;
-        float distanceBetweenEachObject = 9999.0f;
+        float nearestDistance = 9999.0f;
 
         foreach (WorldObject wo in worldObjects)
         {
@@ -583,19 +583,19 @@ public class Map : MonoBehaviour
                     if (!counterWise)
                     {
                         float distanceclockwise = CircleHelper.GetDistance(startingPosition, wo.Position, RotateDirection.Clockwise);
-                        if (distanceclockwise < distanceBetweenEachObject)
+                        if (distanceclockwise < nearestDistance)
                         {
                             objectFound = wo;
-                            distanceBetweenEachObject = distanceclockwise;
+                            nearestDistance = distanceclockwise;
                         }
                     }
                     else
                     {
                         float distancecounterclockwise = CircleHelper.GetDistance(startingPosition, wo.Position, RotateDirection.Counterclockwise);
-                        if (distancecounterclockwise < distanceBetweenEachObject)
+                        if (distancecounterclockwise < nearestDistance)
                         {
                             objectFound = wo;
-                            distanceBetweenEachObject = distancecounterclockwise;
+                            nearestDistance = distancecounterclockwise;
                         }
                     }
                 }
@@ -605,19 +605,19 @@ public class Map : MonoBehaviour
                 if (!counterWise)
                 {
                     float distanceclockwise = CircleHelper.GetDistance(startingPosition, wo.Position, RotateDirection.Clockwise);
-                    if (distanceclockwise < distanceBetweenEachObject)
+                    if (distanceclockwise < nearestDistance)
                     {
                         objectFound = wo;
-                        distanceBetweenEachObject = distanceclockwise;
+                        nearestDistance = distanceclockwise;
                     }
                 }
                 else
                 {
                     float distancecounterclockwise = CircleHelper.GetDistance(startingPosition, wo.Position, RotateDirection.Counterclockwise);
-                    if (distancecounterclockwise < distanceBetweenEachObject)
+                    if (distancecounterclockwise < nearestDistance)
                     {
                         objectFound = wo;
-                        distanceBetweenEachObject = distancecounterclockwise;
+                        nearestDistance = distancecounterclockwise;
                     }
                 }
             }
