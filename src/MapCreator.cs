@@ -203,7 +203,7 @@ public class MapCreator : MonoBehaviour
 
     private bool RandomPosition(MapData data, float min, float max, out float position)
     {
-        for (int In = 0; In < 20; ++In)
+        for (int attempt = 0; attempt < 20; ++attempt)
         {
             // Positions are normalised so ranges such as 90°–270° compare with stored positions.
             position = CircleHelper.ToBaseAngle(Random.Range(min, max));
