@@ -88,7 +88,7 @@ public abstract class Obstacle : WorldObject
         // overlapping shake ends.
         animationCount++;
 
-        ObstacleShakeAnimation tr = new ObstacleShakeAnimation(shakeToMax);
+        ObstacleShakeAnimation shakeAnimation = new ObstacleShakeAnimation(shakeToMax);
 
         TransformManager.Instance.AddTransform(this.gameObject, (id, obj, transform, t) =>
                 {
@@ -99,7 +99,7 @@ public abstract class Obstacle : WorldObject
                     notifyAnimationFinished();
                 }
             }
-        }, tr);
+        }, shakeAnimation);
     }
 
     private void runParticleAnimation(Vector3 position)
@@ -130,10 +130,10 @@ public abstract class Obstacle : WorldObject
             Emitter.minEnergy = 2;
             Emitter.maxEnergy = 2;
             Emitter.rndRotation = false;
-            Vector3 v = Emitter.rndVelocity;
+            Vector3 randomVelocity = Emitter.rndVelocity;
             // Zero z spread keeps particles in the 2D plane.
-            v.z = 0;
-            Emitter.rndVelocity = v;
+            randomVelocity.z = 0;
+            Emitter.rndVelocity = randomVelocity;
             Emitter.Emit();
         }
     }
