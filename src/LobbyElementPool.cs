@@ -18,9 +18,8 @@ public class LobbyElementPool : Pool<LobbyElement>
 
     protected override LobbyElement CreateElement()
     {
-        var gameobject = Object.Instantiate(AssetQualityManager.Instance.Load<GameObject>("Prefabs/Menus/LobbyElement")) as GameObject;
-        LobbyElement element = gameobject.GetComponent<LobbyElement>();
-        return element;
+        var row = Object.Instantiate(AssetQualityManager.Instance.Load<GameObject>("Prefabs/Menus/LobbyElement")) as GameObject;
+        return row.GetComponent<LobbyElement>();
     }
 
     protected override void AfterPush(LobbyElement element)
