@@ -156,8 +156,8 @@ public class MenuChangeSlider : MenuElement
 		ShowArrowImmediately(true, top);
 		float time = 0.35f;
 		// Arrow grows from 0 to full length over 0.35 s, starting from the end picked by top.
-		ArrowTransform item = new ArrowTransform(top, 0f, 1f, time);
-		arrowAnimationId = TransformManager.Instance.AddTransform(base.gameObject, item);
+		ArrowTransform arrowTransform = new ArrowTransform(top, 0f, 1f, time);
+		arrowAnimationId = TransformManager.Instance.AddTransform(base.gameObject, arrowTransform);
 	}
 
 	public void MarkAsReleased()
@@ -171,20 +171,20 @@ public class MenuChangeSlider : MenuElement
 		isPressed = true;
 		// A click counts only when this is the single receiver of the press, or none.
 		AllowClick = evt.Receivers.Count < 2;
-		SendSpecialEvent(1);
+		SendSpecialEvent(SLIDE_STARTED);
 	}
 
 	private void ProcessMoveEvent(MenuEvent evt)
 	{
 		AdvanceParameters(evt);
-		SendSpecialEvent(2);
+		SendSpecialEvent(SLIDE_MOVE);
 	}
 
 	private void ProcessReleaseEvent(MenuEvent evt)
 	{
 		isPressed = false;
 		AdvanceParameters(evt);
-		SendSpecialEvent(3);
+		SendSpecialEvent(SLIDE_FINISHED);
 	}
 
 	private void InitializeParameters()
@@ -204,7 +204,7 @@ public class MenuChangeSlider : MenuElement
 		LastFrameScreenDelta = new Vector3(evt.DX, evt.DY, 0f);
 		// Pixels to world units for an orthographic camera: height is 2*orthographicSize; for
 		// example with size 5 and 1000 px high, 100 px is 1 unit.
-		LastFrameWorldDelta = new Vector3(2f * evt.DX * MenuCamera.orthographicSize * MenuCamera.aspect / (float)MenuCamera.pixelWidth, 2f * evt.DY * MenuCamera.orthographicSize / (float)MenuCamera.pixelHeight);
+		LastFrameWorldDelta = new Vector3(2f * evt.DX * MenuCamera.orthographicSize * MenuCamera.aspect / MenuCamera.pixelWidth, 2f * evt.DY * MenuCamera.orthographicSize / MenuCamera.pixelHeight);
 		LastFrameTime = Time.deltaTime;
 		SummaryScreenDelta += LastFrameScreenDelta;
 		SummaryWorldDelta += LastFrameWorldDelta;
