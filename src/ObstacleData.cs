@@ -40,7 +40,7 @@ public abstract class ObstacleData : WorldObjectData
 
     public override byte[] ToBytes()
     {
-        var bTankType = new[]
+        var bType = new[]
                             {
                                 (byte) Type
                             };
@@ -52,8 +52,7 @@ public abstract class ObstacleData : WorldObjectData
 
         var bPosition = BitConverter.GetBytes(Position);
 
-        var allParts = new[] {bTankType, bLife, bPosition};
-        var bytes = allParts.Merge();
-        return bytes;
+        var allParts = new[] {bType, bLife, bPosition};
+        return allParts.Merge();
     }
 }
