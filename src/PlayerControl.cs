@@ -6,13 +6,13 @@ using UnityEngine;
 /// </summary>
 public class PlayerControl : MonoBehaviour
 {
-	private TrackAnimation tr;
+	private TrackAnimation trackAnimation;
 
 	private void FixedUpdate()
 	{
-		if (tr == null)
+		if (trackAnimation == null)
 		{
-			tr = FindObjectOfType(typeof(TrackAnimation)) as TrackAnimation;	
+			trackAnimation = FindObjectOfType(typeof(TrackAnimation)) as TrackAnimation;	
 		}
 		
 		float rotation = Input.GetAxis("Horizontal");
@@ -23,15 +23,15 @@ public class PlayerControl : MonoBehaviour
 		
 		if (rotation > 0.3f)
 		{
-			tr.trackSpeed = -0.1f;
+			trackAnimation.trackSpeed = -0.1f;
 		}
 		else if (rotation < -0.3f)
 		{
-			tr.trackSpeed = 0.1f;
+			trackAnimation.trackSpeed = 0.1f;
 		}
 		else
 		{
-			tr.trackSpeed = 0f;
+			trackAnimation.trackSpeed = 0f;
 		}
 		
 	}
