@@ -152,15 +152,15 @@ public abstract class Player
 	{
 		get
 		{
-			byte[] tab = data.PlayerInfo.GetByteArray("s").Bytes;
-			return BitConverter.ToInt32(tab, 0);
+			byte[] statisticsBytes = data.PlayerInfo.GetByteArray("s").Bytes;
+			return BitConverter.ToInt32(statisticsBytes, 0);
 		}
 		
 		set
 		{
-			byte[] tab = data.PlayerInfo.GetByteArray("s").Bytes;
-			byte[] arrayNew = BitConverter.GetBytes(value); 
-			ArrayHelper.ReplaceElementsAtPosition(tab, 0, arrayNew);
+			byte[] statisticsBytes = data.PlayerInfo.GetByteArray("s").Bytes;
+			byte[] valueBytes = BitConverter.GetBytes(value); 
+			ArrayHelper.ReplaceElementsAtPosition(statisticsBytes, 0, valueBytes);
 		}
 	}
 
