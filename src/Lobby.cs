@@ -331,8 +331,8 @@ public class Lobby : TankMenu
 	
 	public void Refresh(bool changeWindowPosition)
 	{
-		bool yVisible = YourTurnBookmark.IsVisible;
-		bool tVisible = TheirTurnBookmark.IsVisible;
+		bool yourTurnWasVisible = YourTurnBookmark.IsVisible;
+		bool theirTurnWasVisible = TheirTurnBookmark.IsVisible;
 		
 		// GetOpponents runs before the blockRefresh check, so in offline mode the cached players
 		// are created even when the refresh is skipped.
@@ -345,17 +345,17 @@ public class Lobby : TankMenu
 		
 		// Every opponent lands in exactly one bookmark: CanStartGame true goes to your turn, false
 		// goes to their turn.
-		TankPlayer[] yPlayers = System.Array.FindAll(opponents, (opponent) =>
+		TankPlayer[] yourTurnPlayers = System.Array.FindAll(opponents, (opponent) =>
 		                                              {
 			return opponent.Game.CanStartGame();
 		});
-		TankPlayer[] tPlayers = System.Array.FindAll(opponents, (opponent) =>
+		TankPlayer[] theirTurnPlayers = System.Array.FindAll(opponents, (opponent) =>
 		                                              {
 			return !opponent.Game.CanStartGame();
 		});
 		
-		YourTurnBookmark.SetPlayers(yPlayers);
-		TheirTurnBookmark.SetPlayers(tPlayers);
+		YourTurnBookmark.SetPlayers(yourTurnPlayers);
+		TheirTurnBookmark.SetPlayers(theirTurnPlayers);
 		
 		Window.EmplaceElements();
 		RecalculateScrollBounds();
@@ -363,39 +363,39 @@ public class Lobby : TankMenu
 		
 		// Jumps back to the top when asked to, or when a bookmark that was hidden has just
 		// appeared, so the new section is in view.
-		if (changeWindowPosition == true || (yVisible == false && YourTurnBookmark.IsVisible == true) || (tVisible == false && TheirTurnBookmark.IsVisible == true))
+		if (changeWindowPosition == true || (yourTurnWasVisible == false && YourTurnBookmark.IsVisible == true) || (theirTurnWasVisible == false && TheirTurnBookmark.IsVisible == true))
 		{
 			Window.MoveToPositionImmediately(Window.Minimum);
 		}
 		
 		// Emplacing resets the bookmarks, so their x offset is forced back to 0.07 after every
 		// refresh.
-		Vector3 yrLocalPos = YourTurnBookmark.transform.localPosition;
-		yrLocalPos.x = 0.07f;
-		YourTurnBookmark.transform.localPosition = yrLocalPos;
+		Vector3 yourTurnPosition = YourTurnBookmark.transform.localPosition;
+		yourTurnPosition.x = 0.07f;
+		YourTurnBookmark.transform.localPosition = yourTurnPosition;
 		
-		Vector3 trLocalPos = TheirTurnBookmark.transform.localPosition;
-		trLocalPos.x = 0.07f;
-		TheirTurnBookmark.transform.localPosition = trLocalPos;
+		Vector3 theirTurnPosition = TheirTurnBookmark.transform.localPosition;
+		theirTurnPosition.x = 0.07f;
+		TheirTurnBookmark.transform.localPosition = theirTurnPosition;
 	}
 	
 	private void FitToResolution()
 	{
 		// The camera position is saved and restored around the fitting steps, so it ends where it
 		// started whatever those steps moved.
-		Vector3 temp = MenuCamera.transform.position;
+		Vector3 cameraPosition = MenuCamera.transform.position;
 		PositionHelper.AdjustElement(MenuCamera.gameObject, PositionHelper.Center, gameObject, PositionHelper.Center, Axis.X, Axis.Y);
 		InvitationBookmark.FitToResoulution();
 		FitInputsToResolution();
 		FitSlidersToResolution();
 		EmplaceSliders(true);
-		MenuCamera.transform.position = temp;
+		MenuCamera.transform.position = cameraPosition;
 	}
 		
 	private void FitInputsToResolution()
 	{		
-		Elements["NickInput"].GenerateTouchbox(((Transform)((MenuElement)Elements["NickInput"]).transform.parent).renderer.bounds);
-	  	Elements["EmailInput"].GenerateTouchbox(((Transform)((MenuElement)Elements["EmailInput"]).transform.parent).renderer.bounds);
+		Elements["NickInput"].GenerateTouchbox(Elements["NickInput"].transform.parent.renderer.bounds);
+	  	Elements["EmailInput"].GenerateTouchbox(Elements["EmailInput"].transform.parent.renderer.bounds);
 	}
 	
 	#endregion
@@ -607,7 +607,7 @@ public class Lobby : TankMenu
 		Vector3 additionOffset = new Vector3(0f, 0.02f * PositionHelper.GetSize(MainMenuManager.Instance.MenuCamera).x, 0f);
 		// The scroll range runs from the bottom of the top slider to the top of the bottom slider,
 		// plus a margin of 0.7 × 2% of the camera width.
-		Window.SetMinimumAndMaximumWithPosition(PositionHelper.GetPosition(((Transform)Elements["TopSlider"].transform.FindChild("Background")).gameObject, PositionHelper.Bottom), PositionHelper.GetPosition(((Transform)Elements["BottomSlider"].transform.FindChild("Background")).gameObject, PositionHelper.Top) + 0.7f * additionOffset);
+		Window.SetMinimumAndMaximumWithPosition(PositionHelper.GetPosition(Elements["TopSlider"].transform.FindChild("Background").gameObject, PositionHelper.Bottom), PositionHelper.GetPosition(Elements["BottomSlider"].transform.FindChild("Background").gameObject, PositionHelper.Top) + 0.7f * additionOffset);
 		// Overscroll is limited to half the camera height, given as a fraction of the window
 		// length.
 		Window.MaxPositionOutOfRange = 0.5f * PositionHelper.GetSize(MenuCamera).y / Window.Length;
