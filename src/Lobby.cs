@@ -482,22 +482,22 @@ public class Lobby : TankMenu
 		
 		// The email and nick managed fields get every event. Closing with text sends the
 		// invitation. Closing empty resets the label to scale 1.1.
-		ManagedInputField.Operation operationResult2 = ((ManagedInputField)Elements["AdvanceEmailInvite"]).ProcessThisInput(MenuManager, element, evt);
+		ManagedInputField.Operation emailOperation = ((ManagedInputField)Elements["AdvanceEmailInvite"]).ProcessThisInput(MenuManager, element, evt);
 		
-		if (operationResult2 != ManagedInputField.Operation.None)
+		if (emailOperation != ManagedInputField.Operation.None)
 		{
-			if ((operationResult2 == ManagedInputField.Operation.Closed || operationResult2 == ManagedInputField.Operation.OkButton) && !string.IsNullOrEmpty(((InputField)Elements["EmailInput"]).Text))
+			if ((emailOperation == ManagedInputField.Operation.Closed || emailOperation == ManagedInputField.Operation.OkButton) && !string.IsNullOrEmpty(((InputField)Elements["EmailInput"]).Text))
 			{
 				OnInviteByMail(((InputField)Elements["EmailInput"]).Text);
 			}
-			else if (operationResult2 == ManagedInputField.Operation.Closed && string.IsNullOrEmpty(((InputField)Elements["EmailInput"]).Text))
+			else if (emailOperation == ManagedInputField.Operation.Closed && string.IsNullOrEmpty(((InputField)Elements["EmailInput"]).Text))
 			{
 				((InputField)Elements["EmailInput"]).SetText(string.Empty);
 				((ManagedInputField)Elements["AdvanceEmailInvite"]).FinishInput();
 				((ManagedInputField)Elements["AdvanceEmailInvite"]).Inputs[0].ReplaceText.scale = new Vector3(1.1f, 1.1f, 1.1f);
 				((ManagedInputField)Elements["AdvanceEmailInvite"]).Inputs[0].ReplaceText.Commit();
 			}
-			else if (operationResult2 == ManagedInputField.Operation.Open)
+			else if (emailOperation == ManagedInputField.Operation.Open)
 			{
 				// The field is emptied when it still shows text entry 25 or is empty, so typing
 				// starts from blank.
@@ -513,29 +513,29 @@ public class Lobby : TankMenu
 		
 		if (element.name == "EmailInput" && evt.Type == MenuEventType.Special && evt.SpecialValue == 3)
 		{
-			InputField tempInput = (InputField)Elements["EmailInput"];
-			if (string.IsNullOrEmpty(tempInput.Text) || tempInput.Text == LanguageManager.Instance.Text[25])
+			InputField emailInput = (InputField)Elements["EmailInput"];
+			if (string.IsNullOrEmpty(emailInput.Text) || emailInput.Text == LanguageManager.Instance.Text[25])
 			{
-				tempInput.SetText(string.Empty);
+				emailInput.SetText(string.Empty);
 			}
 		}
 		
-		ManagedInputField.Operation operationResult = ((ManagedInputField)Elements["AdvanceNickInvite"]).ProcessThisInput(MenuManager, element, evt);
+		ManagedInputField.Operation nickOperation = ((ManagedInputField)Elements["AdvanceNickInvite"]).ProcessThisInput(MenuManager, element, evt);
 		
-		if (operationResult != ManagedInputField.Operation.None)
+		if (nickOperation != ManagedInputField.Operation.None)
 		{
-			if ((operationResult == ManagedInputField.Operation.Closed || operationResult == ManagedInputField.Operation.OkButton) && !string.IsNullOrEmpty(((InputField)Elements["NickInput"]).Text))
+			if ((nickOperation == ManagedInputField.Operation.Closed || nickOperation == ManagedInputField.Operation.OkButton) && !string.IsNullOrEmpty(((InputField)Elements["NickInput"]).Text))
 			{
 				OnInviteByNick(((InputField)Elements["NickInput"]).Text);
 			}
-			else if (operationResult == ManagedInputField.Operation.Closed && string.IsNullOrEmpty(((InputField)Elements["NickInput"]).Text))
+			else if (nickOperation == ManagedInputField.Operation.Closed && string.IsNullOrEmpty(((InputField)Elements["NickInput"]).Text))
 			{				
 				((InputField)Elements["NickInput"]).SetText(string.Empty, false, true);
 				((ManagedInputField)Elements["AdvanceNickInvite"]).FinishInput();
 				((ManagedInputField)Elements["AdvanceNickInvite"]).Inputs[0].ReplaceText.scale = new Vector3(1.1f, 1.1f, 1.1f);
 				((ManagedInputField)Elements["AdvanceNickInvite"]).Inputs[0].ReplaceText.Commit();
 			}
-			else if (operationResult == ManagedInputField.Operation.Open)
+			else if (nickOperation == ManagedInputField.Operation.Open)
 			{		
 				((ManagedInputField)Elements["AdvanceNickInvite"]).Inputs[0].ReplaceText.scale = new Vector3(1f, 1f, 1f);
 				((ManagedInputField)Elements["AdvanceNickInvite"]).Inputs[0].ReplaceText.Commit();
@@ -544,10 +544,10 @@ public class Lobby : TankMenu
 		
 		if (element.name == "NickInput" && evt.Type == MenuEventType.Special && evt.SpecialValue == 3)
 		{
-			InputField tempInput = (InputField)Elements["NickInput"];
-			if (string.IsNullOrEmpty(tempInput.Text) || tempInput.Text == LanguageManager.Instance.Text[26])
+			InputField nickInput = (InputField)Elements["NickInput"];
+			if (string.IsNullOrEmpty(nickInput.Text) || nickInput.Text == LanguageManager.Instance.Text[26])
 			{
-				tempInput.SetText(string.Empty);
+				nickInput.SetText(string.Empty);
 			}
 		}
 	}
