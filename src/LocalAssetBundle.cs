@@ -316,19 +316,19 @@ public class LocalAssetBundle : MonoBehaviour
         if (obbVersion != 0)
             return;
 
-        using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+        using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
         {
-            AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
+            AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 
-            obbPackage = jo.Call<string>("getPackageName");
+            obbPackage = activity.Call<string>("getPackageName");
 
-            AndroidJavaObject pm = jo.Call<AndroidJavaObject>("getPackageManager");
-            AndroidJavaObject pi = pm.Call<AndroidJavaObject>("getPackageInfo", new object[] {
+            AndroidJavaObject packageManager = activity.Call<AndroidJavaObject>("getPackageManager");
+            AndroidJavaObject packageInfo = packageManager.Call<AndroidJavaObject>("getPackageInfo", new object[] {
             obbPackage,
             0
         });
 
-            obbVersion = pi.Get<int>("versionCode");
+            obbVersion = packageInfo.Get<int>("versionCode");
         }
     }
 
@@ -336,13 +336,13 @@ public class LocalAssetBundle : MonoBehaviour
     {
         PopulateOBBData();
 
-        AndroidJavaClass jc = new AndroidJavaClass("android.os.Environment");
-        if (jc.CallStatic<string>("getExternalStorageState") != EnvironmentMediaMonted)
+        AndroidJavaClass environment = new AndroidJavaClass("android.os.Environment");
+        if (environment.CallStatic<string>("getExternalStorageState") != EnvironmentMediaMonted)
             return null;
 
-        using (AndroidJavaObject edir = jc.CallStatic<AndroidJavaObject>("getExternalStorageDirectory"))
+        using (AndroidJavaObject storageDirectory = environment.CallStatic<AndroidJavaObject>("getExternalStorageDirectory"))
         {
-            string path = edir.Call<string>("getPath");
+            string path = storageDirectory.Call<string>("getPath");
             // Gives "<storage>/Android/obb/<package name>".
             return string.Format("{0}/{1}/{2}", path, obbPath, obbPackage);
         }
