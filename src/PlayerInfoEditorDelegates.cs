@@ -3,9 +3,9 @@
 /// </summary>
 public class PlayerInfoEditorDelegates
 {
-	public static void SetCash(int c)
+	public static void SetCash(int cash)
 	{
-		CurrentPlayer.Cash = c;
+		CurrentPlayer.Cash = cash;
 	}
 
 	public static int GetCash()
@@ -13,9 +13,9 @@ public class PlayerInfoEditorDelegates
 		return CurrentPlayer.Cash;
 	}
 
-	public static void SetExp(int e)
+	public static void SetExp(int experience)
 	{
-		CurrentPlayer.Experience = e;
+		CurrentPlayer.Experience = experience;
 	}
 
 	public static int GetExp()
