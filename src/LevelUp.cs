@@ -214,13 +214,13 @@ private int rewardId(int level) {
 	}
 }
 
-private void setUnlockable(tk2dSprite _Unlockable, int level) {
+private void setUnlockable(tk2dSprite sprite, int level) {
 	// With no collections assigned, only the sprite id changes within the current collection.
 	if (SpriteCollection1 != null) {
-		_Unlockable.SwitchCollectionAndSprite(getUnlockableCollection(level), _Unlockable.GetSpriteIdByName(getUnlockableName(level)));
-		_Unlockable.spriteId = _Unlockable.GetSpriteIdByName(getUnlockableName(level));
+		sprite.SwitchCollectionAndSprite(getUnlockableCollection(level), sprite.GetSpriteIdByName(getUnlockableName(level)));
+		sprite.spriteId = sprite.GetSpriteIdByName(getUnlockableName(level));
 	} else {
-		_Unlockable.spriteId =  _Unlockable.GetSpriteIdByName(getUnlockableName(level));
+		sprite.spriteId =  sprite.GetSpriteIdByName(getUnlockableName(level));
 	}
 }
 
