@@ -52,8 +52,8 @@ public class Tower : Obstacle
 
 	public override void StartDesintegrationAnimation(Bullet bullet)
 	{
-		string[] array = new string[2] { "Sprite", "Sprite/SpriteHD" };
-		foreach (string name in array)
+		string[] childPaths = new string[2] { "Sprite", "Sprite/SpriteHD" };
+		foreach (string name in childPaths)
 		{
 			// Both the normal and HD sprite are dissolved, so each child must exist at both paths.
 			base.gameObject.transform.Find(name).gameObject.AddComponent("Dissolve");
@@ -87,21 +87,21 @@ public class Tower : Obstacle
 	/// </summary>
 	protected override void SetAppropriateSprite()
 	{
-		int num = Math.Max(0, Math.Min(4, (int)base.Life));
-		string text = "tower1_" + Convert.ToString(5 - num);
-		sprite.spriteId = sprite.GetSpriteIdByName(text);
+		int clampedLife = Math.Max(0, Math.Min(4, (int)base.Life));
+		string spriteName = "tower1_" + Convert.ToString(5 - clampedLife);
+		sprite.spriteId = sprite.GetSpriteIdByName(spriteName);
 		sprite.UpdateMeshCollider();
 		if (AssetQualityManager.Instance.Quality == AssetQuality.High)
 		{
-			string text2 = "tower1_hd_" + Convert.ToString(5 - num);
-			spriteHD.spriteId = spriteHD.GetSpriteIdByName(text2);
-			((Component)sprite).renderer.enabled = false;
+			string hdSpriteName = "tower1_hd_" + Convert.ToString(5 - clampedLife);
+			spriteHD.spriteId = spriteHD.GetSpriteIdByName(hdSpriteName);
+			sprite.renderer.enabled = false;
 		}
 		// The electricity effect only plays at full life 4; any other value cancels it.
 		if (base.Life != 4f)
 		{
-			RandomAnimationPlay component = transform.FindChild("ElectricityAnimation").GetComponent<RandomAnimationPlay>();
-			component.CancelAnimation();
+			RandomAnimationPlay electricityAnimation = transform.FindChild("ElectricityAnimation").GetComponent<RandomAnimationPlay>();
+			electricityAnimation.CancelAnimation();
 		}
 		transform.FindChild("Collider").collider.enabled = base.Life > 0f;
 		bool enabled = base.Life > 0f;

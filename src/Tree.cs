@@ -75,8 +75,8 @@ public class Tree : Obstacle
 	/// </summary>
 	public override void StartDesintegrationAnimation(Bullet bullet)
 	{
-		string[] array = new string[2] { "Sprite", "Sprite/SpriteHD" };
-		foreach (string name in array)
+		string[] childPaths = new string[2] { "Sprite", "Sprite/SpriteHD" };
+		foreach (string name in childPaths)
 		{
 			base.gameObject.transform.Find(name).gameObject.AddComponent("Dissolve");
 			base.gameObject.transform.Find(name).gameObject.renderer.material = AssetQualityManager.Instance.Load<Material>("Materials/DisintegrationMaterialObstacle");
@@ -124,7 +124,7 @@ public class Tree : Obstacle
 
 	private void RunGrowAnimation(Vector2 growOffset, TreeGrowAnimationDelegate onFinish)
 	{
-		TreeGrowAnimation transform = new TreeGrowAnimation(growOffset);
+		TreeGrowAnimation growAnimation = new TreeGrowAnimation(growOffset);
 		currentAnimationId = TransformManager.Instance.AddTransform(base.gameObject, delegate(int animationId, GameObject obj, ITransform tran, TransformEventType eventType)
 		{
 			// Finishing a grow while the tutorial waits on the seed shot moves the tutorial on.
@@ -136,7 +136,7 @@ public class Tree : Obstacle
 					(MainMenuManager.Instance.Menus["TutorialMenu"].EventCallback as TutorialMenu).NotifySeedExplosion();
 				}
 			}
-		}, transform);
+		}, growAnimation);
 	}
 
 	/// <summary>
@@ -145,15 +145,15 @@ public class Tree : Obstacle
 	/// </summary>
 	protected override void SetAppropriateSprite()
 	{
-		int num = Math.Min(3, (int)base.Life);
-		string text = "tree1_" + Convert.ToString(4 - num);
-		sprite.spriteId = sprite.GetSpriteIdByName(text);
+		int cappedLife = Math.Min(3, (int)base.Life);
+		string spriteName = "tree1_" + Convert.ToString(4 - cappedLife);
+		sprite.spriteId = sprite.GetSpriteIdByName(spriteName);
 		sprite.UpdateMeshCollider();
 		if (AssetQualityManager.Instance.Quality == AssetQuality.High)
 		{
-			string text2 = "tree1_hd_" + Convert.ToString(4 - num);
-			spriteHD.spriteId = spriteHD.GetSpriteIdByName(text2);
-			((Component)sprite).renderer.enabled = false;
+			string hdSpriteName = "tree1_hd_" + Convert.ToString(4 - cappedLife);
+			spriteHD.spriteId = spriteHD.GetSpriteIdByName(hdSpriteName);
+			sprite.renderer.enabled = false;
 		}
 		transform.FindChild("Collider").collider.enabled = base.Life > 0f;
 		// A damaged tree uses a smaller collider; nothing here scales it back up.
