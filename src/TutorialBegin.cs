@@ -18,7 +18,6 @@ public class TutorialBegin : Move
 	
 	public override byte[] ToBytes()
 	{
-		byte[] a = new byte[] {(byte) MoveId};
-		return a;
+		return new byte[] {(byte) MoveId};
 	}
 }

@@ -15,7 +15,6 @@ public class TutorialScale : Move
 	
 	public override byte[] ToBytes()
 	{
-		byte[] a = new byte[] {(byte) MoveId};
-		return a;
+		return new byte[] {(byte) MoveId};
 	}
 }
