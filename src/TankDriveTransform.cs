@@ -14,7 +14,7 @@ public class TankDriveTransform : ITransform
 	{
 		// Clockwise (a falling angle, as CircleHelper counts it) gives a negative angular step,
 		// counterclockwise a positive one.
-		velocity = (float)(direction == RotateDirection.Clockwise ? (-1) : 1) * angularVelocity;
+		velocity = (direction == RotateDirection.Clockwise ? (-1) : 1) * angularVelocity;
 	}
 
 	protected override void DoActivate(GameObject obj)
@@ -27,11 +27,11 @@ public class TankDriveTransform : ITransform
 		// Movement stops once fuel hits zero, but the transform keeps running.
 		if (tank.Fuel > 0f)
 		{
-			float num = velocity * dt;
-			tank.MoveToPositionImmediately(tank.Position + num);
+			float step = velocity * dt;
+			tank.MoveToPositionImmediately(tank.Position + step);
 			// Fuel burned is proportional to the distance moved in either direction, scaled by the
 			// balance setting.
-			tank.UseFuel(Mathf.Abs(num * Balance.CurrentBalance.FuelBurning));
+			tank.UseFuel(Mathf.Abs(step * Balance.CurrentBalance.FuelBurning));
 		}
 		return false;
 	}

@@ -44,24 +44,24 @@ public class TankMenuTransition : MenuTransitionManager
 		MainMenuManager.Instance.Menus[destination].gameObject.transform.position = CalculateFinalPosition(MainMenuManager.Instance.Menus[destination].gameObject, transition);
 		// The destination slides to where the source stood, which is the spot the camera is
 		// looking at.
-		ITransform transform = new ST.PositionTransform(MainMenuManager.Instance.Menus[source].gameObject.transform.position, transitionDefaultTime, false);
+		ITransform destinationSlide = new ST.PositionTransform(MainMenuManager.Instance.Menus[source].gameObject.transform.position, transitionDefaultTime, false);
 		// NotifyChange is called from both transforms' finish callbacks, once per sliding menu.
-		TransformManager.Instance.AddTransform(MainMenuManager.Instance.Menus[destination].gameObject, delegate(int id, UnityEngine.GameObject obj2, ITransform transform2, TransformEventType type)
+		TransformManager.Instance.AddTransform(MainMenuManager.Instance.Menus[destination].gameObject, delegate(int id, UnityEngine.GameObject target, ITransform currentTransform, TransformEventType type)
 		{
 			if (type == TransformEventType.OnListFinished)
 			{
 				MainManager.SetActiveMenu(destination);
 				NotifyChange();
 			}
-		}, transform);
-		ITransform transform3 = new ST.PositionTransform(CalculateFinalPosition(MainMenuManager.Instance.Menus[source].gameObject, currentTransitionType), transitionDefaultTime, false);
-		TransformManager.Instance.AddTransform(MainMenuManager.Instance.Menus[source].gameObject, delegate(int id, UnityEngine.GameObject obj2, ITransform transform2, TransformEventType type)
+		}, destinationSlide);
+		ITransform sourceSlide = new ST.PositionTransform(CalculateFinalPosition(MainMenuManager.Instance.Menus[source].gameObject, currentTransitionType), transitionDefaultTime, false);
+		TransformManager.Instance.AddTransform(MainMenuManager.Instance.Menus[source].gameObject, delegate(int id, UnityEngine.GameObject target, ITransform currentTransform, TransformEventType type)
 		{
 			if (type == TransformEventType.OnListFinished)
 			{
 				NotifyChange();
 			}
-		}, transform3);
+		}, sourceSlide);
 		// Returning false defers completion; the transform callbacks report the change when the
 		// slides finish.
 		return false;
@@ -101,9 +101,9 @@ public class TankMenuTransition : MenuTransitionManager
 	/// </summary>
 	private UnityEngine.Vector3 CalculateFinalPosition(UnityEngine.GameObject obj, TransitionType transition)
 	{
-		float num = ((transition == TransitionType.MoveMenuToLeft) ? (-1f) : 1f);
-		UnityEngine.Vector3 insertValue = new UnityEngine.Vector3(num * PositionHelper.GetSize(MainMenuManager.Instance.MenuCamera).x, 0f, 0f);
-		return MainMenuManager.Instance.MenuCamera.transform.position + insertValue;
+		float direction = ((transition == TransitionType.MoveMenuToLeft) ? (-1f) : 1f);
+		UnityEngine.Vector3 offset = new UnityEngine.Vector3(direction * PositionHelper.GetSize(MainMenuManager.Instance.MenuCamera).x, 0f, 0f);
+		return MainMenuManager.Instance.MenuCamera.transform.position + offset;
 	}
 
 	/// <summary>
@@ -123,11 +123,11 @@ public class TankMenuTransition : MenuTransitionManager
 		UnityEngine.Vector3 position = Menus[destination].gameObject.transform.position;
 		// Keeps the camera's own depth so only X and Y change during the pan.
 		position.z = MenuCamera.transform.position.z;
-		ST.PositionTransform transform = new ST.PositionTransform(position, 0.4f, false);
+		ST.PositionTransform cameraPan = new ST.PositionTransform(position, 0.4f, false);
 		ScrollableWindow window = (Menus[destination].EventCallback as TankMenu).Window;
 		// Resets the destination's scroll to its minimum before it becomes visible.
 		window.MoveToPositionImmediately(window.Minimum);
-		TransformManager.Instance.AddTransform(MenuCamera.gameObject, delegate(int id, UnityEngine.GameObject obj, ITransform transformX, TransformEventType type)
+		TransformManager.Instance.AddTransform(MenuCamera.gameObject, delegate(int id, UnityEngine.GameObject obj, ITransform currentTransform, TransformEventType type)
 		{
 			if (type == TransformEventType.OnListFinished)
 			{
@@ -144,6 +144,6 @@ public class TankMenuTransition : MenuTransitionManager
 					Menus[source].transform.position = Menus[destination].transform.position + new UnityEngine.Vector3(PositionHelper.GetSize(MenuCamera).x, 0f, 0f);
 				}
 			}
-		}, transform);
+		}, cameraPan);
 	}
 }
