@@ -47,23 +47,23 @@ public class VerticalButtonsWindow : MonoBehaviour
 	/// </summary>
 	public void ExpandRowToFitButtonsVertically(int rowToExpand, ButtonsHeightDelegate getHeight)
 	{
-		float x = PositionHelper.GetSize(Background.gameObject).x;
-		float y = PositionHelper.GetSize(Background.gameObject).y;
-		float num = getHeight() + TopPadding * x + BottomPadding * x;
-		if (y < num)
+		float width = PositionHelper.GetSize(Background.gameObject).x;
+		float height = PositionHelper.GetSize(Background.gameObject).y;
+		float neededHeight = getHeight() + TopPadding * width + BottomPadding * width;
+		if (height < neededHeight)
 		{
 			// The difference is in world units, so dividing by the Y scale turns it into row
 			// units.
-			Background.RowHeights[rowToExpand] += (num - y) / Background.gameObject.transform.localScale.y;
+			Background.RowHeights[rowToExpand] += (neededHeight - height) / Background.gameObject.transform.localScale.y;
 			Background.Recreate();
 		}
-		else if (y > num)
+		else if (height > neededHeight)
 		{
-			float num2 = (y - num) / Background.gameObject.transform.localScale.y;
+			float rowShrink = (height - neededHeight) / Background.gameObject.transform.localScale.y;
 			// Differences of 0.001 or less are ignored to avoid rebuilding for float noise.
-			if (num2 > 0.001f)
+			if (rowShrink > 0.001f)
 			{
-				Background.RowHeights[rowToExpand] -= num2;
+				Background.RowHeights[rowToExpand] -= rowShrink;
 				// A row height is never left negative.
 				if (Background.RowHeights[rowToExpand] < 0f)
 				{
@@ -82,13 +82,13 @@ public class VerticalButtonsWindow : MonoBehaviour
 
 	public void PositionButtonsByPadding()
 	{
-		float x = PositionHelper.GetSize(Background.gameObject).x;
+		float width = PositionHelper.GetSize(Background.gameObject).x;
 		if (Buttons.Length > 0)
 		{
 			// Top padding is a fraction of the width; dividing by the height turns it into a
 			// fraction of the height for the anchor.
-			float y = TopPadding * x / PositionHelper.GetSize(Background.gameObject).y;
-			PositionHelper.AdjustElement(Buttons[0], PositionHelper.LeftTop, Background.gameObject, new Vector3(LeftPadding, 1f - y), Axis.X, Axis.Y);
+			float topFraction = TopPadding * width / PositionHelper.GetSize(Background.gameObject).y;
+			PositionHelper.AdjustElement(Buttons[0], PositionHelper.LeftTop, Background.gameObject, new Vector3(LeftPadding, 1f - topFraction), Axis.X, Axis.Y);
 		}
 		Vector3 position = base.transform.position;
 		// Each later button is anchored by its left top to the previous button's left bottom,
@@ -105,21 +105,21 @@ public class VerticalButtonsWindow : MonoBehaviour
 		textMesh.Commit();
 		// About 90 degrees around Z, so the title runs vertically.
 		textMesh.transform.localRotation = new UnityEngine.Quaternion(0f, 0f, 0.7f, 0.7f);
-		float getH = 0f;
+		float rowsAboveTitle = 0f;
 		// Sums the rows above the first title row to find where the title band starts.
 		for (int j = 0; j < RowsForTitle[0]; j++)
 		{
-			getH += Background.RowHeights[j];
+			rowsAboveTitle += Background.RowHeights[j];
 		}
-		float num = 0f;
+		float titleRowsHeight = 0f;
 		for (int i = 0; i < RowsForTitle.Length; i++)
 		{
-			num += Background.RowHeights[RowsForTitle[i]];
+			titleRowsHeight += Background.RowHeights[RowsForTitle[i]];
 		}
 		// Half the free space in the title band centers the text vertically within it.
-		float num2 = (num * Background.transform.localScale.y - PositionHelper.GetSize(textMesh.gameObject).y) * 0.5f;
-		float y = (getH * Background.transform.localScale.y + num2) / PositionHelper.GetSize(Background.gameObject).y;
-		PositionHelper.AdjustElement(textMesh.gameObject, PositionHelper.LeftTop, Background.gameObject, new Vector3(TextLeftMargin, 1f - y), Axis.X, Axis.Y);
+		float margin = (titleRowsHeight * Background.transform.localScale.y - PositionHelper.GetSize(textMesh.gameObject).y) * 0.5f;
+		float topFraction = (rowsAboveTitle * Background.transform.localScale.y + margin) / PositionHelper.GetSize(Background.gameObject).y;
+		PositionHelper.AdjustElement(textMesh.gameObject, PositionHelper.LeftTop, Background.gameObject, new Vector3(TextLeftMargin, 1f - topFraction), Axis.X, Axis.Y);
 	}
 
 	/// <summary>
@@ -127,24 +127,24 @@ public class VerticalButtonsWindow : MonoBehaviour
 	/// </summary>
 	public void ExpandRowToFitTitle(int rowToExpand)
 	{
-		float num = 0f;
+		float titleHeight = 0f;
 		for (int i = 0; i < RowsForTitle.Length; i++)
 		{
-			num += Background.RowHeights[RowsForTitle[i]];
+			titleHeight += Background.RowHeights[RowsForTitle[i]];
 		}
-		num *= Background.gameObject.transform.localScale.y;
-		float y = PositionHelper.GetSize(textMesh.gameObject).y;
-		if (num < y)
+		titleHeight *= Background.gameObject.transform.localScale.y;
+		float textHeight = PositionHelper.GetSize(textMesh.gameObject).y;
+		if (titleHeight < textHeight)
 		{
-			Background.RowHeights[rowToExpand] += (y - num) / Background.gameObject.transform.localScale.y;
+			Background.RowHeights[rowToExpand] += (textHeight - titleHeight) / Background.gameObject.transform.localScale.y;
 			Background.Resize();
 		}
-		else if (num > y)
+		else if (titleHeight > textHeight)
 		{
-			float num2 = (num - y) / Background.gameObject.transform.localScale.y;
-			if (num2 > 0.001f)
+			float rowShrink = (titleHeight - textHeight) / Background.gameObject.transform.localScale.y;
+			if (rowShrink > 0.001f)
 			{
-				Background.RowHeights[rowToExpand] -= num2;
+				Background.RowHeights[rowToExpand] -= rowShrink;
 				if (Background.RowHeights[rowToExpand] < 0f)
 				{
 					Background.RowHeights[rowToExpand] = 0f;
@@ -177,10 +177,10 @@ public class VerticalButtonsWindow : MonoBehaviour
 		for (int i = 0; i < Buttons.Length; i++)
 		{
 			PositionHelper.Resize(Buttons[i], factor, axes);
-			ProcedurallyAnimatedButton component = Buttons[i].GetComponent<ProcedurallyAnimatedButton>();
-			if (component != null)
+			ProcedurallyAnimatedButton animatedButton = Buttons[i].GetComponent<ProcedurallyAnimatedButton>();
+			if (animatedButton != null)
 			{
-				component.ResizeTouchBox(factor.x);
+				animatedButton.ResizeTouchBox(factor.x);
 			}
 		}
 	}
@@ -196,11 +196,11 @@ public class VerticalButtonsWindow : MonoBehaviour
 
 	private float GetButtonsHeight()
 	{
-		float num = 0f;
+		float totalHeight = 0f;
 		for (int i = 0; i < Buttons.Length; i++)
 		{
-			num += PositionHelper.GetSize(Buttons[i]).y;
+			totalHeight += PositionHelper.GetSize(Buttons[i]).y;
 		}
-		return num;
+		return totalHeight;
 	}
 }
