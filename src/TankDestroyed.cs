@@ -48,14 +48,14 @@ public class TankDestroyed : MonoBehaviour
 
 	private void RunGearAndSpringAnimation(ActionDelegate onFinish)
 	{
-		GearAndSpringAnimation transform = new GearAndSpringAnimation();
+		GearAndSpringAnimation gearAndSpringAnimation = new GearAndSpringAnimation();
 		int id = TransformManager.Instance.AddTransform(base.gameObject, delegate(int animationId, GameObject obj, ITransform tran, TransformEventType eventType)
 		{
 			if (eventType == TransformEventType.OnListFinished && onFinish != null)
 			{
 				onFinish();
 			}
-		}, transform);
+		}, gearAndSpringAnimation);
 	}
 
 	/// <summary>
@@ -85,12 +85,12 @@ public class TankDestroyed : MonoBehaviour
 	{
 		// Keeps the original z so the wreck's draw depth is not changed by the move.
 		float z = base.transform.position.z;
-		Complex other = Complex.FromPolar(Map.Instance.Planet.Radius + height, position);
-		base.transform.up = other.ToVector3().normalized;
+		Complex offset = Complex.FromPolar(Map.Instance.Planet.Radius + height, position);
+		base.transform.up = offset.ToVector3().normalized;
 		// Drops any x or y tilt left by setting up, keeping only the z rotation.
 		base.transform.rotation = Quaternion.Euler(new Vector3(0f, 0f, base.transform.rotation.eulerAngles.z));
-		Complex other2 = Complex.FromCartesian(Map.Instance.Planet.transform.position) + other;
-		base.transform.position = other2.ToVector3();
+		Complex worldPosition = Complex.FromCartesian(Map.Instance.Planet.transform.position) + offset;
+		base.transform.position = worldPosition.ToVector3();
 		base.transform.position = new Vector3(base.transform.position.x, base.transform.position.y, z);
 	}
 

@@ -133,11 +133,11 @@ public class TutorialSignpost : MonoBehaviour
 	private void MoveToPositionImmediately(float position, float height)
 	{
 		float z = base.transform.position.z;
-		Complex complex = Complex.FromPolar(Map.Instance.Planet.Radius + height, position);
-		base.transform.up = complex.ToVector3().normalized;
+		Complex offset = Complex.FromPolar(Map.Instance.Planet.Radius + height, position);
+		base.transform.up = offset.ToVector3().normalized;
 		base.transform.rotation = Quaternion.Euler(new Vector3(0f, 0f, base.transform.rotation.eulerAngles.z));
-		Complex complex2 = Complex.FromCartesian(Map.Instance.Planet.transform.position) + complex;
-		base.transform.position = complex2.ToVector3();
+		Complex worldPosition = Complex.FromCartesian(Map.Instance.Planet.transform.position) + offset;
+		base.transform.position = worldPosition.ToVector3();
 		base.transform.position = new Vector3(base.transform.position.x, base.transform.position.y, z);
 	}
 }

@@ -123,14 +123,14 @@ public class VictoryDefeat : MonoBehaviour
         float tempZ = transform.position.z;
 
         Position = CircleHelper.ToBaseAngle(position);
-        Complex v = Complex.FromPolar(Map.Instance.Planet.Radius + height, position);
-        transform.up = v.ToVector3().normalized;
+        Complex offset = Complex.FromPolar(Map.Instance.Planet.Radius + height, position);
+        transform.up = offset.ToVector3().normalized;
         // Only the z rotation is kept, so setting transform.up never tilts the banner out of the
         // 2D plane.
         transform.rotation = Quaternion.Euler(new Vector3(0, 0, transform.rotation.eulerAngles.z));
 
-        Complex position2 = Complex.FromCartesian(Map.Instance.Planet.transform.position) + v;
-        transform.position = position2.ToVector3();
+        Complex worldPosition = Complex.FromCartesian(Map.Instance.Planet.transform.position) + offset;
+        transform.position = worldPosition.ToVector3();
         // The depth is restored because the polar position carries no z value.
         transform.position = new Vector3(transform.position.x, transform.position.y, tempZ);
     }

@@ -70,13 +70,13 @@ public abstract class WorldObject : MonoBehaviour
         Height = height;
         // The original angle is used here rather than the normalised Position, which gives the
         // same point on the circle.
-        Complex v = Complex.FromPolar(Map.Instance.Planet.Radius + height, position);
-        transform.up = v.ToVector3().normalized;
+        Complex offset = Complex.FromPolar(Map.Instance.Planet.Radius + height, position);
+        transform.up = offset.ToVector3().normalized;
         // Only z is kept, so the object stands radially in the 2D plane.
         transform.rotation = Quaternion.Euler(new Vector3(0, 0, transform.rotation.eulerAngles.z));
 
-        Complex position2 = Complex.FromCartesian(Map.Instance.Planet.transform.position) + v;
-        transform.position = position2.ToVector3();
+        Complex worldPosition = Complex.FromCartesian(Map.Instance.Planet.transform.position) + offset;
+        transform.position = worldPosition.ToVector3();
         // The planet centre and the polar offset carry no depth, so the previous z is put back.
         transform.position = new Vector3(transform.position.x, transform.position.y, tempZ);
     }
