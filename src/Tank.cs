@@ -378,9 +378,9 @@ public class Tank : WorldObject
 			this.moveDirection = direction;
 			Map.Instance.CurrentTank.ChangeAnimationImmediately((direction == RotateDirection.Clockwise) ? TankAnimationType.RunRight : TankAnimationType.RunLeft);
 			
-			TankDriveTransform transform = new TankDriveTransform(angularVelocity, direction);
+			TankDriveTransform driveTransform = new TankDriveTransform(angularVelocity, direction);
 			
-			this.moveTransfromId = TransformManager.Instance.AddTransform(this.gameObject, new ITransform[] {transform});
+			this.moveTransfromId = TransformManager.Instance.AddTransform(this.gameObject, new ITransform[] {driveTransform});
 			return true;
 		}
 		else
@@ -415,9 +415,9 @@ public class Tank : WorldObject
 			// On hitting something while driving, the tank goes back to where it was before the
 			// last teleport and blocks further driving that way; the other way stays open.
 			// MoveToPositionImmediately overwrites previousPosition, so it is put back afterwards.
-			float temp = previousPosition;
+			float savedPreviousPosition = previousPosition;
 			this.MoveToPositionImmediately(previousPosition);
-			previousPosition = temp;
+			previousPosition = savedPreviousPosition;
 			if (moveDirection == RotateDirection.Clockwise)
 			{
 				this.blockMovingClockwise = true;
@@ -768,7 +768,7 @@ public class Tank : WorldObject
 		this.Fuel = Mathf.Max(this.MinFuel, fuel);
 		if (this.Fuel <= 0)
 		{
-			ActionDelegate tenp = delegate()
+			ActionDelegate onNoFuel = delegate()
 			{
 				Map.Instance.Environment.Sun.ChangeState(SunState.NoFuel);
 				if (TutorialMode.IsTutorial)
@@ -790,7 +790,7 @@ public class Tank : WorldObject
 					this.StopMoving();
 				}
 			};
-			Scheduler.Instance.AddTaskAtFrame(0, tenp);
+			Scheduler.Instance.AddTaskAtFrame(0, onNoFuel);
 		}
 	}
 	
@@ -1032,7 +1032,7 @@ public class Tank : WorldObject
 	private float PrepareLine(LineRenderer actLine, Vector3 forceValue, Vector3 positionValue, Vector3 velocityValue, float finalLength)
 	{
 		Vector3 endOfTheLine = Vector3.zero;
-		Vector3 prevLength = Vector3.zero;
+		Vector3 lastButOnePoint = Vector3.zero;
 		
 		bool isHittingObject;
 		Vector3 velocity;
@@ -1046,7 +1046,7 @@ public class Tank : WorldObject
 			actLine.SetPosition(counter++, point);
 			if (counter == points.Count - 1)
 			{
-				prevLength = point;
+				lastButOnePoint = point;
 			}
 			if (counter == points.Count)
 			{
@@ -1056,32 +1056,32 @@ public class Tank : WorldObject
 		
 		// Texture tiling follows the path length; for example length 3.7 gives 7.4, cut to 7
 		// repeats.
-		float tempy = length*2.0f;
-		actLine.renderer.material.mainTextureScale = new Vector2((int) tempy, 1);
-		tk2dSprite tk2d = actLine.transform.FindChild("EndOfTheLine").gameObject.GetComponent<tk2dSprite>();
+		float textureRepeats = length*2.0f;
+		actLine.renderer.material.mainTextureScale = new Vector2((int) textureRepeats, 1);
+		tk2dSprite endOfLineSprite = actLine.transform.FindChild("EndOfTheLine").gameObject.GetComponent<tk2dSprite>();
 		
 		if (isHittingObject)
 		{
-			tk2d.spriteId = tk2d.GetSpriteIdByName("aim_3");
-			tk2d.transform.localScale = new Vector3(4.5f, -4.5f, 4.5f);
+			endOfLineSprite.spriteId = endOfLineSprite.GetSpriteIdByName("aim_3");
+			endOfLineSprite.transform.localScale = new Vector3(4.5f, -4.5f, 4.5f);
 		}
 		else
 		{
-			tk2d.spriteId = tk2d.GetSpriteIdByName("aim_2");
-			tk2d.transform.localScale = new Vector3(2.5f, -2.5f, 2.5f);
+			endOfLineSprite.spriteId = endOfLineSprite.GetSpriteIdByName("aim_2");
+			endOfLineSprite.transform.localScale = new Vector3(2.5f, -2.5f, 2.5f);
 		}
-		tk2d.transform.position = new Vector3(endOfTheLine.x, endOfTheLine.y, -0.111f);
+		endOfLineSprite.transform.position = new Vector3(endOfTheLine.x, endOfTheLine.y, -0.111f);
 		
 		
 		// Without a hit, the end marker turns along the last segment; on a hit it shows the larger
 		// aim_3 marker instead.
 		if (!isHittingObject)
 		{
-			tk2d.transform.right = (endOfTheLine - prevLength).normalized;
+			endOfLineSprite.transform.right = (endOfTheLine - lastButOnePoint).normalized;
 		}
 		else
 		{
-			tk2d.transform.right = Vector3.zero;
+			endOfLineSprite.transform.right = Vector3.zero;
 		}
 		
 		return length;
@@ -1157,7 +1157,7 @@ public class Tank : WorldObject
 				Vector3 raycastPosition = bulletPosition;
 				Vector3 startPosition = points.Last.Value;
 				Vector3 delta = startPosition - raycastPosition;
-				if (Physics.Raycast(raycastPosition + (float)i / (float)multipler * delta, rightOfDirection, out hit, GetBulletDiameter()) &&
+				if (Physics.Raycast(raycastPosition + (float)i / multipler * delta, rightOfDirection, out hit, GetBulletDiameter()) &&
 				    hit.transform != this.barrelColliderTransform &&
 				    hit.transform != this.transform.FindChild("Trigger").transform &&
 				    !hit.collider.isTrigger)
@@ -1166,7 +1166,7 @@ public class Tank : WorldObject
 					isHittingObject = true;
 					break;
 				}
-				if (Physics.Raycast(raycastPosition + (float)i / (float)multipler * delta, leftOfDirection, out hit, GetBulletDiameter()) &&
+				if (Physics.Raycast(raycastPosition + (float)i / multipler * delta, leftOfDirection, out hit, GetBulletDiameter()) &&
 				    hit.transform != this.barrelColliderTransform &&
 				    hit.transform != this.transform.FindChild("Trigger").transform &&
 				    !hit.collider.isTrigger)
