@@ -1009,14 +1009,14 @@ public class TankMenu : MenuEventCallback
 		{
 			float percentMoveTime = time * slideDuration;
 
-			SliderPositionTransform transform = new SliderPositionTransform(this, slider, position, percentMoveTime, false, back);
-			TransformManager.Instance.AddTransform(otherRenderedMenu, (TransformExecutionDelegate)delegate(int id, GameObject obj, ITransform currentTransform, TransformEventType type)
+			SliderPositionTransform slideTransform = new SliderPositionTransform(this, slider, position, percentMoveTime, false, back);
+			TransformManager.Instance.AddTransform(otherRenderedMenu, delegate(int id, GameObject obj, ITransform currentTransform, TransformEventType type)
 			{
 				if (type == TransformEventType.OnListFinished && onFinish != null)
 				{
 					onFinish.Invoke();
 				}
-			}, transform);		
+			}, slideTransform);		
 		}
 		else
 		{
