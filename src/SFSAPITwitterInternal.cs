@@ -113,15 +113,15 @@ public class SFSAPITwitterInternal
 		{
 			Hashtable hashtable = obj as Hashtable;
 			
-			if (hashtable.ContainsKey ((object)"error")) 
+			if (hashtable.ContainsKey ("error")) 
 			{
 				// An "error" entry with any other message is reported as a failed post.
-				if (hashtable [(object)"error"].Equals ((object)"Status is a duplicate.") && SFSAPISocialRequestsAndResponses.onTwitterPostDelegate != null) 
+				if (hashtable ["error"].Equals ("Status is a duplicate.") && SFSAPISocialRequestsAndResponses.onTwitterPostDelegate != null) 
 				{
 					SFSAPISocialRequestsAndResponses.onTwitterPostDelegate (false, SFSAPISocialRequestsAndResponses.SocialResponseErrorCode.TWITTER_STATUS_IS_A_DUPLICATE);
 				}
 
-				else if (hashtable [(object)"error"].Equals ((object)"Status is over 140 characters.") && SFSAPISocialRequestsAndResponses.onTwitterPostDelegate != null) 
+				else if (hashtable ["error"].Equals ("Status is over 140 characters.") && SFSAPISocialRequestsAndResponses.onTwitterPostDelegate != null) 
 				{
 					SFSAPISocialRequestsAndResponses.onTwitterPostDelegate (false, SFSAPISocialRequestsAndResponses.SocialResponseErrorCode.TWITTER_POST_FAILED);
 				}
@@ -130,9 +130,9 @@ public class SFSAPITwitterInternal
 					SFSAPISocialRequestsAndResponses.onTwitterPostDelegate (false, SFSAPISocialRequestsAndResponses.SocialResponseErrorCode.TWITTER_POST_FAILED);
 				}
 			}
-			else if (hashtable.ContainsKey ((object)"errors") && hashtable [(object)"errors"]  is IList && ((IList)hashtable [(object)"errors"])[0] is IDictionary) 
+			else if (hashtable.ContainsKey ("errors") && hashtable ["errors"]  is IList && ((IList)hashtable ["errors"])[0] is IDictionary) 
 			{
-				IDictionary errorsItem = (IDictionary)((IList)hashtable [(object)"errors"])[0];
+				IDictionary errorsItem = (IDictionary)((IList)hashtable ["errors"])[0];
 
 				if(errorsItem.Contains("message"))
 				{
@@ -170,11 +170,11 @@ public class SFSAPITwitterInternal
 		{
 			if (obj is string) 
 			{
-				if (obj.Equals ((object)"Status is a duplicate.") && SFSAPISocialRequestsAndResponses.onTwitterPostDelegate != null) 
+				if (obj.Equals ("Status is a duplicate.") && SFSAPISocialRequestsAndResponses.onTwitterPostDelegate != null) 
 				{
 					SFSAPISocialRequestsAndResponses.onTwitterPostDelegate (false, SFSAPISocialRequestsAndResponses.SocialResponseErrorCode.TWITTER_STATUS_IS_A_DUPLICATE);
 				} 
-				else if (obj.Equals ((object)"Status is over 140 characters.") && SFSAPISocialRequestsAndResponses.onTwitterPostDelegate != null) 
+				else if (obj.Equals ("Status is over 140 characters.") && SFSAPISocialRequestsAndResponses.onTwitterPostDelegate != null) 
 				{
 					SFSAPISocialRequestsAndResponses.onTwitterPostDelegate (false, SFSAPISocialRequestsAndResponses.SocialResponseErrorCode.TWITTER_POST_FAILED);
 				}
