@@ -149,10 +149,10 @@ public class SFSAPIBalanceInternal : MonoBehaviour
 				// skipped.
 				SFSAPIBalanceInternal.currentEconomicBalanceVersion = int.Parse(economicVersion);
 				SFSAPIBalanceInternal.SaveCurrentEconomicBalanceVersionToRMS();
-				SFSObject value = (SFSObject)economicBalance.GetSFSObject("data");
+				SFSObject economicData = (SFSObject)economicBalance.GetSFSObject("data");
 				// The key comes from SFSAPIBalance.CurrentEconomicBalanceVersion, so it has to
 				// match the field set just above.
-				SFSAPIBalanceInternal.economicBalanceByVersion[SFSAPIBalance.CurrentEconomicBalanceVersion] = value;
+				SFSAPIBalanceInternal.economicBalanceByVersion[SFSAPIBalance.CurrentEconomicBalanceVersion] = economicData;
 				SFSAPIBalanceInternal.SaveEconomicBalanceDataToRMS(SFSAPIBalance.CurrentEconomicBalanceVersion);
 			}
 		}
@@ -168,8 +168,8 @@ public class SFSAPIBalanceInternal : MonoBehaviour
 					SFSAPIBalanceInternal.currentGameplayBalanceVersion = int.Parse(gameplayVersion);
 					SFSAPIBalanceInternal.SaveCurrentGameplayBalanceVersionToRMS();
 				}
-				SFSObject value2 = (SFSObject)gameplayBalance.GetSFSObject("data");
-				SFSAPIBalanceInternal.gameplayBalanceByVersion[key] = value2;
+				SFSObject gameplayData = (SFSObject)gameplayBalance.GetSFSObject("data");
+				SFSAPIBalanceInternal.gameplayBalanceByVersion[key] = gameplayData;
 				SFSAPIBalanceInternal.SaveGameplayBalanceDataToRMS(key);
 			}
 		}
