@@ -73,8 +73,6 @@ public class SeedRollAnimation : ITransform
 		
 		Complex final = center + radiusVector;
 		
-		Vector3 v = new Vector3(final.ToVector3().x, final.ToVector3().y, 0.005f);
-		
-		return v;
+		return new Vector3(final.ToVector3().x, final.ToVector3().y, 0.005f);
 	}
 }
