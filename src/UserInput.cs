@@ -1061,8 +1061,8 @@ public class UserInput : MonoBehaviour
 	
 	private Complex ScreenToWorld(Vector2 position)
 	{
-		Vector3 position3 = new Vector3(position.x, position.y, 0);
-		return Complex.FromCartesian(GameCamera.Instance.camera.ScreenToWorldPoint(position3));
+		Vector3 screenPoint = new Vector3(position.x, position.y, 0);
+		return Complex.FromCartesian(GameCamera.Instance.camera.ScreenToWorldPoint(screenPoint));
 	}
 
 // ------------------ TWO CLICK
