@@ -208,13 +208,13 @@ public class WeaponTimer
             {
                 MoveType weapon = (MoveType)serverData[position];
                 position++;
-                DateTime dt = DateTime.FromFileTimeUtc(BitConverter.ToInt64(serverData, position));
+                DateTime nextUse = DateTime.FromFileTimeUtc(BitConverter.ToInt64(serverData, position));
                 position += 8;
-                float dt2 = BitConverter.ToSingle(serverData, position);
+                float regeneration = BitConverter.ToSingle(serverData, position);
                 position += 4;
 
-                nextUseTime.SetValue(weapon, dt);
-                regenerationTime.SetValue(weapon, dt2);
+                nextUseTime.SetValue(weapon, nextUse);
+                regenerationTime.SetValue(weapon, regeneration);
             }
         }
     }
