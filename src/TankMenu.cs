@@ -274,7 +274,7 @@ public class TankMenu : MenuEventCallback
 		// OPTIONS and OPTIONS_IN states.
 		if (TutorialMode.IsTutorial)
 		{
-			if ((int)TutorialMode.State < 7 || (int)TutorialMode.State > 9)
+			if (TutorialMode.State < TutorialState.SHOP_START || TutorialMode.State > TutorialState.SHOP_STOP)
 			{
 				if ((TutorialMode.State != TutorialState.OPTIONS && TutorialMode.State != TutorialState.OPTIONS_IN) || element.name != "TopSlider")
 				{
@@ -294,7 +294,7 @@ public class TankMenu : MenuEventCallback
 			{
 				// The Special values from the sliders are 1 = drag start, 2 = move and 3 =
 				// release.
-				switch ((int)evt.SpecialValue)
+				switch (evt.SpecialValue)
 				{
 				case 1:
 					ProcessSliderStart(element as MenuChangeSlider);
@@ -331,7 +331,7 @@ public class TankMenu : MenuEventCallback
 
 		// During the tutorial the top slider cannot be turned on before state 24, but it can
 		// always be turned off.
-		if (!TutorialMode.IsTutorial || (int)TutorialMode.State >= 24 || !topSlider)
+		if (!TutorialMode.IsTutorial || TutorialMode.State >= TutorialState.OPTIONS || !topSlider)
 		{
 			Elements["TopSlider"].gameObject.SetActiveRecursively(topSlider);
 			Elements["TopSlider"].ResponseForEvents = topSlider;
@@ -347,7 +347,7 @@ public class TankMenu : MenuEventCallback
 	{
 		Elements["BottomSlider"].ResponseForEvents = bottomSlider;
 
-		if (!TutorialMode.IsTutorial || (int)TutorialMode.State >= 24 || !topSlider)
+		if (!TutorialMode.IsTutorial || TutorialMode.State >= TutorialState.OPTIONS || !topSlider)
 		{
 			Elements["TopSlider"].ResponseForEvents = topSlider;
 		}
