@@ -77,13 +77,13 @@ public class VictoryDefeat : MonoBehaviour
         MoveToPositionImmediately(Position, height);
         // This is a point 0.1 above the planet surface at angle Position, measured from the planet
         // centre.
-        Complex c = Complex.FromPolar(Balance.CurrentBalance.Planet1Radius + 0.1f, Position);
-        Complex z = Complex.FromCartesian(Map.Instance.Planet.transform.position) + c;
-        Vector2 v = new Vector2(z.ToVector3().x, z.ToVector3().y);
+        Complex offset = Complex.FromPolar(Balance.CurrentBalance.Planet1Radius + 0.1f, Position);
+        Complex surfacePosition = Complex.FromCartesian(Map.Instance.Planet.transform.position) + offset;
+        Vector2 surfacePoint = new Vector2(surfacePosition.ToVector3().x, surfacePosition.ToVector3().y);
         // The first leg runs from the current transform to the surface point; the second leg runs
         // from that point to finalPosition.
-        Vector2 deltaStepInitial = v - new Vector2(transform.position.x, transform.position.y);
-        Vector2 deltaStepNormal = finalPosition - v;
+        Vector2 deltaStepInitial = surfacePoint - new Vector2(transform.position.x, transform.position.y);
+        Vector2 deltaStepNormal = finalPosition - surfacePoint;
         MoveUpDownAnimation moveUpDownAnimation = new MoveUpDownAnimation(true, deltaStepInitial, deltaStepNormal, 8f);
         TransformManager.Instance.AddTransform(gameObject,
                                                (id, obj, itransform, t) =>
