@@ -171,10 +171,10 @@ public abstract class WorldObject : MonoBehaviour
     {
         var deltaStep = default(Vector2);
 
-        var c = Complex.FromPolar(height, Position);
-        var z = Complex.FromCartesian(Map.Instance.Planet.transform.position) - c;
+        var offset = Complex.FromPolar(height, Position);
+        var step = Complex.FromCartesian(Map.Instance.Planet.transform.position) - offset;
 
-        deltaStep = new Vector2(z.ToVector3().x, z.ToVector3().y);
+        deltaStep = new Vector2(step.ToVector3().x, step.ToVector3().y);
 
         var moveUpDownAnimation = new MoveUpDownAnimation(false, deltaStep, deltaStep, timeScale);
 
