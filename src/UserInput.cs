@@ -891,13 +891,13 @@ public class UserInput : MonoBehaviour
 		}
 	}
 
-	private float Sum(float[] x) 
+	private float Sum(float[] values) 
 	{
-		float s = 0;
-		foreach (float f in x)
-			s += f;
+		float sum = 0;
+		foreach (float f in values)
+			sum += f;
 
-		return s;		
+		return sum;		
 	} 	
 
 	/// <summary>
