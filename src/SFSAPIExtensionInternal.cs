@@ -535,20 +535,20 @@ public class SFSAPIExtensionInternal : MonoBehaviour
   {
     List<string> fbidList = new List<string>();
     Dictionary<string,Texture2D> fbidToDownloadedTexture = new Dictionary<string,Texture2D>();
-    Dictionary<string,SFSAPIFacebookFriend> fbidList_ = new Dictionary<string,SFSAPIFacebookFriend>();
+    Dictionary<string,SFSAPIFacebookFriend> friendsByFbid = new Dictionary<string,SFSAPIFacebookFriend>();
 
     // Take the fbids
     foreach(IDictionary friend in fbFriendsList) {
       if(friend.Contains("id") && friend.Contains("name")) {
         fbidList.Add(friend["id"].ToString());
         fbidToDownloadedTexture.Add(friend["id"].ToString(), null);
-        SFSAPIFacebookFriend f = new SFSAPIFacebookFriend(friend["id"].ToString(),friend["name"].ToString());
-        f.LoadInvitationStatusFromRMS();
-        fbidList_.Add(friend["id"].ToString(),f);
+        SFSAPIFacebookFriend facebookFriend = new SFSAPIFacebookFriend(friend["id"].ToString(),friend["name"].ToString());
+        facebookFriend.LoadInvitationStatusFromRMS();
+        friendsByFbid.Add(friend["id"].ToString(),facebookFriend);
       }
     }
     SFSAPICoreInternal.Instance.GetDataInternal().FacebookFriendsFBIDsToTexture = fbidToDownloadedTexture;
-    SFSAPICoreInternal.Instance.GetDataInternal().FacebookFriendList = fbidList_;
+    SFSAPICoreInternal.Instance.GetDataInternal().FacebookFriendList = friendsByFbid;
     return fbidList;
   }
 
@@ -591,12 +591,12 @@ public class SFSAPIExtensionInternal : MonoBehaviour
   {
     int automatchFacebookFriendsSyncTimePOSIX = SFSAPICoreInternal.Instance.GetDataInternal().GetAutomatchFriendTimePOSIXForUUID();
     int currentTimePOSIX = (int)SFSAPIFacebookFriend.CurrentPOSIXTimeSeconds();
-    int timeElapsedSinceAutomatch = 3600 * SFSAPIAdditionalConfig.AUTOMATCH_FACEBOOK_FRIENDS_DELAY_HOURS;
-    if(automatchFacebookFriendsSyncTimePOSIX+timeElapsedSinceAutomatch<currentTimePOSIX) {
+    int automatchDelaySeconds = 3600 * SFSAPIAdditionalConfig.AUTOMATCH_FACEBOOK_FRIENDS_DELAY_HOURS;
+    if(automatchFacebookFriendsSyncTimePOSIX+automatchDelaySeconds<currentTimePOSIX) {
       return true;
     } else {
       // nextTime is computed but never read.
-      DateTime nextTime = SFSAPIFacebookFriend.UnixTimeStampToDateTime(automatchFacebookFriendsSyncTimePOSIX+timeElapsedSinceAutomatch);
+      DateTime nextTime = SFSAPIFacebookFriend.UnixTimeStampToDateTime(automatchFacebookFriendsSyncTimePOSIX+automatchDelaySeconds);
       return false;
     }
   }
@@ -636,19 +636,19 @@ public class SFSAPIExtensionInternal : MonoBehaviour
         // Friends without a UUID or nick are dropped. FBID starts empty, and is set only when the
         // server sends one.
         if(friend.ContainsKey(UUID) && friend.ContainsKey(SFSAPIExtensionResponses.NICK)) {
-          SFSAPIFriend f = new SFSAPIFriend(friend.GetUtfString(UUID),friend.GetUtfString(SFSAPIExtensionResponses.NICK),string.Empty);
+          SFSAPIFriend lobbyFriend = new SFSAPIFriend(friend.GetUtfString(UUID),friend.GetUtfString(SFSAPIExtensionResponses.NICK),string.Empty);
           if(friend.ContainsKey(LOBBY_FBID)) {
-            f.FBID = friend.GetUtfString(LOBBY_FBID);
-            SFSAPICoreInternal.Instance.GetDataInternal().FBIDtoUUID.Add(f.FBID,f.UUID);
+            lobbyFriend.FBID = friend.GetUtfString(LOBBY_FBID);
+            SFSAPICoreInternal.Instance.GetDataInternal().FBIDtoUUID.Add(lobbyFriend.FBID,lobbyFriend.UUID);
           }
           if(friend.ContainsKey(KEY_FRIEND_INFO)) {
-            f.PlayerInfo = (SFSObject)friend.GetSFSObject(KEY_FRIEND_INFO);
+            lobbyFriend.PlayerInfo = (SFSObject)friend.GetSFSObject(KEY_FRIEND_INFO);
           }
           if(friend.ContainsKey(GAME_STATE)) {
-            f.GameState = (SFSObject)friend.GetSFSObject(GAME_STATE);
+            lobbyFriend.GameState = (SFSObject)friend.GetSFSObject(GAME_STATE);
           }
-          f.LoadPokeStatusFromRMS();
-          SFSAPICoreInternal.Instance.GetDataInternal().FriendList.Add(f.UUID,f);
+          lobbyFriend.LoadPokeStatusFromRMS();
+          SFSAPICoreInternal.Instance.GetDataInternal().FriendList.Add(lobbyFriend.UUID,lobbyFriend);
         }
       }
 
