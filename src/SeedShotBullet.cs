@@ -26,17 +26,17 @@ public class SeedShotBullet : BouncingBullet
 		if(Mathf.Abs(distanceFromPlanet - Map.Instance.Planet.Radius) < 0.5f)
 		{
 			Vector3 position = new Vector3(transform.position.x, transform.position.y, 0f);
-			Complex c = Complex.FromCartesian(position);
+			Complex polarPosition = Complex.FromCartesian(position);
 
 			// Searches outward from the landing angle for the nearest angle where a tree may
 			// stand.
-			float finalPosition = FindObstaclePosition(c.Argument);
+			float finalPosition = FindObstaclePosition(polarPosition.Argument);
 
 			// Checked again because the search returns the start angle unchanged when nothing
 			// within PI/8 is free.
 			if (Map.Instance.CanTreeBePlacedOnPosition(finalPosition))
 			{
-				RollSeedToPosition(c.Argument, finalPosition, new ActionDelegate(SeedPlacedInFinalPosition));
+				RollSeedToPosition(polarPosition.Argument, finalPosition, new ActionDelegate(SeedPlacedInFinalPosition));
 			}
 			else
 			{
@@ -75,13 +75,13 @@ public class SeedShotBullet : BouncingBullet
 			
 			GameGui.Instance.Weapons2.Show(null);
 			
-			Complex c1 = Complex.FromCartesian(Map.Instance.CurrentTank.GetAimCenter());
-			float planetAngle1 = Map.Instance.CurrentTank.Position - GameCamera.Instance.GetUpAngle();
+			Complex cameraCenter = Complex.FromCartesian(Map.Instance.CurrentTank.GetAimCenter());
+			float cameraAngle = Map.Instance.CurrentTank.Position - GameCamera.Instance.GetUpAngle();
 			
 			// A lerp factor of 0 always yields MinCameraSize.
 			float size = Mathf.Lerp(Balance.CurrentBalance.MinCameraSize, Balance.CurrentBalance.MaxCameraSize, 0f);
 	
-			GameCamera.Instance.SetCamera(c1, planetAngle1, size, null);
+			GameCamera.Instance.SetCamera(cameraCenter, cameraAngle, size, null);
 		};
 		
 		MainMenuManager.Instance.ShowDialog(LanguageManager.Instance.Text[(int)LanguageManager.ReactionTexts.SeedCanNotPlace], dialogEventCallback, new int[]{(int)DialogResult.OK});	
@@ -103,10 +103,10 @@ public class SeedShotBullet : BouncingBullet
 	private void CreateTree()
 	{
 		Vector3 position = new Vector3(transform.position.x, transform.position.y, 0f);
-		Complex c = Complex.FromCartesian(position);
+		Complex polarPosition = Complex.FromCartesian(position);
 		
 		TreeData data = new TreeData();
-		data.Position = c.Argument;
+		data.Position = polarPosition.Argument;
 		// A tree grown from a seed starts with 3 life.
 		data.Life = 3;
 		
