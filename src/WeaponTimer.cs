@@ -183,15 +183,15 @@ public class WeaponTimer
     {
         regenerationTime.Clear();
         nextUseTime.Clear();
-        InitWeapon(MoveType.SniperShot, (float)60, 0.5f);
-        InitWeapon(MoveType.SplashShot, (float)200, 0.3f);
-        InitWeapon(MoveType.GrenadeShot, (float)400, 0.3f);
-        InitWeapon(MoveType.SeedShot, (float)500, 0.45f);
-        InitWeapon(MoveType.SuperShot, (float)2000, 0.1f);
-        InitWeapon(MoveType.MegaShot, (float)5000, 0.95f);
-        InitWeapon(MoveType.DisintegratorShot, (float)6000, 0.3f);
-        InitWeapon(MoveType.GrenadeRegularShot, (float)80, 0.8f);
-        InitWeapon(MoveType.ShotgunShot, (float)500, 0.25f);
+        InitWeapon(MoveType.SniperShot, 60f, 0.5f);
+        InitWeapon(MoveType.SplashShot, 200f, 0.3f);
+        InitWeapon(MoveType.GrenadeShot, 400f, 0.3f);
+        InitWeapon(MoveType.SeedShot, 500f, 0.45f);
+        InitWeapon(MoveType.SuperShot, 2000f, 0.1f);
+        InitWeapon(MoveType.MegaShot, 5000f, 0.95f);
+        InitWeapon(MoveType.DisintegratorShot, 6000f, 0.3f);
+        InitWeapon(MoveType.GrenadeRegularShot, 80f, 0.8f);
+        InitWeapon(MoveType.ShotgunShot, 500f, 0.25f);
     }
 
     /// <summary>
