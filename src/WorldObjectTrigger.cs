@@ -15,23 +15,23 @@ public class WorldObjectTrigger : MonoBehaviour
 
     public void OnTriggerEnter(Collider other)
     {
-        WorldObject obj = other.gameObject.GetComponentInAncestor<WorldObject>();
+        WorldObject otherObject = other.gameObject.GetComponentInAncestor<WorldObject>();
         // isSelfCollision is true when the other collider belongs to the same world object.
-        var result = obj == wObject;
-        wObject.OnTriggerStart(collider, other, result);
+        var isSelfCollision = otherObject == wObject;
+        wObject.OnTriggerStart(collider, other, isSelfCollision);
     }
 
     public void OnTriggerExit(Collider other)
     {
-        WorldObject obj = other.gameObject.GetComponentInAncestor<WorldObject>();
-        var result = obj == wObject;
-        wObject.OnTriggerStop(collider, other, result);
+        WorldObject otherObject = other.gameObject.GetComponentInAncestor<WorldObject>();
+        var isSelfCollision = otherObject == wObject;
+        wObject.OnTriggerStop(collider, other, isSelfCollision);
     }
 
     public void OnTriggerStay(Collider other)
     {
-        WorldObject obj = other.gameObject.GetComponentInAncestor<WorldObject>();
-        var result = obj == wObject;
-        wObject.OnTriggerStill(collider, other, result);
+        WorldObject otherObject = other.gameObject.GetComponentInAncestor<WorldObject>();
+        var isSelfCollision = otherObject == wObject;
+        wObject.OnTriggerStill(collider, other, isSelfCollision);
     }
 }
