@@ -17,10 +17,10 @@ public class VersionErrorMenu : LoginSceneMenuEvent
 	{
 		if (LoginManager.Instance.wrongVersionText != null)
 		{
-			tk2dTextMesh component = base.transform.FindChild("Frame/Text").GetComponent<tk2dTextMesh>();
+			tk2dTextMesh messageText = base.transform.FindChild("Frame/Text").GetComponent<tk2dTextMesh>();
 			// The "[NL]" markers become real newlines, then the text is wrapped at 40.
-			component.text = StringExtender.LineBreaks(LoginManager.Instance.wrongVersionText.Replace("[NL]", "\n"), 40);
-			component.Commit();
+			messageText.text = StringExtender.LineBreaks(LoginManager.Instance.wrongVersionText.Replace("[NL]", "\n"), 40);
+			messageText.Commit();
 		}
 	}
 
