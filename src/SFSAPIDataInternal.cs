@@ -67,21 +67,21 @@ public class SFSAPIDataInternal {
   /// </summary>
   public void SaveDeletedFacebookFriends() {
 	string key = UUID+"_dff";
-	string val = string.Join (",", DeletedFacebookFriends.ToArray());
-	PlayerPrefs.SetString(key, val);
+	string joinedIds = string.Join (",", DeletedFacebookFriends.ToArray());
+	PlayerPrefs.SetString(key, joinedIds);
 	PlayerPrefs.Save ();
   }
 
   public void LoadDeletedFacebookFriends() {
 	string key = UUID+"_dff";
 	if (PlayerPrefs.HasKey(key)) {
-	  string val = PlayerPrefs.GetString(key);
+	  string storedIds = PlayerPrefs.GetString(key);
 	  // An empty stored value splits into one empty entry, so the loaded list holds "" rather than
 	  // being empty.
-	  string[] ff_array = val.Split(',');
-	  List<string> ff_list = new List<string>(ff_array.Length);
-	  ff_list.AddRange(ff_array);
-	  DeletedFacebookFriends = ff_list;
+	  string[] fbids = storedIds.Split(',');
+	  List<string> fbidList = new List<string>(fbids.Length);
+	  fbidList.AddRange(fbids);
+	  DeletedFacebookFriends = fbidList;
 	}
   }
 
