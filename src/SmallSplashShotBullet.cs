@@ -6,12 +6,11 @@ public class SmallSplashShotBullet : Bullet
 	{
 		GameObject bulletPrefab = AssetQualityManager.Instance.Load<GameObject>("Prefabs/Bullets/SmallSplashShotBullet");
 		
-		GameObject obj = Instantiate(bulletPrefab) as GameObject;
-		obj.transform.position = position;
-		obj.rigidbody.velocity = initialVelocity;
+		GameObject bullet = Instantiate(bulletPrefab) as GameObject;
+		bullet.transform.position = position;
+		bullet.rigidbody.velocity = initialVelocity;
 		
-		SmallSplashShotBullet sb = obj.GetComponent<SmallSplashShotBullet>();
-		return sb;
+		return bullet.GetComponent<SmallSplashShotBullet>();
 	}
 
 	protected override void LoadBalance()

@@ -7,11 +7,11 @@ public class SniperShotBullet : Bullet
 	
 	public static SniperShotBullet Create(Vector3 position, Vector3 initialForce, float angle)
 	{
-		SniperShotBullet sb = Bullet.Create("SniperShotBullet", position, initialForce) as SniperShotBullet;
+		SniperShotBullet bullet = Bullet.Create("SniperShotBullet", position, initialForce) as SniperShotBullet;
 		
-		sb.transform.localRotation = Quaternion.Euler(0, 0, angle);
+		bullet.transform.localRotation = Quaternion.Euler(0, 0, angle);
 		
-		return sb;
+		return bullet;
 	}
 	
 	protected override void LoadBalance()

@@ -11,17 +11,17 @@ public class SplashShotBullet : Bullet
 	private int smallExplosionCount = 0;
 	private int smallFinishCount = 0;
 	
-	private float previousPosition = 0;
+	private float previousDistance = 0;
 	private bool canExplode = false;
 	private bool firstHalf = false;
 	
 	public static SplashShotBullet Create(Vector3 position, Vector3 initialForce, Vector3 explosionV, Vector3 explosionP)
 	{
-		SplashShotBullet sb = Bullet.Create("SplashShotBullet", position, initialForce) as SplashShotBullet;		
+		SplashShotBullet bullet = Bullet.Create("SplashShotBullet", position, initialForce) as SplashShotBullet;		
 		velocityExplosion = explosionV;
 		positionExplosion = explosionP;
 		
-		return sb;
+		return bullet;
 	}
 	
 	protected override void LoadBalance()
@@ -62,15 +62,15 @@ public class SplashShotBullet : Bullet
 	
 	private void CheckExplosion()
 	{
-		Vector3 position1 = new Vector3(transform.position.x, transform.position.y, 0);
-		Vector3 position2 = new Vector3(positionExplosion.x, positionExplosion.y, 0);
+		Vector3 bulletPoint = new Vector3(transform.position.x, transform.position.y, 0);
+		Vector3 explosionPoint = new Vector3(positionExplosion.x, positionExplosion.y, 0);
 		
 		// A value of 0 marks the first step, when no previous distance exists yet.
-		if (previousPosition != 0)
+		if (previousDistance != 0)
 		{
 			// Splits once the distance to the explosion point starts growing, meaning the closest
 			// approach has just passed.
-			if (((previousPosition - Mathf.Abs((position1-position2).magnitude)) < 0))
+			if (((previousDistance - Mathf.Abs((bulletPoint-explosionPoint).magnitude)) < 0))
 			{
 				Explode();
 				
@@ -113,7 +113,7 @@ public class SplashShotBullet : Bullet
 			}
 		}
 		
-		previousPosition = Mathf.Abs((position1-position2).magnitude);
+		previousDistance = Mathf.Abs((bulletPoint-explosionPoint).magnitude);
 	}
 	
 	private void OnSmallExplosion(Bullet bullet)
