@@ -76,7 +76,7 @@ public class TankDialogWindow : ResizableDialogWindow
         Background.transform.parent = null;
         transform.localScale = Vector3.zero;
 
-        TransformManager.Instance.AddTransform(gameObject, (id, obj, transform, t) => 
+        TransformManager.Instance.AddTransform(gameObject, (id, obj, currentTransform, t) => 
                                                             {
                                                                 if(t == TransformEventType.OnListFinished)
                                                                 {
@@ -108,7 +108,7 @@ public class TankDialogWindow : ResizableDialogWindow
         // Shrinks toward zero, and the captured scale is put back later so the next Show starts
         // from the real size and not from zero.
         ST.SpringScaleTransform shrinkAnimation = new ST.SpringScaleTransform(Vector3.zero, 0.5f, 1.2f*initSize, 0.3f, false);
-        TransformManager.Instance.AddTransform(gameObject, (id, obj, transform2, t) => {
+        TransformManager.Instance.AddTransform(gameObject, (id, obj, currentTransform, t) => {
                 if( t != TransformEventType.OnListFinished ) return;
 
                 // The short delay lets the shrunken state show for a moment before the scale is
