@@ -114,9 +114,9 @@ public class Sun : EnvironmentObject
 
 		Position = CircleHelper.ToBaseAngle(position);
 		Height = height;
-		Complex complex = Complex.FromPolar(Map.Instance.Planet.Radius + Height, position);
-		Complex result = Complex.FromCartesian(Map.Instance.Planet.transform.position) + complex;
-		this.transform.position = result.ToVector3();
+		Complex offset = Complex.FromPolar(Map.Instance.Planet.Radius + Height, position);
+		Complex worldPosition = Complex.FromCartesian(Map.Instance.Planet.transform.position) + offset;
+		this.transform.position = worldPosition.ToVector3();
 		this.transform.position = new Vector3(this.transform.position.x, this.transform.position.y, z);
 	}
 
@@ -156,13 +156,13 @@ public class Sun : EnvironmentObject
 		leftEye.transform.localPosition = leftEyeDefaultPosition;
 		rightEye.transform.localPosition = rightEyeDefaultPosition;	
 
-		RandomAnimationPlay rapLeft = leftEye.gameObject.GetComponent<RandomAnimationPlay>();
-		RandomAnimationPlay rapRight = rightEye.gameObject.GetComponent<RandomAnimationPlay>();
+		RandomAnimationPlay leftEyeAnimation = leftEye.gameObject.GetComponent<RandomAnimationPlay>();
+		RandomAnimationPlay rightEyeAnimation = rightEye.gameObject.GetComponent<RandomAnimationPlay>();
 
 		if (nextState != SunState.FollowTank)
 		{
-			rapLeft.PauseAnimation(true);
-			rapRight.PauseAnimation(true);
+			leftEyeAnimation.PauseAnimation(true);
+			rightEyeAnimation.PauseAnimation(true);
 		}
 
 		zzz1.renderer.enabled = false;
@@ -187,8 +187,8 @@ public class Sun : EnvironmentObject
 			// FollowTank it was never paused.
 			if (currentState != SunState.FollowTank)
 			{
-				rapLeft.ResumeAnimation(true);
-				rapRight.ResumeAnimation(true);
+				leftEyeAnimation.ResumeAnimation(true);
+				rightEyeAnimation.ResumeAnimation(true);
 			}
 			break;
 
@@ -398,10 +398,10 @@ public class Sun : EnvironmentObject
 	/// </summary>
 	bool CheckAnotherBulletIsFlying()
 	{
-		SmallSplashShotBullet sssBullet = GameObject.FindObjectOfType(typeof(SmallSplashShotBullet)) as SmallSplashShotBullet;
-		if (sssBullet != null && !sssBullet.WaitingForLifeBarAnimationEnd())
+		SmallSplashShotBullet splashFragment = GameObject.FindObjectOfType(typeof(SmallSplashShotBullet)) as SmallSplashShotBullet;
+		if (splashFragment != null && !splashFragment.WaitingForLifeBarAnimationEnd())
 		{
-			ChangeState(SunState.FollowBullet, sssBullet.transform);
+			ChangeState(SunState.FollowBullet, splashFragment.transform);
 			return true;
 		}
 		return false;
@@ -481,8 +481,8 @@ public class Sun : EnvironmentObject
 	/// </summary>
 	void LookAt(Transform lookAtThis)
 	{
-		float lefLimit = 0.12f;
-		float rightLimit = 0.08f;
+		float leftEyeRadius = 0.12f;
+		float rightEyeRadius = 0.08f;
 		
 		float leftEyeLimit = 0.19f;
 		float rightEyeLimit = 0.11f;
@@ -490,7 +490,7 @@ public class Sun : EnvironmentObject
 		// Direction is measured from the Eyes centre, so both eyes point along the same angle.
 		float angle = Complex.FromCartesian((lookAtThis.position - transform.FindChild("Eyes").transform.position).normalized).Argument;
 		
-		Complex leftEyeLimitPosition = Complex.FromPolar(lefLimit, angle);
+		Complex leftEyeLimitPosition = Complex.FromPolar(leftEyeRadius, angle);
 		Complex leftEyeParentPosition = Complex.FromCartesian(leftEye.transform.parent.transform.position);
 		Complex leftEyeResult = leftEyeParentPosition + leftEyeLimitPosition;
 		leftEye.transform.position = leftEyeResult.ToVector3();
@@ -508,7 +508,7 @@ public class Sun : EnvironmentObject
 		}
 
 
-		Complex rightEyeLimitPosition = Complex.FromPolar(rightLimit, angle);
+		Complex rightEyeLimitPosition = Complex.FromPolar(rightEyeRadius, angle);
 		Complex rightEyeParentPosition = Complex.FromCartesian(rightEye.transform.parent.transform.position);
 		Complex rightEyeResult = rightEyeParentPosition + rightEyeLimitPosition;		
 		rightEye.transform.position = rightEyeResult.ToVector3();
