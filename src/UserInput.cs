@@ -718,7 +718,7 @@ public class UserInput : MonoBehaviour
 		LinearInterpolation powerFromDistanceInterpolation = 
 					new LinearInterpolation(Balance.CurrentBalance.TargetInnerCircleRadius, 0, Balance.CurrentBalance.TargetOuterCircleRadius, Balance.CurrentBalance.MaxShotPower);
 		
-		float powerPercent = Joystick.Instance.GetPowerPercent((Vector3)((Vector3)touch.Position).ToVector2());
+		float powerPercent = Joystick.Instance.GetPowerPercent(touch.Position);
 		lastTargetPower = Balance.CurrentBalance.MaxShotPower * powerPercent;
 		
 		// A pull of 25% power or less counts as a cancelled aim: no line is drawn and no shot is
