@@ -64,7 +64,7 @@ public class GameCamera : MonoBehaviour
 		set
 		{
 			Vector3 localEulerAngles = base.transform.localEulerAngles;
-			localEulerAngles.z = 57.29578f * value;
+			localEulerAngles.z = Mathf.Rad2Deg * value;
 			base.transform.localEulerAngles = localEulerAngles;
 			// The environment is given the same rotation so it stays aligned with the camera.
 			Map.Instance.Environment.ChangeRotation(localEulerAngles);
@@ -115,7 +115,7 @@ public class GameCamera : MonoBehaviour
 	{
 		this.position = position;
 		Vector3 localEulerAngles = base.transform.localEulerAngles;
-		localEulerAngles.z = 57.29578f * rotation;
+		localEulerAngles.z = Mathf.Rad2Deg * rotation;
 		base.transform.localEulerAngles = localEulerAngles;
 		base.camera.orthographicSize = MathHelper.Bound(scale, Balance.CurrentBalance.MinCameraSize, Balance.CurrentBalance.MaxCameraSize);
 		Map.Instance.Environment.ChangeRotation(base.transform.localEulerAngles);
@@ -126,11 +126,11 @@ public class GameCamera : MonoBehaviour
 	{
 		// The planet's screen point is recorded before the rotation, and afterwards the position
 		// is shifted so the planet lands back on that same point on screen.
-		Vector3 position = Instance.camera.WorldToScreenPoint(Map.Instance.Planet.transform.position);
+		Vector3 planetScreenPoint = Instance.camera.WorldToScreenPoint(Map.Instance.Planet.transform.position);
 		Instance.Rotation -= angle;
-		Complex complex = Complex.FromCartesian(Instance.camera.ScreenToWorldPoint(position));
-		Complex position2 = complex - Complex.FromCartesian(Map.Instance.Planet.transform.position);
-		Instance.Position -= position2;
+		Complex rotatedPlanetPosition = Complex.FromCartesian(Instance.camera.ScreenToWorldPoint(planetScreenPoint));
+		Complex planetShift = rotatedPlanetPosition - Complex.FromCartesian(Map.Instance.Planet.transform.position);
+		Instance.Position -= planetShift;
 	}
 
 	public void SetCamera(Complex position, float rotation, float scale, ActionDelegate onFinish)
@@ -142,7 +142,7 @@ public class GameCamera : MonoBehaviour
 	public void SetCamera(Complex position, float rotation, float scale, float maxPositionVelocity, float maxRotationVelocity, float maxScaleVelocity, ActionDelegate onFinish)
 	{
 		CameraTargetTransform item = new CameraTargetTransform(position, rotation, scale, maxPositionVelocity, maxRotationVelocity, maxScaleVelocity);
-		setCameraTransformId = TransformManager.Instance.AddTransform(Instance.gameObject, delegate(int id, GameObject obj2, ITransform transform, TransformEventType t)
+		setCameraTransformId = TransformManager.Instance.AddTransform(Instance.gameObject, delegate(int id, GameObject cameraObject, ITransform transform, TransformEventType t)
 		{
 			if (t == TransformEventType.OnListFinished && onFinish != null)
 			{
@@ -154,7 +154,7 @@ public class GameCamera : MonoBehaviour
 	public void LookAt(WorldObject obj, float scale, ActionDelegate onFinish)
 	{
 		CameraLookAtTranform item = new CameraLookAtTranform(obj, scale);
-		lookAtTransformId = TransformManager.Instance.AddTransform(Instance.gameObject, delegate(int id, GameObject obj2, ITransform transform, TransformEventType t)
+		lookAtTransformId = TransformManager.Instance.AddTransform(Instance.gameObject, delegate(int id, GameObject cameraObject, ITransform transform, TransformEventType t)
 		{
 			if (t == TransformEventType.OnListFinished && onFinish != null)
 			{
@@ -205,7 +205,7 @@ public class GameCamera : MonoBehaviour
 	private void UpdatePosition()
 	{
 		// The camera sits 10 units in front of the map along z, offset from the planet's position.
-		Vector3 to = position.ToVector3() + new Vector3(0f, 0f, -10f);
+		Vector3 to = position.ToVector3() + new Vector3(0f, 0f, -DistanceFromMap);
 		base.transform.position = Map.Instance.Planet.transform.position + to;
 	}
 
@@ -227,24 +227,23 @@ public class GameCamera : MonoBehaviour
 
 	private void DoFollowPositionStep()
 	{
-		float num = 0.3f;
+		float margin = 0.3f;
 		// The 0.3 margin defines a central region of the viewport used to decide when the camera
 		// should move.
 		Vector3 relativePosition = PositionHelper.GetRelativePosition(Instance.camera, objectToFollow.transform.position);
-		if (!(relativePosition.x > num) || !(relativePosition.x < 1f - num) || !(relativePosition.y > num) || !(relativePosition.y < 1f - num))
+		if (!(relativePosition.x > margin) || !(relativePosition.x < 1f - margin) || !(relativePosition.y > margin) || !(relativePosition.y < 1f - margin))
 		{
-			Vector3 vector = objectToFollow.transform.position - base.transform.position;
-			float magnitude = vector.magnitude;
-			float num2 = maxFollowVelocity * Time.deltaTime;
+			Vector3 toObject = objectToFollow.transform.position - base.transform.position;
+			float magnitude = toObject.magnitude;
+			float step = maxFollowVelocity * Time.deltaTime;
 			// Follow speed grows by 3% every fixed step, so the camera always catches up
 			// eventually.
 			maxFollowVelocity *= 1.03f;
 			// The camera attaches once the remaining distance is less than 70% of one step, so it
 			// snaps instead of overshooting.
-			if (!attachToObject && magnitude > 0.7f * num2)
+			if (!attachToObject && magnitude > 0.7f * step)
 			{
-				Complex position = Complex.FromCartesian(num2 * vector.normalized);
-				Position += position;
+				Position += Complex.FromCartesian(step * toObject.normalized);
 				return;
 			}
 			attachToObject = true;
@@ -254,26 +253,26 @@ public class GameCamera : MonoBehaviour
 
 	private void DoFollowRotationStep()
 	{
-		Complex complex = Complex.FromCartesian(objectToFollow.transform.position) - Complex.FromCartesian(Map.Instance.Planet.transform.position);
-		float argument = complex.Argument;
+		Complex objectOffset = Complex.FromCartesian(objectToFollow.transform.position) - Complex.FromCartesian(Map.Instance.Planet.transform.position);
+		float argument = objectOffset.Argument;
 		float rotation = Instance.Rotation;
 		RotateDirection direction;
 		// The target rotation keeps the followed object at the up angle it had when following
 		// started.
 		float distance = CircleHelper.GetDistance(rotation, argument - upAngleOnStartFollowing, out direction);
-		float num = maxRotateVelocity * Time.deltaTime;
-		if (!attachRotationToObject && distance > 0.35f * num)
+		float maxStep = maxRotateVelocity * Time.deltaTime;
+		if (!attachRotationToObject && distance > 0.35f * maxStep)
 		{
-			float num2 = num;
+			float step = maxStep;
 			if (direction == RotateDirection.Clockwise)
 			{
-				num2 *= -1f;
+				step *= -1f;
 			}
 			// The camera rotates only while the object's angle changes in the same direction as
 			// the turn.
-			if ((argument - lastFollowedObjectAngle) * num2 > 0f)
+			if ((argument - lastFollowedObjectAngle) * step > 0f)
 			{
-				Instance.Rotation += num2;
+				Instance.Rotation += step;
 			}
 		}
 		else
@@ -286,17 +285,17 @@ public class GameCamera : MonoBehaviour
 
 	private void DoFollowScaleStep()
 	{
-		float num = Instance.Scale - followZoomVelocity * Time.deltaTime;
+		float scale = Instance.Scale - followZoomVelocity * Time.deltaTime;
 		// The minimum zoom applies only when it is positive, so -1 disables it.
-		if (minZoom > 0f && num < minZoom)
+		if (minZoom > 0f && scale < minZoom)
 		{
-			num = minZoom;
+			scale = minZoom;
 		}
-		if (maxZoom >= 0f && num > maxZoom)
+		if (maxZoom >= 0f && scale > maxZoom)
 		{
-			num = maxZoom;
+			scale = maxZoom;
 		}
-		Instance.Scale = num;
+		Instance.Scale = scale;
 	}
 
 	private void UpdateOrientation()
