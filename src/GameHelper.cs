@@ -50,14 +50,14 @@ public static class GameHelper
 
 	public static int GetRank(int exp)
 	{
-		int num = MinRank;
+		int rank = MinRank;
 		// The loop counts the thresholds that exp meets. For example, with rank 2 at 100 and rank
 		// 3 at 300, exp 150 gives rank 2. The result never exceeds MaxRank.
-		while (num <= MaxRank && exp >= GetMinimalExpForRank(num))
+		while (rank <= MaxRank && exp >= GetMinimalExpForRank(rank))
 		{
-			num++;
+			rank++;
 		}
-		return Math.Min(num - 1, MaxRank);
+		return Math.Min(rank - 1, MaxRank);
 	}
 
 	public static void GetRankDetails(int exp, out int rankNumber, out string rankName, out float percent)
@@ -66,28 +66,27 @@ public static class GameHelper
 		rankName = GetRankName(rankNumber);
 		// For rank 10 the upper bound comes from the rank 11 threshold, so percent still has a
 		// span to fill.
-		float minimalExpForRank = GetMinimalExpForRank(rankNumber + 1);
-		float minimalExpForRank2 = GetMinimalExpForRank(rankNumber);
+		float nextRankExp = GetMinimalExpForRank(rankNumber + 1);
+		float rankExp = GetMinimalExpForRank(rankNumber);
 		// Progress within the rank is clamped to the range 0 to 1. For example, exp 150 between
 		// thresholds 100 and 300 gives 0.25.
-		percent = MathHelper.Bound((exp - minimalExpForRank2) / (minimalExpForRank - minimalExpForRank2), 0f, 1f);
+		percent = MathHelper.Bound((exp - rankExp) / (nextRankExp - rankExp), 0f, 1f);
 	}
 
 	public static int ComparePlayerAndEnemyUUID(TankPlayer enemy)
 	{
 		// Offline games use fixed IDs, so the ordinal comparison still gives a stable result for
 		// both sides.
-		string text = ((!OfflineMode.IsOffline) ? CurrentPlayer.UUID : "UUID0");
-		string uUID = enemy.UUID;
-		return Comparer<string>.Default.Compare(text, uUID);
+		string playerUUID = ((!OfflineMode.IsOffline) ? CurrentPlayer.UUID : "UUID0");
+		return Comparer<string>.Default.Compare(playerUUID, enemy.UUID);
 	}
 
 	public static int ComparePlayerAndCurrentEnemyUUID()
 	{
-		string text = ((!OfflineMode.IsOffline) ? CurrentPlayer.UUID : "UUID0");
+		string playerUUID = ((!OfflineMode.IsOffline) ? CurrentPlayer.UUID : "UUID0");
 		// Tutorial and offline games have no real enemy, so a placeholder ID is used instead.
-		string text2 = ((!OfflineMode.IsOffline && !TutorialMode.IsTutorial) ? GameManager.CurrentEnemy.UUID : "UUID1");
-		return Comparer<string>.Default.Compare(text, text2);
+		string enemyUUID = ((!OfflineMode.IsOffline && !TutorialMode.IsTutorial) ? GameManager.CurrentEnemy.UUID : "UUID1");
+		return Comparer<string>.Default.Compare(playerUUID, enemyUUID);
 	}
 
 	public static bool IsShot(MoveType type)
@@ -238,16 +237,16 @@ public static class GameHelper
 		}
 		// The remaining reload time is rounded up to whole units. For example, 25 seconds at 10
 		// seconds per unit costs 3 units.
-		float num = (float)CurrentPlayer.WeaponsTimer.GetTimeToUseWeapon(weapon).Subtract(ServerTimer.Instance.Now).TotalSeconds;
+		float secondsToLoad = (float)CurrentPlayer.WeaponsTimer.GetTimeToUseWeapon(weapon).Subtract(ServerTimer.Instance.Now).TotalSeconds;
 		float weaponLoadUnitTime = Balance.CurrentBalance.WeaponLoadUnitTime;
 		int unitTimeLoadPrice = Balance.CurrentEconomicBalance.UnitTimeLoadPrice;
-		int num2 = (int)Mathf.Ceil(num / weaponLoadUnitTime);
+		int units = (int)Mathf.Ceil(secondsToLoad / weaponLoadUnitTime);
 		// In the tutorial, the sniper reload always costs the fixed tutorial price.
 		if (TutorialMode.IsTutorial && weapon == MoveType.SniperShot)
 		{
 			return Balance.CurrentBalance.TutorialRechargePrice;
 		}
-		return unitTimeLoadPrice * num2;
+		return unitTimeLoadPrice * units;
 	}
 
 	public static string GetShotName(MoveType type)
@@ -316,17 +315,17 @@ public static class GameHelper
 	{
 		// The cash is added to the pending sync amount at once, before the animation plays.
 		GameManager.DataToSynchronize.CashToSynchronize += cash;
-		GameObject gameObject = CreateGoldForAnimation(worldPosition, isInMenu);
-		Vector3 targetAnimationPosition = GetTargetAnimationPosition(gameObject);
-		Vector3 localScale = gameObject.transform.localScale;
-		float animationTime = GetAnimationTime(gameObject.transform.position, targetAnimationPosition);
+		GameObject gold = CreateGoldForAnimation(worldPosition, isInMenu);
+		Vector3 targetAnimationPosition = GetTargetAnimationPosition(gold);
+		Vector3 localScale = gold.transform.localScale;
+		float animationTime = GetAnimationTime(gold.transform.position, targetAnimationPosition);
 		// The coin grows by 1.4 times with a spring effect while it flies to the target. The
 		// second list waits 0.45 seconds and then shrinks it to 30% over 90% of the flight time.
-		SpringScaleTransform item = new SpringScaleTransform(localScale, 0.45f, 1.4f * localScale, 0.45f, false);
-		PositionTransform item2 = new PositionTransform(targetAnimationPosition, animationTime, false);
-		Wait item3 = new Wait(0.45f);
-		LinearSizeTransform item4 = new LinearSizeTransform(0.3f * gameObject.transform.localScale, 0.9f * animationTime);
-		TransformManager.Instance.AddTransform(gameObject, delegate(int id, GameObject obj, ITransform transform, TransformEventType t)
+		SpringScaleTransform growTransform = new SpringScaleTransform(localScale, 0.45f, 1.4f * localScale, 0.45f, false);
+		PositionTransform moveTransform = new PositionTransform(targetAnimationPosition, animationTime, false);
+		Wait waitTransform = new Wait(0.45f);
+		LinearSizeTransform shrinkTransform = new LinearSizeTransform(0.3f * gold.transform.localScale, 0.9f * animationTime);
+		TransformManager.Instance.AddTransform(gold, delegate(int id, GameObject obj, ITransform transform, TransformEventType t)
 		{
 			if (t == TransformEventType.OnListFinished)
 			{
@@ -334,49 +333,48 @@ public static class GameHelper
 				// The coin is destroyed and the menu refreshed only when the scale-and-move list
 				// ends. The shrink list finishes earlier because it runs for 0.45 seconds plus 90%
 				// of the flight time.
-				UnityEngine.Object.Destroy(gameObject);
+				UnityEngine.Object.Destroy(gold);
 				GameGui.Instance.RefreshTankMenu();
 				if (onFinish != null)
 				{
 					onFinish();
 				}
 			}
-		}, item, item2);
-		TransformManager.Instance.AddTransform(gameObject, item3, item4);
+		}, growTransform, moveTransform);
+		TransformManager.Instance.AddTransform(gold, waitTransform, shrinkTransform);
 	}
 
 	public static void AddExpWithAnimation(int exp, ActionDelegate onFinish)
 	{
 		// The target is the pending experience plus the gain, and the counter is animated upward
 		// from its current value.
-		ExpTransform item = new ExpTransform(GameManager.DataToSynchronize.ExpToSynchronize + exp);
+		ExpTransform expTransform = new ExpTransform(GameManager.DataToSynchronize.ExpToSynchronize + exp);
 		TransformManager.Instance.AddTransform(GameGui.Instance.gameObject, delegate(int id, GameObject obj, ITransform transform, TransformEventType t)
 		{
 			if (t == TransformEventType.OnListFinished && onFinish != null)
 			{
 				onFinish();
 			}
-		}, item);
+		}, expTransform);
 	}
 
 	private static GameObject CreateGoldForAnimation(Vector3 worldPosition, bool isInMenu)
 	{
 		GameObject original = AssetQualityManager.Instance.Load<GameObject>("Prefabs/Menus/RewardGold");
-		GameObject gameObject = UnityEngine.Object.Instantiate(original) as GameObject;
-		PositionHelper.AdjustSizePerserveAspect(gameObject, MainMenuManager.Instance.MenuCamera, Axis.X, 0.1f, Axis.X, Axis.Y);
+		GameObject gold = UnityEngine.Object.Instantiate(original) as GameObject;
+		PositionHelper.AdjustSizePerserveAspect(gold, MainMenuManager.Instance.MenuCamera, Axis.X, 0.1f, Axis.X, Axis.Y);
 		if (!isInMenu)
 		{
 			// A world point is mapped through screen space into menu-camera space, because the
 			// coin belongs to the menu layer.
-			Vector3 position = GameCamera.Instance.camera.WorldToScreenPoint(worldPosition);
-			Vector3 vector = MainMenuManager.Instance.MenuCamera.ScreenToWorldPoint(position);
-			gameObject.transform.position = vector;
+			Vector3 screenPoint = GameCamera.Instance.camera.WorldToScreenPoint(worldPosition);
+			gold.transform.position = MainMenuManager.Instance.MenuCamera.ScreenToWorldPoint(screenPoint);
 		}
 		else
 		{
-			gameObject.transform.position = worldPosition;
+			gold.transform.position = worldPosition;
 		}
-		return gameObject;
+		return gold;
 	}
 
 	private static Vector3 GetTargetAnimationPosition(GameObject gold)
@@ -390,9 +388,9 @@ public static class GameHelper
 	{
 		// The coin flies at 1.25 menu-screen heights per second, so the flight time grows with
 		// distance.
-		float num = PositionHelper.GetSize(MainMenuManager.Instance.MenuCamera).y / 0.8f;
+		float speed = PositionHelper.GetSize(MainMenuManager.Instance.MenuCamera).y / 0.8f;
 		float magnitude = (initPosition - targetPosition).magnitude;
-		return magnitude / num;
+		return magnitude / speed;
 	}
 
 	private class ExpTransform : LinearFloatTransform<GameGui>
