@@ -133,17 +133,17 @@ public abstract class Bullet : MonoBehaviour
 
     private bool CheckWaterSplash()
     {
-        foreach (Collider contactPoint in inCollision)
+        foreach (Collider touchedCollider in inCollision)
         {
-            Bridge bridge = contactPoint.GetComponent<Bridge>();
-            if (bridge == null && contactPoint.transform.parent != null)
+            Bridge bridge = touchedCollider.GetComponent<Bridge>();
+            if (bridge == null && touchedCollider.transform.parent != null)
             {
-                bridge = contactPoint.transform.parent.GetComponent<Bridge>();
+                bridge = touchedCollider.transform.parent.GetComponent<Bridge>();
             }
             // Only the collider named "WaterCollider" explodes the shell. Any other bridge
             // collider whose CheckWaterSplash is true still stops the collision, without an
             // explosion.
-            if (bridge != null && contactPoint.gameObject.name == "WaterCollider" && bridge.CheckWaterSplash())
+            if (bridge != null && touchedCollider.gameObject.name == "WaterCollider" && bridge.CheckWaterSplash())
             {                
                 bridge.OnBulletHitAndExplosion(this);
                 TurnOff();
@@ -180,7 +180,7 @@ public abstract class Bullet : MonoBehaviour
         // Init runs before the shell is parented to the planet, so the position it sets is a world
         // position taken before reparenting.
         bullet.Init(position, initialForce);
-        bullet.transform.parent = ((Component)Map.Instance.Planet).transform;
+        bullet.transform.parent = Map.Instance.Planet.transform;
 
         return bullet;
     }
@@ -466,7 +466,7 @@ public abstract class Bullet : MonoBehaviour
 	private void ApplyGravity()
 	{		
 		float gravity = Balance.CurrentBalance.Gravity;
-		rigidbody.AddForce(gravity * (((Component)Map.Instance.Planet).transform.position - transform.position).normalized);
+		rigidbody.AddForce(gravity * (Map.Instance.Planet.transform.position - transform.position).normalized);
 	}
 
 	private void CheckOrbit()
@@ -480,7 +480,7 @@ public abstract class Bullet : MonoBehaviour
             !(this is SeedShotBullet) &&
             !(this is MineShotBullet))
         {
-            float currentDistanceFromCenter = (((Component)Map.Instance.Planet).transform.position - transform.position).magnitude;        
+            float currentDistanceFromCenter = (Map.Instance.Planet.transform.position - transform.position).magnitude;        
             // Zero marks the first frame, when no previous distance exists yet.
             if (previousDistanceFromCenter != 0)
             {
@@ -557,10 +557,10 @@ public abstract class Bullet : MonoBehaviour
 
     protected float GetDistanceToWorldObject(WorldObject wObject)
     {
-        float planetPosition = wObject.Position;
+        float objectPosition = wObject.Position;
         float bulletPosition = (Complex.FromCartesian(transform.position) - Complex.FromCartesian(Map.Instance.Planet.transform.position)).Argument;
 
-        return CircleHelper.GetDistance(planetPosition, bulletPosition);
+        return CircleHelper.GetDistance(objectPosition, bulletPosition);
     }
 
     protected void TurnOff()
