@@ -77,12 +77,12 @@ public class CameraLookAtTranform : ITransform
 		// The travel time is the longest of the three times at the speed limits (3, 1 and 3 units
 		// per second). For example, a distance of 6 and a zoom change of 1 take max(2, 1) = 2
 		// seconds.
-		float a = (targetPosition - GameCamera.Instance.Position.ToVector2()).magnitude / 3f;
+		float positionTime = (targetPosition - GameCamera.Instance.Position.ToVector2()).magnitude / MaxPositionVelocity;
 		// The rotation difference is signed, so a negative rotation gives a negative time and never
 		// lengthens the move.
-		float b = Mathf.Abs(targetScale - GameCamera.Instance.Scale) / 1f;
-		float c = (targetRotation - GameCamera.Instance.Rotation) / 3f;
-		time = Mathf.Max(new float[3] { a, b, c });
+		float scaleTime = Mathf.Abs(targetScale - GameCamera.Instance.Scale) / MaxScaleVelocity;
+		float rotationTime = (targetRotation - GameCamera.Instance.Rotation) / MaxRotationVelocity;
+		time = Mathf.Max(new float[3] { positionTime, scaleTime, rotationTime });
 	}
 
 	private void CalculateVelocities()
@@ -101,10 +101,10 @@ public class CameraLookAtTranform : ITransform
 
 	private void UpdateValues(float dt)
 	{
-		Vector3 vector = (Vector3)positionVelocity * dt;
+		Vector3 step = (Vector3)positionVelocity * dt;
 		// The x step is negated before being applied to the camera position.
-		vector.x *= -1f;
-		GameCamera.Instance.Position += Complex.FromCartesian(vector);
+		step.x *= -1f;
+		GameCamera.Instance.Position += Complex.FromCartesian(step);
 		GameCamera.Instance.Scale += scaleVelocity * dt;
 	}
 
