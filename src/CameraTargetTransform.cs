@@ -64,22 +64,22 @@ public class CameraTargetTransform : ITransform
 
 	private void CalculateTime()
 	{
-		float num = CircleHelper.ToBaseAngle(GameCamera.Instance.Rotation);
-		float to_regular_angle = CircleHelper.ToBaseAngle(targetRotation);
+		float currentBaseAngle = CircleHelper.ToBaseAngle(GameCamera.Instance.Rotation);
+		float targetBaseAngle = CircleHelper.ToBaseAngle(targetRotation);
 		RotateDirection direction;
-		angularDistance = CircleHelper.GetDistance(num, to_regular_angle, out direction);
+		angularDistance = CircleHelper.GetDistance(currentBaseAngle, targetBaseAngle, out direction);
 		// A leftward turn is stored as a negative distance, so the rotation velocity carries its
 		// direction.
 		if (direction == RotateDirection.Clockwise)
 		{
 			angularDistance *= -1f;
 		}
-		float a = (targetPosition - position).magnitude / maxPositionVelocity;
-		float a2 = Mathf.Abs(targetScale - GameCamera.Instance.Scale) / maxScaleVelocity;
-		float a3 = Mathf.Abs(angularDistance) / maxRotationVelocity;
+		float positionTime = (targetPosition - position).magnitude / maxPositionVelocity;
+		float scaleTime = Mathf.Abs(targetScale - GameCamera.Instance.Scale) / maxScaleVelocity;
+		float rotationTime = Mathf.Abs(angularDistance) / maxRotationVelocity;
 		// The slowest component sets the duration. For example, a distance of 40 at a speed of 20
 		// takes 2 seconds, even if the rotation alone would take 0.5 seconds.
-		time = Mathf.Max(new float[3] { a, a2, a3 });
+		time = Mathf.Max(new float[3] { positionTime, scaleTime, rotationTime });
 	}
 
 	private void CalculateVelocities()
