@@ -96,9 +96,9 @@ public static class ChangeAlphaImmediately
             var colors = gradients[i].Colors;
             for (int c = 0; c < colors.Length; c++)
             {
-                var color2 = colors[c];
-                color2.a = newAlpha;
-                colors[c] = color2;
+                var color = colors[c];
+                color.a = newAlpha;
+                colors[c] = color;
             }
             gradients[i].Colors = colors;
             gradients[i].UpdateColors();
