@@ -29,13 +29,12 @@ public class BackgroundObject : MonoBehaviour
 
 		position = CircleHelper.ToBaseAngle(position);
 		float heightPercent = Random.Range(MinHeightPercent, MaxHeightPercent);
-		Complex complex = Complex.FromPolar(Map.Instance.Planet.Radius*heightPercent, position);
-		transform.up = complex.ToVector3().normalized;
+		Complex offset = Complex.FromPolar(Map.Instance.Planet.Radius*heightPercent, position);
+		transform.up = offset.ToVector3().normalized;
 		// Keeps only the z rotation so the object stays flat in the 2D plane while pointing away
 		// from the planet centre.
 		transform.rotation = Quaternion.Euler(new Vector3(0f, 0f, transform.rotation.eulerAngles.z));
-		Complex result = Complex.FromCartesian(Map.Instance.Planet.transform.position) + complex;
-		transform.position = result.ToVector3();
+		transform.position = (Complex.FromCartesian(Map.Instance.Planet.transform.position) + offset).ToVector3();
 		transform.position = new Vector3(transform.position.x, transform.position.y, z);
 	}
 
