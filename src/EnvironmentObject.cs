@@ -29,12 +29,11 @@ public abstract class EnvironmentObject : MonoBehaviour
 
         Position = CircleHelper.ToBaseAngle(position);
         Height = height;
-        Complex unit = Complex.FromPolar(Map.Instance.Planet.Radius + Height, position);
+        Complex offset = Complex.FromPolar(Map.Instance.Planet.Radius + Height, position);
 
-        transform.up = unit.ToVector3().normalized;
+        transform.up = offset.ToVector3().normalized;
         transform.rotation = Quaternion.Euler(new Vector3(0, 0, transform.rotation.eulerAngles.z));
-        Complex complex = Complex.FromCartesian(Map.Instance.Planet.transform.position) + unit;
-        transform.position = complex.ToVector3();
+        transform.position = (Complex.FromCartesian(Map.Instance.Planet.transform.position) + offset).ToVector3();
 
 
         transform.position = new Vector3(transform.position.x, transform.position.y, inizialZ);
