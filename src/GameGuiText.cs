@@ -134,7 +134,7 @@ public class GameGuiText : MonoBehaviour
 
 	IEnumerator DoShowWelcomeText(bool player, ActionDelegate onFinish)
 	{
-		string text0 = null;
+		string welcomeText = null;
 		string playerName = null;
 
 		if(OfflineMode.IsOffline)
@@ -151,72 +151,72 @@ public class GameGuiText : MonoBehaviour
 
 		if(Map.Instance.CurrentTank == Map.Instance.EnemyTank)
 		{
-			text0 = LanguageManager.Instance.Text[LanguageManager.PlayerCameText].Replace("[NAME]", playerName);
+			welcomeText = LanguageManager.Instance.Text[LanguageManager.PlayerCameText].Replace("[NAME]", playerName);
 		}
 		else
 		{
-			text0 = LanguageManager.Instance.Text[LanguageManager.YourTurnText];
+			welcomeText = LanguageManager.Instance.Text[LanguageManager.YourTurnText];
 		}
 
 		// Returns DoShowText's enumerator directly, so this method contains no yield of its own.
-		return DoShowText(text0, onFinish);
+		return DoShowText(welcomeText, onFinish);
 	}
 
 	IEnumerator DoShowText(string text, ActionDelegate onFinish)
 	{
-		float time1 = 0.3f;
-		float time2 = 0.9f;
-		float time3 = 0.3f;
+		float flipInTime = 0.3f;
+		float holdTime = 0.9f;
+		float flipOutTime = 0.3f;
 		float maxScale = 12.0f;
 
-		tk2dTextMesh goodShootText = transform.FindChild("Text").GetComponent<tk2dTextMesh>();
+		tk2dTextMesh announcementText = transform.FindChild("Text").GetComponent<tk2dTextMesh>();
 		tk2dTextMesh shadow = transform.FindChild("Text/TextShadow").GetComponent<tk2dTextMesh>();
 
-		goodShootText.scale = new Vector3(maxScale, maxScale, maxScale);
+		announcementText.scale = new Vector3(maxScale, maxScale, maxScale);
 		shadow.scale = new Vector3(maxScale, maxScale, maxScale);
 
-		goodShootText.renderer.enabled = true;
+		announcementText.renderer.enabled = true;
 		shadow.renderer.enabled = true;
 
-		goodShootText.text = text;
+		announcementText.text = text;
 		shadow.text = text;
 
-		goodShootText.Commit();
+		announcementText.Commit();
 		shadow.Commit();
 		
 		shadow.renderer.material.shader = Shader.Find("Tanki/ShadowText");
 
-		float time     = time1;
+		float time     = flipInTime;
 		float rotation = 90.0f;
 		// The text flips 90 degrees in 0.3 s, holds 0.9 s, then keeps rotating at the same speed
 		// for another 0.3 s, ending near -90 degrees.
 		float velocity = 90.0f / time;
 
-		goodShootText.transform.localRotation = Quaternion.Euler(rotation, 0, 0);
+		announcementText.transform.localRotation = Quaternion.Euler(rotation, 0, 0);
 
 		while(time > 0)
 		{
 			rotation -= velocity * Time.deltaTime;
 			time     -= Time.deltaTime;
-			goodShootText.transform.localRotation = Quaternion.Euler(rotation, 0, 0);
+			announcementText.transform.localRotation = Quaternion.Euler(rotation, 0, 0);
 			yield return 0;
 		}
 
 		rotation = 0;
-		goodShootText.transform.localRotation = Quaternion.Euler(rotation, 0, 0);
-		yield return new WaitForSeconds(time2);
+		announcementText.transform.localRotation = Quaternion.Euler(rotation, 0, 0);
+		yield return new WaitForSeconds(holdTime);
 
-		time = time3;
+		time = flipOutTime;
 
 		while(time > 0)
 		{
 			rotation -= velocity * Time.deltaTime;
 			time     -= Time.deltaTime;
-			goodShootText.transform.localRotation = Quaternion.Euler(rotation, 0, 0);
+			announcementText.transform.localRotation = Quaternion.Euler(rotation, 0, 0);
 			yield return 0;
 		}
 
-		goodShootText.renderer.enabled = false;
+		announcementText.renderer.enabled = false;
 		shadow.renderer.enabled = false;
 
 		if(onFinish != null)
