@@ -53,8 +53,8 @@ public class GrenadeShotBullet : BouncingBullet
     {
          // Z is dropped so the angle is taken in the plane. The angle is measured from the world
          // origin, not from the planet centre.
-         Vector3 vector = new Vector3(transform.position.x, transform.position.y, 0);
-         Complex complexVector = Complex.FromCartesian(vector);
+         Vector3 planarPosition = new Vector3(transform.position.x, transform.position.y, 0);
+         Complex complexVector = Complex.FromCartesian(planarPosition);
 
          FireData fireData = new FireData();         
          fireData.Position = complexVector.Argument;
