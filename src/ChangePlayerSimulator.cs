@@ -92,9 +92,9 @@ public class ChangePlayerSimulator : MoveSimulator
 		{
 			// Camera sits 1.5 tank heights above the surface over the player, zoomed almost fully
 			// in (1% of the size range).
-			Complex cameraPosition = Complex.FromPolar(Map.Instance.Planet.Radius + Balance.CurrentBalance.TankHeight * 1.5f, ((Tank)Map.Instance.PlayerTank).Position);
+			Complex cameraPosition = Complex.FromPolar(Map.Instance.Planet.Radius + Balance.CurrentBalance.TankHeight * 1.5f, Map.Instance.PlayerTank.Position);
 			
-			float cameraAngle = ((Tank)Map.Instance.PlayerTank).Position - GameCamera.Instance.GetUpAngle();
+			float cameraAngle = Map.Instance.PlayerTank.Position - GameCamera.Instance.GetUpAngle();
 
 			float cameraSize = Mathf.Lerp(Balance.CurrentBalance.MinCameraSize, Balance.CurrentBalance.MaxCameraSize, 0.01f);
 
@@ -113,7 +113,7 @@ public class ChangePlayerSimulator : MoveSimulator
 	private void OnSummaryZoomAnimationFinished()
 	{
 		Map.Instance.DecreaseFireLife();
-		bool levelUp = increaseExp();
+		bool levelUp = WillRankUp();
 		// Level-up goes first; its close handler then opens the summary.
 		if (levelUp)
 		{
@@ -134,7 +134,7 @@ public class ChangePlayerSimulator : MoveSimulator
     /// Only tells whether this round's experience crosses a rank boundary; experience itself is not
     /// changed here.
     /// </summary>
-    private bool increaseExp()
+    private bool WillRankUp()
     {
         // Offline play never levels up.
         if (!OfflineMode.IsOffline)
@@ -219,9 +219,9 @@ public class ChangePlayerSimulator : MoveSimulator
 
 		GameGui.Instance.Windows.ShowSummary(false);
 
-		Complex cameraPosition = Complex.FromPolar(Map.Instance.Planet.Radius + Balance.CurrentBalance.TankHeight * 2.2f, ((Tank)Map.Instance.PlayerTank).Position);
+		Complex cameraPosition = Complex.FromPolar(Map.Instance.Planet.Radius + Balance.CurrentBalance.TankHeight * 2.2f, Map.Instance.PlayerTank.Position);
 		
-		float cameraAngle = ((Tank)Map.Instance.PlayerTank).Position - GameCamera.Instance.GetUpAngle();
+		float cameraAngle = Map.Instance.PlayerTank.Position - GameCamera.Instance.GetUpAngle();
 		
 		float cameraSize = Mathf.Lerp(Balance.CurrentBalance.MinCameraSize, Balance.CurrentBalance.MaxCameraSize, 0.06f);
 
@@ -265,9 +265,9 @@ public class ChangePlayerSimulator : MoveSimulator
 		// directly.
 		if(Map.Instance.CurrentTank == Map.Instance.EnemyTank)
 		{
-			Complex cameraPosition = Complex.FromPolar(Map.Instance.Planet.Radius + Balance.CurrentBalance.TankHeight * 1.5f, ((Tank)Map.Instance.PlayerTank).Position);
+			Complex cameraPosition = Complex.FromPolar(Map.Instance.Planet.Radius + Balance.CurrentBalance.TankHeight * 1.5f, Map.Instance.PlayerTank.Position);
 			
-			float cameraAngle = ((Tank)Map.Instance.PlayerTank).Position - GameCamera.Instance.GetUpAngle();
+			float cameraAngle = Map.Instance.PlayerTank.Position - GameCamera.Instance.GetUpAngle();
 			
 			float cameraSize = Mathf.Lerp(Balance.CurrentBalance.MinCameraSize, Balance.CurrentBalance.MaxCameraSize, 0.01f);
 
@@ -307,9 +307,9 @@ public class ChangePlayerSimulator : MoveSimulator
 
 	private void ShowEndOfBattle()
 	{
-		Complex cameraPosition = Complex.FromPolar(Map.Instance.Planet.Radius + Balance.CurrentBalance.TankHeight * 0.5f, ((Tank)Map.Instance.PlayerTank).Position);
+		Complex cameraPosition = Complex.FromPolar(Map.Instance.Planet.Radius + Balance.CurrentBalance.TankHeight * 0.5f, Map.Instance.PlayerTank.Position);
 		
-		float cameraAngle = ((Tank)Map.Instance.PlayerTank).Position - GameCamera.Instance.GetUpAngle();
+		float cameraAngle = Map.Instance.PlayerTank.Position - GameCamera.Instance.GetUpAngle();
 		
 		float cameraSize = Mathf.Lerp(Balance.CurrentBalance.MinCameraSize, Balance.CurrentBalance.MaxCameraSize, 0.01f);
 		
@@ -388,13 +388,13 @@ public class ChangePlayerSimulator : MoveSimulator
 	{
 		// Zero is the planet centre, so the wide view frames the whole planet.
 		Complex position = Complex.Zero;
-		float angle0 = Map.Instance.CurrentTank.Position - GameCamera.Instance.GetUpAngle();
-		float size0 = Mathf.Lerp(Balance.CurrentBalance.MinCameraSize, Balance.CurrentBalance.MaxCameraSize, 0.67f);
+		float cameraAngle = Map.Instance.CurrentTank.Position - GameCamera.Instance.GetUpAngle();
+		float cameraSize = Mathf.Lerp(Balance.CurrentBalance.MinCameraSize, Balance.CurrentBalance.MaxCameraSize, 0.67f);
 
 		// Initial setup jumps the camera at once instead of animating.
 		if(move.IsInitialChange && allowImmediateSet)
 		{
-			GameCamera.Instance.SetCameraImmediately(position, angle0, size0);
+			GameCamera.Instance.SetCameraImmediately(position, cameraAngle, cameraSize);
 			
 			if (onFinish != null)
 				onFinish();
@@ -413,10 +413,10 @@ public class ChangePlayerSimulator : MoveSimulator
 			if(Map.Instance.CurrentTank == Map.Instance.PlayerTank)
 			{
 				position = Complex.FromCartesian(Map.Instance.CurrentTank.GetAimCenter() * 1f);
-				size0 = Mathf.Lerp(Balance.CurrentBalance.MinCameraSize, Balance.CurrentBalance.MaxCameraSize, 0.4f);
+				cameraSize = Mathf.Lerp(Balance.CurrentBalance.MinCameraSize, Balance.CurrentBalance.MaxCameraSize, 0.4f);
 			}
 
-			GameCamera.Instance.SetCamera(position, angle0, size0, () =>
+			GameCamera.Instance.SetCamera(position, cameraAngle, cameraSize, () =>
 			{
 					if (onFinish != null)
 						onFinish();
@@ -427,11 +427,11 @@ public class ChangePlayerSimulator : MoveSimulator
 	private void FocusOnCurrentTank()
 	{
 		Complex position = Complex.FromCartesian(Map.Instance.CurrentTank.GetAimCenter());
-		float angle0 = Map.Instance.CurrentTank.Position - GameCamera.Instance.GetUpAngle();
+		float cameraAngle = Map.Instance.CurrentTank.Position - GameCamera.Instance.GetUpAngle();
 		// 0 puts the camera at the smallest size, the closest zoom.
-		float size0 = Mathf.Lerp(Balance.CurrentBalance.MinCameraSize, Balance.CurrentBalance.MaxCameraSize, 0.0f);
+		float cameraSize = Mathf.Lerp(Balance.CurrentBalance.MinCameraSize, Balance.CurrentBalance.MaxCameraSize, 0.0f);
 		
-		GameCamera.Instance.SetCamera(position, angle0, size0, delegate {
+		GameCamera.Instance.SetCamera(position, cameraAngle, cameraSize, delegate {
 			if (move.ChangeToPlayer)
 				CreateIndependentObject();
 			
@@ -524,7 +524,7 @@ public class ChangePlayerSimulator : MoveSimulator
 				
 				newTank.RunHideWorldObjectAnimation(-2.5f, 0.7f, () => {
 						// Snaps to a zero offset in case the animation ended short of it.
-						newTank.MoveToPositionImmediately(((Tank)newTank).Position, 0);
+						newTank.MoveToPositionImmediately(newTank.Position, 0);
 						if(isPlayerTank)
 							GameGui.Instance.playerBars.PausePositionUpdating(false);
 						else
