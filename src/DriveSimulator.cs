@@ -181,7 +181,7 @@ public class DriveSimulator : MoveSimulator
 		WorldObject nearestObstacle = null;
 		// A full turn is the largest possible arc distance, so any real object will be nearer than
 		// this starting value.
-		float nearestTankDistance = Mathf.PI * 2.0f;
+		float nearestDistance = Mathf.PI * 2.0f;
 		foreach (WorldObject worldObject in Map.Instance.GetAllWorldObjects())
 		{
 			if (worldObject == Map.Instance.CurrentTank ||
@@ -193,9 +193,9 @@ public class DriveSimulator : MoveSimulator
 			}
 
 			float objDist = CircleHelper.GetDistance(Map.Instance.CurrentTank.Position, worldObject.Position, dir);
-			if (objDist < nearestTankDistance)
+			if (objDist < nearestDistance)
 			{
-				nearestTankDistance = objDist;
+				nearestDistance = objDist;
 				nearestObstacle = worldObject;
 			}
 		}
@@ -245,11 +245,11 @@ public class DriveSimulator : MoveSimulator
 				neededFuel = distance * Balance.CurrentBalance.FuelBurning;
 
 				// jump back
-				float left = (fuelToBurn - neededFuel);
+				float spareFuel = (fuelToBurn - neededFuel);
 				// The jump back spends at most half of the spare fuel and never goes farther than
 				// the step just taken. With 0.6 spare, FuelBurning 2 and a step of 0.2, it jumps
 				// back 0.15.
-				float jumpBackDistance = Mathf.Min(0.5f * left / Balance.CurrentBalance.FuelBurning, distanceToMoveThisStep);
+				float jumpBackDistance = Mathf.Min(0.5f * spareFuel / Balance.CurrentBalance.FuelBurning, distanceToMoveThisStep);
 				fuelToBurn -= jumpBackDistance * Balance.CurrentBalance.FuelBurning;
 
 				targetPosition = Map.Instance.CurrentTank.Position - Mathf.Sign(shift) * jumpBackDistance;
