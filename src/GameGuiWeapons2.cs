@@ -1131,36 +1131,36 @@ public class GameGuiWeapons2 : MonoBehaviour
     {
         // Hours come from TotalHours, so spans longer than a day show hours above 24, for example
         // 27:05:09. A negative span prints a leading minus sign.
-        int l_H = (int)timeSpan.TotalHours;
-        int l_Min = timeSpan.Minutes;
-        int l_Sec = timeSpan.Seconds;
+        int hours = (int)timeSpan.TotalHours;
+        int minutes = timeSpan.Minutes;
+        int seconds = timeSpan.Seconds;
 
-        System.Text.StringBuilder l_StringBuilder = new System.Text.StringBuilder();
+        System.Text.StringBuilder builder = new System.Text.StringBuilder();
 
-        if(l_H < 10)
+        if(hours < 10)
         {
-            l_StringBuilder.Append('0');
+            builder.Append('0');
         }
 
-        l_StringBuilder.Append(l_H);
-        l_StringBuilder.Append(':');
+        builder.Append(hours);
+        builder.Append(':');
 
-        if(l_Min < 10)
+        if(minutes < 10)
         {
-            l_StringBuilder.Append('0');
+            builder.Append('0');
         }
 
-        l_StringBuilder.Append(l_Min);
-        l_StringBuilder.Append(':');
+        builder.Append(minutes);
+        builder.Append(':');
 
-        if(l_Sec < 10)
+        if(seconds < 10)
         {
-            l_StringBuilder.Append('0');
+            builder.Append('0');
         }
 
-        l_StringBuilder.Append(l_Sec);
+        builder.Append(seconds);
 
-        return l_StringBuilder.ToString();
+        return builder.ToString();
     }
 
     public void RefreshForChargedWeapon()
