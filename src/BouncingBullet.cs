@@ -56,16 +56,16 @@ public abstract class BouncingBullet : Bullet
 	{
 		// Change in distance to the planet centre since the last physics step; near zero means
 		// resting or orbiting.
-		float d = Mathf.Abs(lastDistanceFromPlanetCenter - (Map.Instance.Planet.transform.position - transform.position).magnitude);
+		float distanceChange = Mathf.Abs(lastDistanceFromPlanetCenter - (Map.Instance.Planet.transform.position - transform.position).magnitude);
 		
 		lastDistanceFromPlanetCenter = (Map.Instance.Planet.transform.position - transform.position).magnitude;
 
-		if (d < 0.001f)
+		if (distanceChange < 0.001f)
 		{
 			transform.rigidbody.freezeRotation = true;
 		}
 
-		if (d < 0.001)
+		if (distanceChange < 0.001)
 		{
 			// Stop is scheduled only once, and only when slow and touching something; the 0.2 s
 			// delay lets a new movement cancel it.
@@ -80,7 +80,7 @@ public abstract class BouncingBullet : Bullet
 		}
 
 		// Moving again by 0.006 or more per step cancels the pending stop.
-		if (schedulerId > 0 && d >= 0.006)
+		if (schedulerId > 0 && distanceChange >= 0.006)
 		{
 			Scheduler.Instance.CancelTask(schedulerId);
 			schedulerId = -1;
