@@ -64,35 +64,35 @@ public class AssetQualityManager : MonoBehaviour
     /// </summary>
     public T Load<T>(string path) where T : UnityEngine.Object
     {
-        T obj = null;
+        T asset = null;
         if (Quality == AssetQuality.Low)
         {
-            obj = (Resources.Load(GetQualityDirectory(AssetQuality.Low) + "/" + path)) as T;
+            asset = (Resources.Load(GetQualityDirectory(AssetQuality.Low) + "/" + path)) as T;
         }
         else
         {
             // The key must equal a LocalAssetBundle's BundleName + BundleVersion, for example
             // "AssetBundleHigh2".
-            obj = LocalAssetBundle.Bundles[HighAssetsAssetBundleName + LocalAssetBundle.BundleVersion].Load<T>(path);
+            asset = LocalAssetBundle.Bundles[HighAssetsAssetBundleName + LocalAssetBundle.BundleVersion].Load<T>(path);
         }
 
-        if (obj != null)
+        if (asset != null)
         {
-            return obj;
+            return asset;
         }
 
-        obj = (Resources.Load(commonQualityDir + path)) as T;
+        asset = (Resources.Load(commonQualityDir + path)) as T;
 
-        if (obj != null)
+        if (asset != null)
         {
-            return obj;
+            return asset;
         }
 
-        obj = Resources.Load(GetQualityDirectory(AssetQuality.Low) + "/" + path) as T;
+        asset = Resources.Load(GetQualityDirectory(AssetQuality.Low) + "/" + path) as T;
 
-        if (obj != null)
+        if (asset != null)
         {
-            return obj;
+            return asset;
         }
 
         return (Resources.Load(path)) as T;
