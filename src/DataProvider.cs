@@ -44,20 +44,20 @@ public abstract class DataProvider
 	            int start = position;
 	            position += lengthOfBatch;
 
-                Move m = CreateMove(data[position]);
+                Move move = CreateMove(data[position]);
 
-                Debug.Log("Dodaje ruch " + m);
+                Debug.Log("Dodaje ruch " + move);
 
                 // InitWithBytes returns the number of bytes it consumed, which advances the
                 // cursor.
-                position += m.InitWithBytes(data, position);
+                position += move.InitWithBytes(data, position);
 
                 if (lengthOfBatch > 0)
                 {
-                    InitIndependentObject(m, data, start, lengthOfBatch);
+                    InitIndependentObject(move, data, start, lengthOfBatch);
                 }
 
-                moves.Add(m);
+                moves.Add(move);
 	        }
 		}
     }
