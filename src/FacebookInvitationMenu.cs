@@ -9,7 +9,7 @@ public class FacebookInvitationMenu : TankMenu {
       this.transform = transform;
     }
     protected override FacebookElement CreateElement() {
-      FacebookElement element = ((GameObject)MonoBehaviour.Instantiate((UnityEngine.Object)AssetQualityManager.Instance.Load<GameObject>("Prefabs/Menus/FacebookElement"))).GetComponent<FacebookElement>();
+      FacebookElement element = ((GameObject)MonoBehaviour.Instantiate(AssetQualityManager.Instance.Load<GameObject>("Prefabs/Menus/FacebookElement"))).GetComponent<FacebookElement>();
       element.transform.parent = transform;
       element.transform.localPosition = Vector3.zero;
       return element;
