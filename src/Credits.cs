@@ -185,10 +185,10 @@ public class Credits : MenuEventCallback {
 
     private float GetObjectSize(GameObject obj)
     {
-        MenuElement menel = obj.GetComponent<MenuElement>();
+        MenuElement menuElement = obj.GetComponent<MenuElement>();
         // A MenuElement's touch box height takes precedence over its renderer bounds.
-        if (menel != null)
-            return menel.TouchBoxHeight;
+        if (menuElement != null)
+            return menuElement.TouchBoxHeight;
 
         float result = obj.renderer.bounds.size.y;
         // The second and fourth items count double height, which adds spacing after them.
