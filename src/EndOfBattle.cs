@@ -90,15 +90,15 @@ public class EndOfBattle : MenuEventCallback {
     {
         this.victory = victory;
 
-        string playerN = CurrentPlayer.Name;
+        string playerNick = CurrentPlayer.Name;
         // The enemy name goes through hideNotAllowedCharacters before display; the local player's
         // name is shown as is.
-        string enemyN = InputFieldValidation.Instance.hideNotAllowedCharacters(GameManager.CurrentEnemy.Name);
+        string enemyNick = InputFieldValidation.Instance.hideNotAllowedCharacters(GameManager.CurrentEnemy.Name);
 
-        playerName.text = playerN;
+        playerName.text = playerNick;
         playerName.Commit();
 
-        enemyName.text = enemyN;
+        enemyName.text = enemyNick;
         enemyName.Commit();
         
         UpdateAvatars();
@@ -109,13 +109,13 @@ public class EndOfBattle : MenuEventCallback {
         if (victory) {
             // Both result strings use the local player's name for [NAME], whether the battle was
             // won or lost.
-            resultText.text = LanguageManager.Instance.Text[281].Replace("[NAME]", playerN);
+            resultText.text = LanguageManager.Instance.Text[281].Replace("[NAME]", playerNick);
             resultText.Commit(true);
 
             resultSprite.color = colorGreen;
         }
         else {
-            resultText.text = LanguageManager.Instance.Text[282].Replace("[NAME]", playerN);
+            resultText.text = LanguageManager.Instance.Text[282].Replace("[NAME]", playerNick);
             resultText.Commit(true);
 
             resultSprite.color = colorRed;
