@@ -50,17 +50,17 @@ public class GameCameraTest : MonoBehaviour
 	    GUI.Label(new Rect(10, pos, 150, 40), name);
 		
 		float before = p;
-		string radiusText = before.ToString();
-		string nRadius = GUI.TextField(new Rect(170, pos, 100, 30), radiusText, 25);
-		string nRadius2 = GUI.HorizontalSlider(new Rect(280, pos, 150, 30), before, min, max).ToString();
+		string valueText = before.ToString();
+		string typedText = GUI.TextField(new Rect(170, pos, 100, 30), valueText, 25);
+		string sliderText = GUI.HorizontalSlider(new Rect(280, pos, 150, 30), before, min, max).ToString();
 		
-		if(!radiusText.Equals(nRadius))
+		if(!valueText.Equals(typedText))
 		{	
-		   p = Convert.ToSingle(nRadius);
+		   p = Convert.ToSingle(typedText);
 		}
-		if(!radiusText.Equals(nRadius2))
+		if(!valueText.Equals(sliderText))
 		{	
-		   p = Convert.ToSingle(nRadius2);
+		   p = Convert.ToSingle(sliderText);
 		}
 	}
 }
