@@ -72,17 +72,17 @@ public static class CurrentPlayer
 
 			// Experience is the first four bytes of the "s" byte array, read in machine byte order
 			// by BitConverter. The array must hold at least four bytes or this throws.
-			byte[] tab = data.GetByteArray("s").Bytes;
-			return BitConverter.ToInt32(tab, 0);
+			byte[] statsBytes = data.GetByteArray("s").Bytes;
+			return BitConverter.ToInt32(statsBytes, 0);
 		}
 
 		set
 		{
-			byte[] tab = data.GetByteArray("s").Bytes;
-			byte[] arrayNew = BitConverter.GetBytes(value); 
+			byte[] statsBytes = data.GetByteArray("s").Bytes;
+			byte[] experienceBytes = BitConverter.GetBytes(value); 
 			// The bytes are written into the existing array in place, so the stored "s" entry
 			// changes without a new Put.
-			ArrayHelper.ReplaceElementsAtPosition(tab, 0, arrayNew);
+			ArrayHelper.ReplaceElementsAtPosition(statsBytes, 0, experienceBytes);
 		}
 	}
 
