@@ -15,7 +15,6 @@ public class BuyFuel : Move
 	
 	public override byte[] ToBytes()
 	{
-		byte[] a = new byte[] {(byte) MoveId};
-		return a;
+		return new byte[] {(byte) MoveId};
 	}
 }

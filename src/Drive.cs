@@ -43,8 +43,6 @@ public class Drive : Move
 		byte[] positionBytes = BitConverter.GetBytes(Position);
 		byte[] fuelBytes = BitConverter.GetBytes(Fuel);
 		byte[] lifeBytes = BitConverter.GetBytes(Life);
-		byte[] bytes = ArrayHelper.Merge<byte>(new byte[][] { typeBytes, positionBytes, fuelBytes, lifeBytes });
-		
-		return bytes;
+		return ArrayHelper.Merge<byte>(new byte[][] { typeBytes, positionBytes, fuelBytes, lifeBytes });
 	}
 }
