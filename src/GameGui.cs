@@ -334,7 +334,7 @@ public class GameGui : TankMenu
 	{
         // The menu camera position is saved and restored at the end, so any camera move made
         // during fitting is undone.
-        Vector3 buffer = MenuCamera.transform.position;
+        Vector3 menuCameraPosition = MenuCamera.transform.position;
 		PositionHelper.AdjustElement(MenuCamera.gameObject, PositionHelper.Center, this.gameObject, PositionHelper.Center, new Axis[2] { Axis.X, Axis.Y });
 
 		Vector3 startSliderPosition = FitSlidersToResolution();
@@ -346,7 +346,7 @@ public class GameGui : TankMenu
 		// Finger fit
 		PositionHelper.Resize(Finger.gameObject, startSliderPosition, new Axis[2] { Axis.X, Axis.Y });
 		Finger.SetEnabled(false);
-        MenuCamera.transform.position = buffer;
+        MenuCamera.transform.position = menuCameraPosition;
 	}
 
     private void BuyFuel()
