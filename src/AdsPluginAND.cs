@@ -22,10 +22,10 @@ public class AdsPluginAND : IAdsPlugin
 	/// </summary>
 	public void AdsPluginInit()
 	{
-		AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-		AndroidJavaObject @static = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity");
-		UnityEngine.Debug.Log("currentActivity: " + @static.ToString());
-		adsHelper = new AndroidJavaObject("com.ralvavex.battlefriendsintanks.AdvertsHelper", new object[] { @static, appID, appSignature, appToken, appSecret });
+		AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+		AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+		UnityEngine.Debug.Log("currentActivity: " + currentActivity.ToString());
+		adsHelper = new AndroidJavaObject("com.ralvavex.battlefriendsintanks.AdvertsHelper", new object[] { currentActivity, appID, appSignature, appToken, appSecret });
 		SendPlayHavenOpenRequest();
 	}
 
