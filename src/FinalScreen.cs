@@ -240,7 +240,7 @@ public class FinalScreen : MenuEventCallback
 	
 	public void FitToResolution()
 	{
-		Vector3 ncBackgroundScale = FitBackgroundWithButtons(transform.FindChild("ResizableMenuWindow").gameObject, "FinalScreen");
+		Vector3 backgroundScale = FitBackgroundWithButtons(transform.FindChild("ResizableMenuWindow").gameObject, "FinalScreen");
 		Vector3 offsetFromBottom = PositionHelper.GetAdjustElement(transform.FindChild("ResizableMenuWindow/Background").gameObject, PositionHelper.Top, Menus["GameGui"].transform.FindChild("TopSlider/Background").gameObject, PositionHelper.Bottom, new Axis[]{Axis.Y});
 		transform.position += offsetFromBottom;
 		
@@ -381,7 +381,7 @@ public class FinalScreen : MenuEventCallback
 	
 	private void FillPlayerButton(GameObject button, TankPlayer player)
 	{
-		Material mat = button.transform.FindChild("AvatarFrame/Avatar").renderer.material;
+		Material avatarMaterial = button.transform.FindChild("AvatarFrame/Avatar").renderer.material;
 		tk2dTextMesh nameTextMesh = button.transform.FindChild("Name").GetComponent<tk2dTextMesh>();
 		tk2dTextMesh titleTextMesh = button.transform.FindChild("Title").GetComponent<tk2dTextMesh>();
 		tk2dTextMesh playTextMesh = button.transform.FindChild("Play").GetComponent<tk2dTextMesh>();
@@ -389,16 +389,16 @@ public class FinalScreen : MenuEventCallback
 		
 		if (player.Avatar != null)
 		{
-			mat.mainTexture = player.Avatar;
+			avatarMaterial.mainTexture = player.Avatar;
 		}
 		else
 		{
-			mat.mainTexture = GetTankAvatar(player.ChoosenTank);
+			avatarMaterial.mainTexture = GetTankAvatar(player.ChoosenTank);
 		}
                 
         // A scale of -1 with an offset of 1 flips the avatar texture on both axes.
-        mat.mainTextureScale = new Vector2(-1f, -1f);
-        mat.mainTextureOffset = new Vector2(1f, 1f);
+        avatarMaterial.mainTextureScale = new Vector2(-1f, -1f);
+        avatarMaterial.mainTextureOffset = new Vector2(1f, 1f);
 		
 		nameTextMesh.color = nameColor;
 		titleTextMesh.color = titleColor;
@@ -420,7 +420,7 @@ public class FinalScreen : MenuEventCallback
 			titleTextMesh.Commit();
 		}
 		
-		mat.color = Color.white;
+		avatarMaterial.color = Color.white;
 		button.GetComponent<tk2dSprite>().color = Color.white;
 		button.transform.FindChild("AvatarFrame").GetComponent<tk2dSprite>().color = Color.white;
 		button.GetComponent<ProcedurallyAnimatedButton>().ResponseForEvents = true;
@@ -431,15 +431,15 @@ public class FinalScreen : MenuEventCallback
 		Color avatarColor = new Color(200.0f/255.0f, 200.0f/255.0f, 200.0f/255.0f);
 		Color textColor = new Color(70.0f/255.0f, 70.0f/255.0f, 70.0f/255.0f);
 		
-		Material mat = button.transform.FindChild("AvatarFrame/Avatar").renderer.material;
+		Material avatarMaterial = button.transform.FindChild("AvatarFrame/Avatar").renderer.material;
 		tk2dTextMesh nameTextMesh = button.transform.FindChild("Name").GetComponent<tk2dTextMesh>();
 		tk2dTextMesh titleTextMesh = button.transform.FindChild("Title").GetComponent<tk2dTextMesh>();
 		tk2dTextMesh playTextMesh = button.transform.FindChild("Play").GetComponent<tk2dTextMesh>();
 
-		mat.mainTexture = GetTankAvatar(TankType.Tank1);
+		avatarMaterial.mainTexture = GetTankAvatar(TankType.Tank1);
 		
-		mat.mainTextureScale = new Vector2(-1f, -1f);
-        mat.mainTextureOffset = new Vector2(1f, 1f);
+		avatarMaterial.mainTextureScale = new Vector2(-1f, -1f);
+        avatarMaterial.mainTextureOffset = new Vector2(1f, 1f);
 
 		titleTextMesh.text = LanguageManager.Instance.Text[319];	
 		nameTextMesh.text = LanguageManager.Instance.Text[320];
@@ -450,7 +450,7 @@ public class FinalScreen : MenuEventCallback
 		playTextMesh.Commit();
 		titleTextMesh.Commit();
 		
-		mat.color = avatarColor;
+		avatarMaterial.color = avatarColor;
 		button.GetComponent<tk2dSprite>().color = avatarColor;
 		button.transform.FindChild("AvatarFrame").GetComponent<tk2dSprite>().color = avatarColor;
 		// Disabling responses keeps empty slots from reaching ProcessStartNextBattle.
@@ -1029,9 +1029,9 @@ public class FinalScreen : MenuEventCallback
 	private void OnTwitter()
 	{
 		string nick = SFSAPIData.Nick();
-    	string tourl = LanguageManager.Instance.Text[399];
-		string tweetPreview = LanguageManager.Instance.Text[155].Replace("[NICKNAME]", InputFieldValidation.Instance.hideNotAllowedCharacters(nick)).Replace("[LINK_TW]", tourl);
-    	string tweet = LanguageManager.Instance.Text[155].Replace("[NICKNAME]", nick).Replace("[LINK_TW]", tourl);
+    	string twitterLink = LanguageManager.Instance.Text[399];
+		string tweetPreview = LanguageManager.Instance.Text[155].Replace("[NICKNAME]", InputFieldValidation.Instance.hideNotAllowedCharacters(nick)).Replace("[LINK_TW]", twitterLink);
+    	string tweet = LanguageManager.Instance.Text[155].Replace("[NICKNAME]", nick).Replace("[LINK_TW]", twitterLink);
     	
     	string dialogMessage = LanguageManager.Instance.Text[154].Replace("[TWEET]", tweetPreview);
 
