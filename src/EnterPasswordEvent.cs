@@ -19,9 +19,9 @@ public class EnterPasswordEvent : LoginSceneMenuEvent {
     }
 
     public override void OnLoad() {
-        tk2dTextMesh Text = transform.FindChild("Frame/Text").GetComponent<tk2dTextMesh>();
-        Text.text = LanguageManager.Instance.Text[12].Replace("[NAME]", LoginManager.Instance.Nick);
-        Text.Commit();
+        tk2dTextMesh frameText = transform.FindChild("Frame/Text").GetComponent<tk2dTextMesh>();
+        frameText.text = LanguageManager.Instance.Text[12].Replace("[NAME]", LoginManager.Instance.Nick);
+        frameText.Commit();
     }
 
     public override void BeforeTransition(bool isDestination) {
@@ -50,9 +50,9 @@ public class EnterPasswordEvent : LoginSceneMenuEvent {
 
         // Runs for every event, including the back and reset buttons, so the input field still
         // sees them.
-        ManagedInputField.Operation Operation = (Elements["AdvancedPasswordField"] as ManagedInputField).ProcessThisInput(MenuManager, element, evt);
+        ManagedInputField.Operation operation = (Elements["AdvancedPasswordField"] as ManagedInputField).ProcessThisInput(MenuManager, element, evt);
 
-        switch (Operation) {
+        switch (operation) {
             case ManagedInputField.Operation.OkButton:
                 LoginUsingPassword((Elements["EnterPasswordText"] as InputField).Text);
                 break;
