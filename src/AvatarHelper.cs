@@ -9,9 +9,7 @@ public static class AvatarHelper{
         // The lowest quality tier loads from a separate folder of non-toolkit textures.
         string texturesDirectory = AssetQualityManager.Instance.Quality == AssetQuality.Lowest ? "NoToolkitTextures/TankAvatars/" : "Textures/TankAvatars/";
 
-        Texture result = AssetQualityManager.Instance.Load<Texture2D>(texturesDirectory + "av_" + textureNumber);
-
-        return result;
+        return AssetQualityManager.Instance.Load<Texture2D>(texturesDirectory + "av_" + textureNumber);
     }
 
     /// <summary>
