@@ -36,7 +36,7 @@ public class BridgeData : WorldObjectData
 
     public override byte[] ToBytes()
     {
-        var bTankType = new[]
+        var bType = new[]
                             {
                                 (byte) Type
                             };
@@ -54,10 +54,9 @@ public class BridgeData : WorldObjectData
                                       (byte) (CanBeDestroyed ? 1 : 0)
                                   };
 
-        var allParts = new[] {bTankType, bLife, bPosition, bCanBeDestroyed};
+        var allParts = new[] {bType, bLife, bPosition, bCanBeDestroyed};
 
-        var bytes = allParts.Merge();
-        return bytes;
+        return allParts.Merge();
     }
 
     public override WorldObject ToObject()
