@@ -232,11 +232,9 @@ public class SFSAPIDataInternal {
     // The friend object is built only when both "u" and "n" are present. The "f", "pi" and "g"
     // fields are applied to that object, and "f", "pi" and "g" depend on it existing.
     if (friendData.ContainsKey("u") && friendData.ContainsKey("n")) {
-      if (friendData.ContainsKey("n")) {
-	uuid = friendData.GetUtfString("u");
-	nick =  friendData.GetUtfString("n");
-	friend =  new SFSAPIFriend(uuid, nick, string.Empty);
-      }
+      uuid = friendData.GetUtfString("u");
+      nick =  friendData.GetUtfString("n");
+      friend =  new SFSAPIFriend(uuid, nick, string.Empty);
       if (friendData.ContainsKey("f")) {
 	friend.FBID = friendData.GetUtfString("f");
       }

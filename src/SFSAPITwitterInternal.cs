@@ -121,10 +121,6 @@ public class SFSAPITwitterInternal
 					SFSAPISocialRequestsAndResponses.onTwitterPostDelegate (false, SFSAPISocialRequestsAndResponses.SocialResponseErrorCode.TWITTER_STATUS_IS_A_DUPLICATE);
 				}
 
-				else if (hashtable ["error"].Equals ("Status is over 140 characters.") && SFSAPISocialRequestsAndResponses.onTwitterPostDelegate != null) 
-				{
-					SFSAPISocialRequestsAndResponses.onTwitterPostDelegate (false, SFSAPISocialRequestsAndResponses.SocialResponseErrorCode.TWITTER_POST_FAILED);
-				}
 				else if (SFSAPISocialRequestsAndResponses.onTwitterPostDelegate != null)
 				{
 					SFSAPISocialRequestsAndResponses.onTwitterPostDelegate (false, SFSAPISocialRequestsAndResponses.SocialResponseErrorCode.TWITTER_POST_FAILED);
