@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using Sfs2X.Requests;
 using Sfs2X.Entities.Data;
@@ -560,14 +561,15 @@ public class BalanceData
 		#region read params
 		
 		param = "Planet1Radius";
-		// Every key that is present is parsed with Single.Parse under the current culture. A
-		// malformed string throws and stops the rest of the load, and no callback fires.
-		if(data.ContainsKey(param)) Planet1Radius = Single.Parse(data.GetUtfString(param));
+		// Every key that is present is parsed with Single.Parse in the invariant culture, as the
+		// server sends dot-decimal values. A malformed string throws and stops the rest of the
+		// load, and no callback fires.
+		if(data.ContainsKey(param)) Planet1Radius = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "TowerHeight";
-		if(data.ContainsKey(param)) TowerHeight = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) TowerHeight = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		
 		param = "Gravity";
-		if(data.ContainsKey(param)) Gravity = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) Gravity = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 
 		param = "InitObstacleWeight";
 		// The integer fields use Int32.Parse, so a server value such as "10.0" throws here instead
@@ -575,206 +577,206 @@ public class BalanceData
 		if(data.ContainsKey(param)) InitObstacleWeight = Int32.Parse(data.GetUtfString(param));
 		
 		param = "MinimalDistanceBetweenInitialWorldElements";
-		if(data.ContainsKey(param)) MinimalDistanceBetweenInitialWorldElements = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) MinimalDistanceBetweenInitialWorldElements = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		
 		//shots amount
 		
 		param = "BaseShotMass";
-		if(data.ContainsKey(param)) BaseShotMass = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) BaseShotMass = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "BaseShotPowerMax";
-		if(data.ContainsKey(param)) BaseShotPowerMax = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) BaseShotPowerMax = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "BaseShotPowerMin";
-		if(data.ContainsKey(param)) BaseShotPowerMin = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) BaseShotPowerMin = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "BaseShotExplosionDistance";
-		if(data.ContainsKey(param)) BaseShotExplosionDistance = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) BaseShotExplosionDistance = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "BaseShotTargetLineLength";
-		if(data.ContainsKey(param)) BaseShotTargetLineLength = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) BaseShotTargetLineLength = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "BaseShotLoadTime";
 		// Every LoadTime key is parsed as a colon-separated duration, not a plain float. The
 		// defaults are set directly in seconds.
 		if(data.ContainsKey(param)) BaseShotLoadTime = HHMMSSToSeconds(data.GetUtfString(param));
 		
 		param = "SniperShotMass";
-		if(data.ContainsKey(param)) SniperShotMass = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) SniperShotMass = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "SniperShotPowerMax";
-		if(data.ContainsKey(param)) SniperShotPowerMax = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) SniperShotPowerMax = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "SniperShotPowerMin";
-		if(data.ContainsKey(param)) SniperShotPowerMin = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) SniperShotPowerMin = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "SniperShotExplosionDistance";
-		if(data.ContainsKey(param)) SniperShotExplosionDistance = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) SniperShotExplosionDistance = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "SniperShotTargetLineLength";
-		if(data.ContainsKey(param)) SniperShotTargetLineLength = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) SniperShotTargetLineLength = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "SniperShotLoadTime";
 		if(data.ContainsKey(param)) SniperShotLoadTime = HHMMSSToSeconds(data.GetUtfString(param));
 		
 		param = "SplashShotMass";
-		if(data.ContainsKey(param)) SplashShotMass = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) SplashShotMass = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "SplashShotPowerMax";
-		if(data.ContainsKey(param)) SplashShotPowerMax = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) SplashShotPowerMax = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "SplashShotPowerMin";
-		if(data.ContainsKey(param)) SplashShotPowerMin = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) SplashShotPowerMin = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "SplashShotExplosionDistance";
-		if(data.ContainsKey(param)) SplashShotExplosionDistance = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) SplashShotExplosionDistance = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "SplashCloserVelocityPercent";
-		if(data.ContainsKey(param)) SplashCloserVelocityPercent = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) SplashCloserVelocityPercent = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "SplashFurtherVelocityPercent";
-		if(data.ContainsKey(param)) SplashFurtherVelocityPercent = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) SplashFurtherVelocityPercent = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "SplashShotTargetLineLength";
-		if(data.ContainsKey(param)) SplashShotTargetLineLength = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) SplashShotTargetLineLength = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "SplashShotLoadTime";
 		if(data.ContainsKey(param)) SplashShotLoadTime = HHMMSSToSeconds(data.GetUtfString(param));
 		// This reads the key again after the check above, so it runs even when the key is absent.
 		Debug.LogError("splash shot time = " + SplashShotLoadTime + ", text = " + data.GetUtfString(param));
 
 		param = "GrenadeShotMass";
-		if(data.ContainsKey(param)) GrenadeShotMass = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) GrenadeShotMass = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "GrenadeShotPowerMax";
-		if(data.ContainsKey(param)) GrenadeShotPowerMax = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) GrenadeShotPowerMax = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "GrenadeShotPowerMin";
-		if(data.ContainsKey(param)) GrenadeShotPowerMin = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) GrenadeShotPowerMin = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "GrenadeShotExplosionDistance";
-		if(data.ContainsKey(param)) GrenadeShotExplosionDistance = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) GrenadeShotExplosionDistance = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "GrenadeShotTargetLineLength";
-		if(data.ContainsKey(param)) GrenadeShotTargetLineLength = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) GrenadeShotTargetLineLength = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "GrenadeFireLifeInTurns";
-		if(data.ContainsKey(param)) GrenadeFireLifeInTurns = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) GrenadeFireLifeInTurns = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "GrenadeFireDamagePerUpdate";
-		if(data.ContainsKey(param)) GrenadeFireDamagePerUpdate = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) GrenadeFireDamagePerUpdate = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "GrenadeFireMinimalTankLifeToLeft";
-		if(data.ContainsKey(param)) GrenadeFireMinimalTankLifeToLeft = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) GrenadeFireMinimalTankLifeToLeft = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "GrenadeShotLoadTime";
 		if(data.ContainsKey(param)) GrenadeShotLoadTime = HHMMSSToSeconds(data.GetUtfString(param));
 
 		param = "SeedShotMass";
-		if(data.ContainsKey(param)) SeedShotMass = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) SeedShotMass = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "SeedShotPowerMax";
-		if(data.ContainsKey(param)) SeedShotPowerMax = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) SeedShotPowerMax = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "SeedShotPowerMin";
-		if(data.ContainsKey(param)) SeedShotPowerMin = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) SeedShotPowerMin = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "SeedShotExplosionDistance";
-		if(data.ContainsKey(param)) SeedShotExplosionDistance = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) SeedShotExplosionDistance = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "SeedShotTargetLineLength";
-		if(data.ContainsKey(param)) SeedShotTargetLineLength = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) SeedShotTargetLineLength = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "SeedShotLoadTime";
 		if(data.ContainsKey(param)) SeedShotLoadTime = HHMMSSToSeconds(data.GetUtfString(param));
 		
 		param = "MineShotMass";
-		if(data.ContainsKey(param)) MineShotMass = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) MineShotMass = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "MineShotPowerMax";
-		if(data.ContainsKey(param)) MineShotPowerMax = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) MineShotPowerMax = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "MineShotPowerMin";
-		if(data.ContainsKey(param)) MineShotPowerMin = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) MineShotPowerMin = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "MineShotExplosionDistance";
-		if(data.ContainsKey(param)) MineShotExplosionDistance = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) MineShotExplosionDistance = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "MineShotTargetLineLength";
-		if(data.ContainsKey(param)) MineShotTargetLineLength = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) MineShotTargetLineLength = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "MineShotActivateDistance";
-		if(data.ContainsKey(param)) MineShotActivateDistance = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) MineShotActivateDistance = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "MineShotExplosionDelayTime";
-		if(data.ContainsKey(param)) MineShotExplosionDelayTime = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) MineShotExplosionDelayTime = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "MineShotLoadTime";
 		if(data.ContainsKey(param)) MineShotLoadTime = HHMMSSToSeconds(data.GetUtfString(param));
 		
 		param = "SuperShotMass";
-		if(data.ContainsKey(param)) SuperShotMass = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) SuperShotMass = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "SuperShotPowerMax";
-		if(data.ContainsKey(param)) SuperShotPowerMax = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) SuperShotPowerMax = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "SuperShotPowerMin";
-		if(data.ContainsKey(param)) SuperShotPowerMin = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) SuperShotPowerMin = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "SuperShotExplosionDistance";
-		if(data.ContainsKey(param)) SuperShotExplosionDistance = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) SuperShotExplosionDistance = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "SuperShotTargetLineLength";
-		if(data.ContainsKey(param)) SuperShotTargetLineLength = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) SuperShotTargetLineLength = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "SuperShotLoadTime";
 		if(data.ContainsKey(param)) SuperShotLoadTime = HHMMSSToSeconds(data.GetUtfString(param));
 		
 		param = "MegaShotMass";
-		if(data.ContainsKey(param)) MegaShotMass = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) MegaShotMass = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "MegaShotPowerMax";
-		if(data.ContainsKey(param)) MegaShotPowerMax = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) MegaShotPowerMax = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "MegaShotPowerMin";
-		if(data.ContainsKey(param)) MegaShotPowerMin = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) MegaShotPowerMin = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "MegaShotExplosionDistance";
-		if(data.ContainsKey(param)) MegaShotExplosionDistance = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) MegaShotExplosionDistance = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "MegaShotTargetLineLength";
-		if(data.ContainsKey(param)) MegaShotTargetLineLength = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) MegaShotTargetLineLength = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "MegaShotLoadTime";
 		if(data.ContainsKey(param)) MegaShotLoadTime = HHMMSSToSeconds(data.GetUtfString(param));
 		
 		param = "ShotgunRange";
-		if(data.ContainsKey(param)) ShotgunRange = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) ShotgunRange = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "ShotgunRangeDegrees";
-		if(data.ContainsKey(param)) ShotgunRangeDegrees = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) ShotgunRangeDegrees = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "ShotgunDamage";
-		if(data.ContainsKey(param)) ShotgunDamage = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) ShotgunDamage = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "ShotgunLoadTime";
 		if(data.ContainsKey(param)) ShotgunLoadTime = HHMMSSToSeconds(data.GetUtfString(param));
 		
 		param = "DisintegratorMass";
-		if(data.ContainsKey(param)) DisintegratorMass = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) DisintegratorMass = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "DisintegratorPowerMax";
-		if(data.ContainsKey(param)) DisintegratorPowerMax = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) DisintegratorPowerMax = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "DisintegratorPowerMin";
-		if(data.ContainsKey(param)) DisintegratorPowerMin = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) DisintegratorPowerMin = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "DisintegratorExplosionDistance";
-		if(data.ContainsKey(param)) DisintegratorExplosionDistance = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) DisintegratorExplosionDistance = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "DisintegratorTargetLineLength";
-		if(data.ContainsKey(param)) DisintegratorTargetLineLength = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) DisintegratorTargetLineLength = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "DisintegratorLoadTime";
 		if(data.ContainsKey(param)) DisintegratorLoadTime = HHMMSSToSeconds(data.GetUtfString(param));
 		
 		param = "NukeShotMass";
-		if(data.ContainsKey(param)) NukeShotMass = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) NukeShotMass = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "NukeShotPowerMax";
-		if(data.ContainsKey(param)) NukeShotPowerMax = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) NukeShotPowerMax = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "NukeShotPowerMin";
-		if(data.ContainsKey(param)) NukeShotPowerMin = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) NukeShotPowerMin = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "NukeShotExplosionDistance";
-		if(data.ContainsKey(param)) NukeShotExplosionDistance = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) NukeShotExplosionDistance = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "NukeShotTargetLineLength";
-		if(data.ContainsKey(param)) NukeShotTargetLineLength = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) NukeShotTargetLineLength = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "NukeShotLoadTime";
 		if(data.ContainsKey(param)) NukeShotLoadTime = HHMMSSToSeconds(data.GetUtfString(param));
 		
 		param = "GrenadeRegularMass";
-		if(data.ContainsKey(param)) GrenadeRegularMass = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) GrenadeRegularMass = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "GrenadeRegularPowerMax";
-		if(data.ContainsKey(param)) GrenadeRegularPowerMax = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) GrenadeRegularPowerMax = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "GrenadeRegularPowerMin";
-		if(data.ContainsKey(param)) GrenadeRegularPowerMin =Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) GrenadeRegularPowerMin =Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "GrenadeRegularExplosionDistance";
-		if(data.ContainsKey(param)) GrenadeRegularExplosionDistance = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) GrenadeRegularExplosionDistance = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "GrenadeRegularTargetLineLength";
-		if(data.ContainsKey(param)) GrenadeRegularTargetLineLength = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) GrenadeRegularTargetLineLength = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "GrenadeRegularLoadTime";
 		if(data.ContainsKey(param)) GrenadeRegularLoadTime = HHMMSSToSeconds(data.GetUtfString(param));
 		
 		
 		param = "BulletExplosionScaleFactor";
-		if(data.ContainsKey(param)) BulletExplosionScaleFactor = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) BulletExplosionScaleFactor = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "BulletSwirlSpeed";
-		if(data.ContainsKey(param)) BulletSwirlSpeed = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) BulletSwirlSpeed = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "BulletOrbitTime";
-		if(data.ContainsKey(param)) BulletOrbitTime = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) BulletOrbitTime = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 
 		#region old
 		
 		param = "InitialTankFuel";
-		if(data.ContainsKey(param)) InitialTankFuel = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) InitialTankFuel = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "InitialTankLife";
-		if(data.ContainsKey(param)) InitialTankLife = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) InitialTankLife = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "TankVelocity";
-		if(data.ContainsKey(param)) TankVelocity = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) TankVelocity = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "TankHeight";
-		if(data.ContainsKey(param)) TankHeight = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) TankHeight = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "FuelBurning";
-		if(data.ContainsKey(param)) FuelBurning = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) FuelBurning = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "ArmorUnit";
-		if(data.ContainsKey(param)) ArmorUnit = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) ArmorUnit = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "PowerUnit";
-		if(data.ContainsKey(param)) PowerUnit = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) PowerUnit = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "FuelUnit";
-		if(data.ContainsKey(param)) FuelUnit = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) FuelUnit = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		
 		param = "GrassEaterArmor";
 		if(data.ContainsKey(param)) GrassEaterArmor = Int32.Parse(data.GetUtfString(param));
@@ -849,80 +851,80 @@ public class BalanceData
 		param = "ThicknessOfRotateArea";
 		// The server stores screen-area sizes as fractions of screen height, and the pixel value
 		// is produced here. A value of 0.09 on a 1080-pixel screen gives about 97 pixels.
-		if(data.ContainsKey(param)) ThicknessOfRotateArea = Single.Parse(data.GetUtfString(param)) * Screen.height;
+		if(data.ContainsKey(param)) ThicknessOfRotateArea = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture) * Screen.height;
 		param = "ThicknessOfDriveArea";
-		if(data.ContainsKey(param)) ThicknessOfDriveArea = Single.Parse(data.GetUtfString(param)) * Screen.height;
+		if(data.ContainsKey(param)) ThicknessOfDriveArea = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture) * Screen.height;
 		param = "AngularSizeOfDriveArea";
 		// Angular values arrive as multiples of pi. A value of 0.5 gives a quarter turn, matching
 		// the default.
-		if(data.ContainsKey(param)) AngularSizeOfDriveArea = Single.Parse(data.GetUtfString(param)) * (float)Math.PI;
+		if(data.ContainsKey(param)) AngularSizeOfDriveArea = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture) * (float)Math.PI;
 		param = "CameraSizeChangeVelocityWhenDriving";
-		if(data.ContainsKey(param)) CameraSizeChangeVelocityWhenDriving = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) CameraSizeChangeVelocityWhenDriving = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "CameraVelocityFactorWhenDriving";
-		if(data.ContainsKey(param)) CameraVelocityFactorWhenDriving = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) CameraVelocityFactorWhenDriving = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "RotateInertiaAcceleration";
-		if(data.ContainsKey(param)) RotateInertiaAcceleration = Single.Parse(data.GetUtfString(param)) * (float)Math.PI;
+		if(data.ContainsKey(param)) RotateInertiaAcceleration = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture) * (float)Math.PI;
 		param = "RotateInertiaInitVelocityFactor";
-		if(data.ContainsKey(param)) RotateInertiaInitVelocityFactor = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) RotateInertiaInitVelocityFactor = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "RotateInertiaMaxInitVelocity";
-		if(data.ContainsKey(param)) RotateInertiaMaxInitVelocity = Single.Parse(data.GetUtfString(param)) * (float)Math.PI;
+		if(data.ContainsKey(param)) RotateInertiaMaxInitVelocity = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture) * (float)Math.PI;
 		param = "TankControllColliderRadius";
-		if(data.ContainsKey(param)) TankControllColliderRadius = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) TankControllColliderRadius = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "MinTargetAngle";
-		if(data.ContainsKey(param)) MinTargetAngle = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) MinTargetAngle = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "MaxTargetAngle";
-		if(data.ContainsKey(param)) MaxTargetAngle = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) MaxTargetAngle = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "CameraSizeChangeVelocityOnTarget";
-		if(data.ContainsKey(param)) CameraSizeChangeVelocityOnTarget = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) CameraSizeChangeVelocityOnTarget = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "TargetAreaSizeWithResizeCamera";
-		if(data.ContainsKey(param)) TargetAreaSizeWithResizeCamera = Single.Parse(data.GetUtfString(param)) * Screen.height;
+		if(data.ContainsKey(param)) TargetAreaSizeWithResizeCamera = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture) * Screen.height;
 		param = "MaxTwoClickTime";
-		if(data.ContainsKey(param)) MaxTwoClickTime = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) MaxTwoClickTime = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "MaxTwoClickScreenDistance";
-		if(data.ContainsKey(param)) MaxTwoClickScreenDistance = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) MaxTwoClickScreenDistance = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "DelayBeforeTankDrive";
-		if(data.ContainsKey(param)) DelayBeforeTankDrive = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) DelayBeforeTankDrive = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "TargetInnerCircleRadius";
-		if(data.ContainsKey(param)) TargetInnerCircleRadius = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) TargetInnerCircleRadius = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "TargetOuterCircleRadius";
-		if(data.ContainsKey(param)) TargetOuterCircleRadius = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) TargetOuterCircleRadius = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "MaxShotPower";
-		if(data.ContainsKey(param)) MaxShotPower = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) MaxShotPower = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "MinCameraX";
-		if(data.ContainsKey(param)) MinCameraX = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) MinCameraX = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "MaxCameraX";
-		if(data.ContainsKey(param)) MaxCameraX = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) MaxCameraX = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "MinCameraY";
-		if(data.ContainsKey(param)) MinCameraY = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) MinCameraY = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "MaxCameraY";
-		if(data.ContainsKey(param)) MaxCameraY = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) MaxCameraY = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "MinCameraSize";
-		if(data.ContainsKey(param)) MinCameraSize = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) MinCameraSize = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "MaxCameraSize";
 		// The server value replaces only the 1.8 multiplier on TowerHeight, not the whole size.
 		// The result uses Planet1Radius and TowerHeight as they stand after their own overrides
 		// above, so this line must stay after them.
-		if(data.ContainsKey(param)) MaxCameraSize = (Planet1Radius + Single.Parse(data.GetUtfString(param)) * TowerHeight) / ((float)Screen.width / (float)Screen.height);
+		if(data.ContainsKey(param)) MaxCameraSize = (Planet1Radius + Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture) * TowerHeight) / ((float)Screen.width / (float)Screen.height);
 		param = "TargetCameraScaleForSeed";
 		// The server gives a 0..1 blend factor between the camera size limits, not a size.
 		// MinCameraSize and MaxCameraSize must already be final when this line runs.
-		if(data.ContainsKey(param)) TargetCameraScaleForSeed = Mathf.Lerp(MinCameraSize, MaxCameraSize, Single.Parse(data.GetUtfString(param)));
+		if(data.ContainsKey(param)) TargetCameraScaleForSeed = Mathf.Lerp(MinCameraSize, MaxCameraSize, Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture));
 		param = "MaxCameraFollowVelocity";
-		if(data.ContainsKey(param)) MaxCameraFollowVelocity = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) MaxCameraFollowVelocity = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "MaxCameraRotateVelocity";
-		if(data.ContainsKey(param)) MaxCameraRotateVelocity = Single.Parse(data.GetUtfString(param)) * (float)Math.PI;
+		if(data.ContainsKey(param)) MaxCameraRotateVelocity = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture) * (float)Math.PI;
 		param = "MaxFriendsToUseRandom";
 		if(data.ContainsKey(param)) MaxFriendsToUseRandom = Int32.Parse(data.GetUtfString(param));
 		param = "IndependentObjectHeight";
-		if(data.ContainsKey(param)) IndependentObjectHeight = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) IndependentObjectHeight = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "IndependentObjectVelocity";
-		if(data.ContainsKey(param)) IndependentObjectVelocity = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) IndependentObjectVelocity = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "IndependentObjectProbability";
-		if(data.ContainsKey(param)) IndependentObjectProbability = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) IndependentObjectProbability = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "WeaponLoadUnitTime";
 		if(data.ContainsKey(param)) WeaponLoadUnitTime = HHMMSSToSeconds(data.GetUtfString(param));
 		param = "TutorialRechargeTime";
-		if(data.ContainsKey(param)) TutorialRechargeTime = Single.Parse(data.GetUtfString(param));
+		if(data.ContainsKey(param)) TutorialRechargeTime = Single.Parse(data.GetUtfString(param), CultureInfo.InvariantCulture);
 		param = "TutorialRechargePrice";
 		if(data.ContainsKey(param)) TutorialRechargePrice = Int32.Parse(data.GetUtfString(param));
 		
@@ -953,7 +955,7 @@ public class BalanceData
 		float seconds = 0;
 		float mul = 1;
 		for(int i = arr.Length - 1; i >= 0; i--) {
-			seconds += float.Parse(arr[i]) * mul;
+			seconds += float.Parse(arr[i], CultureInfo.InvariantCulture) * mul;
 			mul *= 60;
 		}
 		

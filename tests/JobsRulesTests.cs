@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Reflection;
 using Sfs2X.Entities.Data;
 using UnityEngine;
@@ -61,10 +62,19 @@ public class JobsRulesTests : IDisposable
 		Assert.Equal(7, PlayerPrefs.GetInt("gameplay_balance_version"));
 		Assert.True(PlayerPrefs.HasKey("gameplay_balance_8"));
 
-		// A game saved with version 8 plays by it, online.
+		// A game saved with version 8 plays by it, online, on a device whose decimal mark is a comma.
 		typeof(OfflineMode).GetProperty("IsOffline").SetValue(null, false);
 		bool finished = false;
-		Balance.LoadGameplayBalance(8, () => finished = true);
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			Balance.LoadGameplayBalance(8, () => finished = true);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 		Assert.True(finished);
 		Assert.Equal(8, Balance.CurrentBalance.Version);
 		Assert.Equal(4.5f, Balance.CurrentBalance.Gravity);
