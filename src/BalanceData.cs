@@ -503,10 +503,10 @@ public class BalanceData
 		}
 
 		// Asking again for the version already applied does no work. If a sync had been requested
-		// earlier, its stored callback runs and the pending state is cleared; the onFinish passed
-		// to this call is then never invoked.
+		// earlier for this version, its stored callback runs and the pending state is cleared; the
+		// onFinish passed to this call is then never invoked.
 		if(version == Version) {
-			if(_syncVersion > 0 && _onFinish != null)
+			if(_syncVersion == version && _onFinish != null)
 			{
 				_onFinish();
 				_onFinish = null;
@@ -930,10 +930,10 @@ public class BalanceData
 		
 		#endregion
 		#endregion
-		// Completion has two paths. When this load was triggered by a finished sync, the callback
-		// stored before the request runs, once, and is cleared. Otherwise the caller's onFinish
-		// runs. Only one of the two ever fires.
-		if(_syncVersion > 0 && _onFinish != null)
+		// Completion has two paths. When this load is of the version a sync was requested for, the
+		// callback stored before the request runs, once, and is cleared. Otherwise the caller's
+		// onFinish runs. Only one of the two ever fires.
+		if(_syncVersion == version && _onFinish != null)
 		{
 			_onFinish();
 			_onFinish = null;

@@ -73,16 +73,22 @@ public class ServerTests : GameScene
 	[Fact]
 	public void GameplayBalanceTheClientLacksIsLoadedThroughTheSync()
 	{
+		// The login hands the client version 8; version 9 comes later.
+		GameServer.GameplayBalances[8] = new SFSObject();
 		Register();
 		SFSObject table = new SFSObject();
 		table.PutUtfString("Gravity", "4.5");
 		GameServer.GameplayBalances[9] = table;
 		SetOffline(false);
-		bool finished = false;
+		bool finished = false, cachedFinished = false;
 		// As in a new run: the balance attaches its reply handler on its first sync.
 		typeof(BalanceData).GetField("first", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, true);
 
 		Balance.LoadGameplayBalance(9, () => finished = true);
+		// The cached version loaded while the sync waits finishes its own caller, not the sync's.
+		Balance.LoadGameplayBalance(8, () => cachedFinished = true);
+		Assert.True(cachedFinished);
+		Assert.False(finished);
 		Await(RequestType.REQUEST_SYNCHRONIZE_BALANCE);
 
 		Assert.True(finished);
