@@ -70,6 +70,9 @@ public class GameGuiText : MonoBehaviour
 			if(t == TransformEventType.OnListFinished)
 			{
 				pressedSinceChatStarted.Clear();
+				// Removed first so a chat shown over a visible one does not register them twice.
+				InputManager.Instance.delegateOnPressStarted[InputLayer.Menu] -= OnPress;
+				InputManager.Instance.delegateOnPressEnded[InputLayer.Menu] -= OnRelease;
 				InputManager.Instance.delegateOnPressStarted[InputLayer.Menu] += OnPress;
 				InputManager.Instance.delegateOnPressEnded[InputLayer.Menu] += OnRelease;
 

@@ -139,6 +139,29 @@ public class Battle3Tests : GameScene
 		Assert.False(map.PlayerTank.IsAimActive());
 	}
 
+	[Fact]
+	public void ASecondChatShownOverTheFirstIsHiddenByOneTapAndReportsHiddenOnce()
+	{
+		Battle();
+		int hidden = 0;
+		gui.Texts.ShowChat(false, "Hi", () => hidden++);
+		Frames(30);
+		gui.Texts.ShowChat(false, "Again", () => hidden++);
+		Frames(30);
+
+		// One tap hides it and reports once; a later tap reports nothing more.
+		Touch(TouchPhase.Began, 480f, 320f);
+		Touch(TouchPhase.Ended, 480f, 320f);
+		Release();
+		Frames(30);
+		Assert.Equal(1, hidden);
+		Touch(TouchPhase.Began, 480f, 320f);
+		Touch(TouchPhase.Ended, 480f, 320f);
+		Release();
+		Frames(30);
+		Assert.Equal(1, hidden);
+	}
+
 	#region Helpers
 
 	/// <summary>
