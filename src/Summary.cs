@@ -209,8 +209,9 @@ public class Summary : MenuEventCallback
 	}
 	
 	/// <summary>
-	/// Priority rules: RANK is final once set, and KILL replaces anything. Otherwise SPECIAL and
-	/// KILL are kept over lower states, and only the player's own tank can change the state.
+	/// Priority rules: RANK is final once set, and KILL replaces anything but SPECIAL. Otherwise
+	/// SPECIAL and KILL are kept over lower states, and only the player's own tank can change the
+	/// state.
 	/// </summary>
 	public static void ChangeShareState(ShareState state)
 	{
@@ -222,7 +223,7 @@ public class Summary : MenuEventCallback
 			
 		if(Map.Instance.CurrentTank == Map.Instance.PlayerTank) {
 			// Player killed again the enemy, we still want show Special Tank rather than Kill Tank
-			if(state == ShareState.KILL) {
+			if(state == ShareState.KILL && shareState != ShareState.SPECIAL) {
 				shareState = state;
 				return;
 			}

@@ -217,7 +217,7 @@ public class Battle4Tests : GameScene
 	}
 
 	[Fact]
-	public void SummarySharesTheRankOverAKillOverASpecialShotAndOnlyThePlayersOwnNews()
+	public void SummarySharesTheRankOverASpecialShotOverAKillOverAHitAndOnlyThePlayersOwnNews()
 	{
 		Battle();
 		Transform summary = MainMenuManager.Instance.Menus["Summary"].transform;
@@ -234,14 +234,17 @@ public class Battle4Tests : GameScene
 		Assert.Null(shown());
 		Summary.ChangeShareState(ShareState.HIT);
 		Assert.StartsWith(news(310), shown());
-		Summary.ChangeShareState(ShareState.SPECIAL);
-		Summary.ChangeShareState(ShareState.HIT);
-		Assert.StartsWith(news(309), shown());
 		Summary.ChangeShareState(ShareState.KILL);
 		Assert.StartsWith(news(308), shown());
+		// Another round: a special shot's news is kept over a hit and over its kill.
+		typeof(Summary).GetField("shareState", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, ShareState.NONE);
+		Summary.ChangeShareState(ShareState.SPECIAL);
+		Summary.ChangeShareState(ShareState.HIT);
+		Summary.ChangeShareState(ShareState.KILL);
+		Assert.StartsWith(news(309), shown());
 		map.CurrentTank = map.EnemyTank;
 		Summary.ChangeShareState(ShareState.HIT);
-		Assert.StartsWith(news(308), shown());
+		Assert.StartsWith(news(309), shown());
 		Summary.ChangeShareState(ShareState.RANK);
 		map.CurrentTank = map.PlayerTank;
 		Summary.ChangeShareState(ShareState.KILL);
