@@ -22,9 +22,6 @@ public abstract class IndependentObjectData : WorldObjectData
 
         // Velocity is not sent; every client takes it from the current balance.
         Velocity = Balance.CurrentBalance.IndependentObjectVelocity;
-        // This adds 1 past the 5 bytes read, so the reader reports 6 bytes consumed while the
-        // writer produces 5.
-        position += 1;
 
         return position;
     }
