@@ -248,9 +248,7 @@ public abstract class Player
 
 	protected virtual ToggleServerValues CreateVirtualGoods()
 	{
-		// The "v" key is also used by Version as an int, so the two share one key with different
-		// types.
-		return new ToggleServerValues(data.PlayerInfo, "v");
+		return new ToggleServerValues(data.PlayerInfo, "b");
 	}
 
 	protected virtual Statistics CreateStatistics()
