@@ -43,20 +43,21 @@ public class FakeDialogWindow : MonoBehaviour {
 				GUI.Label (new Rect (Screen.width / 2 - Screen.width / 8, Screen.height * 2 / 5, Screen.width * 2 / 3, Screen.height / 10), dialogText);
 				for (int i = 0; i < buttons.Length; i++) {
 					// A button appears only if its id is listed. Pressing it closes the dialog and
-					// restores input only when a callback was given.
+					// restores input only when a callback was given, before the callback runs, so a
+					// dialog the callback opens stays shown.
 					if( buttons[i] == BUTTON_OK && GUI.Button(new Rect(Screen.width/2 - Screen.width/8, Screen.height/2 + Screen.width/18, Screen.width/5, Screen.width/10), "OK")){
 						if (onWindowClosed != null){
-							onWindowClosed (BUTTON_OK);
 							isDialogShown = false;
 							MainMenuManager.Instance.TopMenu.BlockInput = false;
+							onWindowClosed (BUTTON_OK);
 						}
 					}
 
 					if( buttons[i] == BUTTON_NO && GUI.Button(new Rect((Screen.width/2 + Screen.width/10), (Screen.height/2 + Screen.width/18), Screen.width/5, Screen.width/10), "NO")) {
 						if (onWindowClosed != null){
-							onWindowClosed (BUTTON_NO);
 							isDialogShown = false;
 							MainMenuManager.Instance.TopMenu.BlockInput = false;
+							onWindowClosed (BUTTON_NO);
 						}
 					}
 				}
