@@ -110,7 +110,7 @@ public class DriveSimulator : MoveSimulator
 	/// <summary>
 	/// Uses up leftover fuel by driving toward the side with more free room and returning to the
 	/// target. Each out-and-back trip costs twice the shift in fuel, and the phase repeats until
-	/// under 0.001 remains.
+	/// under 0.001 remains or no room is left for a shift.
 	/// </summary>
 	private void DoAdjustPhaseWithoutLostLife()
 	{
@@ -143,6 +143,13 @@ public class DriveSimulator : MoveSimulator
 			opDir = RotateDirection.Clockwise;
 			initialShift = Mathf.Min(dist - 0.1f, 0.5f * fuel);
 			targetPosition = CircleHelper.ToBaseAngle(Map.Instance.CurrentTank.Position + initialShift);
+		}
+
+		// With obstacles within 0.1 on both sides there is no room to burn the leftover fuel.
+		if (initialShift <= 0)
+		{
+			FinishDrive();
+			return;
 		}
 
 		MoveTankToPosition(targetPosition, dir, angularVelocity, worldObject =>

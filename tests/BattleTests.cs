@@ -92,6 +92,37 @@ public class BattleTests : GameScene
 	}
 
 	[Fact]
+	public void SimulatorFinishesTheOpponentsDriveWithNoRoomLeftToBurnItsFuel()
+	{
+		SetOffline(true);
+		Map map = MakeBattleScene();
+		ArmTank(map.PlayerTank);
+		ArmTank(map.EnemyTank);
+		MakeMenuManagers();
+		MakeGameGuiMenu();
+		map.CurrentTank = map.EnemyTank;
+		// The opponent stands between the player's tank and a stone, 0.05 from each, and its drive
+		// ends where it started with 1 fuel spent.
+		map.PlayerTank.MoveToPositionImmediately(3.45f);
+		Stone stone = new GameObject("Stone").AddComponent<Stone>();
+		stone.gameObject.AddComponent<SphereCollider>();
+		stone.MoveToPositionImmediately(3.55f);
+		map.AddWorldObject(stone);
+		byte[] drive = new Drive { Position = 3.5f, Fuel = map.EnemyTank.Fuel - 1f, Life = map.EnemyTank.TargetLife }.ToBytes();
+		DataProvider opponent = new OfflineDataProvider();
+		opponent.InitMoves(new byte[] { 1 }.Concat(BitConverter.GetBytes(0)).Concat(drive).ToArray());
+		Simulator simulator = new Simulator(opponent, new UserDataProvider());
+		bool finished = false;
+		simulator.OnMoveFinished += (move, ok) => finished = true;
+
+		simulator.StartSimulation();
+		Frames(300, () => finished);
+
+		Assert.True(finished);
+		Assert.Equal(3.5f, map.EnemyTank.Position, 3);
+	}
+
+	[Fact]
 	public void OfflineBotShootsOnceWithALifeBonusOnTheMap()
 	{
 		SetOffline(true);
