@@ -484,9 +484,10 @@ public static class GameManager
         // Pending cash and experience are added to the player before they are cleared. Running
         // these two calls in the other order would drop them.
         AdvancePlayerInfoBeforeSynchronization();
-        // This clears only the flag, cash and experience. The UUID and game state are still in
-        // prefs and are read just below.
-        ClearDataToSynchronize();
+        // Cash and experience now travel in the player's info. The flag stays set until a reply
+        // ends the synchronization, so a move that never reaches the server is sent again.
+        GameManager.DataToSynchronize.CashToSynchronize = 0;
+        GameManager.DataToSynchronize.ExpToSynchronize = 0;
 
         SFSObject gameState = GameManager.DataToSynchronize.GameState;
         SFSObject playerInfo = CurrentPlayer.PlayerInfo;
@@ -494,10 +495,12 @@ public static class GameManager
 
         TankPlayer enemy = TankPlayer.GetPlayerForUUID(uuid);
 
-        // On the enemy's turn outside the world scene, nothing is sent and the call reports
-        // success.
+        // On the enemy's turn outside the world scene, nothing is sent, nothing stays pending and
+        // the call reports success.
         if (enemy.Game.Turn == GameTurn.EnemyTurn && SceneManager.Instance.CurrentSceneName != "WorldScene")
         {
+            GameManager.DataToSynchronize.HasDataToSynchronize = false;
+
             if (onSynchronizationFinish != null)
             {
                 onSynchronizationFinish(true, SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR);
@@ -541,6 +544,16 @@ public static class GameManager
         // arrive on the same shared event.
         SFSAPIExtensionResponses.onRequestResponse -= OnStartGameRequestResponse;
 
+        // A start's replies arrive as NO_ERROR or MAKE_MOVE_INVALID_FRIEND. Any other code (a
+        // timeout) retries the whole synchronization, as a move's error does; the move is still
+        // pending.
+        if (errorCode != SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR &&
+            errorCode != SFSAPIExtensionResponses.ExtensionResponseErrorCode.MAKE_MOVE_INVALID_FRIEND)
+        {
+            SynchronizeWithServer(onSynchronizationFinish);
+            return;
+        }
+
         // When the "m" flag is 1, the server expects a move next and the stored state is sent. Any
         // other value ends synchronization as successful.
         byte m = parameters.GetByte("m");
@@ -572,6 +585,8 @@ public static class GameManager
 
         if (errorCode == SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR)
         {
+            DataToSynchronize.HasDataToSynchronize = false;
+
             if (onSynchronizationFinish != null)
             {
                 onSynchronizationFinish(errorCode == SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR,

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Sfs2X.Entities.Data;
 using UnityEngine;
 using Xunit;
 
@@ -61,6 +62,43 @@ public class BattleTests : GameScene
 		Assert.Equal(33f, ((Shot)moves[2]).Angle);
 		Assert.True(((ChangePlayer)moves[3]).ChangeToPlayer);
 		Assert.Equal(2, replay.GetInitialMap().objects.OfType<TankData>().Count());
+	}
+
+	[Fact]
+	public void TurnForAFriendWhoseGameIsNotStartedStaysPendingUntilTheServerTakesIt()
+	{
+		SetOffline(false);
+		string[] friend = RegisterAndLogout();
+		Register();
+		SFSAPIExtensionRequests.InviteByNick(friend[1]);
+		Await(RequestType.REQUEST_INVITE_FRIEND);
+		InitializeCurrentPlayer();
+		GameManager.InitializeGameWithEnemy(new TankPlayer(SFSAPIData.FriendList[friend[0]]));
+		MakeBattlefield();
+		Simulator simulator = new Simulator(new ServerDataProvider(), new UserDataProvider());
+		GameManager.InitializeGameWithSimulator(simulator);
+		simulator.OnMoveFinished(new ChangePlayer { ChangeToPlayer = true }, true);
+		GameManager.DataToSynchronize.LastMoveServerTime = DateTime.Now;
+		GameManager.SaveDataToSynchronize();
+		// In the lobby the friend is as the server holds it: the game is not started there.
+		new GameObject("SceneManager").AddComponent<SceneManager>();
+		SFSAPIExtensionRequests.LoadFriendList();
+		Await(RequestType.REQUEST_SYNCHRONIZE_FRIEND_LIST);
+		Assert.Equal(GameTurn.NotSpecified, new TankPlayer(SFSAPIData.FriendList[friend[0]]).Game.Turn);
+		bool? sent = null;
+
+		GameManager.SynchronizeWithServer((success, code) => sent = success);
+		// Until a reply ends it the turn stays pending: were the app closed now, the next login
+		// would send it.
+		Assert.True(GameManager.DataToSynchronize.HasDataToSynchronize);
+		// The start times out (the queue is dropped and its listeners told): it is tried again.
+		SFSAPIRequestQueue.Instance.ClearQueues();
+		SFSAPIExtensionResponses.onRequestResponse(RequestType.REQUEST_START_GAME, SFSAPIExtensionResponses.ExtensionResponseErrorCode.TIMEOUT, new SFSObject());
+		Assert.Null(sent);
+
+		Assert.Equal(SFSAPIExtensionResponses.ExtensionResponseErrorCode.NO_ERROR, Await(RequestType.REQUEST_MAKE_MOVE).Code);
+		Assert.True(sent);
+		Assert.False(GameManager.DataToSynchronize.HasDataToSynchronize);
 	}
 
 	[Fact]
