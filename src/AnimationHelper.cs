@@ -332,9 +332,10 @@ public class AnimationHelper {
     /// <param name="angle">Angle</param>
 	public void AnimatePartRotation(GameObject go, float angle)
 	{
-		// The raw Z component of the quaternion is written directly. It is not an angle in
-		// degrees, and the result is not renormalised.
-		go.transform.localRotation = new Quaternion(go.transform.localRotation.x, go.transform.localRotation.y, angle, go.transform.localRotation.w);
+		// The angle is the quaternion's Z component, as callers read it back from localRotation.z;
+		// W is set so the rotation stays a unit quaternion.
+		Quaternion rotation = go.transform.localRotation;
+		go.transform.localRotation = new Quaternion(rotation.x, rotation.y, angle, Mathf.Sqrt(1 - rotation.x * rotation.x - rotation.y * rotation.y - angle * angle));
 	}
 
     /// <summary>

@@ -22,8 +22,18 @@ public class TutorialTests : GameScene
 		TutorialMode.State = TutorialState.BFIT;
 		new Simulator(script, new UserDataProvider()).StartSimulation();
 
-		// Scale: the pinch text; a pinch that zooms in finishes the step.
-		Frames(90);
+		// Scale: the pinch text; a pinch that zooms in finishes the step. The sleeping sun's zzz
+		// sway meanwhile, turning as unit rotations.
+		Transform zzz = map.Environment.Sun.transform.FindChild("Mouth/Zzz1");
+		float swayed = 0f;
+		for (int frame = 0; frame < 90; frame++)
+		{
+			Engine.Frame();
+			Quaternion rotation = zzz.localRotation;
+			Assert.Equal(1f, rotation.x * rotation.x + rotation.y * rotation.y + rotation.z * rotation.z + rotation.w * rotation.w, 4);
+			swayed = Mathf.Max(swayed, Mathf.Abs(rotation.z));
+		}
+		Assert.True(swayed > 0.1f);
 		Assert.Equal(TutorialState.SCALE, TutorialMode.State);
 		Assert.Equal(LanguageManager.Instance.Text[TutorialText.HELP_SCALE], HelpText());
 		for (int spread = 1; spread <= 12 && TutorialMode.State == TutorialState.SCALE; spread++)
