@@ -67,13 +67,7 @@ public class BattleTests : GameScene
 	[Fact]
 	public void TurnForAFriendWhoseGameIsNotStartedStaysPendingUntilTheServerTakesIt()
 	{
-		SetOffline(false);
-		string[] friend = RegisterAndLogout();
-		Register();
-		SFSAPIExtensionRequests.InviteByNick(friend[1]);
-		Await(RequestType.REQUEST_INVITE_FRIEND);
-		InitializeCurrentPlayer();
-		GameManager.InitializeGameWithEnemy(new TankPlayer(SFSAPIData.FriendList[friend[0]]));
+		string[] friend = PlayAgainstNewFriend()[0];
 		MakeBattlefield();
 		Simulator simulator = new Simulator(new ServerDataProvider(), new UserDataProvider());
 		GameManager.InitializeGameWithSimulator(simulator);

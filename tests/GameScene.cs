@@ -164,11 +164,10 @@ public abstract class GameScene : IDisposable
 	}
 
 	/// <summary>
-	/// Online: two new accounts, the second logged in, inviting the first by nick and starting
-	/// their game on the server; in the battle scene the turn comes to the player, who makes the
-	/// given moves and a sniper shot, and the summary saves the turn and sends it. Gives { friend, me }.
+	/// Online: two new accounts, the second logged in, inviting the first by nick and playing
+	/// against it. Gives { friend, me }.
 	/// </summary>
-	protected string[][] SendTurnToNewFriend(Action<Map> moves)
+	protected string[][] PlayAgainstNewFriend()
 	{
 		SetOffline(false);
 		string[] friend = RegisterAndLogout();
@@ -177,6 +176,18 @@ public abstract class GameScene : IDisposable
 		Await(RequestType.REQUEST_INVITE_FRIEND);
 		InitializeCurrentPlayer();
 		GameManager.InitializeGameWithEnemy(new TankPlayer(SFSAPIData.FriendList[friend[0]]));
+		return new[] { friend, me };
+	}
+
+	/// <summary>
+	/// Online: two new accounts, the second logged in, inviting the first by nick and starting
+	/// their game on the server; in the battle scene the turn comes to the player, who makes the
+	/// given moves and a sniper shot, and the summary saves the turn and sends it. Gives { friend, me }.
+	/// </summary>
+	protected string[][] SendTurnToNewFriend(Action<Map> moves)
+	{
+		string[][] accounts = PlayAgainstNewFriend();
+		string[] friend = accounts[0], me = accounts[1];
 		SFSAPIExtensionRequests.StartGame(friend[0]);
 		Await(RequestType.REQUEST_START_GAME);
 		// The battle scene is the current one while the summary synchronizes.

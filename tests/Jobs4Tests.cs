@@ -55,13 +55,7 @@ public class Jobs4Tests : GameScene
 	public void FailedSharesOfTheSummaryGiveNoGoldAndReleaseItsInput()
 	{
 		// The battle's enemy is a friend invited by nick; the battle's map has the player's tank.
-		SetOffline(false);
-		string[] friend = RegisterAndLogout();
-		Register();
-		SFSAPIExtensionRequests.InviteByNick(friend[1]);
-		Await(RequestType.REQUEST_INVITE_FRIEND);
-		InitializeCurrentPlayer();
-		GameManager.InitializeGameWithEnemy(new TankPlayer(SFSAPIData.FriendList[friend[0]]));
+		PlayAgainstNewFriend();
 		MakeBattlefield();
 		Summary.ChangeShareState(ShareState.HIT);
 		Summary summary = MakeTankMenu("Summary").AddComponent<Summary>();
